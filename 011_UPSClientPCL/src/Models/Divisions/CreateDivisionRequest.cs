@@ -1,0 +1,10 @@
+namespace UPSClient_PCL.Models
+{
+    /// <summary>
+    /// Body of Divisions/Create.
+    /// </summary>
+    public class CreateDivisionRequest : BaseDivisionRequest
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace UPSClient_PCL.Models
+{
+    /// <summary>
+    /// Reply of the Global/GetSettings call.
+    /// </summary>
+    public class SettingsResponse
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace UPSClient_PCL.Models
+{
+    /// <summary>
+    /// Reply of the Global/SetSettings call.
+    /// </summary>
+    public class SettingsSetResponse
+    {
+    }
+}

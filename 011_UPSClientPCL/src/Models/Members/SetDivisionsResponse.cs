@@ -1,0 +1,9 @@
+namespace UPSClient_PCL.Models
+{
+    /// <summary>
+    /// Reply of Members/SetDivisions.
+    /// </summary>
+    public class SetDivisionsResponse
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace UPSClient_PCL.Models
+{
+    /// <summary>
+    /// Body of Account/SignUp.
+    /// </summary>
+    public class SignUpRequest
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace UPSClient_PCL.Models
+{
+    /// <summary>
+    /// Reply of Account/SignUp.
+    /// </summary>
+    public class SignUpResponse
+    {
+    }
+}

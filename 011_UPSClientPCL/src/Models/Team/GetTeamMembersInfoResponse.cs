@@ -1,0 +1,12 @@
+namespace UPSClient_PCL.Models
+{
+    /// <summary>
+    /// Reply of Team/GetTeamMembersInfo.
+    /// </summary>
+    public class GetTeamMembersInfoResponse
+    {
+        public class TeamMemberInfo
+        {
+        }
+    }
+}
