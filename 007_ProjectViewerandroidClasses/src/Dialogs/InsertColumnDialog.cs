@@ -10,6 +10,7 @@ namespace ProjectViewer_android.Classes.Dialogs
   using Android.Widget;
 
   using ValdeTra.Mpp;
+  using Resource = ProjectViewer_android.Resource;
 
   using ProjectViewer_android.Classes.AndroidHelper;
   using ProjectViewer_android.Classes.License;

@@ -10,6 +10,7 @@ namespace ProjectViewer_android.Classes.Dialogs
   using Android.Views;
   using Android.Widget;
   using ValdeTra.Mpp;
+  using Resource = ProjectViewer_android.Resource;
 
   /// <summary>
   /// Lets the user pick a UI language from the asset files under "Languages". The choice is saved
