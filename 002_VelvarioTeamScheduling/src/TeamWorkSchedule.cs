@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using ValdeTra.Mpp;
 using System.Diagnostics;
+using Task = System.Threading.Tasks.Task;
 
 namespace Velvario.TeamScheduling
 {

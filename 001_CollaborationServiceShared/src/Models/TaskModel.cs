@@ -1,5 +1,6 @@
 using ValdeTra.Mpp;
 using ValdeTra.support;
+using SharedMPPFieldTypes = ValdeTra.support.SharedMPPFieldTypes;
 using System;
 using System.Collections.Generic;
 

@@ -66,7 +66,7 @@ namespace Velvario.TeamScheduling.Metadata
                         Id = (tasks.Count + 1) * -1,
                         TaskUniqueId = assignmentTask.UniqueID,
                         Name = assignmentTask.Name,
-                        PercentComplete = (assignmentTask.PercentComplete.Percent / 100.0),
+                        PercentComplete = ((double)assignmentTask.PercentComplete.Percent / 100.0),
                         TeamProjectId = project.Id
                     };
                     tasks.Add(teamTaskInfo);

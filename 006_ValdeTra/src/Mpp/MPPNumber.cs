@@ -41,6 +41,7 @@ namespace ValdeTra.Mpp
         public MPPNumber(MPPFile _file, string _number) { Init(_file, decimal.Parse(_number)); }
         public MPPNumber(MPPFile _file, decimal _number) { Init(_file, _number); }
         public MPPNumber(MPPFile _file, double _mppnumber) { Init(_file, MPPUtility.getDecimal2(_mppnumber)); }
+        public MPPNumber(MPPFile _file) { Init(_file, 0m); }
         #endregion
 
         public void Init(MPPFile _file, decimal _number)

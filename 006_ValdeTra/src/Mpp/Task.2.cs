@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValdeTra.Support.Collections;
-using ValdeTra.Support.Text;
 
 
 namespace ValdeTra.Mpp

@@ -1,19 +1,17 @@
 namespace ValdeTra.Mpp
 {
     using System;
-    using System.Collections;
 #if (PocketPC)
     using OpenNETCF.Collections;
     using OpenNETCF.ComponentModel;
 #else
     using ValdeTra.Support.Collections;
-    using ValdeTra.Support.Reflection;
 #endif
     using System.Collections.Generic;
     using ValdeTra.Support;
     using System.Linq;
 
-    public partial class Task : ICloneable, IDisposable
+    public partial class Task : Support.Collections.ICloneable, IDisposable
     {
         internal DateTime getFinishWork(DateTime start, TimeSpan work)
         {

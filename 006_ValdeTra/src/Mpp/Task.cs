@@ -1,11 +1,10 @@
 using System;
 using System.Linq;
 using ValdeTra.Support.Collections;
-using ValdeTra.Support.Serialize;
 
 namespace ValdeTra.Mpp
 {
-    public partial class Task : ICloneable, IDisposable
+    public partial class Task : Support.Collections.ICloneable, IDisposable
     {
         /// <summary>
         /// A user-defined outline code from the Enterprise Custom Fields that can be applied to the task

@@ -1,7 +1,4 @@
-using Velvario.ICal;
 using ValdeTra;
-using Velvario.Statistics;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -5,5 +5,7 @@ namespace UPSClient_PCL.Models
     /// </summary>
     public class SettingsRequest
     {
+        public string Email { get; set; }
+        public string Token { get; set; }
     }
 }

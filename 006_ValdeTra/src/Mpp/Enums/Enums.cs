@@ -1,0 +1,209 @@
+namespace ValdeTra.Mpp
+{
+    /// <summary>The kind of project item a field or a screen belongs to.</summary>
+    public enum ClassType
+    {
+        NONE = 0,
+        // TASK comes first: it is the name ToString gives (the usage report tests it)
+        TASK = 1,
+        Task = TASK,
+        MPPTask = Task,
+        Resource = 2,
+        MPPResource = Resource,
+        TYPE_RESOURCE = Resource,
+        Assignment = 3
+    }
+
+    /// <summary>The screens a view can show.</summary>
+    public enum ScreenTypes
+    {
+        NONE = 0,
+        GANTT_CHART,
+        TASK_SHEET,
+        RESOURCE_SHEET,
+        TIMELINE,
+        // Print settings of the reports
+        Report,
+        All,
+        None = NONE,
+        Null = -1
+    }
+
+    /// <summary>
+    /// Units of a duration or of work. The values are Microsoft Project's duration formats (as in
+    /// MSPDI DurationFormat): elapsed units follow their plain unit, and an estimated unit is the
+    /// plain one plus 32. Years, which Project does not store, take the free numbers 13 and 14.
+    /// </summary>
+    public enum TimeUnitsEnum
+    {
+        MINUTES = 3,
+        ELAPSED_MINUTES = 4,
+        HOURS = 5,
+        ELAPSED_HOURS = 6,
+        DAYS = 7,
+        ELAPSED_DAYS = 8,
+        WEEKS = 9,
+        ELAPSED_WEEKS = 10,
+        MONTHS = 11,
+        ELAPSED_MONTHS = 12,
+        PERCENT = 19,
+        ELAPSED_PERCENT = 20,
+        NULL = 21,
+        MINUTES_ESTIMATED = 35,
+        ELAPSED_MINUTES_ESTIMATED = 36,
+        HOURS_ESTIMATED = 37,
+        ELAPSED_HOURS_ESTIMATED = 38,
+        DAYS_ESTIMATED = 39,
+        ELAPSED_DAYS_ESTIMATED = 40,
+        WEEKS_ESTIMATED = 41,
+        ELAPSED_WEEKS_ESTIMATED = 42,
+        MONTHS_ESTIMATED = 43,
+        ELAPSED_MONTHS_ESTIMATED = 44,
+        PERCENT_ESTIMATED = 51,
+        ELAPSED_PERCENT_ESTIMATED = 52,
+        YEARS = 13,
+        ELAPSED_YEARS = 14,
+        YEARS_ESTIMATED = 45,
+        ELAPSED_YEARS_ESTIMATED = 46,
+
+        Minutes = MINUTES,
+        Hours = HOURS,
+        Days = DAYS,
+        eTimeUnitHours = HOURS,
+        eTimeUnitDays = DAYS,
+        units_Minutes = MINUTES,
+        units_Hours = HOURS,
+        units_Days = DAYS,
+        units_Weeks = WEEKS,
+        units_Months = MONTHS,
+        units_Years = YEARS,
+        units_Percentage = PERCENT
+    }
+
+    /// <summary>Task scheduling mode.</summary>
+    public enum MPPTaskModeEnum
+    {
+        Automatic = 0,
+        Manual = 1,
+        MPP_AUTO = Automatic,
+        AUTO_SCHEDULED = Automatic,
+        eTaskModeAutomaticaly = Automatic,
+        MPP_MANUAL = Manual,
+        MANUALLY_SCHEDULED = Manual
+    }
+
+    /// <summary>Task type (MSPDI Type).</summary>
+    public enum MPPTaskTypeEnum
+    {
+        FIXED_UNITS = 0,
+        FIXED_DURATION = 1,
+        FIXED_WORK = 2
+    }
+
+    /// <summary>Resource type (MSPDI Type).</summary>
+    public enum MPPResourceTypeEnum
+    {
+        Material = 0,
+        MATERIAL = Material,
+        Work = 1,
+        WORK = Work,
+        Cost = 2,
+        COST = Cost
+    }
+
+    /// <summary>Resource booking type (MSPDI BookingType).</summary>
+    public enum MPPBookingTypeEnum
+    {
+        eDefaultBookingType = 0,
+        eCommitted = 1,
+        eProposed = 2
+    }
+
+    /// <summary>Resource workgroup (MSPDI WorkGroup).</summary>
+    public enum MPPWorkgroupEnum
+    {
+        Default = 0,
+        None = 1,
+        Email = 2,
+        Web = 3
+    }
+
+    /// <summary>How earned value is measured (MSPDI EarnedValueMethod).</summary>
+    public enum MPPEarnedValueMethodEnum
+    {
+        PERCENT_COMPLETE = 0,
+        PHYSICAL_PERCENT_COMPLETE = 1
+    }
+
+    /// <summary>Task constraint (MSPDI ConstraintType).</summary>
+    public enum ConstraintTypeEnum
+    {
+        AS_SOON_AS_POSSIBLE = 0,
+        AS_LATE_AS_POSSIBLE = 1,
+        MUST_START_ON = 2,
+        MUST_FINISH_ON = 3,
+        START_NO_EARLIER_THAN = 4,
+        START_NO_LATER_THAN = 5,
+        FINISH_NO_EARLIER_THAN = 6,
+        FINISH_NO_LATER_THAN = 7,
+        ASAP = AS_SOON_AS_POSSIBLE,
+        ALAP = AS_LATE_AS_POSSIBLE,
+        MFO = MUST_FINISH_ON,
+        FNET = FINISH_NO_EARLIER_THAN,
+        FNLT = FINISH_NO_LATER_THAN
+    }
+
+    /// <summary>Link type (MSPDI PredecessorLink Type).</summary>
+    public enum RelationEnum
+    {
+        FINISH_FINISH = 0,
+        FINISH_START = 1,
+        START_FINISH = 2,
+        START_START = 3
+    }
+
+    /// <summary>The value type of a field.</summary>
+    public enum MPPFieldType
+    {
+        STRING,
+        NUMBER,
+        INTEGER,
+        PERCENTAGE,
+        UNITS,
+        CURRENCY,
+        DURATION,
+        WORK,
+        DATE,
+        BOOLEAN,
+        RELATION_LIST,
+        TEXT_LIST
+    }
+
+    /// <summary>Whether an interval point opens or closes an interval.</summary>
+    public enum IntervalItemTypes
+    {
+        Start,
+        Finish
+    }
+
+    /// <summary>Task values that can be read per time period.</summary>
+    public enum TaskTimephasedFields
+    {
+        Work,
+        ActualWork,
+        Cost,
+        ActualCost
+    }
+}
+
+namespace ValdeTra.Mpp.UndoRedo
+{
+    /// <summary>What an undo step restores.</summary>
+    public enum ActionType
+    {
+        Cell,
+        TaskOutlineLevel,
+        Field_Changed,
+        InsertColumn
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Globalization;
+
+namespace ValdeTra.Mpp
+{
+    /// <summary>
+    /// A date and time field of a task, resource or assignment. DateTime.MinValue stands for
+    /// "no date" (NA).
+    /// </summary>
+    public class MPPDate : MPPField
+    {
+        private DateTime m_date;
+        private MPPFile m_file;
+
+        public MPPDate(MPPFile _file, DateTime _date)
+        {
+            m_file = _file;
+            m_date = _date;
+        }
+
+        /// <summary>
+        /// No date (NA).
+        /// </summary>
+        public MPPDate(MPPFile _file) : this(_file, DateTime.MinValue) { }
+
+        public DateTime Date
+        {
+            get { return m_date; }
+            set { m_date = value; }
+        }
+
+        public MPPFile ParentFile
+        {
+            get { return m_file; }
+        }
+
+        public static implicit operator DateTime(MPPDate d)
+        {
+            return d.m_date;
+        }
+
+        /// <summary>
+        /// "NA" for no date, otherwise the short date and time of the current culture.
+        /// </summary>
+        /// <summary>
+        /// The date in a view date format (OptionsViewDate.Default); every format number shows the
+        /// short date and time here.
+        /// </summary>
+        public string ToString(int dateFormat)
+        {
+            return ToString();
+        }
+
+        public override string ToString()
+        {
+            if (m_date == DateTime.MinValue || m_date == DateTime.MaxValue)
+                return "NA";
+            return m_date.ToString("g", CultureInfo.CurrentCulture);
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ValdeTra.Mpp;
+using Xunit;
+
+namespace Tests
+{
+    public class ValdeTraFileTests
+    {
+        // Data/project.xml: "Planning" (Survey 2 days at 50%, then Layout 3 days after a 1-day
+        // lag) and the milestone "Move" after Layout; Anna (calendar based on Standard) works on
+        // both tasks; Friday 7 March 2025 is a non-working exception of the Standard calendar.
+        static MPPFile Load(Stream stream)
+        {
+            var file = new MPPFile(new Lang(), false, null, false, false);
+            file.ImportFromXML(stream);
+            file.PostProcessing();
+            return file;
+        }
+
+        static MPPFile LoadProject()
+        {
+            using (var stream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Data", "project.xml")))
+                return Load(stream);
+        }
+
+        static void AssertProject(MPPFile file)
+        {
+            Assert.Equal("Office Move", file.ProjectHeader.ProjectTab);
+            Assert.Equal(new DateTime(2025, 3, 3, 8, 0, 0), file.ProjectHeader.StartDate);
+
+            var planning = file.getTaskByUniqueID(1);
+            var survey = file.getTaskByUniqueID(2);
+            var layout = file.getTaskByUniqueID(3);
+            Assert.Same(file.ProjectTask, planning.ParentTask);
+            Assert.True(planning.Summary.Bool);
+            Assert.Equal(new[] { survey, layout }, planning.ChildTasks);
+            Assert.Equal(2.0, survey.Duration.Duration);
+            Assert.Equal(50m, survey.PercentComplete.Percent);
+            Assert.Equal(new DateTime(2025, 3, 11, 17, 0, 0), layout.Finish.Date);
+            Assert.Equal("2FS+1 day", layout.Predecessors.ToString());
+            Assert.Same(layout, survey.Successors[0].RelTask);
+            Assert.True(file.getTaskByUniqueID(4).Milestone.Bool);
+
+            var anna = file.AllResources.Cast<Resource>().Single(r => r.Name == "Anna");
+            Assert.Equal("anna@example.com", anna.EmailAddress);
+            Assert.Equal("Standard", anna.ResourceCalendar.BaseCalendar.Name);
+            Assert.True(file.AllResources.Cast<Resource>().Single(r => r.Name == "Boxes").IsMaterial());
+            var onLayout = anna.ResourceAssignments.Cast<ResourceAssignment>().Single(a => a.Task == layout);
+            Assert.Equal(50m, onLayout.Units.Percent);
+            Assert.Equal(TimeSpan.FromHours(12), onLayout.Work.Span());
+            Assert.Equal(600m, onLayout.Cost.Cost);
+
+            var calendar = file.GetProjectCalendar();
+            Assert.False(calendar.isWorkingDate(new DateTime(2025, 3, 7)));
+            Assert.True(calendar.isWorkingDate(new DateTime(2025, 3, 6)));
+            Assert.False(anna.ResourceCalendar.isWorkingDate(new DateTime(2025, 3, 7)));
+        }
+
+        [Fact]
+        public void ImportFromXmlReadsTheProject()
+        {
+            AssertProject(LoadProject());
+        }
+
+        [Fact]
+        public void SavedXmlLoadsBackWithTheSameValues()
+        {
+            string contentType;
+            var saved = LoadProject().Save("XML", out contentType);
+            Assert.Equal("text/xml", contentType);
+            AssertProject(Load(saved));
+        }
+
+        [Fact]
+        public void SavedMppLoadsBackThroughReprocess()
+        {
+            string contentType;
+            var saved = LoadProject().Save("MPP", out contentType);
+            Assert.Equal("application/vnd.ms-project", contentType);
+            var file = new MPPFile("project.mpp", 0, new Lang(), null);
+            file.Reprocess(saved);
+            AssertProject(file);
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("<Tasks><Task/></Tasks>")]
+        public void EmptyOrForeignXmlFailsToRead(string xml)
+        {
+            var e = Assert.Throws<MPXException>(() => Load(new MemoryStream(Encoding.UTF8.GetBytes(xml))));
+            Assert.Equal("kException_ErrReading", e.Message);
+        }
+
+        [Fact]
+        public void SaveInAnUnknownFormatFails()
+        {
+            string contentType;
+            var e = Assert.Throws<MPXException>(() => LoadProject().Save("PDF", out contentType));
+            Assert.Equal("kException_SAVE_WRITE", e.Message);
+        }
+    }
+}
