@@ -95,6 +95,18 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoPutsBackAnEditedField()
+        {
+            var file = LoadProject();
+            var layout = file.getTaskByUniqueID(3);
+            Assert.True(layout.SetField(FieldConstants.TASK_DURATION, "5d"));
+            Assert.Equal(new DateTime(2025, 3, 13, 17, 0, 0), layout.Finish.Date);
+            file.undoManager.Undo();
+            Assert.Equal(new DateTime(2025, 3, 11, 17, 0, 0), layout.Finish.Date);
+            Assert.True(file.undoManager.CanRedo);
+        }
+
+        [Fact]
         public void SaveInAnUnknownFormatFails()
         {
             string contentType;

@@ -51,5 +51,25 @@ namespace Velvario.TeamScheduling
         {
             RefreshScreenAction?.Invoke();
         }
+
+        /// <summary>The team member's work schedule panel the grid shows over a resource.</summary>
+        public static Func<bool> WorkScheduleFloatingPanelIsVisibleProvider { get; set; }
+        public static Func<bool> WorkScheduleFloatingPanelIsMouseOverProvider { get; set; }
+        public static Action HideWorkScheduleFloatingPanelAction { get; set; }
+
+        public static bool GetWorkScheduleFloatingPanelIsVisible()
+        {
+            return WorkScheduleFloatingPanelIsVisibleProvider?.Invoke() ?? false;
+        }
+
+        public static bool GetWorkScheduleFloatingPanelIsMouseOver()
+        {
+            return WorkScheduleFloatingPanelIsMouseOverProvider?.Invoke() ?? false;
+        }
+
+        public static void HideWorkScheduleFloatingPanel()
+        {
+            HideWorkScheduleFloatingPanelAction?.Invoke();
+        }
     }
 }

@@ -1,4 +1,4 @@
-using VelvarioUPSClient_PCL;
+using UPSClient_PCL;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -19,8 +19,8 @@ namespace PrinoZa
     /// </summary>
     public class Drive365Consumer : CloudStorageConsumer
     {
-        public const string ApiDrive365Beta = "https://www.cloud-docs.example/drive365beta/";
-        public const string ApiDrive365Live = "https://www.cloud-docs.example/drive365service/";
+        public static string ApiDrive365Beta => CloudServiceUrls.Map("https://www.cloud-docs.example/drive365beta/");
+        public static string ApiDrive365Live => CloudServiceUrls.Map("https://www.cloud-docs.example/drive365service/");
         public const string ApiUpsUrl = "https://www.cloud-docs.example/upsbeta/api/";
         public const string ApiUpsLocalUrl = "http://localhost/UPS/api/";
         private HttpClient httpClient;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Drive365Consumer;
+using static PrinoZa.Drive365Consumer;
 using PrinoZa.OnlineUsersServiceReference;
 using PrinoZa.Utils;
 

@@ -11,7 +11,7 @@ namespace PrinoZa
 	public class OneDriveConsumer : CloudStorageConsumer
 	{
 		public bool IsOneDriveBusiness = false;
-		private string graphApiEndpoint = "https://graph.microsoft.com/v1.0/me/";
+		private string graphApiEndpoint = CloudServiceUrls.Map("https://graph.microsoft.com/v1.0/me/");
 		private UserData userData;
 
 		public OneDriveConsumer ()
@@ -791,7 +791,7 @@ namespace PrinoZa
 
 
 				/* query for the site url */
-				request = (HttpWebRequest)WebRequest.Create("https://graph.microsoft.com/v1.0/sites/root/sharepointIds/siteUrl");
+				request = (HttpWebRequest)WebRequest.Create(CloudServiceUrls.Map("https://graph.microsoft.com/v1.0/sites/root/sharepointIds/siteUrl"));
 				request.Headers["Authorization"] = "Bearer " + accessToken;
 				request.Method = "GET";
 

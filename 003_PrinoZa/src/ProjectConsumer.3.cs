@@ -54,7 +54,7 @@ namespace PrinoZa
             DraftTask previous = null;
             // Tasks are taken in file order. A parent must come before its children, because the
             // parent lookup below throws when the parent has not been added yet.
-            foreach (Task task in (List<object>)file.AllTasks)
+            foreach (Task task in file.AllTasks)
             {
                 // A task with UniqueID 0 gets no draft task. Children of it get no ParentId, and
                 // links or assignments that point to it will fail the lookups below.
@@ -148,7 +148,7 @@ namespace PrinoZa
             draftTask.IsMarked = task.Marked.Bool;
             draftTask.IsMilestone = task.Milestone.Bool;
             draftTask.Priority = task.Priority;
-            draftTask.TaskType = task.Type.TaskType;
+            draftTask.TaskType = (TaskType)task.Type.TaskType;
             // The file's constraint value is shifted by one to map onto the server enum. For
             // example, file value 0 becomes 1.
             draftTask.ConstraintType = (ConstraintType)((int)task.ConstraintType.Type + 1);
@@ -786,6 +786,7 @@ namespace PrinoZa
 
         public abstract class ClientCollection
         {
+            internal static JsonSerializerSettings js { get { return ClientObject.js; } }
             [JsonProperty]
             public Deferred __deferred { get; set; }
             public abstract void Update(string json);

@@ -453,6 +453,7 @@ namespace PrinoZa
 
         public class DraftTask : ProjectTask
         {
+            internal bool Enabled { get { return Custom != null && Custom.Count > 0; } }
             /// <summary>
             /// Id and Name are left out of the update payload. The Id travels in the endpoint
             /// instead.
@@ -705,15 +706,6 @@ namespace PrinoZa
             public double StandardRate { get; set; }
 
             public StandardRateFormat StandardRateUnits { get; set; }
-        }
-
-        public partial class ProjectResources : ClientCollection
-        {
-            /// <summary>
-            /// "new" hides the inherited Items, so code that sees this object as a ClientCollection
-            /// uses the base member, not this list.
-            /// </summary>
-            new internal List<PublishedResource> Items;
         }
 
         #endregion

@@ -515,7 +515,7 @@ namespace PrinoZa
                 var res = WaitJob(job);
                 // The queue job can report 100% before the project list reflects the deletion, so
                 // the status check runs after a fixed five-second delay.
-                Task.Delay(5000).Wait();
+                System.Threading.Tasks.Task.Delay(5000).Wait();
                 // The result is true only when the follow-up status check confirms the project is
                 // gone. With wait false, the method returns false without checking.
                 ret = ProjectCheckStatus(id, false, "", "");

@@ -14,7 +14,7 @@ namespace PrinoZa
     {
         #region Project Resources
 
-        public class ProjectResources : ClientCollection
+        public partial class ProjectResources : ClientCollection
         {
             internal List<PublishedResource> Items;
 
@@ -76,6 +76,7 @@ namespace PrinoZa
 
         public class DraftResource : ProjectResource
         {
+            internal bool Enabled { get { return Custom != null && Custom.Count > 0; } }
             [JsonIgnore]
             public Guid Id { get; set; }
             [JsonIgnore]

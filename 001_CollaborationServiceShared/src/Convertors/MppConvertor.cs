@@ -402,7 +402,7 @@ namespace CollaborationService.Shared.Convertors
             // The ID indexes are rebuilt from scratch, then filled as each task is added further
             // down.
             _file.TasksUniqueIDs = new SortedList();
-            _file.TasksIDs = new SortedList<int, Task>();
+            _file.TasksIDs = new ValdeTra.Support.Collections.SortedList<int, Task>();
             if (_file.allTasks != null)
                 _file.allTasks.Clear();
 

@@ -8,6 +8,7 @@ namespace CollaborationService.Shared.Models
             MaxUsersExceeded = 1,
             OpenedInExclusiveMode = 2,
             MppPasswordRequired = 3,
+            WrongPassword = 4,
             /// <summary>
             /// Other sits at int.MaxValue, leaving room for specific codes beneath it.
             /// </summary>

@@ -17,9 +17,9 @@ namespace ValdeTra.Mpp
     /// <summary>
     /// The key-to-text table of a language. A key the language does not have reads as itself.
     /// </summary>
-    public class BaseVelvarioEnumTranslator : SortedList<object, object>
+    public class BaseVelvarioEnumTranslator : ValdeTra.Support.Collections.SortedList<object, object>
     {
-        public new object this[object key]
+        public override object this[object key]
         {
             get { object value; return TryGetValue(key, out value) ? value : key; }
             set { base[key] = value; }

@@ -23,7 +23,7 @@ namespace CylaNex
         /// Definition and Details are structs, so they are copied here. Later changes to the
         /// caller's values do not reach this report.
         /// </summary>
-        public SimpleReport(MPPFile _file, AdvancedPrintSettings _APS, rpDefinition _Definition, rpDetails _Details, Sort _Sort, ClassType _ClassType) : base(_file)
+        public SimpleReport(MPPFile _file, AdvancedPrintSettings _APS, rpDefinition _Definition, rpDetails _Details, Sort _Sort, ClassType _ClassType = ClassType.Task) : base(_file)
 		{
             ReportType = ReportTypesEnum.rtSimple;
             ReportDest = ReportDestinationEnum.rdWeb;
@@ -155,7 +155,7 @@ namespace CylaNex
 
                                 for (int j = 0; j < _Task.ResourceAssignments.Count; j ++)
                                 {
-                                    _RA = _Task.ResourceAssignments[j];
+                                    _RA = (ResourceAssignment)_Task.ResourceAssignments[j];
                                     _R = _RA.Resource;
 
                                     // Assignments with no resource produce no schedule line.
@@ -198,7 +198,7 @@ namespace CylaNex
 
                                 for (int j = 0; j < _Resource.ResourceAssignments.Count; j++)
                                 {
-                                    _RA = _Resource.ResourceAssignments[j];
+                                    _RA = (ResourceAssignment)_Resource.ResourceAssignments[j];
                                     _Task = _RA.Task;
 
                                     // For resource rows, each entry lists the task's visible ID
@@ -278,7 +278,7 @@ namespace CylaNex
 
                             for (int j = 0; j < _Task.ResourceAssignments.Count; j++)
                             {
-                                _RA = _Task.ResourceAssignments[j];
+                                _RA = (ResourceAssignment)_Task.ResourceAssignments[j];
                                 _R = _RA.Resource;
 
                                 if (_R != null)
@@ -316,7 +316,7 @@ namespace CylaNex
 
                             for (int j = 0; j < _Resource.ResourceAssignments.Count; j++)
                             {
-                                _RA = _Resource.ResourceAssignments[j];
+                                _RA = (ResourceAssignment)_Resource.ResourceAssignments[j];
                                 _Task = _RA.Task;
 
                                 _sArray[0] = _RA.Task.VisibleID.ToString();

@@ -69,7 +69,7 @@ namespace CylaNex
         /// ProcessFile. Every public string and count is therefore filled before any export can be
         /// called.
         /// </summary>
-        public SummaryReport(MPPFile _file, Velvario.Print.AdvancedPrintSettings _APS, rpDefinition _Definition, ClassType _ClassType)
+        public SummaryReport(MPPFile _file, Velvario.Print.AdvancedPrintSettings _APS, rpDefinition _Definition, ClassType _ClassType = ClassType.Task)
             : base(_file)
         {
             mReportFile = _file;

@@ -100,7 +100,7 @@ namespace CylaNex
 		#endregion
 
 
-		public UsageReport(ValdeTra.Mpp.MPPFile _file, Velvario.Print.AdvancedPrintSettings _APS, UsageReport.rpDefinition _Definition, ValdeTra.Mpp.ClassType _ClassType)
+		public UsageReport(ValdeTra.Mpp.MPPFile _file, Velvario.Print.AdvancedPrintSettings _APS, UsageReport.rpDefinition _Definition, ValdeTra.Mpp.ClassType _ClassType = ValdeTra.Mpp.ClassType.Task)
 			: base(_file)
 		{
 			mReportFile = _file;

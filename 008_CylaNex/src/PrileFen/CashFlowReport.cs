@@ -46,7 +46,7 @@ namespace PrileFen
 
         private MPPFile mReportFile = null;
 
-        public CashFlowReport(MPPFile _file, AdvancedPrintSettings _APS, rpDefinition _Definition, ClassType _ClassType) : base(_file)
+        public CashFlowReport(MPPFile _file, AdvancedPrintSettings _APS, rpDefinition _Definition, ClassType _ClassType = ClassType.Task) : base(_file)
         {
             mReportFile = _file;
 
@@ -459,7 +459,7 @@ namespace PrileFen
 
         public float TaskWidth { get; set; }
 
-        List<PageInfo> _pagesInfo = new List<PageInfo>();
+        List<CylaNex.PageInfo> _pagesInfo = new List<CylaNex.PageInfo>();
 
         public void DrawPage(StringBuilder sb, int pageNumber, MPPSize pageContentSizeInPixels)
         {
@@ -622,7 +622,7 @@ namespace PrileFen
             {
                 for (int j = 0; j < columns; j++)
                 {
-                    var pageInfo = new PageInfo();
+                    var pageInfo = new CylaNex.PageInfo();
                     // Pages are numbered across the columns first and then down, starting at 1.
                     pageInfo.PageIndex = columns * i + j + 1;
                     pageInfo.ColumnIndex = j + 1;

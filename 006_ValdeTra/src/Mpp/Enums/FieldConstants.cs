@@ -20,6 +20,7 @@ namespace ValdeTra.Mpp
         public const int TASK_CONSTRAINT_DATE = 18;
         public const int TASK_CRITICAL = 19;
         public const int TASK_DELAY = 20;
+        public const int TASK_ID = 23;
         public const int TASK_MILESTONE = 24;
         public const int TASK_PRIORITY = 25;
         public const int TASK_BASELINE_DURATION = 27;

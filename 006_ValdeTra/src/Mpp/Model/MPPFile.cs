@@ -50,7 +50,7 @@ namespace ValdeTra.Mpp
         public ArrayList AllResourceAssignments { get { return m_allResourceAssignments; } }
         /// <summary>Tasks by unique ID and by ID (rebuilt by the callers that renumber).</summary>
         public SortedList TasksUniqueIDs { get; set; } = new SortedList();
-        public SortedList<int, Task> TasksIDs { get; set; } = new SortedList<int, Task>();
+        public ValdeTra.Support.Collections.SortedList<int, Task> TasksIDs { get; set; } = new ValdeTra.Support.Collections.SortedList<int, Task>();
         public Dictionary<int, Task> allTasks { get; set; } = new Dictionary<int, Task>();
         /// <summary>Every calendar: the base calendars and the resource calendars.</summary>
         public List<MPXCalendar> Calendars { get { return m_calendars; } }

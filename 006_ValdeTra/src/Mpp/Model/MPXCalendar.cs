@@ -278,11 +278,6 @@ namespace ValdeTra.Mpp
             return negative && signed ? total.Negate() : total;
         }
 
-        public TimeSpan getDuration(DateTime start, DateTime finish)
-        {
-            return getTimeSpan(start, finish, true);
-        }
-
         /// <summary>
         /// Working time from start to finish less the split pauses that fall within it.
         /// </summary>

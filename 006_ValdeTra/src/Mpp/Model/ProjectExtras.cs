@@ -55,7 +55,7 @@ namespace ValdeTra.Mpp
     }
 
     /// <summary>An enterprise custom field: its type and, when it has a lookup table, its values.</summary>
-    public class CustomField
+    public partial class CustomField
     {
         public enum FieldType { Text, Number, Cost, Date, Start, Finish, Duration, Flag }
 
@@ -100,7 +100,7 @@ namespace ValdeTra.Mpp
     /// <summary>
     /// A log of the user's edits to tasks, kept while Enable is true.
     /// </summary>
-    public class UserActivityHistory
+    public partial class UserActivityHistory
     {
         public class Activity
         {

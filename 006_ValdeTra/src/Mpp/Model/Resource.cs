@@ -8,7 +8,7 @@ namespace ValdeTra.Mpp
     /// A resource of the project (work, material or cost) with its rates, calendar and
     /// assignments. Work, cost and dates are totals over its assignments.
     /// </summary>
-    public class Resource
+    public partial class Resource
     {
         private readonly MPPFile m_parentfile;
 

@@ -6,7 +6,7 @@ namespace ValdeTra.Mpp
     /// A resource assigned to a task with its units, work, cost and dates. Work is the working
     /// time between Start and Finish on the assignment calendar, times the units.
     /// </summary>
-    public class ResourceAssignment
+    public partial class ResourceAssignment
     {
         /// <summary>
         /// A stretch of an assignment without work (at its start or at its finish).

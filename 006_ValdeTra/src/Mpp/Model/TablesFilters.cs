@@ -5,7 +5,7 @@ using System.Globalization;
 namespace ValdeTra.Mpp
 {
     /// <summary>A table of a view: its columns, for tasks or (ResourceFlag) for resources.</summary>
-    public class Table
+    public partial class Table
     {
         public string Name { get; set; } = "";
         public bool ResourceFlag { get; set; }
@@ -16,10 +16,10 @@ namespace ValdeTra.Mpp
     /// A filter: the tasks (or resources) whose fields meet every row's test (or, for a row
     /// joined with Or, that row's or the rows' before it).
     /// </summary>
-    public class Filter
+    public partial class Filter
     {
         /// <summary>One test of a filter: the field's text compared with a value.</summary>
-        public class Row
+        public partial class Row
         {
             public int Field { get; set; }
             /// <summary>equals, does not equal, is greater than, is less than, contains.</summary>

@@ -34,7 +34,7 @@ namespace ValdeTra.Mpp
             m_file = file;
         }
 
-        public void RegisterAction(ActionType type, Task task, ClassType classType, int field, Guid? bulkOperationGuid)
+        public void RegisterAction(ActionType type, Task task, ClassType classType, int field, Guid? bulkOperationGuid = null)
         {
             if (IsRegisteringPaused || task == null) return;
             m_undo.Push(new Entry { Type = type, Task = task, Field = field, Text = Text(task, field), Bulk = bulkOperationGuid });

@@ -40,7 +40,7 @@ namespace ValdeTra.Mpp
     /// The text style of one task row or cell. A colour that was never given is "unset" and is
     /// taken from the view's style; a Cleared style stands for "formatting removed".
     /// </summary>
-    public class TextStyleEx
+    public partial class TextStyleEx
     {
         public string FontName { get; set; } = "Arial";
         public float FontSize { get; set; } = 8;
@@ -154,7 +154,7 @@ namespace ValdeTra.Mpp
     }
 
     /// <summary>A Gantt bar style given to one task.</summary>
-    public class BarStyleGanttChartEx
+    public partial class BarStyleGanttChartEx
     {
     }
 

@@ -20,6 +20,8 @@ namespace ValdeTra.Mpp
 
         public MPPCost(MPPFile _file, double _cost) : this(_file, (decimal)_cost) { }
 
+        public MPPCost(MPPFile _file, long _cost) : this(_file, (decimal)_cost) { }
+
         /// <summary>
         /// Reads "$1,200.50", "1200.5" or "-30"; text that is not an amount leaves cost 0 and
         /// correct false.

@@ -195,10 +195,18 @@ namespace ValdeTra.Mpp
             if (projectCalendar != null) m_file.ProjectHeader.Calendar = projectCalendar.Name;
         }
 
-        private static void ReadWorkingTimes(XElement e, MPXCalendarHours hours)
+        /// <summary>
+        /// The working times of a working day; a working day that lists none has the default
+        /// working day.
+        /// </summary>
+        private void ReadWorkingTimes(XElement e, MPXCalendarHours hours)
         {
             var times = Child(e, "WorkingTimes");
-            if (times == null) return;
+            if (times == null || !Children(times, "WorkingTime").Any())
+            {
+                MPXCalendar.SetDefaultHours(hours, m_file);
+                return;
+            }
             int n = 1;
             foreach (var wt in Children(times, "WorkingTime").Take(3))
                 hours.SetInterval(Time(Text(wt, "FromTime")), Time(Text(wt, "ToTime")), n++);
@@ -264,7 +272,6 @@ namespace ValdeTra.Mpp
                 projectTask.Finish.Date = m_file.ProjectHeader.FinishDate;
                 m_file.AllTasks.Insert(0, projectTask);
                 foreach (var t in top) projectTask.addChildTask(t);
-                projectTask.Summary.Bool = top.Count > 0;
             }
             m_file.ProjectTask = projectTask;
 
@@ -289,6 +296,8 @@ namespace ValdeTra.Mpp
                 }
             foreach (Task t in m_file.AllTasks)
             {
+                // A task with subtasks is a summary even where the file does not say so.
+                if (t.ChildTasks.Count > 0) t.Summary.Bool = true;
                 t.UniqueIDPredecessors = t.Predecessors;
                 t.UniqueIDSuccessors = t.Successors;
                 if (!m_file.TasksUniqueIDs.ContainsKey(t.UniqueID)) m_file.TasksUniqueIDs.Add(t.UniqueID, t);

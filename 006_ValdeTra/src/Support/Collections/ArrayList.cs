@@ -32,10 +32,19 @@ namespace ValdeTra.Support.Collections
             return new ArrayList(this);
         }
 
+        /// <summary>
+        /// The model's code casts this enumerator to IEnumerator&lt;object&gt;.
+        /// </summary>
+        public new IEnumerator<object> GetEnumerator()
+        {
+            var e = base.GetEnumerator();
+            while (e.MoveNext())
+                yield return e.Current;
+        }
+
         IEnumerator<object> IEnumerable<object>.GetEnumerator()
         {
-            foreach (object item in this)
-                yield return item;
+            return GetEnumerator();
         }
     }
 }

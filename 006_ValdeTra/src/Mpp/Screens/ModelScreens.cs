@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using ValdeTra.Support.Collections;
+
+namespace ValdeTra.Mpp
+{
+    /// <summary>
+    /// Where a subproject's file is (a path starting with "&lt;&gt;" is a project of the cloud
+    /// store).
+    /// </summary>
+    public class SubProjectInfo
+    {
+        public string BrowsePath { get; set; }
+    }
+
+    public partial class Task
+    {
+        /// <summary>A group heading row made by grouping the view.</summary>
+        public bool IsGroup { get; set; }
+        public bool IsCreatedByAGroupStyle { get; set; }
+        public SubProjectInfo SubPrjInfo { get; set; }
+        /// <summary>The subproject's tasks have been read into the file.</summary>
+        public bool IsSubprojectLoaded { get; set; }
+    }
+
+    public partial class Resource
+    {
+        /// <summary>The resource's formatting by view name (Format).</summary>
+        public Hashtable Styles { get; } = new Hashtable();
+        /// <summary>A group heading row made by grouping the view.</summary>
+        public bool IsGroup { get; set; }
+        public bool IsCreatedByAGroupStyle { get; set; }
+        /// <summary>The resource's assignments are hidden on the resource usage screen.</summary>
+        public bool CollapsedInResourceUsage { get; set; }
+
+        /// <summary>
+        /// Sets a field from its text (fields as in GetResourceFieldText); false when the field
+        /// cannot be set or the text is not a value of it.
+        /// </summary>
+        public bool SetField(int field, string value)
+        {
+            switch (field)
+            {
+                case 1: Name = value; return true;
+                case 2: Initials = value; return true;
+                case 3: Group = value; return true;
+                case 10: Code = value; return true;
+                case 4:
+                    decimal units;
+                    if (!decimal.TryParse(value.Replace("%", "").Trim(), NumberStyles.Any, CultureInfo.CurrentCulture, out units))
+                        return false;
+                    MaxUnits = new MPPPercent(ParentFile, units);
+                    return true;
+                default:
+                    return false;
+            }
+        }
+    }
+
+    public partial class ResourceAssignment
+    {
+        /// <summary>Where the resource assignment screen drew the assignment.</summary>
+        public float DrawStart { get; set; }
+        public float DrawFinish { get; set; }
+        public float DrawHeight { get; set; }
+        public System.Drawing.PointF DrawOffset { get; set; }
+
+        /// <summary>The assignment has no dates yet.</summary>
+        public bool IsUnscheduled
+        {
+            get { return Start == null || Finish == null || Start.Date == DateTime.MinValue || Finish.Date == DateTime.MinValue; }
+        }
+
+        /// <summary>
+        /// The text of a field on an assignment row: under a task (classType Task) the name
+        /// column shows the resource, under a resource the task; work, dates, cost and units are
+        /// the assignment's own, other fields empty.
+        /// </summary>
+        public string GetAssignmentFieldText(int field, ResourceAssignment assignment, ClassType classType, int dateFormat, Lang lang)
+        {
+            if (classType == ClassType.Resource)
+            {
+                switch (field)
+                {
+                    case 1: return assignment.Task != null ? assignment.Task.Name : "";
+                    case 13: return assignment.Work.ToString();
+                    case 14: return assignment.ActualWork.ToString();
+                    case 12: return assignment.Cost.ToString();
+                    case 11: return assignment.ActualCost.ToString();
+                    default: return "";
+                }
+            }
+            switch (field)
+            {
+                case FieldConstants.TASK_NAME: return assignment.ResourceName;
+                case FieldConstants.TASK_WORK: return assignment.Work.ToString();
+                case FieldConstants.TASK_ACTUAL_WORK: return assignment.ActualWork.ToString();
+                case FieldConstants.TASK_START: return assignment.Start.ToString();
+                case FieldConstants.TASK_FINISH: return assignment.Finish.ToString();
+                default: return "";
+            }
+        }
+
+        /// <summary>Sets the assignment's work from its text; the other fields are not set here.</summary>
+        public bool SetField(int field, string value)
+        {
+            if (field != FieldConstants.TASK_WORK && field != 13)
+                return false;
+            Work = new MPPWork(ParentFile, value);
+            return true;
+        }
+    }
+
+    public partial class Table
+    {
+        /// <summary>The date format of the table's date columns (an OptionsViewDate format).</summary>
+        public int DateFormat { get; set; }
+        public bool ShowInMenu { get; set; } = true;
+
+        public Table()
+        {
+        }
+
+        /// <summary>
+        /// One of the built-in tables: "Entry" has the ID, name, duration, start, finish,
+        /// predecessors and resource names of tasks (for resources: ID, name, initials, group, max
+        /// units, standard rate).
+        /// </summary>
+        public Table(string name, bool resourceFlag, Lang lang)
+        {
+            Name = name;
+            ResourceFlag = resourceFlag;
+            int[][] columns = resourceFlag
+                ? new[] { new[] { 0, 6 }, new[] { 1, 24 }, new[] { 2, 8 }, new[] { 3, 10 }, new[] { 4, 10 }, new[] { 6, 12 } }
+                : new[] { new[] { FieldConstants.TASK_ID, 6 }, new[] { FieldConstants.TASK_NAME, 24 }, new[] { FieldConstants.TASK_DURATION, 10 },
+                          new[] { FieldConstants.TASK_START, 14 }, new[] { FieldConstants.TASK_FINISH, 14 }, new[] { FieldConstants.TASK_PREDECESSORS, 12 },
+                          new[] { FieldConstants.TASK_RESOURCE_NAMES, 16 } };
+            foreach (int[] c in columns)
+                Columns.Add(new Column { FieldType = c[0], Width = c[1] });
+        }
+    }
+
+    public partial class Filter
+    {
+        public partial class Row
+        {
+            public int FieldID { get { return Field; } }
+        }
+    }
+
+    public partial class TextStyleEx
+    {
+        public TextStyleEx(TextStyleEx style)
+        {
+            FontName = style.FontName;
+            FontSize = style.FontSize;
+            color = style.color;
+            backColor = style.backColor;
+            darkBackColor = style.darkBackColor;
+            backPattern = style.backPattern;
+            Bold = style.Bold;
+            Italic = style.Italic;
+            Underline = style.Underline;
+            Strikethrough = style.Strikethrough;
+            isTextColorUnset = style.isTextColorUnset;
+            isBackColorUnset = style.isBackColorUnset;
+            isStyleUnset = style.isStyleUnset;
+            Cleared = style.Cleared;
+        }
+
+        /// <summary>
+        /// Marks whether the font style (bold and italic) is mixed over the selection and so left
+        /// to each item.
+        /// </summary>
+        public void SetStyle(bool unset)
+        {
+            isStyleUnset = unset;
+        }
+    }
+
+    public partial class UserActivityHistory
+    {
+        public void AddExpandTaskActivity(int taskUniqueID)
+        {
+            Add(new Activity { TaskUniqueID = taskUniqueID, Kind = "Expand" });
+        }
+
+        public void AddCollapseTaskActivity(int taskUniqueID)
+        {
+            Add(new Activity { TaskUniqueID = taskUniqueID, Kind = "Collapse" });
+        }
+    }
+
+    public partial class MPPFile
+    {
+        /// <summary>Tasks cut to be pasted elsewhere.</summary>
+        public List<Task> CutTasksBuffer { get; } = new List<Task>();
+        /// <summary>Resources cut to be pasted elsewhere.</summary>
+        public List<Resource> CutResourcesBuffer { get; } = new List<Resource>();
+
+        /// <summary>The task the user last selected.</summary>
+        public Task FocusedTask { get; set; }
+
+        /// <summary>The active view's auto filter hides items.</summary>
+        public bool AutoFilterActive
+        {
+            get { return ActiveViewData != null && ActiveViewData.AutoFilter.Active; }
+        }
+
+        public bool HasPasteTasks()
+        {
+            return CutTasksBuffer.Count > 0;
+        }
+
+        public bool HasPasteResources()
+        {
+            return CutResourcesBuffer.Count > 0;
+        }
+
+        /// <summary>
+        /// Removes the resources and their assignments from the project and keeps them for
+        /// pasting.
+        /// </summary>
+        public void CutResources(List<Resource> resources)
+        {
+            CutResourcesBuffer.Clear();
+            foreach (Resource resource in resources)
+            {
+                foreach (ResourceAssignment assignment in resource.ResourceAssignments.Cast<ResourceAssignment>().ToList())
+                {
+                    AllResourceAssignments.Remove(assignment);
+                    if (assignment.Task != null)
+                        assignment.Task.ResourceAssignments.Remove(assignment);
+                }
+                resource.ResourceAssignments.Clear();
+                AllResources.Remove(resource);
+                CutResourcesBuffer.Add(resource);
+            }
+        }
+
+        /// <summary>Puts the cut resources back before the given one (at the end without one).</summary>
+        public void PasteResources(Resource before)
+        {
+            int index = before != null ? AllResources.IndexOf(before) : AllResources.Count;
+            foreach (Resource resource in CutResourcesBuffer)
+                AllResources.Insert(index++, resource);
+            CutResourcesBuffer.Clear();
+        }
+
+        /// <summary>Puts the cut tasks back before the given one (at the end without one).</summary>
+        public void PasteTasks(Task before)
+        {
+            int index = before != null ? AllTasks.IndexOf(before) : AllTasks.Count;
+            foreach (Task task in CutTasksBuffer)
+                AllTasks.Insert(index++, task);
+            CutTasksBuffer.Clear();
+        }
+    }
+}
