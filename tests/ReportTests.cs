@@ -41,6 +41,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ReportCatalogueKeepsStandardReportWhereRiskReportSharesItsName()
+        {
+            var file = LoadProject();
+            var reports = new HReports(file, Settings(file), Global.lang);
+
+            Assert.Equal(ReportsStandardEnum.CompletedTasks, reports.ReportsNames["kFRMRep_CompletedTasks"]);
+            Assert.Equal("kFRMRep_CompletedTasks", reports.ReportsKeys[ReportsStandardEnum.RiskCompleted]);
+            Assert.NotNull(reports.GetReport("kFRMRep_CompletedTasks"));
+        }
+
+        [Fact]
         public void TaskListReportListsTasksByStartWithTheirDetails()
         {
             var report = TaskList(LoadProject(), "All Tasks");

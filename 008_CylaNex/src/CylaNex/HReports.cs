@@ -155,20 +155,22 @@ namespace CylaNex
 			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WhoDoesWhatWhen"].ToString(),ReportsStandardEnum.WhoDoesWhatWhen);
 			ReportsKeys.Add(ReportsStandardEnum.WhoDoesWhatWhen,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WhoDoesWhatWhen"].ToString());
 			
-			// The risk entries read their text through ValueForKey, while the entries above use
-			// HPVDictionary. RiskUnstarted, RiskShouldHaveStarted and RiskCompleted use the same
-			// keys as UnstartedTasks, ShouldHaveStartedTasks and CompletedTasks. If both lookups
-			// give the same text, Add throws a duplicate-key exception.
+			// RiskUnstarted, RiskShouldHaveStarted and RiskCompleted use the same keys as
+			// UnstartedTasks, ShouldHaveStartedTasks and CompletedTasks: a name already taken keeps
+			// its standard report.
 			ReportsNames.Add(Global.lang.ValueForKey("kFRMReports_Overview"),ReportsStandardEnum.RiskOverview);
 			ReportsKeys.Add(ReportsStandardEnum.RiskOverview,Global.lang.ValueForKey("kFRMReports_Overview"));
 			
-			ReportsNames.Add(Global.lang.ValueForKey("kFRMRep_UnstartedTasks"),ReportsStandardEnum.RiskUnstarted);
+			if (!ReportsNames.ContainsKey(Global.lang.ValueForKey("kFRMRep_UnstartedTasks")))
+				ReportsNames.Add(Global.lang.ValueForKey("kFRMRep_UnstartedTasks"),ReportsStandardEnum.RiskUnstarted);
 			ReportsKeys.Add(ReportsStandardEnum.RiskUnstarted, Global.lang.ValueForKey("kFRMRep_UnstartedTasks"));
 			
-			ReportsNames.Add(Global.lang.ValueForKey("kFRMRep_ShouldHaveStartedTasks"),ReportsStandardEnum.RiskShouldHaveStarted);
+			if (!ReportsNames.ContainsKey(Global.lang.ValueForKey("kFRMRep_ShouldHaveStartedTasks")))
+				ReportsNames.Add(Global.lang.ValueForKey("kFRMRep_ShouldHaveStartedTasks"),ReportsStandardEnum.RiskShouldHaveStarted);
 			ReportsKeys.Add(ReportsStandardEnum.RiskShouldHaveStarted, Global.lang.ValueForKey("kFRMRep_ShouldHaveStartedTasks"));
 			
-			ReportsNames.Add(Global.lang.ValueForKey("kFRMRep_CompletedTasks"),ReportsStandardEnum.RiskCompleted);
+			if (!ReportsNames.ContainsKey(Global.lang.ValueForKey("kFRMRep_CompletedTasks")))
+				ReportsNames.Add(Global.lang.ValueForKey("kFRMRep_CompletedTasks"),ReportsStandardEnum.RiskCompleted);
 			ReportsKeys.Add(ReportsStandardEnum.RiskCompleted, Global.lang.ValueForKey("kFRMRep_CompletedTasks"));
 		}
 		
