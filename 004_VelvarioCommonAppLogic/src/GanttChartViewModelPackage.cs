@@ -298,7 +298,7 @@ namespace Velvario.CommonAppLogic
                                         // add 0.4 * 20 * 0.5 = 4. A whole-number Finish adds
                                         // nothing.
                                         drawFinish += (int)task.Metrics.Finish == task.Metrics.Finish ? 0 :
-                                            ((1 - task.Metrics.Finish + (int)task.Metrics.Finish) * stepCopy / 100.0 * task.PercentComplete.Percent);
+                                            ((1 - task.Metrics.Finish + (int)task.Metrics.Finish) * stepCopy / 100.0 * (double)task.PercentComplete.Percent);
                                     }
                                     if (barStyle.Style_To == 35)
                                     {

@@ -23,6 +23,7 @@ using AlveTra;
 using AlveTra.GridControl;
 using AlveTra.PseudoDrawing;
 using CylaNex;
+using Global = AlveTra.Global;
 using PrinoZa;
 using ProjectViewer_android.Classes;
 using ProjectViewer_android.Classes.Dialogs;
@@ -38,6 +39,8 @@ using static ProjectViewer_android.Classes.Utils.PMOHelper;
 using static ProjectViewer_android.Classes.Utils.ProjectFile;
 using Task = ValdeTra.Mpp.Task;
 using Java.Util.Concurrent.Atomic;
+using AndroidHelper = ProjectViewer_android.Classes.AndroidHelper;
+using Velvario.Print;
 
 namespace ProjectViewer_android
 {
@@ -2136,6 +2139,23 @@ namespace ProjectViewer_android
             // Ampersands are stripped from the text.
             return (result as string).Replace("&", "");// a & should not show up in the modern app UI
         }
+
+        /// <summary>
+        /// Whether error reports may be sent; the user's choice is kept in the app's preferences
+        /// and is on until the user turns it off.
+        /// </summary>
+        public static bool GetTrackCrashes(Context context)
+        {
+            return context.GetSharedPreferences(TrackCrashesPreferences, FileCreationMode.Private).GetBoolean(TrackCrashesKey, true);
+        }
+
+        public static void SetTrackCrashes(Context context, bool value)
+        {
+            context.GetSharedPreferences(TrackCrashesPreferences, FileCreationMode.Private).Edit().PutBoolean(TrackCrashesKey, value).Commit();
+        }
+
+        private const string TrackCrashesPreferences = "ErrorReports";
+        private const string TrackCrashesKey = "TrackCrashes";
 
         public static Android.Graphics.Color GetColorFromInteger(int color)
         {

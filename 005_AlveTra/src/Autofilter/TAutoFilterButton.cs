@@ -1,11 +1,7 @@
 using System;
 using AlveTra.GridControl;
-using AlveTra.Loading;
 using AlveTra.PseudoDrawing;
-using AlveTra.PseudoGraphics;
 using AlveTra.PseudoInteractions;
-using AlveTra.Resouces;
-using AlveTra.ExportContext;
 using ValdeTra.Mpp;
 using Velvario.TeamScheduling;
 

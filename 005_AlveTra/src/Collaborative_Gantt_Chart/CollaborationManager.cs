@@ -11,7 +11,6 @@ using CollaborationService.Shared.Constants;
 using CollaborationService.Shared.Convertors;
 using CollaborationService.Shared.Models;
 using CollaborationService.Shared.Utils;
-using AlveTra.Data;
 using AlveTra.Dialogs;
 using AlveTra.GridControl;
 using AlveTra.PseudoDrawing;
@@ -21,7 +20,6 @@ using Microsoft.AspNet.SignalR.Client;
 using Newtonsoft.Json;
 
 using ValdeTra.Mpp;
-using ValdeTra.support.CalendarBuilder;
 using ValdeTra.support.SharedMPPFieldTypes;
 using ValdeTra.support.CopyPasteCutDelete;
 

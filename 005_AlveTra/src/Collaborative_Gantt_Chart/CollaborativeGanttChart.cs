@@ -4,8 +4,6 @@ using System.Linq;
 using CollaborationService.Shared.Models;
 using ValdeTra.Support.Collections;
 using AlveTra.GridControl;
-using AlveTra.Loading;
-using AlveTra.Loading.Helpers;
 using AlveTra.PseudoDrawing;
 using AlveTra.PseudoInteractions;
 using AlveTra.Screens;

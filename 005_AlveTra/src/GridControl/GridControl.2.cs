@@ -2,18 +2,14 @@ using System;
 using System.Dynamic;
 using System.Linq;
 using ValdeTra.Mpp;
-using ValdeTra.MSP;
 using ValdeTra.Support.Collections;
 using Velvario.TeamScheduling;
 using AlveTra.PseudoDrawing;
 using AlveTra.PseudoInteractions;
-using AlveTra.PseudoWin.UI.Controls;
 using AlveTra.Screens;
 using UPSClient_PCL;
 using Point = AlveTra.PseudoDrawing.Point;
-using ValdeTra.Tools;
 using AlveTra.Collaborative_Gantt_Chart;
-using AlveTra.PseudoInteractions.Chart;
 
 namespace AlveTra.GridControl
 {

@@ -192,13 +192,9 @@ namespace AlveTra.GridControl
         }
 
         #region Collapse\Expand
-        public delegate void RowAfterExpandDelegate(GridControl sender, AftersetArgs e);
         public event RowAfterExpandDelegate AfterExpand;
-        public delegate void RowAfterCollapseDelegate(GridControl sender, AftersetArgs e);
         public event RowAfterCollapseDelegate AfterCollapse;
-        public delegate void RowBeforeExpandDelegate(GridControl sender, BeforesetArgs e);
         public event RowBeforeExpandDelegate BeforeExpand;
-        public delegate void RowBeforeCollapseDelegate(GridControl sender, BeforesetArgs e);
         public event RowBeforeCollapseDelegate BeforeCollapse;
         internal void RaiseBeforeExpand(int e, object s = null)
         {

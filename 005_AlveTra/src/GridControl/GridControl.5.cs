@@ -4,19 +4,10 @@ using System.Collections.Generic; //for List<T>, for example
 using System.Globalization;
 using System.Text;
 using ValdeTra.Mpp;
-using ValdeTra.Mpp.float32;
-using ValdeTra.Parsing;
 using ValdeTra.Support.Collections;
-using Velvario.PS.MPP.BaseLineWork;
-using AlveTra.Cryptography;
-using AlveTra.Drawing;
-using AlveTra.PseudoComponentModel;
 using AlveTra.PseudoDrawing;
 using AlveTra.PseudoInteractions;
-using AlveTra.PseudoUI;
-using AlveTra.PseudoWindows;
 using AlveTra.Screens;
-using Velvario.RichTextBox;
 
 namespace AlveTra.GridControl
 {
@@ -32,8 +23,6 @@ namespace AlveTra.GridControl
 
         public delegate void DelegateNumberOfRowsForRowChanged(int RowRealIndex, int NewNumberOfRows);
 
-        public delegate void ShowWorkScheduleFloatingPanelForResourceDelegate(float x, float topCellY, float bottomCellY,
-            DateTime date, string teamMemberEmail);
 
         public enum ColumnAction
         {
@@ -42,7 +31,17 @@ namespace AlveTra.GridControl
             Resize,
             Move,
             Show,
-            Out
+            Out,
+            DragSelected,
+            DragStart,
+            PreShow,
+            Resize2,
+            Nothing,
+            ResizingColumn,
+            DraggingSplitter,
+            DraggingColomnOrCell,
+            SelectingColumn,
+            ResizingHiddenColumn
         }
 
         /// <summary>

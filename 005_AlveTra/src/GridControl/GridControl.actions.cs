@@ -799,13 +799,6 @@ namespace AlveTra.GridControl
 
         #region Public enums
 
-        public enum ColumnAction
-        {
-            Show = 0,
-            Move,
-            Out,
-            Resize
-        } 
 
         #endregion
 

@@ -23,7 +23,7 @@ namespace Velvario.Print
     /// <summary>
     /// The print settings of a screen or report: for which view and file, and its page options.
     /// </summary>
-    public class AdvancedPrintSettings
+    public partial class AdvancedPrintSettings
     {
         public SettingType Type;
         public ScreenTypes ScreenType;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Java.Lang;
 using Android.Views;
 using Android.Widget;
-using ProjectViewer_android.Classes.Application;
 using Android.Content;
 using ProjectViewer_android.Classes.Layouts.EditTextWithSpinner;
 

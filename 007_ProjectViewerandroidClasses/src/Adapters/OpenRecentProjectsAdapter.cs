@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ProjectViewer_android.Classes.Utils;
 using PrinoZa;
 using System;
-using ValdeTra.Utils;
 
 namespace ProjectViewer_android.Classes.Adapters
 {

@@ -246,7 +246,7 @@ namespace ProjectViewer_android.Classes.Dialogs
         this.cancelButton = this.rootView.FindViewById<Button>(Resource.Id.cancelButton);
       }
 
-      if (LicenseManager.LicenseMode < LicenseMode.Version2000)
+      if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer)
       {
         this.okButton.Enabled = false;
       }

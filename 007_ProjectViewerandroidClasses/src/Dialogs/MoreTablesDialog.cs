@@ -8,10 +8,8 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Java.Security;
 using ValdeTra.Mpp;
-using ValdeTra.ObjectModel;
 using ValdeTra.Support.Collections;
 using ValdeTra.Support.Extensions;
-using ValdeTra.Support.IO;
 using ProjectViewer_android.Classes;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Fragments;
@@ -251,7 +249,7 @@ namespace ProjectViewer_android.Classes.Dialogs
         private void ApplyButtonClick(object sender, EventArgs e)
         {
             // Below the full license level Apply does nothing and the dialog stays open.
-            if (LicenseManager.LicenseMode < ELicenseMode.FULL)
+            if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer)
                 return;
             if (mType == ClassType.Task)
             {

@@ -6,9 +6,9 @@ using Android.Widget;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using ValdeTra.Mpp;
-using ValdeTra.ObjectModel;
 using ValdeTra.Support.Collections;
 using ValdeTra.Support.Extensions;
+using ProjectViewer_android.Classes.Pickers;
 using Application = ProjectViewer_android.Classes.AndroidHelper.Application;
 
 namespace ProjectViewer_android.Classes.Dialogs

@@ -19,6 +19,7 @@ using Application = ProjectViewer_android.Classes.AndroidHelper.Application;
 using Task = ValdeTra.Mpp.Task;
 using ValdeTra.Support.Collections;
 using ValdeTra.Mpp;
+using ProjectViewer_android.Classes.Pickers;
 
 namespace ProjectViewer_android.Classes.Dialogs
 {

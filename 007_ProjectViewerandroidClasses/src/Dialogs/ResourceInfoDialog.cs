@@ -11,9 +11,7 @@ using ProjectViewer_android.Classes.Fragments.Views;
 using ProjectViewer_android.Classes.Grid;
 using System;
 using System.Collections.Generic;
-using static ValdeTra.Mpp.ProjFileMst;
 using Application = ProjectViewer_android.Classes.AndroidHelper.Application;
-using HelpUtils = ProjectViewer_android.Classes.Utilities;
 
 namespace ProjectViewer_android.Classes.Dialogs
 {
@@ -50,6 +48,30 @@ namespace ProjectViewer_android.Classes.Dialogs
             resourceNameEditText2, resourceNameEditText3;
 
         private Spinner resourceTypeSpinner;
+
+        /// <summary>
+        /// The tabs of the dialog; tabToStart holds one of them (General by default).
+        /// </summary>
+        public enum Tab : byte
+        {
+            General = 1,
+            Cost = 2,
+            Notes = 3
+        }
+
+        /// <summary>
+        /// What the resource ribbon opens: the resource information or its notes.
+        /// </summary>
+        public enum InfoType
+        {
+            NormalResource,
+            Notes
+        }
+
+        public ResourceInfoDialog(Android.App.Activity activity, ValdeTra.Mpp.Resource selectedResource, InfoType infoType)
+            : this(activity, selectedResource, infoType == InfoType.Notes ? (byte)Tab.Notes : (byte)Tab.General)
+        {
+        }
 
         public ResourceInfoDialog(Android.App.Activity activity, ValdeTra.Mpp.Resource selectedResource, byte tabToStart = 1, bool isNewResource = false)
         {

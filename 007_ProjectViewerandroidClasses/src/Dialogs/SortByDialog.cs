@@ -11,7 +11,6 @@ using Android.Graphics.Drawables;
 using ValdeTra.Mpp;
 using ValdeTra.Support.Collections;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ProjectViewer_android.Classes.AndroidHelper.Interfaces;
 using ProjectViewer_android.Classes.License;
 
 using Application = ProjectViewer_android.Classes.AndroidHelper.Application;
@@ -376,7 +375,7 @@ namespace ProjectViewer_android.Classes.Dialogs
 				psrSortButton.Click -= button_Sort_Click;
 				psrSortButton.Click += button_Sort_Click;
 
-				if (LicenseManager.LicenseMode < LicenseManager.ProductMode.Viewer) psrSortButton.Enabled = false;
+				if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer) psrSortButton.Enabled = false;
 
 				rootView.FindViewById<Button>(Resource.Id.psrButtonCancell).Text = "Cancel";
 				rootView.FindViewById<Button>(Resource.Id.psrButtonCancell).Click += (a, b) => Dismiss();

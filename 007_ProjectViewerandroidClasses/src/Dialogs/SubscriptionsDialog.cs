@@ -10,7 +10,6 @@ using Android.Net;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 
-using Velvario.Scheduling.Portable.Utilities.Extensions.Object;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Subscriptions;
 using Debug = System.Diagnostics.Debug;

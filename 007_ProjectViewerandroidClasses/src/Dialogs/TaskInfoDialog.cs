@@ -29,7 +29,6 @@ using static Android.Content.PM.ActivityInfo;
 using ProjectViewer_android.Classes.Pickers;
 using ProjectViewer_android.Classes.Grid.PredecessorsGrid;
 using ProjectViewer_android.Classes.Grid.ResourcesGrid;
-using ProjectViewer_android.Classes.Views.Gantt;
 
 namespace ProjectViewer_android.Classes.Dialogs
 {

@@ -15,7 +15,6 @@ using ValdeTra.Support.Collections;
 using ProjectViewer_android.Classes;
 using ProjectViewer_android.Classes.Layouts;
 using ProjectViewer_android.Classes.Layouts.UpAndDown;
-using ProjectViewer_android.Classes.Helper;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Views.ImageViews;
 

@@ -1,6 +1,5 @@
 using System;
 
-using ProjectViewer_android.Classes.Environment;
 
 using Android.App;
 using Android.Content;

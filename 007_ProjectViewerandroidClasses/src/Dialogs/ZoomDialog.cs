@@ -10,7 +10,6 @@ using Android.Widget;
 
 
 using ProjectViewer_android.Classes.Helpers;
-using ProjectViewer_android.Classes.Delegates;
 using ValdeTra.Support;
 
 using System.Collections;
@@ -590,18 +589,18 @@ namespace ProjectViewer_android.Classes.Dialogs
 
         public void SetLanguage()
         {
-            dialogTitleLabel.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom");
-            zoomToLabel.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom_ZoomTo");
-            label1Week.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom_Week");
-            label2Weeks.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom_2Weeks");
-            label1Month.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom_Month");
-            label3Months.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom_3Months");
-            labelSelectedTasks.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom_SelectedTasks");
-            labelEntireProject.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom_Entire");
-            labelCustom.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom_Custom");
-            okButton.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kOK");
-            cancelButton.Text = ProjectViewer_android.Classes.AppActivity.Internationalize("kCancel");
-            _errorMessage = ProjectViewer_android.Classes.AppActivity.Internationalize("kFRMZoom_ErrMsg");
+            dialogTitleLabel.Text = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom");
+            zoomToLabel.Text = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom_ZoomTo");
+            label1Week.Text = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom_Week");
+            label2Weeks.Text = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom_2Weeks");
+            label1Month.Text = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom_Month");
+            label3Months.Text = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom_3Months");
+            labelSelectedTasks.Text = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom_SelectedTasks");
+            labelEntireProject.Text = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom_Entire");
+            labelCustom.Text = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom_Custom");
+            okButton.Text = ProjectViewer_android.AppActivity.Internationalize("kOK");
+            cancelButton.Text = ProjectViewer_android.AppActivity.Internationalize("kCancel");
+            _errorMessage = ProjectViewer_android.AppActivity.Internationalize("kFRMZoom_ErrMsg");
         }
 
         /// <summary>
@@ -855,7 +854,7 @@ namespace ProjectViewer_android.Classes.Dialogs
 
             // The project start is snapped to the new bottom-tier unit boundary. It is the
             // reference the selected-tasks offset is measured from.
-            var oldStart = AlveTra.Gantt_Chart.GanttUnit.SetStart(_projectStart, _timescale.BottomTier.Units,
+            var oldStart = Utils.GanttUnit.SetStart(_projectStart, _timescale.BottomTier.Units,
                 _timescale.BottomYearStartMonth, _timescale.WeekStart);
             bool isEqualTiers = (_timescale.BottomTier.Units == _timescale.MiddleTier.Units) &&
                              (_timescale.BottomTier.Count == _timescale.MiddleTier.Count);
@@ -863,7 +862,7 @@ namespace ProjectViewer_android.Classes.Dialogs
             // The pixel step of one bottom-tier unit at the given reference arguments, with 50
             // passed only in usage view. It is multiplied by the span to get the width the span
             // would need.
-            double unitWidthInPixels = AlveTra.Gantt_Chart.GanttUnit.GetStep(_timescale, _datePattern, _timescale.BottomTier.Units,
+            double unitWidthInPixels = Utils.GanttUnit.GetStep(_timescale, _datePattern, _timescale.BottomTier.Units,
                 100, 1, isEqualTiers, 100, _usageView ? 50 : -1);
             
 			unitWidthInPixels *= timeSpan;
@@ -880,9 +879,9 @@ namespace ProjectViewer_android.Classes.Dialogs
                 // The earliest selected task start is snapped to the same unit boundary as
                 // oldStart, so UnitsDif counts whole units. The caller receives this count to
                 // scroll the chart to the first selected task.
-                earliestStartDate = AlveTra.Gantt_Chart.GanttUnit.SetStart(earliestStartDate, _timescale.BottomTier.Units,
+                earliestStartDate = Utils.GanttUnit.SetStart(earliestStartDate, _timescale.BottomTier.Units,
                     _timescale.BottomYearStartMonth, _timescale.WeekStart);
-                UnitsOffset = AlveTra.Gantt_Chart.GanttUnit.UnitsDif(oldStart, earliestStartDate, _timescale.BottomTier.Units);
+                UnitsOffset = Utils.GanttUnit.UnitsDif(oldStart, earliestStartDate, _timescale.BottomTier.Units);
             }
 
             // Tier labels are reset to the date pattern's defaults for the new units, with 1 for

@@ -10,6 +10,7 @@ using AndroidX.RecyclerView.Widget;
 using static Android.Icu.Text.Transliterator;
 using Android.App;
 using Android.Graphics;
+using Application = Android.App.Application;
 
 namespace ProjectViewer_android.Classes.Grid
 {

@@ -164,7 +164,7 @@ namespace ProjectViewer_android.Classes.License
                 // A valid non-trial key or a non-trial subscription of any type counts as
                 // purchased.
                 if (_productKeyLicense != null && _productKeyLicense.IsValid() && _productKeyLicense.Result != LicenseLogic.LicenseType.TrialValid) return true;
-                if (!CurrentSubscription.Trial && CurrentSubscription.Type != Subscription.Types.None) return true;
+                if (!CurrentSubscription.Trial && CurrentSubscription.Type != Subscription.Types.Free) return true;
                 return false;
             }
         }
@@ -209,7 +209,7 @@ namespace ProjectViewer_android.Classes.License
 
                 // The order matters: trial and active-subscription names are returned before any
                 // product-key fallback.
-                if (!AppActivity.IsUniversal && LicenseManager.CurrentSubscription.Type == Subscription.Types.None) return "Free";
+                if (!AppActivity.IsUniversal && LicenseManager.CurrentSubscription.Type == Subscription.Types.Free) return "Free";
                 if (!HasActiveLicense) return "Trial";
                 if (CurrentSubscription.Trial) return "Trial";
                 if (!CurrentSubscription.Expired) return CurrentSubscription.Name;
@@ -250,7 +250,7 @@ namespace ProjectViewer_android.Classes.License
                 {
                     if (AppActivity.IsProjectViewer)
                     {
-                        if (LicenseManager.CurrentSubscription.Type == Subscription.Types.None)
+                        if (LicenseManager.CurrentSubscription.Type == Subscription.Types.Free)
                         {
                             return "Free";
                         }
@@ -299,11 +299,11 @@ namespace ProjectViewer_android.Classes.License
             get{
                 
                 if(AppActivity.IsUniversal){
-                    if(CurrentSubscription.Type != Subscription.Types.None){
+                    if(CurrentSubscription.Type != Subscription.Types.Free){
                         // Two dates are joined with the localized kUPS_To word, e.g. "1/1/2024 to
                         // 1/31/2024".
                         return CurrentSubscription.StartDate.ToShortDateString() + " " + AppActivity.Internationalize("kUPS_To") + " " + CurrentSubscription.FinishDate.ToShortDateString();
-                    }else if(CurrentSubscription.Type == Subscription.Types.None){
+                    }else if(CurrentSubscription.Type == Subscription.Types.Free){
                         // With no subscription, this shows the implied trial window: 30 days from
                         // the first install time.
                         DateTime startDate = CreateDateTimeSince1970(AndroidHelper.Application.Activity.PackageManager.GetPackageInfo(AndroidHelper.Application.Activity.PackageName, PackageInfoFlags.MatchAll).FirstInstallTime);
@@ -316,7 +316,7 @@ namespace ProjectViewer_android.Classes.License
                 else
                 {
                     
-                    if (CurrentSubscription.Type == Subscription.Types.None)
+                    if (CurrentSubscription.Type == Subscription.Types.Free)
                     {
                         return "NA";
                     }
@@ -431,7 +431,7 @@ namespace ProjectViewer_android.Classes.License
                 return;
             }
 
-            if (LicenseManager.CurrentSubscription.Type == Subscription.Types.None)
+            if (LicenseManager.CurrentSubscription.Type == Subscription.Types.Free)
             {
                 // The trial tier follows the product variant: Editor for ProjectPlan365, otherwise
                 // AdvancedView.

@@ -20,6 +20,7 @@ using Rect = Android.Graphics.Rect;
 using AndroidX.Core.App;
 using Orientation = Android.Widget.Orientation;
 using CalendarView = ProjectViewer_android.Classes.Views.CalendarView.CalendarView;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Printing
 {

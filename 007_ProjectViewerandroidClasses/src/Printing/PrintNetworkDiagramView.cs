@@ -2,6 +2,7 @@ using ProjectViewer_android.Classes.Views.GanttChartView;
 using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Printing
 {
@@ -23,7 +24,7 @@ namespace ProjectViewer_android.Classes.Printing
                 _printAttributes = value;
                 var pMediaSize = _printAttributes.GetMediaSize();
 
-                _paperSize = new AlveTra.PaperSize(pMediaSize.Id,
+                _paperSize = new global::Velvario.Print.PaperSize(pMediaSize.Id,
                                                          (int)(pMediaSize.WidthMils * 0.001 * 72),
                                                          (int)(pMediaSize.HeightMils * 0.001 * 72));
 
@@ -39,7 +40,7 @@ namespace ProjectViewer_android.Classes.Printing
         readonly Android.Graphics.Rect _contentRect = new Android.Graphics.Rect();
         readonly List<PagePosition> _pagePositions = new List<PagePosition>();
         private float scaleFactor = 0.5f;
-        private AlveTra.PaperSize _paperSize;
+        private global::Velvario.Print.PaperSize _paperSize;
 
         public PrintNetworkDiagramView(NetworkDiagramComponent networkdDiagramComponent)
             : base(null, null)

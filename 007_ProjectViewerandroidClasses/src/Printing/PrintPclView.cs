@@ -7,6 +7,7 @@ using ProjectViewer_android.Classes.Drawing;
 using ProjectViewer_android.Classes.Views.GanttChartView;
 using Rectangle = AlveTra.Rectangle;
 using System;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Printing
 {

@@ -9,13 +9,14 @@ using Android.Widget;
 using ValdeTra.Mpp;
 using AlveTra;
 using CylaNex;
-using CylaNex.ReportBase;
-using ProjectViewer_android.Classes.Fragments.Views.ReportFragment;
+using static CylaNex.ReportBase;
+using static ProjectViewer_android.Classes.Fragments.Views.ReportFragment;
 using ProjectViewer_android.Classes.Report;
 using ProjectViewer_android.Classes.Views;
 using ProjectViewer_android.Classes.Views.GanttChartView;
 using System;
 using System.Collections.Generic;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Printing
 {
@@ -90,17 +91,17 @@ namespace ProjectViewer_android.Classes.Printing
                 double margin = InchToPt(0.5);
 
                 titleRect = new Android.Graphics.Rect(pageContentRect.Left, pageContentRect.Top,
-                                                      pageContentRect.Right, (int)(2 * Report.PageSettings.HeaderHeight + pageContentRect.Top + margin));
+                                                      pageContentRect.Right, (int)(2 * Fragments.Views.ReportFragment.Report.PageSettings.HeaderHeight + pageContentRect.Top + margin));
 
                 gridHeaderRect = new Android.Graphics.Rect(pageContentRect.Left, titleRect.Bottom, pageContentRect.Right,
-                                                           Report.mGrid == null ? 0 : (int)(Report.mGrid.TColumns.Height) + titleRect.Bottom);
+                                                           Fragments.Views.ReportFragment.Report.mGrid == null ? 0 : (int)(Fragments.Views.ReportFragment.Report.mGrid.TColumns.Height) + titleRect.Bottom);
 
                 // The bottom value reduces to pageContentRect.Bottom, because FooterHeight is
                 // added and then subtracted.
-                footerRect = new Android.Graphics.Rect(pageContentRect.Left, (int)(pageContentRect.Bottom - Report.PageSettings.FooterHeight - margin), pageContentRect.Right,
-                                                        Report.PageSettings.FooterHeight + pageContentRect.Bottom - Report.PageSettings.FooterHeight);
+                footerRect = new Android.Graphics.Rect(pageContentRect.Left, (int)(pageContentRect.Bottom - Fragments.Views.ReportFragment.Report.PageSettings.FooterHeight - margin), pageContentRect.Right,
+                                                        Fragments.Views.ReportFragment.Report.PageSettings.FooterHeight + pageContentRect.Bottom - Fragments.Views.ReportFragment.Report.PageSettings.FooterHeight);
 
-                dataContentRect = Report.mGrid != null ? new Android.Graphics.Rect(pageContentRect.Left, gridHeaderRect.Bottom + 1,
+                dataContentRect = Fragments.Views.ReportFragment.Report.mGrid != null ? new Android.Graphics.Rect(pageContentRect.Left, gridHeaderRect.Bottom + 1,
                                                             pageContentRect.Right, footerRect.Top - 1)
                                                         : new Android.Graphics.Rect(pageContentRect.Left, titleRect.Bottom + 1,
                                                             pageContentRect.Right, footerRect.Top - 1);
@@ -151,7 +152,7 @@ namespace ProjectViewer_android.Classes.Printing
                 this.title.Gravity = GravityFlags.CenterHorizontal;
                 // Title text shrinks with the zoom; at zoom 0.5 it is 3 sp.
                 this.title.SetTextSize(Android.Util.ComplexUnitType.Sp, 6 * zoom);
-                textTitle = Report.PageSettings.UpdateFields(MPPFile.RtfToText(Report.Header_RTF_Center), Report.ParentFile);
+                textTitle = Fragments.Views.ReportFragment.Report.PageSettings.UpdateFields(MPPFile.RtfToText(Fragments.Views.ReportFragment.Report.Header_RTF_Center), Fragments.Views.ReportFragment.Report.ParentFile);
                 this.title.Text = textTitle;
 
                 while (processingRows)
@@ -249,9 +250,9 @@ namespace ProjectViewer_android.Classes.Printing
 
                             // pageCount advances when a page is drawn, not when it is queued, so
                             // footer numbers follow the order in which pages are drawn.
-                            Report.PageSettings.Current_Page = pageCount;
+                            Fragments.Views.ReportFragment.Report.PageSettings.Current_Page = pageCount;
                             pageCount++;
-                            var footerString = Report.PageSettings.UpdateFields(MPPFile.RtfToText(Report.Footer_RTF_Center), Report.ParentFile);
+                            var footerString = Fragments.Views.ReportFragment.Report.PageSettings.UpdateFields(MPPFile.RtfToText(Fragments.Views.ReportFragment.Report.Footer_RTF_Center), Fragments.Views.ReportFragment.Report.ParentFile);
 
                             this.footer = new TextView(AppActivity.GlobalContext);
                             this.footer.LayoutParameters = new ViewGroup.LayoutParams(footerRect.Width(), footerRect.Height());
@@ -313,7 +314,7 @@ namespace ProjectViewer_android.Classes.Printing
 
             // The report is laid out on a page enlarged by 1/zoom; on a tablet the factor is about
             // 1.43.
-            htmlPackage = Report.AsHtmlPackage(new ValdeTra.Mpp.MPPSize(size.Width / zoom, size.Height / zoom));
+            htmlPackage = Fragments.Views.ReportFragment.Report.AsHtmlPackage(new ValdeTra.Mpp.MPPSize(size.Width / zoom, size.Height / zoom));
             var indicatorsURI = "file:///android_asset/Indicators/";
 
             // Relative indicator image paths are pointed at the app assets, because the HTML is
@@ -329,7 +330,7 @@ namespace ProjectViewer_android.Classes.Printing
             {
                 rowsBorders = null;
 
-                if (Report is SimpleReport) 
+                if (Fragments.Views.ReportFragment.Report is SimpleReport) 
                 {
                     // Simple reports fetch their row bounds through JavaScript before paging, so
                     // row breaks can fall between rows.
@@ -356,6 +357,17 @@ namespace ProjectViewer_android.Classes.Printing
         private TextView title, footer;
         private ReportAsHtmlPackage htmlPackage;
         private string textTitle;
+        public override void PrintToPdf(PdfDocument doc)
+        {
+            for (int pageNr = 0; pageNr < PagesCount; pageNr++)
+            {
+                var pageInfo = new PdfDocument.PageInfo.Builder(_paperSize.Width, _paperSize.Height, pageNr).Create();
+                PdfDocument.Page page = doc.StartPage(pageInfo);
+                PrintToPdfPage(page);
+                doc.FinishPage(page);
+            }
+        }
+
         public override void PrintToPdfPage(PdfDocument.Page page)
         {
             // The PDF page number indexes the queued tiles directly, so it has to be below

@@ -7,8 +7,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using VelvarioDrawing;
-using VelvarioProjectLibrary;
 using ProjectViewer_android.Classes.Dialogs;
 using Exception = System.Exception;
 using Math = System.Math;

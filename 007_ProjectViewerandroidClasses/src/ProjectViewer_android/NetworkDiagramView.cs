@@ -4,20 +4,9 @@ using Android.Renderscripts;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Content;
-using Velvario.Drawing;
-using AlveTra.Network;
-using SolvofenCloud_PCL.Data.ProjectCloud.VelvarioProject;
-using SolvofenCloud_PCL.Data.ProjectCloud.VelvarioUser;
 using Java.Lang;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ProjectViewer_android.Classes.Databases;
 using ProjectViewer_android.Classes.Views.PVViews;
-using ProjectViewer_android.Classes.Views.PVViews.Chart.BarChart;
-using ProjectViewer_android.Classes.Views.PVViews.Chart.DoughnutChart;
-using ProjectViewer_android.Classes.Views.PVViews.Chart.LineChart;
-using ProjectViewer_android.Classes.Views.PVViews.Drawings;
-using ProjectViewer_android.Classes.Views.PVViews.NetworkDiagram;
-using ProjectViewer_android.Classes.Views.PVViews.Table;
 using System.Security.Cryptography;
 
 namespace ProjectViewer_android

@@ -20,6 +20,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using ProjectViewer_android.Classes.Pickers;
 using Task = System.Threading.Tasks.Task;
 
 namespace ProjectViewer_android
@@ -1038,7 +1039,7 @@ namespace ProjectViewer_android
                     AppActivity.SetTrackCrashes(Context, switchErrorReports.Checked);
                     if (!switchErrorReports.Checked)
                     {
-                        Tracking.Tracking.SetCrashesTrackingEnabled(false);
+                        ValdeTra.src.support.Tracking.Tracking.SetCrashesTrackingEnabled(false);
                     }
                 }
             }

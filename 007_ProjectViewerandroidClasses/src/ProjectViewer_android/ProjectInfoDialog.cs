@@ -8,6 +8,8 @@ using ValdeTra.Support.Collections;
 using ProjectViewer_android.Classes;
 using System;
 using System.Globalization;
+using ProjectViewer_android.Classes.Pickers;
+using AndroidHelper = ProjectViewer_android.Classes.AndroidHelper;
 
 namespace ProjectViewer_android
 {

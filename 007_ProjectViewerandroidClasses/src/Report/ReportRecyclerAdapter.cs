@@ -8,7 +8,6 @@ using AndroidX.RecyclerView.Widget;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Printing;
 using Exception = System.Exception;
-using ProjectViewer_android.Classes.Fragments.Phone.Common;
 
 namespace ProjectViewer_android.Classes.Report
 {

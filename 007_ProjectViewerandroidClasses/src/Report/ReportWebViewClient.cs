@@ -8,7 +8,6 @@ using ProjectViewer_android.Classes.Printing;
 using System.Security.Cryptography;
 using ProjectViewer_android.Classes.Dialogs;
 using Exception = System.Exception;
-using ProjectViewer_android.Classes.Net.ProjectServer;
 using CylaNex;
 using ValdeTra.Mpp;
 

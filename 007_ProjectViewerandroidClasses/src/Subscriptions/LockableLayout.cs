@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using ProjectViewer_android.Classes.AndroidHelper.Compatibility.View;
 using ProjectViewer_android.Classes.License;
 
 namespace ProjectViewer_android.Classes.Subscriptions

@@ -10,14 +10,10 @@ using Android.Views.Animations;
 using Android.Webkit;
 using Android.Widget;
 
-using VelvarioMPP;
 
-using Microsoft.AppCenter.Crashes;
 
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Fragments.Tablet;
-using ProjectViewer_android.Classes.Fragments.Tablet.Content;
-using ProjectViewer_android.Classes.Fragments.TestFragments;
 
 using System;
 

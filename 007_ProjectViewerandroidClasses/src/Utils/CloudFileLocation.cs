@@ -6,7 +6,7 @@ using PrinoZa;
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.Fragments.Phone.Dialogs;
 using ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscriptions;
-using ProjectViewer_android.Classes.Subscriptions.Provider.UniversalPlatform;
+using static ProjectViewer_android.Classes.Subscriptions.Provider.UniversalPlatform;
 
 
 namespace ProjectViewer_android.Classes.Utils

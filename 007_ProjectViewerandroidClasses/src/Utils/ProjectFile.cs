@@ -14,7 +14,6 @@ using ValdeTra.Mpp;
 using PrinoZa;
 using ProjectViewer_android.Classes.Dialogs;
 using System.IO;
-using Microsoft.AppCenter.Crashes;
 using ProjectViewer_android.Classes.Fragments.Phone.Dialogs;
 using ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscriptions;
 

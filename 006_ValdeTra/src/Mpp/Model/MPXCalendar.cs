@@ -10,7 +10,7 @@ namespace ValdeTra.Mpp
     /// Hours entry is null, and the base's exceptions, come from the base.
     /// All spans handled here are working time: getDate(date, 8h) on an 8-hour day ends a day later.
     /// </summary>
-    public class MPXCalendar
+    public partial class MPXCalendar
     {
         private const int MaxDays = 36500;
         private readonly Dictionary<DateTime, MPXCalendarHours> m_cache = new Dictionary<DateTime, MPXCalendarHours>();

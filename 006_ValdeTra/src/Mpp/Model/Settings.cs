@@ -41,7 +41,7 @@ namespace ValdeTra.Mpp
     /// <summary>
     /// The default start and end times of a working day.
     /// </summary>
-    public class DateTimeSettings
+    public partial class DateTimeSettings
     {
         public TimeSpan DefaultStartTime { get; set; } = TimeSpan.FromHours(8);
         public TimeSpan DefaultEndTime { get; set; } = TimeSpan.FromHours(17);

@@ -8,7 +8,7 @@ namespace ValdeTra.Mpp
     /// A text style of a view's item kind (TextStyles[2] normal tasks, [3] critical, [4] summary,
     /// [5] milestone, ...). Colours are ARGB.
     /// </summary>
-    public class TextStyle
+    public partial class TextStyle
     {
         public string FontName { get; set; } = "Arial";
         public float FontSize { get; set; } = 8;
@@ -115,7 +115,7 @@ namespace ValdeTra.Mpp
     }
 
     /// <summary>A column of a view's table.</summary>
-    public class Column
+    public partial class Column
     {
         public int FieldType { get; set; }
         public string Title { get; set; } = "";

@@ -138,7 +138,7 @@ namespace ValdeTra.Mpp
                           new[] { FieldConstants.TASK_START, 14 }, new[] { FieldConstants.TASK_FINISH, 14 }, new[] { FieldConstants.TASK_PREDECESSORS, 12 },
                           new[] { FieldConstants.TASK_RESOURCE_NAMES, 16 } };
             foreach (int[] c in columns)
-                Columns.Add(new Column { FieldType = c[0], Width = c[1] });
+                Columns.Add(new Column { FieldType = c[0], Width = c[1], Parent = this });
         }
     }
 

@@ -9,7 +9,7 @@ namespace ValdeTra.Mpp
     /// <summary>
     /// Bar placement of a Gantt view: the height of a task bar in pixels.
     /// </summary>
-    public class GanttLayout
+    public partial class GanttLayout
     {
         public int BarHeight { get; set; } = 12;
     }
@@ -22,6 +22,28 @@ namespace ValdeTra.Mpp
     {
         public const int NoField = 65535;
 
+        /// <summary>Gantt row of the bar (0 the first).</summary>
+        public int Style_Row { get; set; }
+        /// <summary>The tasks the style is for and not for (Task.StyleTaskFlags).</summary>
+        public long Style_ShowForTasks { get; set; }
+        public long Style_HideForTasks { get; set; }
+        /// <summary>The date fields the bar runs from and to.</summary>
+        public int Style_From { get; set; } = FieldConstants.TASK_START;
+        public int Style_To { get; set; } = FieldConstants.TASK_FINISH;
+        public int Start_Shape { get; set; }
+        public int Start_Type { get; set; }
+        public int Start_Color { get; set; }
+        public int Middle_Shape { get; set; }
+        public int Middle_Pattern { get; set; }
+        public int Middle_Color { get; set; }
+        public int End_Shape { get; set; }
+        public int End_Type { get; set; }
+        public int End_Color { get; set; }
+        /// <summary>Kind of bar (2 split bars).</summary>
+        public int Bar_Type { get; set; }
+        /// <summary>RGB of the colours that are not colour indexes.</summary>
+        public int Color_RGB { get; set; }
+
         public int Bar_Left { get; set; } = NoField;
         public int Bar_Right { get; set; } = NoField;
         public int Bar_Top { get; set; } = NoField;
@@ -32,6 +54,30 @@ namespace ValdeTra.Mpp
     /// <summary>A bar style set on one task.</summary>
     public partial class BarStyleGanttChartEx : BarStyleGanttChart
     {
+        public BarStyleGanttChartEx()
+        {
+        }
+
+        public BarStyleGanttChartEx(int startShape, int startType, int startColor, int middleShape, int middlePattern, int middleColor, int endShape, int endType, int endColor,
+            int barLeft, int barRight, int barTop, int barBottom, int barInside, int barType, int colorRGB)
+        {
+            Start_Shape = startShape;
+            Start_Type = startType;
+            Start_Color = startColor;
+            Middle_Shape = middleShape;
+            Middle_Pattern = middlePattern;
+            Middle_Color = middleColor;
+            End_Shape = endShape;
+            End_Type = endType;
+            End_Color = endColor;
+            Bar_Left = barLeft;
+            Bar_Right = barRight;
+            Bar_Top = barTop;
+            Bar_Bottom = barBottom;
+            Bar_Inside = barInside;
+            Bar_Type = barType;
+            Color_RGB = colorRGB;
+        }
     }
 
     public partial class ViewData
@@ -46,12 +92,14 @@ namespace ValdeTra.Mpp
         /// <summary>The view's filter; null shows every item.</summary>
         public Filter Filter { get; set; }
         public AutoFilter AutoFilter { get; set; } = new AutoFilter();
-        public int Sort_Criteria_1 { get; set; } = NoSort;
-        public int Sort_Criteria_2 { get; set; } = NoSort;
-        public int Sort_Criteria_3 { get; set; } = NoSort;
-        public bool Sort_Criteria_1_Ascending { get; set; } = true;
-        public bool Sort_Criteria_2_Ascending { get; set; } = true;
-        public bool Sort_Criteria_3_Ascending { get; set; } = true;
+        /// <summary>The view's sort: up to three fields, and whether tasks stay under their summaries.</summary>
+        public Sort Sort { get; set; } = new Sort();
+        public int Sort_Criteria_1 { get { return Sort.Sort_Criteria_1; } set { Sort.Sort_Criteria_1 = value; } }
+        public int Sort_Criteria_2 { get { return Sort.Sort_Criteria_2; } set { Sort.Sort_Criteria_2 = value; } }
+        public int Sort_Criteria_3 { get { return Sort.Sort_Criteria_3; } set { Sort.Sort_Criteria_3 = value; } }
+        public bool Sort_Criteria_1_Ascending { get { return Sort.Sort_Criteria_1_Ascending; } set { Sort.Sort_Criteria_1_Ascending = value; } }
+        public bool Sort_Criteria_2_Ascending { get { return Sort.Sort_Criteria_2_Ascending; } set { Sort.Sort_Criteria_2_Ascending = value; } }
+        public bool Sort_Criteria_3_Ascending { get { return Sort.Sort_Criteria_3_Ascending; } set { Sort.Sort_Criteria_3_Ascending = value; } }
         /// <summary>Field whose rows are shaded alternately (65535 for none).</summary>
         public int Alternate_Criteria { get; set; } = NoSort;
         public ArrayList BarStyles { get; set; } = new ArrayList();
@@ -86,25 +134,27 @@ namespace ValdeTra.Mpp
 
         /// <summary>
         /// Takes the file's tasks and resources: those passing the filter (and the auto filter),
-        /// sorted by the sort criteria when the view has them.
+        /// sorted by the sort criteria when the view has them. The app's own list of the items
+        /// (AllItems) is dropped.
         /// </summary>
         public void Fill(MPPFile file, string viewName)
         {
             mFile = file;
+            AllItems = null;
             AllFiltredTasks = new ArrayList();
             foreach (Task task in file.AllTasks)
             {
                 if (task != null && Shows(task))
                     AllFiltredTasks.Add(task);
             }
-            Sort(AllFiltredTasks);
+            SortItems(AllFiltredTasks);
             AllResources = new ArrayList();
             foreach (Resource resource in file.AllResources)
             {
                 if (resource != null && Shows(resource))
                     AllResources.Add(resource);
             }
-            Sort(AllResources);
+            SortItems(AllResources);
         }
 
         bool Shows(object item)
@@ -115,13 +165,45 @@ namespace ValdeTra.Mpp
             return AutoFilter.Passes(item);
         }
 
-        void Sort(ArrayList items)
+        /// <summary>
+        /// Orders the items by the sort criteria. Tasks that keep the outline structure are
+        /// ordered among their siblings only, each summary staying above its subtasks.
+        /// </summary>
+        void SortItems(ArrayList items)
+        {
+            int[] criteria = { Sort_Criteria_1, Sort_Criteria_2, Sort_Criteria_3 };
+            if (criteria.All(c => c == NoSort) || items.Count < 2)
+                return;
+            List<object> list = items.Cast<object>().ToList();
+            List<object> result;
+            if (Sort.KeepOutlineStructure && list.All(i => i is Task))
+            {
+                HashSet<object> shown = new HashSet<object>(list);
+                result = new List<object>();
+                // Top-level items are those whose summary is not listed; each is followed by its
+                // listed subtasks, sorted in turn.
+                AppendSorted(list.Where(i => ((Task)i).ParentTask == null || !shown.Contains(((Task)i).ParentTask)).ToList(), shown, result);
+            }
+            else
+                result = Ordered(list);
+            items.Clear();
+            foreach (object item in result)
+                items.Add(item);
+        }
+
+        void AppendSorted(List<object> siblings, HashSet<object> shown, List<object> result)
+        {
+            foreach (object item in Ordered(siblings))
+            {
+                result.Add(item);
+                AppendSorted(((Task)item).ChildTasks.Where(shown.Contains).Cast<object>().ToList(), shown, result);
+            }
+        }
+
+        List<object> Ordered(List<object> items)
         {
             int[] criteria = { Sort_Criteria_1, Sort_Criteria_2, Sort_Criteria_3 };
             bool[] ascending = { Sort_Criteria_1_Ascending, Sort_Criteria_2_Ascending, Sort_Criteria_3_Ascending };
-            if (criteria.All(c => c == NoSort) || items.Count < 2)
-                return;
-            List<object> sorted = items.Cast<object>().ToList();
             IOrderedEnumerable<object> order = null;
             for (int i = 0; i < criteria.Length; i++)
             {
@@ -130,13 +212,10 @@ namespace ValdeTra.Mpp
                 int field = criteria[i];
                 Func<object, object> key = item => SortKey(item, field);
                 order = order == null
-                    ? (ascending[i] ? sorted.OrderBy(key, SortKeyComparer.Instance) : sorted.OrderByDescending(key, SortKeyComparer.Instance))
+                    ? (ascending[i] ? items.OrderBy(key, SortKeyComparer.Instance) : items.OrderByDescending(key, SortKeyComparer.Instance))
                     : (ascending[i] ? order.ThenBy(key, SortKeyComparer.Instance) : order.ThenByDescending(key, SortKeyComparer.Instance));
             }
-            List<object> result = order.ToList();
-            items.Clear();
-            foreach (object item in result)
-                items.Add(item);
+            return order == null ? items : order.ToList();
         }
 
         /// <summary>A number when the field's text is one, else the text.</summary>

@@ -1,3 +1,4 @@
+using ProjectViewer_android.Classes.Pickers;
 namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using Opulos.Core.Utils;
 using Android.App;
 using Android.Content;
 using Android.Views;
@@ -482,7 +481,7 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
                     if (DateTime.Compare(workingStartDateTime[i], workingEndDateTime[i]) > 0)
                     {
 			        	String message = AppActivity.lang.ValueForKey("kWorkWeek_ShiftStartDateMessage");
-                        ProjectViewer_android.Classes.InformationDialog.Show("Warning", message);
+                        ProjectViewer_android.Classes.Dialogs.InformationDialog.Show("Warning", message);
                         return false;
                     } //if
                     //check one interval does not overlap other interval
@@ -508,7 +507,7 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
                                 spinnerDay.SetSelection(_lastSelectedIndex, false);
                                 spinnerDay.ItemSelected += listBoxDaysOfWeek_SelectedIndexChanged;
                                 String message = AppActivity.lang.ValueForKey("kWorkWeek_ShiftStartDateMessage2");
-                                ProjectViewer_android.Classes.InformationDialog.Show("Warning", message);
+                                ProjectViewer_android.Classes.Dialogs.InformationDialog.Show("Warning", message);
                                 return false;
                             }
                         }
@@ -520,7 +519,7 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
                     spinnerDay.SetSelection(_lastSelectedIndex, false);
                     spinnerDay.ItemSelected += listBoxDaysOfWeek_SelectedIndexChanged;
                     String message = AppActivity.lang.ValueForKeyNewLine("kWorkingTimes_InvalidValue");
-                    ProjectViewer_android.Classes.InformationDialog.Show("Warning", message);
+                    ProjectViewer_android.Classes.Dialogs.InformationDialog.Show("Warning", message);
                     return false;
                 }
 

@@ -13,11 +13,9 @@ using ValdeTra.Mpp;
 using ValdeTra.Support.Collections;
 using ProjectViewer_android.Classes.Adapters;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ProjectViewer_android.Classes.Fragments.Phone.SubMenus;
 using ProjectViewer_android.Classes.Fragments.Tablet.SubMenus;
 using ProjectViewer_android.Classes.License;
 using Android.OS.Storage;
-using Prototype_Android;
 using Android.Net;
 
 namespace ProjectViewer_android.Classes.Dialogs.Filter
@@ -360,7 +358,7 @@ namespace ProjectViewer_android.Classes.Dialogs.Filter
 		{
             // Licence modes ranked below Rental close nothing and apply nothing. The dialog stays
             // open.
-            if ((int)LicenseManager.LicenseMode < (int)LicenseType.Rental)
+            if ((int)LicenseManager.LicenseMode < (int)LicenseManager.LicenseModes.AdvancedViewer)
             {
                 return;
             }

@@ -9,16 +9,14 @@ using Android.Views.InputMethods;
 using ProjectViewer_android.Classes.Fragments.Phone;
 using ProjectViewer_android.Classes.Fragments.Tablet;
 using ProjectViewer_android.Classes.Fragments.Tablet.SubMenus;
-using ProjectViewer_android.Classes.Rendering;
 using Android.Graphics;
 using Application = ProjectViewer_android.Classes.AndroidHelper.Application;
 using Color = Android.Graphics.Color;
 using Android.Content;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ApplicationInfo = ProjectViewer_android.Classes.AndroidHelper.ApplicationInfo;
-using ValdeTra.Graphics;
 using ProjectViewer_android.Classes.License;
 using Android.Runtime;
+using ProjectViewer_android.Classes.Pickers;
 using AlertDialog = Android.App.AlertDialog;
 
 namespace ProjectViewer_android.Classes.Dialogs.Filter
@@ -177,7 +175,7 @@ namespace ProjectViewer_android.Classes.Dialogs.Filter
         {
             // Any license mode ordered below Free ignores the Ok press entirely, so the dialog
             // stays open and nothing is stored.
-            if (LicenseManager.LicenseMode.CompareTo(LicenseManager.StatusType.Free) < 0)
+            if (LicenseManager.LicenseMode.CompareTo(LicenseManager.LicenseModes.Free) < 0)
                 return;
 
             bool showForm = false;

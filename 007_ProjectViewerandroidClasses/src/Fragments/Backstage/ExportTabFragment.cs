@@ -1,8 +1,6 @@
 using Android.App;
 using Android.OS;
 using Android.Views;
-using ProjectViewer_android.Classes.Animations;
-using ProjectViewer_android.Classes.Drawables;
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.Subscriptions;
 using ProjectViewer_android.Classes.AndroidHelper;
@@ -10,8 +8,8 @@ using ProjectViewer_android.Classes.Fragments.Phone.Content.Views;
 using ProjectViewer_android.Classes.Fragments.Views;
 using ProjectViewer_android.Interfaces;
 using ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscriptions;
+using Application = ProjectViewer_android.Classes.AndroidHelper.Application;
 
-using static ProjectViewer_android.Classes.Fragments.Base;
 
 namespace ProjectViewer_android.Classes.Fragments.Backstage
 {

@@ -5,15 +5,11 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using ValdeTra.Mpp;
-using ProjectViewer_android.Classes.Animations;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Dialogs;
-using ProjectViewer_android.Classes.Drawables;
-using ProjectViewer_android.Classes.Fragments.Phone.Content.Object_Details;
 using ProjectViewer_android.Classes.Subscriptions;
 using ProjectViewer_android.Classes.Utils;
-using ProjectViewer_android.Classes.Utils.ToggleableToggleButton;
-using static ProjectViewer_android.Classes.Fragments.Base;
+using Application = ProjectViewer_android.Classes.AndroidHelper.Application;
 
 namespace ProjectViewer_android.Classes.Fragments.Backstage
 {

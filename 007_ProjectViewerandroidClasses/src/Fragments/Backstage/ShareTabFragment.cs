@@ -48,7 +48,7 @@ namespace ProjectViewer_android.Classes.Fragments.Backstage
 			AppActivity.OnPermissionCallback = () =>
 			{
 				// Exporting needs at least PremiumViewer; lower modes only get the upgrade banner.
-				if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.PremiumViewer)
+				if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer)
 				{
 					SubscriptionsBannerDialog.Show();
 					return;
@@ -137,7 +137,7 @@ namespace ProjectViewer_android.Classes.Fragments.Backstage
 		
 		public static void EmailLink()
 		{
-			if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.PremiumViewer)
+			if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer)
 			{
 				SubscriptionsBannerDialog.Show();
 			}
@@ -176,7 +176,7 @@ namespace ProjectViewer_android.Classes.Fragments.Backstage
 
 		public static void ShareLink()
 		{
-			if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.PremiumViewer)
+			if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer)
 			{
 				SubscriptionsBannerDialog.Show();
 			}

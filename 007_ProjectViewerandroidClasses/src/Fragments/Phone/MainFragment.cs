@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage;
 using ProjectViewer_android.Classes.Fragments.Phone.Content;
-using ProjectViewer_android.Classes.UIHelpers;
 
 namespace ProjectViewer_android.Classes.Fragments.Phone
 {

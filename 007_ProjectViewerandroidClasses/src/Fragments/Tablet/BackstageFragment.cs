@@ -7,7 +7,6 @@ using Android.Widget;
 using ProjectViewer_android.Classes.Fragments.Backstage;
 using ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage;
 using ProjectViewer_android.Classes.Fragments.Tablet.Backstage;
-using ProjectViewer_android.Classes.Views.Keyboard;
 using View = Android.Views.View;
 using BackstageTabs = ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage.BackstageFragment.BackstageTabs;
 

@@ -7,16 +7,12 @@ using Android.Widget;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ProjectViewer_android.Classes.DataObjects.Projects;
-using ProjectViewer_android.Classes.Events.EventHandlers;
-using ProjectViewer_android.Classes.Extensions;
 using ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage;
 using ProjectViewer_android.Classes.Fragments.Tablet.SubMenus;
 using ProjectViewer_android.Classes.Pickers;
 using ProjectViewer_android.Classes.Subscriptions;
 using System;
 using System.Transactions;
-using static ProjectViewer_android.Classes.Fragments.Phone.Tasks.TasksFragment;
 
 namespace ProjectViewer_android.Classes.Fragments.Tablet
 {
@@ -385,7 +381,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet
         /// </summary>
         private void FileBtn_Click(object sender, EventArgs e)
         {
-            AppActivity.ShowBackstage(BackstageFragment.BackstageTabs.Open);
+            AppActivity.ShowBackstage(Phone.Content.Backstage.BackstageFragment.BackstageTabs.Open);
         }
 
         private void ProjectBtn_Click(object sender, EventArgs e)

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using AlveTra.GridControl;
 using AlveTra.Screens;
-using ProjectViewer_android.Classes.Fragments.Phone.Views.GanttChart;
 using ProjectViewer_android.Classes.Subscriptions;
 using ProjectViewer_android.Classes.Views;
 using ProjectViewer_android.Classes.Views.GanttChartView;

@@ -10,7 +10,6 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Grid.ChangeWorkingTimeGrid;
-using ProjectViewer_android.Resources;
 
 namespace ProjectViewer_android.Classes.Grid.DetailsGrid
 {

@@ -1,7 +1,6 @@
 using Android.Runtime;
 using Android.Views;
 using AndroidX.RecyclerView.Widget;
-using ProjectViewer_android.Resources;
 using ProjectViewer_android.Classes.Grid.BaseGrid;
 using ProjectViewer_android.Classes.Grid.ChangeWorkingTimeGrid;
 using System.Linq;

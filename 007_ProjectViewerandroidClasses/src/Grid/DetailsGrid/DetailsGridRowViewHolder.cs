@@ -10,7 +10,6 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ProjectViewer_android.Classes.AndroidHelper.Compatibility;
 using ProjectViewer_android.Classes.Grid.ChangeWorkingTimeGrid;
 
 namespace ProjectViewer_android.Classes.Grid.DetailsGrid
@@ -57,7 +56,7 @@ namespace ProjectViewer_android.Classes.Grid.DetailsGrid
 			RowSelected += CellClicked;
 
 			mRow = (LinearLayout)v.FindViewById(Resource.Id.ds_row);
-			mRow.SetBackgroundColor(Context.GetColor(v.Context, Resource.Color.lightGrey));
+			mRow.SetBackgroundColor(Compatibility.Context.GetColor(v.Context, Resource.Color.lightGrey));
 
 			mCells = new LinearLayout[widths.Length];
 

@@ -4,7 +4,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using AndroidX.Core.Content;
 using ValdeTra.Mpp;
-using ProjectViewer_android.Classes.AndroidHelper.Compatibility;
 using ProjectViewer_android.Classes.Grid.BaseGrid;
 using ProjectViewer_android.Classes.Layouts.EditTextWithSpinner;
 using ProjectViewer_android.Classes.Layouts.UpAndDown;
@@ -45,7 +44,7 @@ namespace ProjectViewer_android.Classes.Grid.ResourcesGrid
             inputMethodManager = (InputMethodManager?)v.Context.GetSystemService(Android.Content.Context.InputMethodService);
 
             mRow = v.FindViewById<LinearLayout>(Resource.Id.mainRowId);
-            mRow.SetBackgroundColor(Context.GetColor(v.Context, Resource.Color.rowAltBackground));
+            mRow.SetBackgroundColor(AndroidHelper.Compatibility.Context.GetColor(v.Context, Resource.Color.rowAltBackground));
 
             // One cell per width entry; the code below addresses cells 0 to 3, so at least four
             // widths are required.

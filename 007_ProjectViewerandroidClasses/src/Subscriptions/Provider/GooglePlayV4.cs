@@ -5,7 +5,7 @@ using Android.App;
 using Android.BillingClient.Api;
 using Android.Content;
 using Android.Widget;
-using static ProjectViewer_android.Classes.AppActivity;
+using static ProjectViewer_android.AppActivity;
 using ValdeTra.src.support.Tracking;
 
 namespace ProjectViewer_android.Classes.Subscriptions.Provider

@@ -12,7 +12,7 @@ using Java.Lang;
 using UPS = UPSClient_PCL;
 using Exception = System.Exception;
 using StringBuilder = System.Text.StringBuilder;
-using Mode = Android.Content.PM.FileCreationMode;
+using Mode = Android.Content.FileCreationMode;
 using ApplicationInfo = Android.Content.PM.ApplicationInfo;
 using Console = System.Console;
 using ProjectViewer_android.Classes.Dialogs;

@@ -8,7 +8,7 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Com.Google.Android.Flexbox;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ProjectViewer_android.Classes.Fragments.Backstage.AccountTabFragment;
+using static ProjectViewer_android.Classes.Fragments.Backstage.AccountTabFragment;
 using ProjectViewer_android.Classes.Layouts;
 using static Com.Google.Android.Flexbox.FlexboxLayout;
 using static Com.Google.Android.Flexbox.FlexboxLayout.LayoutParams;

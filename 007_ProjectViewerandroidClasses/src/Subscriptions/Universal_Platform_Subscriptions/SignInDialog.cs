@@ -4,7 +4,7 @@ using Android.Views;
 using Android.Webkit;
 using ProjectViewer_android.Classes.AndroidHelper;
 using Android.Graphics;
-using ProjectViewer_android.Classes.Subscriptions.Provider.UniversalPlatform;
+using static ProjectViewer_android.Classes.Subscriptions.Provider.UniversalPlatform;
 using System.Threading.Tasks;
 using ProjectViewer_android.Classes.Utils.GoogleSignIn;
 using Android.Net;
@@ -95,7 +95,7 @@ namespace ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscri
                 // touched on the UI thread, so the result is handed back there.
                 Task.Run(async () =>
                 {
-                    var tokens = await SignInWithGoogleUtils.MakeAuthorizationRequestAsync(scopesString: "email");
+                    var tokens = await SignInWithGoogleUtils.MakeAuthorizationRequestAsync(scopes: "email");
                     AppActivity.RunOnUiThreadHelper.Execute(() =>
                     {
                         OnSignInWithGoogleResultReceived(webView, tokens);

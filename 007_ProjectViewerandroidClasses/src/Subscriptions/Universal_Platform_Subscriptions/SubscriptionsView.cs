@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using Com.Google.Android.Flexbox;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ProjectViewer_android.Classes.AndroidHelper.Compatibility;
 using ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage;
 using UPSClient_PCL;
 using AlertDialog = Android.App.AlertDialog;

@@ -15,7 +15,8 @@ using Com.Google.Android.Flexbox;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Layouts;
 using ProjectViewer_android.Classes.License;
-using ProjectViewer_android.Classes.Subscriptions.Provider.UniversalPlatform;
+using static ProjectViewer_android.Classes.Subscriptions.Provider.UniversalPlatform;
+using Application = ProjectViewer_android.Classes.AndroidHelper.Application;
 
 namespace ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscriptions
 {
@@ -244,7 +245,7 @@ namespace ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscri
 				_buttonsLayout.LayoutParameters.Width = LayoutParams.WrapContent;
 
 			// Trial mode or no active licence both show the expired text, even when days remain.
-			if (LicenseManager.LicenseMode == UpgradeMode.Trial || !LicenseManager.HasActiveLicense)
+			if (LicenseManager.IsTrial || !LicenseManager.HasActiveLicense)
 			{
 				_messageTextView.Text = AppActivity.Internationalize("kUPS_TrialExpired");
 

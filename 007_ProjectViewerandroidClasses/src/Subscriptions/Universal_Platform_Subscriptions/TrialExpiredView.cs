@@ -12,11 +12,11 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Com.Google.Android.Flexbox;
-using GoogleSubscriptions;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Layouts;
 using ProjectViewer_android.Classes.License;
-using ProjectViewer_android.Classes.Subscriptions.Provider.UniversalPlatform;
+using static ProjectViewer_android.Classes.Subscriptions.Provider.UniversalPlatform;
+using Application = ProjectViewer_android.Classes.AndroidHelper.Application;
 
 namespace ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscriptions
 {

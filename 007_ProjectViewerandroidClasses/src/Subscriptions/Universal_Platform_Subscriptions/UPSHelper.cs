@@ -8,7 +8,6 @@ using ProjectViewer_android.Classes.Fragments.Backstage;
 using ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage;
 using ProjectViewer_android.Classes.License;
 using ProjectViewer_android.Classes.Subscriptions.Provider;
-using ProjectViewer_android.UPSTrialDialog;
 using UPSClient_PCL;
 using static ProjectViewer_android.Classes.Subscriptions.Provider.UniversalPlatform;
 using Uri = Android.Net.Uri;
@@ -68,7 +67,7 @@ namespace ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscri
                             if (!SubscriptionsManager.Instance.CurrentSubscription.Trial)
                                 SubscriptionsManager.Instance.SetSubscription(sub);
                             CheckIfExpired();
-                            AppActivity.RefreshCurrentScreen(readData: false);
+                            AppActivity.RefreshCurrentScreen(false);
                         }
                         else
                         {
@@ -91,7 +90,7 @@ namespace ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscri
                                     SubscriptionsManager.Instance.SetSubscription(null);
                                 CheckIfExpired();
                             }
-                            AppActivity.RefreshCurrentScreen(readData: false);
+                            AppActivity.RefreshCurrentScreen(false);
                         }
                         // if we don't have an active license, try to restore the trial
                         if (!LicenseManager.HasActiveLicense)
@@ -259,10 +258,10 @@ namespace ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscri
             Action<StartTrialResponse> onError = trialResponse =>
             {
                 loadingDlg.Dismiss();
-                if (trialResponse.Status == StartTrialStatus.AlreadyTrialed)
+                if (trialResponse.Status == StartTrialStatus.TrialAlreadyStarted)
                     InformationDialog.Show("Info",
                         AppActivity.Internationalize("kUPS_TrialAlreadyStarted"));
-                else if (trialResponse.Status == StartTrialStatus.Unknown)
+                else if (trialResponse.Status == StartTrialStatus.Error)
                     InformationDialog.Show("Info",
                         AppActivity.Internationalize("kUPS_StartTrialProblem"));
             };

@@ -5,7 +5,6 @@ using Android.Graphics;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using AlveTra.Drawing;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Dialogs;
 using ValdeTra.Mpp;

@@ -6,7 +6,6 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using AlveTra.Drawing;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Dialogs;
 

@@ -7,7 +7,6 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using AlveTra.Drawing;
 using ValdeTra;
 using ValdeTra.Mpp;
 using Java.Lang;
@@ -16,10 +15,8 @@ using ProjectViewer_android.Classes.Dialogs;
 
 using Debug = System.Diagnostics.Debug;
 
-using ProjectViewer_android.Classes.Views.TopMenuView;
 
 using Environment = System.Environment;
-using AlveTra.MPPExtensions;
 using Exception = System.Exception;
 
 namespace ProjectViewer_android.Classes.Views.CalendarView

@@ -13,7 +13,6 @@ using Object = Java.Lang.Object;
 using Path = Android.Graphics.Path;
 using Rect = Android.Graphics.Rect;
 using ArrayList = ValdeTra.Support.Collections.ArrayList;
-using Solution.Data;
 using ProjectViewer_android.Classes.Views.CalendarDayHeaderWrapper;
 using ProjectViewer_android.Classes.AndroidHelper;
 using Android.Views;
@@ -21,7 +20,6 @@ using Android.Widget;
 using ValdeTra;
 using ValdeTra.Mpp;
 using ValdeTra.Support.Collections;
-using ValdeTra.Utility;
 
 namespace ProjectViewer_android.Classes.Views.CalendarView
 {
@@ -165,7 +163,7 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
 
             // The month label follows the first visible week and uses its last day (index 6). For
             // example, a week from 29 April to 5 May shows May.
-            int week = calendarView.CalendarLayoutManager.FindFirstVisibleItemPosition();
+            int week = ((LinearLayoutManager)calendarView.CalendarLayoutManager).FindFirstVisibleItemPosition();
 
             if (week != -1)
             {
@@ -235,8 +233,8 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
             // selection when they are bound.
             SelectedTask = ((CalendarTaskTextView)sender).Task;
 
-            int indexFirst = calendarView.CalendarLayoutManager.FindFirstVisibleItemPosition();
-            int indexLast = calendarView.CalendarLayoutManager.FindLastVisibleItemPosition();
+            int indexFirst = ((LinearLayoutManager)calendarView.CalendarLayoutManager).FindFirstVisibleItemPosition();
+            int indexLast = ((LinearLayoutManager)calendarView.CalendarLayoutManager).FindLastVisibleItemPosition();
 
             for (int i = indexFirst; i <= indexLast; i++)
             {

@@ -8,7 +8,6 @@ using Android.Graphics;
 
 using AndroidX.Core.Content;
 
-using AlveTra.Printing;
 
 using ProjectViewer_android.Classes.License;
 using ProjectViewer_android.Classes.AndroidHelper;

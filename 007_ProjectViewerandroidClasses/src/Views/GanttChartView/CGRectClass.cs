@@ -1,6 +1,5 @@
 using Android.Graphics;
 using ProjectViewer_android.Classes.AndroidHelper;
-using AlveTra.Drawing;
 
 namespace ProjectViewer_android.Classes.Views.GanttChartView
 {

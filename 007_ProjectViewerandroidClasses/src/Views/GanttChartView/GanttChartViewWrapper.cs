@@ -7,15 +7,11 @@ using Android.Widget;
 using AndroidX.Core.Content;
 
 using AlveTra;
-using AlveTra.Printing;
 using AlveTra.Screens;
 
-using ProjectViewer_android.Classes.Converter;
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.Views.PVViews;
-using ProjectViewer_android.Dialogs;
 using ProjectViewer_android.Interfaces;
-using ProjectViewer_android.Views.Active;
 using ProjectViewer_android.Classes.Printing;
 
 namespace ProjectViewer_android.Classes.Views.GanttChartView

@@ -6,17 +6,11 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using AlveTra.PseudoDrawing;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ProjectViewer_android.Classes.Creators;
 using ProjectViewer_android.Classes.Grid;
-using ProjectViewer_android.Classes.Grid.Cells;
 using ProjectViewer_android.Classes.Velvario;
-using ProjectViewer_android.Classes.Views.TextViews;
 using ProjectViewer_android.Interfaces;
 using Android.Runtime;
 using Java.Lang;
-using ProjectViewer_android.Classes.Views.GridView;
-using ProjectViewer_android.Classes.Helpers.Style;
-using ProjectViewer_android.Classes.Helpers.Converters;
 
 namespace ProjectViewer_android.Classes.Views.GanttChartView
 {

@@ -7,7 +7,6 @@ using Android.Util;
 
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.License;
-using Velvario.MPPModel;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Printing;
 
@@ -15,6 +14,7 @@ using Java.Lang;
 
 using AndroidX.Core.Content;
 using ValdeTra.Mpp;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Views.GanttChartView
 {
@@ -287,7 +287,7 @@ namespace ProjectViewer_android.Classes.Views.GanttChartView
             SetScale(MaxScale);
             ResizeAndInvalidate();
 
-            SGanttChart.PageSettings = new AlveTra.AdvancedPrintSettings(AlveTra.SettingType.kColSetting, SGanttChart.View.ScreenType, SGanttChart.View);
+            SGanttChart.PageSettings = new global::Velvario.Print.AdvancedPrintSettings(global::Velvario.Print.SettingType.kColSetting, SGanttChart.View.ScreenType, SGanttChart.View);
         }
 
         public void SetScale(float scale)

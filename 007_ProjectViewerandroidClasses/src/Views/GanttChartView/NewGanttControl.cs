@@ -1,15 +1,11 @@
 using System;
-using ProjectViewer_android.Classes.Creators;
-using AlveTra.Docs;
 using AlveTra.Gantt_Chart;
-using AlveTra.Grid;
 using AlveTra.PseudoDrawing;
 using AlveTra.PseudoInteractions;
 using AlveTra.Screens;
 using Java.Lang;
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.Drawing;
-using ProjectViewer_android.Classes.Helpers.Converters;
 using ProjectViewer_android.Classes.Views.ImageViews;
 using Graphics = AlveTra.PseudoDrawing.Graphics;
 using Size = AlveTra.PseudoDrawing.Size;

@@ -4,7 +4,6 @@ using Android.Graphics.Pdf;
 using Android.Print.Pdf;
 using Android.Util;
 using AlveTra;
-using AlveTra.Drawing;
 using AlveTra.Screens;
 using Math = System.Math;
 

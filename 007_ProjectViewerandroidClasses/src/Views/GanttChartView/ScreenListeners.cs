@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using ValdeTra.Mpp;
 using ProjectViewer_android.Classes.AndroidHelper;
-using ProjectViewer_android.Classes.Views.GanttChartView.NewGanttDatesView;
 
 namespace ProjectViewer_android.Classes.Views.GanttChartView
 {
@@ -25,7 +24,7 @@ namespace ProjectViewer_android.Classes.Views.GanttChartView
         {
 			screen.Fill();
 
-			if (ProjectViewer_android.Classes.License.LicenseManager.LicenseMode < ProjectViewer_android.Classes.License.LicenseMode.LicenseModeLevel.Professional)
+			if (ProjectViewer_android.Classes.License.LicenseManager.LicenseMode < ProjectViewer_android.Classes.License.LicenseManager.LicenseModes.AdvancedViewer)
 			{
 				if (AppActivity.MPPFile.ActiveViewData.Name == AppActivity.Internationalize("kView_Gantt_Chart") ||
 				    AppActivity.MPPFile.ActiveViewData.ScreenType == ScreenTypes.ResourceUsage ||

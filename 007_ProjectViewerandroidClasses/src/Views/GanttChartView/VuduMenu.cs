@@ -10,13 +10,13 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Content;
 
-using AlveTra.Drawing;
 using AlveTra.PseudoDrawing;
 
 using ProjectViewer_android.Classes.AndroidHelper;
 using Point = AlveTra.PseudoDrawing.Point;
 
 using Font = Android.Graphics.Typeface;
+using Application = Android.App.Application;
 
 namespace ProjectViewer_android.Classes.Views.GanttChartView
 {

@@ -12,7 +12,7 @@ using AlveTra.PseudoDrawing;
 using AlveTra.PseudoInteractions;
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.Drawing;
-using ProjectViewer_android.Classes.Views.ViewPane64;
+using ProjectViewer_android.Classes.Utils;
 using ProjectViewer_android.Classes.AndroidHelper;
 using Size = AlveTra.PseudoDrawing.Size;
 
@@ -56,7 +56,7 @@ namespace ProjectViewer_android.Classes.Views.ImageViews
 			mTabToStart = 2;
 			// The dialog date starts at the earliest project start, aligned to the bottom tier's
 			// unit boundary.
-			mDate = GanttUnit.SetStartCount(mEarliestStart, mTimescale.BottomTier.Units,
+			mDate = Utils.GanttUnit.SetStartCount(mEarliestStart, mTimescale.BottomTier.Units,
 				mTimescale.BottomYearStartMonth, mTimescale.WeekStart, mTimescale.BottomTier.Count);
 		}
 
@@ -205,14 +205,14 @@ namespace ProjectViewer_android.Classes.Views.ImageViews
 			mProjectFinish = mFile.ProjectHeader.FinishDate;
 			mDatePattern = mFile.DatePattern;
 
-			Start = GanttUnit.SetStartCount(mEarliestStart, mTimescale.BottomTier.Units, mTimescale.BottomYearStartMonth,
+			Start = Utils.GanttUnit.SetStartCount(mEarliestStart, mTimescale.BottomTier.Units, mTimescale.BottomYearStartMonth,
 				mTimescale.WeekStart, mTimescale.BottomTier.Count);
-			mFinish = GanttUnit.SetFinishCount(Start, mFile.ProjectHeader.FinishDate, mTimescale.BottomTier.Units,
+			mFinish = Utils.GanttUnit.SetFinishCount(Start, mFile.ProjectHeader.FinishDate, mTimescale.BottomTier.Units,
 				mTimescale.BottomYearStartMonth, mTimescale.WeekStart, mTimescale.BottomTier.Count);
 			Date = Start;
 
 			header = new DrawHeader(mView, mTimescale, Date, mEarliestStart, mProjectFinish, mDatePattern, null);
-			mBSize = (int) GanttUnit.GetUnitSize(mTimescale, mDatePattern, xZoom,
+			mBSize = (int) Utils.GanttUnit.GetUnitSize(mTimescale, mDatePattern, xZoom,
 				!(mUnitSize == -1), mUnitSize);
 
 			columnWidth = mBSize * Scale;
@@ -226,7 +226,7 @@ namespace ProjectViewer_android.Classes.Views.ImageViews
 				// rounded up.
 				var timeSpan = mFinish.AddDays(1).Subtract(Start);
 
-				columns = (int) Java.Lang.Math.Ceil(Utils.GetUnitsInTimeSpan(timeSpan,
+				columns = (int) Java.Lang.Math.Ceil(global::Velvario.Web.Utils.GetUnitsInTimeSpan(timeSpan,
 					mTimescale.BottomTier.Units, mTimescale.BottomTier.Count));
 
 				// A week span whose finish weekday comes before the start weekday needs one more
@@ -243,7 +243,7 @@ namespace ProjectViewer_android.Classes.Views.ImageViews
 				{
 					columns++;
 
-					Start = Utils.AddUnit(Start, mTimescale.BottomTier.Units, mTimescale.BottomTier.Count);
+					Start = global::Velvario.Web.Utils.AddUnit(Start, mTimescale.BottomTier.Units, mTimescale.BottomTier.Count);
 				}
 
 				Start = mEarliestStart;
@@ -390,7 +390,7 @@ namespace ProjectViewer_android.Classes.Views.ImageViews
 
 		public void ChangeStart(int units)
 		{
-			Start = GanttUnit.AddUnit(Start, mTimescale.BottomTier.Units, units);
+			Start = Utils.GanttUnit.AddUnit(Start, mTimescale.BottomTier.Units, units);
 		}
 
 		protected override void Dispose(bool disposing)

@@ -17,6 +17,7 @@ using ProjectViewer_android.Classes.License;
 using ProjectViewer_android.Classes.Views.GanttChartView;
 using View = Android.Views.View;
 using Size = AlveTra.PseudoDrawing.Size;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Views.ResourceSheetView
 {
@@ -73,7 +74,7 @@ namespace ProjectViewer_android.Classes.Views.ResourceSheetView
 
             // Lower licence levels on non-universal tablets leave an 80 dp bottom margin for the
             // ad banner added after layout.
-            if (LicenseManager.LicenseMode < LicenseMode.LicenseModeLevel.Professional && !AppActivity.IsUniversal && Application.IsTablet)
+            if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer && !AppActivity.IsUniversal && Application.IsTablet)
             {
 	            gridLayout.LayoutParameters = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 	            ((RelativeLayout.LayoutParams) gridLayout.LayoutParameters).BottomMargin = Convertor.DpToPx(80);

@@ -4,17 +4,13 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Content;
 using Velvario.HPV_Solo.Screens;
-using Velvario.HPV_Solo.Screens.GanttChart;
 using Velvario.HPV_Solo.Screens.Resource_Usage;
-using Velvario.HPV_Solo.Screens.Task_PERT;
 using ValdeTra.Mpp;
 using AlveTra;
 using AlveTra.GridControl;
-using AlveTra.OpenGLGraphics;
 using AlveTra.PseudoDrawing;
 using AlveTra.PseudoInteractions;
 using AlveTra.Screens;
-using AlveTra.SettingsClasses;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Drawing;
 using ProjectViewer_android.Classes.License;
@@ -22,11 +18,11 @@ using ProjectViewer_android.Classes.Printing;
 using ProjectViewer_android.Classes.Views.GanttChartView;
 using ProjectViewer_android.Classes.Views.ImageViews;
 using ProjectViewer_android.Classes.Views.PVViews;
-using ProjectViewer_android.Classes.Views.TreeGridView.TreeGridRow;
 using ProjectViewer_android.Classes.Views.TaskSheetView;
 using ProjectViewer_android.Interfaces;
 using ProjectViewer_android.Classes.Dialogs;
 using Size = AlveTra.PseudoDrawing.Size;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Views.ResourceUsageView {
     /// <summary>
@@ -90,7 +86,7 @@ namespace ProjectViewer_android.Classes.Views.ResourceUsageView {
 
             // The ad margin is applied only below the trial license, in non-universal builds, when
             // the active view is the Gantt chart.
-            if (LicenseManager.LicenseMode < LicenseType.Trial && AppActivity.MPPFile.ActiveViewData.Name == AppActivity.Internationalize("kView_Gantt_Chart") && !AppActivity.IsUniversal) {
+            if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer && AppActivity.MPPFile.ActiveViewData.Name == AppActivity.Internationalize("kView_Gantt_Chart") && !AppActivity.IsUniversal) {
                 var finalAdRelativeLayout = new RelativeLayout(Context);
                 finalAdRelativeLayout.LayoutParameters = new RelativeLayout.LayoutParams(-1, -1);
                 ((RelativeLayout.LayoutParams)finalAdRelativeLayout.LayoutParameters).BottomMargin = Convertor.DpToPx(80);

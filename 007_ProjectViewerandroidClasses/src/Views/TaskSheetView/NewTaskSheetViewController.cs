@@ -7,15 +7,11 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Content;
 using Velvario.HPV_Solo.Screens;
-using Velvario.HPV_Solo.Screens.GanttChart;
-using Velvario.HPV_Solo.Screens.Task_PERT;
 using AlveTra;
 using AlveTra.GridControl;
-using AlveTra.OpenGLGraphics;
 using AlveTra.PseudoDrawing;
 using AlveTra.PseudoInteractions;
 using AlveTra.Screens;
-using AlveTra.SettingsClasses;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Drawing;
 using ProjectViewer_android.Classes.License;
@@ -23,10 +19,10 @@ using ProjectViewer_android.Classes.Printing;
 using ProjectViewer_android.Classes.Views.GanttChartView;
 using ProjectViewer_android.Classes.Views.ImageViews;
 using ProjectViewer_android.Classes.Views.PVViews;
-using ProjectViewer_android.Classes.Views.TreeGridView.TreeGridRow;
 using ProjectViewer_android.Interfaces;
 using ProjectViewer_android.Classes.Dialogs;
 using Size = AlveTra.PseudoDrawing.Size;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Views.TaskSheetView {
     /// <summary>
@@ -34,7 +30,7 @@ namespace ProjectViewer_android.Classes.Views.TaskSheetView {
     /// it, and hands both to the shared zoom, layout and print plumbing.
     /// </summary>
     public class NewTaskSheetViewController : AbstractPVScreenViewController, INewScreen {
-        public Velvario.HPV_Solo.Screens.Task_Sheet.STaskSheet STaskSheet { get; set; }
+        public global::Velvario.HPV_Solo.Screens.Task_Sheet.STaskSheet STaskSheet { get; set; }
         public NewGridControl gridControl { get; set; }
 
         public NewTaskSheetViewController(Context context) : this(context, null) {}
@@ -70,13 +66,13 @@ namespace ProjectViewer_android.Classes.Views.TaskSheetView {
 
             SetPadding(Convertor.DpToPx(1), Convertor.DpToPx(1), 0, 0);
 
-            STaskSheet = new Velvario.HPV_Solo.Screens.Task_Sheet.STaskSheet();
+            STaskSheet = new global::Velvario.HPV_Solo.Screens.Task_Sheet.STaskSheet();
             gridControl	= new NewGridControl(Context);
 
             var relative = new RelativeLayout(Context);
             // Below the trial license, on a non-universal tablet build, the grid stops 80dp short
             // of the bottom so the ad banner does not cover rows.
-            if (LicenseManager.LicenseMode < LicenseType.Trial && !AppActivity.IsUniversal && Application.IsTablet) {
+            if (LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer && !AppActivity.IsUniversal && Application.IsTablet) {
                 relative.LayoutParameters = new RelativeLayout.LayoutParams(-1, -1);
                 ((RelativeLayout.LayoutParams)relative.LayoutParameters).BottomMargin = Convertor.DpToPx(80);
             }

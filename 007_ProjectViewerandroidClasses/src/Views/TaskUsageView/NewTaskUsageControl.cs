@@ -19,6 +19,7 @@ using ProjectViewer_android.Classes.Views.ImageViews;
 using ProjectViewer_android.Classes.Views.PVViews;
 using ProjectViewer_android.Interfaces;
 using Rectangle = AlveTra.Rectangle;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Views.TaskUsageView
 {
@@ -439,7 +440,7 @@ namespace ProjectViewer_android.Classes.Views.TaskUsageView
                     if (!AppActivity.CanOpenInfoDialog())
                         return;
 
-                    Activity context = AppActivity.GetActivity();
+                    Android.App.Activity context = AppActivity.GetActivity();
                     ProjectViewer_android.Classes.Dialogs.TaskInfoDialog dialog;
                     // A "Notes" request opens the Notes tab only on tablets; phones and other
                     // requests open Assignments.

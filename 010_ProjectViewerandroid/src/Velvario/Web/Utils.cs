@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Text;
 using ValdeTra.Mpp;
+using Velvario.CommonAppLogic.Useful;
 using AppActivity = ProjectViewer_android.AppActivity;
 using Color = Android.Graphics.Color;
 using Drawable = Android.Graphics.Drawables.Drawable;

@@ -202,7 +202,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content
 				case Views.Calendar:
 					// The menu button is enabled here only at Basic licence or above. Cases that
 					// do not set it leave whatever state an earlier view left.
-					rightButton.Enabled = License.LicenseManager.LicenseMode >= License.LicenseManager.LicenseModes.Basic;
+					rightButton.Enabled = License.LicenseManager.LicenseMode >= License.LicenseManager.LicenseModes.AdvancedViewer;
 					fragment = new CalendarFragment();
 					title    = AppActivity.Internationalize("kView_Calendar");
 					break;
@@ -215,17 +215,17 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content
 					title    = AppActivity.Internationalize("kView_Task_Sheet");
 					break;
 				case Views.ResourceUsage:
-					rightButton.Enabled = License.LicenseManager.LicenseMode >= License.LicenseManager.LicenseModes.Basic;
+					rightButton.Enabled = License.LicenseManager.LicenseMode >= License.LicenseManager.LicenseModes.AdvancedViewer;
 					fragment = new ResourceUsageFragment();
 					title    = AppActivity.Internationalize("kView_Resource_Usage");
 					break;
 				case Views.NetworkDiagram:
-					rightButton.Enabled = License.LicenseManager.LicenseMode >= License.LicenseManager.LicenseModes.Basic;
+					rightButton.Enabled = License.LicenseManager.LicenseMode >= License.LicenseManager.LicenseModes.AdvancedViewer;
 					fragment = new NetworkDiagramFragment();
 					title    = AppActivity.Internationalize("kView_Network_Diagram");
 					break;
 				case Views.TaskUsage:
-					rightButton.Enabled = License.LicenseManager.LicenseMode >= License.LicenseManager.LicenseModes.Basic;
+					rightButton.Enabled = License.LicenseManager.LicenseMode >= License.LicenseManager.LicenseModes.AdvancedViewer;
 					fragment = new TaskUsageFragment();
 					title    = AppActivity.Internationalize("kView_Task_Usage");
 					break;

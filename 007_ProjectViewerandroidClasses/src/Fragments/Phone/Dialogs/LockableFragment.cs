@@ -24,7 +24,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
 		{
 			// Both paths call CreateView exactly once. A licensed screen is parented to the new
 			// RelativeLayout instead of the supplied container.
-			if(GetRequiredLicense() != License.LicenseManager.LicenseModes.None)
+			if(GetRequiredLicense() != License.LicenseManager.LicenseModes.Free)
 			{
 				var layout = new RelativeLayout(Activity);
 

@@ -14,11 +14,8 @@ using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.Dialogs.Filter;
 using ProjectViewer_android.Classes.Fragments.Phone.Dialogs;
 using ProjectViewer_android.Classes.Fragments.Phone.Content;
-using ProjectViewer_android.Classes.Fragments.Phone.Content.ViewsFragments;
 using ProjectViewer_android.Classes.Views;
 using ProjectViewer_android.Classes.License;
-using ProjectViewer_android.Classes.Messaging;
-using ProjectViewer_android.Classes.Dialogs.Email;
 using ProjectViewer_android.Classes.Subscriptions;
 
 using Velvario.Web;
@@ -478,7 +475,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                         IPclView view = fragment as IPclView;
                         if (view != null && view.Controller != null)
                             view.Controller.GetScreenControl()?.ShowLevel(1);
-                    } else if (Utils.ShowOutlineLevel(AppActivity.MPPFile, 1))
+                    } else if (global::Velvario.Web.Utils.ShowOutlineLevel(AppActivity.MPPFile, 1))
                         AppActivity.PhoneActivity.RefreshScreen();
 
                     popoverDialog.Dismiss();
@@ -500,7 +497,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                         if (view != null && view.Controller != null)
                             view.Controller.GetScreenControl()?.ShowLevel(2);
                     }
-                    else if (Utils.ShowOutlineLevel(AppActivity.MPPFile, 2))
+                    else if (global::Velvario.Web.Utils.ShowOutlineLevel(AppActivity.MPPFile, 2))
                         AppActivity.PhoneActivity.RefreshScreen();
 
                     popoverDialog.Dismiss();
@@ -522,7 +519,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                         if (view != null && view.Controller != null)
                             view.Controller.GetScreenControl()?.ShowLevel(3);
                     }
-                    else if (Utils.ShowOutlineLevel(AppActivity.MPPFile, 3))
+                    else if (global::Velvario.Web.Utils.ShowOutlineLevel(AppActivity.MPPFile, 3))
                         AppActivity.PhoneActivity.RefreshScreen();
 
                     popoverDialog.Dismiss();
@@ -649,7 +646,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                         // The zoom width is the view's visible width divided by zoomScale. For
                         // example, a 1080-pixel-wide rect with zoomScale 2 passes 540. The rect is
                         // read when the tap happens, so it reflects the current layout.
-                        Utils.ZoomTo(AppActivity.MPPFile, 1, null, null, (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 1, null, null, (int)(r.Width() / AppActivity.zoomScale));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -672,7 +669,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                         // Unlike the other entries, this one dismisses the popover before
                         // measuring. The unit and count strings are passed along with the zoom
                         // level.
-                        Utils.ZoomTo(AppActivity.MPPFile, 2, "Week(s)", "2", (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 2, "Week(s)", "2", (int)(r.Width() / AppActivity.zoomScale));
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
                 }
@@ -688,7 +685,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                     {
                         Android.Graphics.Rect r = new Android.Graphics.Rect();
                         AppActivity.PhoneActivity.ViewsScreen.View.GetGlobalVisibleRect(r);
-                        Utils.ZoomTo(AppActivity.MPPFile, 3, null, null, (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 3, null, null, (int)(r.Width() / AppActivity.zoomScale));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -705,7 +702,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                     {
                         Android.Graphics.Rect r = new Android.Graphics.Rect();
                         AppActivity.PhoneActivity.ViewsScreen.View.GetGlobalVisibleRect(r);
-                        Utils.ZoomTo(AppActivity.MPPFile, 4, null, null, (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 4, null, null, (int)(r.Width() / AppActivity.zoomScale));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -722,7 +719,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                     {
                         Android.Graphics.Rect r = new Android.Graphics.Rect();
                         AppActivity.PhoneActivity.ViewsScreen.View.GetGlobalVisibleRect(r);
-                        Utils.ZoomTo(AppActivity.MPPFile, 7, "Year(s)", "1", (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 7, "Year(s)", "1", (int)(r.Width() / AppActivity.zoomScale));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -739,7 +736,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                     {
                         Android.Graphics.Rect r = new Android.Graphics.Rect();
                         AppActivity.PhoneActivity.ViewsScreen.View.GetGlobalVisibleRect(r);
-                        Utils.ZoomTo(AppActivity.MPPFile, 6, null, null, (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 6, null, null, (int)(r.Width() / AppActivity.zoomScale));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -748,7 +745,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
 
             // The last argument is true only below BasicViewer. The required license comes from
             // the timescale button, as for the filter and table popovers.
-            new PopoverDialog(AppActivity.PhoneActivity, AppActivity.Internationalize("kFRMTimescale"), timescaleOptions.ToArray(), timescaleBtn.RequiredLicense, LicenseManager.LicenseMode < LicenseManager.LicenseModes.BasicViewer).Show(FragmentManager, null);
+            new PopoverDialog(AppActivity.PhoneActivity, AppActivity.Internationalize("kFRMTimescale"), timescaleOptions.ToArray(), timescaleBtn.RequiredLicense, LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer).Show(FragmentManager, null);
             Dismiss();
         }
 

@@ -12,9 +12,6 @@ using Android.Webkit;
 using Newtonsoft.Json.Linq;
 using ProjectViewer_android.Classes.Utils.GoogleSignIn;
 using PrinoZa;
-using ValdeTra.Helpers;
-using ProjectViewer_android.Classes.AndroidHelper.Compatibility.Content;
-using ProjectViewer_android.Classes.AndroidHelper.Compatibility.Widget;
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.AndroidHelper;
 using Net = System.Net;
@@ -254,7 +251,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
 							parentFragment.consumer.token.access_token = token;
 							// Saved under the lower-cased consumer name plus "Token", e.g.
 							// "dropboxToken".
-							AppActivity.appActivity.GetPreferences(FileCreationMode.Private).Edit().
+							AppActivity.appActivity.GetPreferences(Android.Content.FileCreationMode.Private).Edit().
 									PutString(parentFragment.consumer.name.ToLower() + "Token", parentFragment.consumer.token.access_token).Commit();
 							parentFragment.webView.StopLoading();
 							parentFragment.Dismiss();

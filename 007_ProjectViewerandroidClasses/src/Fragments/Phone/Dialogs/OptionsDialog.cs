@@ -10,9 +10,6 @@ using ValdeTra.Mpp;
 using ValdeTra.src.support.Tracking;
 using ValdeTra.Support.Collections;
 using AlveTra;
-using ProjectViewer_android.Classes.AndroidHelper.Builder;
-using ProjectViewer_android.Classes.AndroidHelper.Compatibility;
-using ProjectViewer_android.Classes.AndroidHelper.Extensions;
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.Layouts.UpAndDown;
 using ProjectViewer_android.Classes.Subscriptions;
@@ -22,6 +19,7 @@ using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Xml;
+using ProjectViewer_android.Classes.Pickers;
 
 namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
 {

@@ -5,8 +5,6 @@ using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using ProjectViewer_android.Classes.AndroidHelper.Compatibility.Widget;
-using ProjectViewer_android.Classes.AndroidHelper.Compatibility.Content;
 using Android.Content;
 using ProjectViewer_android.Classes.Subscriptions;
 using ProjectViewer_android.Classes.License;

@@ -4,7 +4,6 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using ProjectViewer_android.Classes.Dialogs;
-using ProjectViewer_android.Classes.Fragments.Tablet.MainContent;
 using ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscriptions;
 using ProjectViewer_android.Classes.Utils;
 using PrinoZa;
@@ -15,12 +14,8 @@ using Environment = Android.OS.Environment;
 using Android.Content;
 using System.Drawing;
 
-using ValdeTra.src.request;
 using Android.Graphics;
-using ProjectViewer_android.Classes.Fragments.Tablet.Backstage.dialog;
 using static Android.Content.PM.ActivityInfo;
-using ProjectViewer_android.Source.Utils;
-using static ProjectViewer_android.Classes.Dialogs.SignInTopView;
 
 namespace ProjectViewer_android.Classes.Fragments.Tablet.Backstage
 {

@@ -255,13 +255,13 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                 MPXCalendar activeCalendar;
                 // -1 means no calendar is selected in the calendar view, so the project calendar
                 // is used instead.
-                if (Views.CalendarView.CalendarView.SelectedCalendar == -1)
+                if (Classes.Views.CalendarView.CalendarView.SelectedCalendar == -1)
                 {
                     activeCalendar = AppActivity.MPPFile.GetProjectCalendar();
                 }
                 else
                 {
-                    activeCalendar = AppActivity.MPPFile.getCalendarByUniqueID(Views.CalendarView.CalendarView.SelectedCalendar);
+                    activeCalendar = AppActivity.MPPFile.getCalendarByUniqueID(Classes.Views.CalendarView.CalendarView.SelectedCalendar);
                 }
 
                 CalendarTimescaleDialog myDialog = new(AppActivity.MPPFile, Activity, AppActivity.MPPFile.Calendars, AppActivity.MPPFile.GetProjectCalendar().UniqueID, activeCalendar);

@@ -8,7 +8,6 @@ using Android.Graphics;
 using System.Collections.Generic;
 using ProjectViewer_android.Classes.Subscriptions;
 using ValdeTra.Mpp;
-using Velvario.Utility;
 using ProjectViewer_android.Classes.Dialogs.Filter;
 using Android.Graphics.Drawables;
 using Velvario.Web;
@@ -323,7 +322,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         return;
                     }
 
-                    Android.App.Fragment contentView = Classes.AppActivity.CurrentViewFragment;
+                    Android.App.Fragment contentView = AppActivity.CurrentViewFragment;
                     // A ResourceUsageFragment that is not an IPclView enters this branch, but the
                     // 'as' cast then yields null and no action is taken. It does not fall through
                     // to the MPP-file path.
@@ -339,9 +338,9 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         // Task views and resource views keep separate outline state, so the
                         // matching Utils call is chosen by the item type of the active view.
                         if (AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
-                            isRefreshScreen = Utils.OutlineShowSubtasks(AppActivity.MPPFile);
+                            isRefreshScreen = global::Velvario.Web.Utils.OutlineShowSubtasks(AppActivity.MPPFile);
                         else
-                            isRefreshScreen = Utils.OutlineShowResources(AppActivity.MPPFile);
+                            isRefreshScreen = global::Velvario.Web.Utils.OutlineShowResources(AppActivity.MPPFile);
                         if (isRefreshScreen) AppActivity.TabletActivity.RefreshScreen(false);
                     }
 
@@ -356,7 +355,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         return;
                     }
 
-                    Android.App.Fragment contentView = Classes.AppActivity.CurrentViewFragment;
+                    Android.App.Fragment contentView = AppActivity.CurrentViewFragment;
                     if (contentView is Classes.Views.IPclView)
                     {
                         Classes.Views.IPclView PCLView = contentView as Classes.Views.IPclView;
@@ -367,9 +366,9 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                     {
                         bool isRefreshScreen = false;
                         if (AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
-                            isRefreshScreen = Utils.OutlineHideSubtasks(AppActivity.MPPFile);
+                            isRefreshScreen = global::Velvario.Web.Utils.OutlineHideSubtasks(AppActivity.MPPFile);
                         else
-                            isRefreshScreen = Utils.OutlineHideResources(AppActivity.MPPFile);
+                            isRefreshScreen = global::Velvario.Web.Utils.OutlineHideResources(AppActivity.MPPFile);
                         if (isRefreshScreen) AppActivity.TabletActivity.RefreshScreen(false);
                     }
 
@@ -384,7 +383,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         return;
                     }
 
-                    Android.App.Fragment contentView = Classes.AppActivity.CurrentViewFragment;
+                    Android.App.Fragment contentView = AppActivity.CurrentViewFragment;
                     // The pattern match already guarantees that PCLView is non-null inside this
                     // block.
                     if (contentView is Classes.Views.IPclView PCLView)
@@ -396,9 +395,9 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                     {
                         bool isRefreshScreen;
                         if (AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
-                            isRefreshScreen = Utils.OutlineShowAllSubtasks(AppActivity.MPPFile);
+                            isRefreshScreen = global::Velvario.Web.Utils.OutlineShowAllSubtasks(AppActivity.MPPFile);
                         else
-                            isRefreshScreen = Utils.OutlineShowAllResources(AppActivity.MPPFile);
+                            isRefreshScreen = global::Velvario.Web.Utils.OutlineShowAllResources(AppActivity.MPPFile);
                         if (isRefreshScreen) AppActivity.TabletActivity.RefreshScreen(false);
                     }
 
@@ -413,7 +412,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         return;
                     }
 
-                    Android.App.Fragment contentView = Classes.AppActivity.CurrentViewFragment;
+                    Android.App.Fragment contentView = AppActivity.CurrentViewFragment;
                     if (contentView is Classes.Views.IPclView)
                     {
                         Classes.Views.IPclView PCLView = contentView as Classes.Views.IPclView;
@@ -421,7 +420,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                             if (PCLView.Controller != null) PCLView.Controller.GetScreenControl()?.ShowLevel(1);
                     }
                     else
-                        if (Utils.ShowOutlineLevel(AppActivity.MPPFile, 1)) AppActivity.TabletActivity.RefreshScreen(false);
+                        if (global::Velvario.Web.Utils.ShowOutlineLevel(AppActivity.MPPFile, 1)) AppActivity.TabletActivity.RefreshScreen(false);
 
                     popupWindow.Dismiss();
                 };
@@ -434,7 +433,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         return;
                     }
 
-                    Android.App.Fragment contentView = Classes.AppActivity.CurrentViewFragment;
+                    Android.App.Fragment contentView = AppActivity.CurrentViewFragment;
                     if (contentView is Classes.Views.IPclView)
                     {
                         Classes.Views.IPclView PCLView = contentView as Classes.Views.IPclView;
@@ -442,7 +441,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                             if (PCLView.Controller != null) PCLView.Controller.GetScreenControl()?.ShowLevel(2);
                     }
                     else
-                    if (Utils.ShowOutlineLevel(AppActivity.MPPFile, 2)) AppActivity.TabletActivity.RefreshScreen(false);
+                    if (global::Velvario.Web.Utils.ShowOutlineLevel(AppActivity.MPPFile, 2)) AppActivity.TabletActivity.RefreshScreen(false);
 
                     popupWindow.Dismiss();
                 };
@@ -455,7 +454,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         return;
                     }
 
-                    Android.App.Fragment contentView = Classes.AppActivity.CurrentViewFragment;
+                    Android.App.Fragment contentView = AppActivity.CurrentViewFragment;
                     if (contentView is Classes.Views.IPclView)
                     {
                         Classes.Views.IPclView PCLView = contentView as Classes.Views.IPclView;
@@ -463,7 +462,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                             if (PCLView.Controller != null) PCLView.Controller.GetScreenControl()?.ShowLevel(3);
                     }
                     else
-                        if (Utils.ShowOutlineLevel(AppActivity.MPPFile, 3)) AppActivity.TabletActivity.RefreshScreen(false);
+                        if (global::Velvario.Web.Utils.ShowOutlineLevel(AppActivity.MPPFile, 3)) AppActivity.TabletActivity.RefreshScreen(false);
 
                     popupWindow.Dismiss();
                 };
@@ -562,19 +561,19 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         // ascending. The second tap keeps 14 and makes it descending. The third
                         // tap, when 14 is already descending, resets to criterion 23 ascending.
                         // For example, starting from 35 ascending: 14↑, then 14↓, then 23↑.
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 14 && !ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 14 && !ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
-                        else if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 14)
+                        else if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 14)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 14;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 14;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
                         else
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
                         }
 
                         popupWindow.Dismiss();
@@ -590,19 +589,19 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         }
 
                         // Same three-step cycle for criterion 35: 35↑, then 35↓, then back to 23↑.
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 35 && !ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 35 && !ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
-                        else if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 35)
+                        else if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 35)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 35;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 35;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
                         else
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
                         }
 
                         popupWindow.Dismiss();
@@ -618,19 +617,19 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         }
 
                         // Same three-step cycle for criterion 36, ending at 23↑.
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 36 && !ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 36 && !ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
-                        else if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 36)
+                        else if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 36)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 36;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 36;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
                         else
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
                         }
 
                         popupWindow.Dismiss();
@@ -646,19 +645,19 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         }
 
                         // Same three-step cycle for criterion 5, ending at 23↑.
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 5 && !ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 5 && !ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
-                        else if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 5)
+                        else if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 5)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 5;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 5;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
                         else
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
                         }
 
                         popupWindow.Dismiss();
@@ -675,19 +674,19 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
 
                         // Criterion 23 is also the reset target, so here the cycle has only two
                         // states: ascending and descending. A third tap lands back on 23↑.
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 23 && !ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 23 && !ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
-                        else if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 23)
+                        else if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 23)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 23;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
                         else
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
                         }
 
                         popupWindow.Dismiss();
@@ -699,7 +698,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                     btnMore.Click += (object s, EventArgs ev) =>
                     {
                         popupWindow.Dismiss();
-                        new SortByDialog(ProjectViewer_android.Classes.AppActivity.MPPFile, Activity).Show(FragmentManager, "Task Sort By Dialog");
+                        new SortByDialog(ProjectViewer_android.AppActivity.MPPFile, Activity).Show(FragmentManager, "Task Sort By Dialog");
                     };
 
                     btnMore.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.sortascending);
@@ -710,7 +709,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                     // instead.
                     bool isMore = false;
 
-                    if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 14)
+                    if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 14)
                     {
                         isMore = true;
                         btnByName.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
@@ -718,7 +717,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         // ascending sort shows the "descending" icon, and a descending sort shows
                         // the "ascending" icon. Buttons that are not active show the neutral
                         // sortascending icon.
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                             btnByName.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.descending);
                         else
                             btnByName.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.ascending);
@@ -729,11 +728,11 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         btnByName.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.sortascending);
                     }
 
-                    if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 35)
+                    if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 35)
                     {
                         isMore = true;
                         btnByStart.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                             btnByStart.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.descending);
                         else
                             btnByStart.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.ascending);
@@ -744,11 +743,11 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         btnByStart.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.sortascending);
                     }
 
-                    if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 36)
+                    if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 36)
                     {
                         isMore = true;
                         btnByFinish.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                             btnByFinish.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.descending);
                         else
                             btnByFinish.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.ascending);
@@ -759,11 +758,11 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         btnByFinish.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.sortascending);
                     }
 
-                    if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 5)
+                    if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 5)
                     {
                         isMore = true;
                         btnByCost.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                             btnByCost.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.descending);
                         else
                             btnByCost.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.ascending);
@@ -774,11 +773,11 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         btnByCost.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.sortascending);
                     }
 
-                    if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 23)
+                    if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 23)
                     {
                         isMore = true;
                         btnByID.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                             btnByID.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.descending);
                         else
                             btnByID.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.ascending);
@@ -792,7 +791,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                     if (!isMore)
                     {
                         btnMore.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                             btnMore.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.descending);
                         else
                             btnMore.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.ascending);
@@ -823,19 +822,19 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
 
                         // Resource version of the toggle cycle for criterion 1. The reset target
                         // is 0 rather than 23: 1↑, then 1↓, then 0↑.
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 1 && !ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 1 && !ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 0;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 0;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
-                        else if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 1)
+                        else if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 1)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 1;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 1;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
                         else
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
                         }
 
                         popupWindow.Dismiss();
@@ -851,19 +850,19 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         }
 
                         // Same cycle for criterion 12, with 0↑ as the reset.
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 12 && !ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 12 && !ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 0;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 0;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
-                        else if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 12)
+                        else if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 != 12)
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 12;
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 = 12;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = true;
                         }
                         else
                         {
-                            ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
+                            ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending = false;
                         }
 
                         popupWindow.Dismiss();
@@ -873,7 +872,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                     btnMore.Click += (object s, EventArgs ev) =>
                     {
                         popupWindow.Dismiss();
-                        new SortByDialog(ProjectViewer_android.Classes.AppActivity.MPPFile, Activity).Show(FragmentManager, "Resource Sort By Dialog");
+                        new SortByDialog(ProjectViewer_android.AppActivity.MPPFile, Activity).Show(FragmentManager, "Resource Sort By Dialog");
                     };
 
                     btnMore.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.sortascending);
@@ -884,11 +883,11 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                     // value 0.
                     bool isMore = false;
 
-                    if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 1)
+                    if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 1)
                     {
                         isMore = true;
                         btnByName.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                             btnByName.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.descending);
                         else
                             btnByName.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.ascending);
@@ -899,11 +898,11 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                         btnByName.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.sortascending);
                     }
 
-                    if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 12)
+                    if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1 == 12)
                     {
                         isMore = true;
                         btnByCost.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                             btnByCost.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.descending);
                         else
                             btnByCost.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.ascending);
@@ -917,7 +916,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                     if (!isMore)
                     {
                         btnMore.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
-                        if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
+                        if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Sort_Criteria_1_Ascending)
                             btnMore.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.descending);
                         else
                             btnMore.Icon = ContextCompat.GetDrawable(Activity, Resource.Drawable.ascending);
@@ -1019,7 +1018,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
 
         private void RibbonProjectInformation_Click(object sender, EventArgs e)
         {
-            new ProjectInfoDialog(ProjectViewer_android.Classes.AppActivity.MPPFile, Activity).Show(FragmentManager, "ProjectInfo Dialog");
+            new ProjectInfoDialog(ProjectViewer_android.AppActivity.MPPFile, Activity).Show(FragmentManager, "ProjectInfo Dialog");
         }
 
         private void RibbonProjectChangeWorkingTime_Click(object sender, EventArgs e)
@@ -1029,7 +1028,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
 
         private void RibbonProjectZoom_Click(object sender, EventArgs e)
         {
-            Android.App.Fragment contentView = Classes.AppActivity.CurrentViewFragment;
+            Android.App.Fragment contentView = AppActivity.CurrentViewFragment;
             if (contentView is Classes.Views.IPclView)
             {
                 Classes.Views.IPclView PCLView = contentView as Classes.Views.IPclView;
@@ -1046,7 +1045,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                 return;
             }
 
-            Android.App.Fragment contentView = Classes.AppActivity.CurrentViewFragment;
+            Android.App.Fragment contentView = AppActivity.CurrentViewFragment;
             if (contentView is Classes.Views.IPclView)
             {
                 Classes.Views.IPclView PCLView = contentView as Classes.Views.IPclView;
@@ -1063,7 +1062,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                 return;
             }
 
-            Android.App.Fragment contentView = Classes.AppActivity.CurrentViewFragment;
+            Android.App.Fragment contentView = AppActivity.CurrentViewFragment;
             if (contentView is Classes.Views.IPclView)
             {
                 Classes.Views.IPclView PCLView = contentView as Classes.Views.IPclView;
@@ -1166,7 +1165,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
             var filters = new SortedList<string, Filter>();
             GetShownFilter(filters);
 
-            if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
+            if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
                 PopulateFilterPopover(root, ClassType.Task, filters);
             else
                 PopulateFilterPopover(root, ClassType.Resource, filters);
@@ -1179,17 +1178,17 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
         /// </summary>
         private void GetShownFilter(SortedList<string, Filter> filters)
         {
-            foreach (Filter filter in ProjectViewer_android.Classes.AppActivity.MPPFile.Filters)
+            foreach (Filter filter in ProjectViewer_android.AppActivity.MPPFile.Filters)
             {
                 if (filter.ShowInMenu)
                 {
-                    if (filter.Type == ClassType.Task && ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
+                    if (filter.Type == ClassType.Task && ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
                     {
                         filters.Add(filter.Name, filter);
                         continue;
                     }
 
-                    if (filter.Type == ClassType.Resource && ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Resource)
+                    if (filter.Type == ClassType.Resource && ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Resource)
                     {
                         filters.Add(filter.Name, filter);
                     }
@@ -1316,11 +1315,11 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
         {
             FilterValues fv = null;
             Filter filter = null;
-            foreach (Filter f in ProjectViewer_android.Classes.AppActivity.MPPFile.Filters)
+            foreach (Filter f in ProjectViewer_android.AppActivity.MPPFile.Filters)
             {
-                if (f.Name == filterName && (int)f.Type == (int)ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.ItemsType)
+                if (f.Name == filterName && (int)f.Type == (int)ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.ItemsType)
                 {
-                    fv = new FilterValues(f, ProjectViewer_android.Classes.AppActivity.MPPFile);
+                    fv = new FilterValues(f, ProjectViewer_android.AppActivity.MPPFile);
                     filter = f;
                     break;
                 }
@@ -1341,7 +1340,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
 
                     SetFilterAndRefresh(filter);
                     // CopyFilter runs on the filter that is active after the switch.
-                    CopyFilter(ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Filter);
+                    CopyFilter(ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Filter);
                     return;
                 }
 
@@ -1352,7 +1351,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
         private void ButtonItemMoreFilters_Click(object sender, EventArgs e)
         {
             popupWindow.Dismiss();
-            new FilterMoreDialog(ProjectViewer_android.Classes.AppActivity.MPPFile, Activity).Show(FragmentManager, "FilterMore Dialog");
+            new FilterMoreDialog(ProjectViewer_android.AppActivity.MPPFile, Activity).Show(FragmentManager, "FilterMore Dialog");
         }
 
         /// <summary>
@@ -1368,7 +1367,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                 for (int j = 0; j < linear.ChildCount; j++)
                 {
                     var button = (FilterButton)linear.GetChildAt(j);
-                    if (button.FilterName == ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Filter.Name)
+                    if (button.FilterName == ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Filter.Name)
                     {
                         noneSelected = true;
                         button.SetBackgroundColor(Color.ParseColor("#B3D8AF"));
@@ -1414,17 +1413,17 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                 // The clone is taken before the ID changes, so it keeps the original negative ID.
                 Filter copy = (Filter)filter.Clone();
                 int ID = 1;
-                foreach (Filter f in ProjectViewer_android.Classes.AppActivity.MPPFile.Filters)
+                foreach (Filter f in ProjectViewer_android.AppActivity.MPPFile.Filters)
                 {
                     if (ID <= f.ID)
                         ID = f.ID + 1;
                 }
 
                 filter.ID = ID;
-                if (ProjectViewer_android.Classes.AppActivity.MPPFile.Global.Filters.Contains(filter))
+                if (ProjectViewer_android.AppActivity.MPPFile.Global.Filters.Contains(filter))
                 {
-                    ProjectViewer_android.Classes.AppActivity.MPPFile.Global.Filters.Remove(filter);
-                    ProjectViewer_android.Classes.AppActivity.MPPFile.Global.Filters.Add(copy);
+                    ProjectViewer_android.AppActivity.MPPFile.Global.Filters.Remove(filter);
+                    ProjectViewer_android.AppActivity.MPPFile.Global.Filters.Add(copy);
                 }
             }
         }
@@ -1445,7 +1444,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
             var tables = new SortedList<string, Table>();
             GetShownTable(tables);
 
-            if (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
+            if (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
                 PopulateTablePopover(root, false, tables);
             else
                 PopulateTablePopover(root, true, tables);
@@ -1457,17 +1456,17 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
         /// </summary>
         private void GetShownTable(SortedList<string, Table> tables)
         {
-            foreach (Table table in ProjectViewer_android.Classes.AppActivity.MPPFile.Tables)
+            foreach (Table table in ProjectViewer_android.AppActivity.MPPFile.Tables)
             {
                 if (table.ShowInMenu)
                 {
-                    if (!table.ResourceFlag && ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
+                    if (!table.ResourceFlag && ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Task)
                     {
                         tables.Add(table.Name, table);
                         continue;
                     }
 
-                    if (table.ResourceFlag && ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Resource)
+                    if (table.ResourceFlag && ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Resource)
                     {
                         tables.Add(table.Name, table);
                     }
@@ -1585,7 +1584,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
         private void ButtonItemMoreTables_Click(object sender, EventArgs e)
         {
             popupWindow.Dismiss();
-            new MoreTablesDialog(ProjectViewer_android.Classes.AppActivity.MPPFile, Activity).Show(FragmentManager, "MoreTables Dialog");
+            new MoreTablesDialog(ProjectViewer_android.AppActivity.MPPFile, Activity).Show(FragmentManager, "MoreTables Dialog");
         }
 
         /// <summary>
@@ -1604,11 +1603,11 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
 
 
             Table table = null;
-            foreach (Table t in ProjectViewer_android.Classes.AppActivity.MPPFile.Tables)
+            foreach (Table t in ProjectViewer_android.AppActivity.MPPFile.Tables)
             {
                 // The name must match, and the table kind must match the active view: ResourceFlag
                 // true only for resource views.
-                if (t.Name == tableName && t.ResourceFlag == (ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Resource))
+                if (t.Name == tableName && t.ResourceFlag == (ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.ItemsType == ClassType.Resource))
                 {
                     table = t;
                     break;
@@ -1616,12 +1615,12 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
             }
 
             // the tables references are different
-            if (table != ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Table)
+            if (table != ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Table)
             {
-                ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.TableName = tableName;
+                ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.TableName = tableName;
                 // TableName is set first, and SetRel then resolves it against the file. The
                 // refresh depends on both.
-                ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.SetRel(ProjectViewer_android.Classes.AppActivity.MPPFile);
+                ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.SetRel(ProjectViewer_android.AppActivity.MPPFile);
                 AppActivity.TabletActivity.RefreshScreen(true);
                 CopyTable(table);
             }
@@ -1638,17 +1637,17 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
             {
                 Table copy = (Table)table.Clone();
                 int ID = 1;
-                foreach (Table t in ProjectViewer_android.Classes.AppActivity.MPPFile.Tables)
+                foreach (Table t in ProjectViewer_android.AppActivity.MPPFile.Tables)
                 {
                     if (ID <= t.ID)
                         ID = t.ID + 1;
                 }
 
                 table.ID = ID;
-                if (ProjectViewer_android.Classes.AppActivity.MPPFile.Global.Tables.Contains(table))
+                if (ProjectViewer_android.AppActivity.MPPFile.Global.Tables.Contains(table))
                 {
-                    ProjectViewer_android.Classes.AppActivity.MPPFile.Global.Tables.Remove(table);
-                    ProjectViewer_android.Classes.AppActivity.MPPFile.Global.Tables.Add(copy);
+                    ProjectViewer_android.AppActivity.MPPFile.Global.Tables.Remove(table);
+                    ProjectViewer_android.AppActivity.MPPFile.Global.Tables.Add(copy);
                 }
             }
         }
@@ -1666,7 +1665,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.SubMenus
                 for (int j = 0; j < linear.ChildCount; j++)
                 {
                     var button = (TableButton)linear.GetChildAt(j);
-                    if (button.TableName == ProjectViewer_android.Classes.AppActivity.MPPFile.ActiveViewData.Table.Name)
+                    if (button.TableName == ProjectViewer_android.AppActivity.MPPFile.ActiveViewData.Table.Name)
                     {
                         noneSelected = true;
                         button.SetBackgroundColor(Color.ParseColor("#B3D8AF"));

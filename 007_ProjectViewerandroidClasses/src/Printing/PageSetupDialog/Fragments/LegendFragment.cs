@@ -6,6 +6,7 @@ using AlveTra;
 using ProjectViewer_android.Classes.Views;
 using ValdeTra.Mpp;
 using LegType = ValdeTra.Mpp.LegendType;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Printing.PageSetupDialog.Fragments
 {

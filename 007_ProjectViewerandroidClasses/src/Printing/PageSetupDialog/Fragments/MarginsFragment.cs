@@ -5,6 +5,7 @@ using Android.App;
 using AlveTra;
 using ProjectViewer_android.Classes.Layouts.UpAndDown;
 using ProjectViewer_android.Classes.Views;
+using Velvario.Print;
 
 namespace ProjectViewer_android.Classes.Printing.PageSetupDialog.Fragments
 {

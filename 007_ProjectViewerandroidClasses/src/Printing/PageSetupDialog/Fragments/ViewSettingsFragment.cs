@@ -5,11 +5,9 @@ using Android.Widget;
 using Android.App;
 using Android.Content;
 using ProjectViewer_android.Classes.Layouts;
-using ProjectViewer_android.Classes.Printing.ViewSetup;
 using ProjectViewer_android.Classes.Views;
 using Android.Content.PM;
 using Android.Views.InputMethods;
-using ProjectViewer_android.Classes.Layouts.ContainerLayout;
 
 namespace ProjectViewer_android.Classes.Printing.PageSetupDialog.Fragments
 {

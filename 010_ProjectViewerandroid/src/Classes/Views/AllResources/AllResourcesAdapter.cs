@@ -5,12 +5,12 @@ using AndroidX.RecyclerView.Widget;
 using ValdeTra.Mpp;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.Dialogs;
-using ProjectViewer_android.Classes.Resources;
 using ProjectViewer_android.Classes.Views.AllTasks;
 using System.Collections.Generic;
 using System.Linq;
 using static Android.Widget.Filter;
 using MppResource = ValdeTra.Mpp.Resource;
+using Filter = Android.Widget.Filter;
 
 namespace ProjectViewer_android.Classes.Views.AllResources
 {

@@ -9,7 +9,6 @@ using ValdeTra.Mpp;
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.Utils;
 using Java.Lang;
-using ProjectViewer_android.Classes.Resources;
 using ProjectViewer_android.Classes.Views.AllTasks;
 using ProjectViewer_android.Classes.AndroidHelper;
 using MppResource = ValdeTra.Mpp.Resource;

@@ -4,6 +4,7 @@ using Android.Widget;
 using ValdeTra.Mpp;
 using Java.Lang;
 using MppResource = ValdeTra.Mpp.Resource;
+using Filter = Android.Widget.Filter;
 
 namespace ProjectViewer_android.Classes.Views.AllResources
 {

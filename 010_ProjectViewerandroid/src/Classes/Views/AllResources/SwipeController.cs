@@ -1,7 +1,6 @@
 using Android.Graphics;
 using Android.Views;
 using AndroidX.RecyclerView.Widget;
-using ProjectViewer_android.Classes.Resources;
 using ProjectViewer_android.Classes.AndroidHelper;
 
 namespace ProjectViewer_android.Classes.Views.AllResources

@@ -2,8 +2,6 @@ using System;
 using AlveTra.PseudoInteractions;
 using AlveTra;
 using AlveTra.PseudoDrawing;
-using HModels = Velvario.Models;
-using HReqComm = ValdeTra.RequestCommand;
 using ValdeTra;
 using CollaborationService.Shared;
 using Velvario.HPV_Solo.Support_Classes;

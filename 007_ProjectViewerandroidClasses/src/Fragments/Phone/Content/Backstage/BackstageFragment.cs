@@ -9,7 +9,6 @@ using Android.Widget;
 using ProjectViewer_android.Classes.Dialogs;
 using ProjectViewer_android.Classes.Fragments.Backstage;
 using ProjectViewer_android.Classes.Fragments.Phone.Dialogs;
-using ProjectViewer_android.Classes.Service;
 using ProjectViewer_android.Classes.Subscriptions;
 using System.IO;
 
@@ -616,7 +615,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
 
         void AboutButton_Click(object sender, System.EventArgs e)
         {
-            AboutDialog.Show();
+            ProjectViewer_android.Classes.Dialogs.AboutDialog.Show();
         }
 
         public override void OnResume()

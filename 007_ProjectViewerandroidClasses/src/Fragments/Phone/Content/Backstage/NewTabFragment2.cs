@@ -3,9 +3,6 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using ProjectViewer_android.Classes.Common.Android;
-using ProjectViewer_android.Classes.Fragments.Common.Tabs;
-using ProjectViewer_android.Classes.Service.MPPFile;
 
 namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
 {

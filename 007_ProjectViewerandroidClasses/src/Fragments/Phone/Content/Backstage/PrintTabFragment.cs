@@ -11,7 +11,6 @@ using Android.Print.Pdf;
 using Android.Graphics.Pdf;
 using Java.IO;
 using ValdeTra;
-using ProjectViewer_android.Interfaces.ViewFragments;
 using ProjectViewer_android.Classes.AndroidHelper;
 using ProjectViewer_android.Classes.License;
 using ProjectViewer_android.Classes.Subscriptions;
@@ -103,7 +102,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
         private void PrintBtnClick(object sender, System.EventArgs e)
         {
             // The trial licence blocks printing before any view is looked at.
-            if (LicenseManager.LicenseMode == ApplicationLicenseMode.Trial)
+            if (LicenseManager.IsTrial)
             {
                 Toast.MakeText(Activity, "This feature is not available in the active subscription plan.", ToastLength.Long).Show();
                 return;
@@ -124,7 +123,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
 
                 System.Action printPrintablePageSizedItem = () =>
                 {
-                    PrintManager printManager = (PrintManager)Context.GetSystemService(Context.PrintService);
+                    PrintManager printManager = (PrintManager)Context.GetSystemService(Android.Content.Context.PrintService);
                     string jobName = "Test job";
                     printManager.Print(jobName, new TestPrintAdapter(pv), null);
                 };

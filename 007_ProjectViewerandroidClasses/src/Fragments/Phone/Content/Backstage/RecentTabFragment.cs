@@ -47,7 +47,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
 
             // Enabled only for Standard or higher licences, and only when autosave is off
             // (interval 0) or a recovery file exists.
-            openUnsavedProjectBtn.Enabled = LicenseManager.LicenseMode >= ApplicationLicenseMode.Standard && (AppActivity.Settings.AutosaveInterval == 0 || File.Exists(AppActivity.GetRecoveryFilePath()));
+            openUnsavedProjectBtn.Enabled = LicenseManager.LicenseMode >= LicenseManager.LicenseModes.CompleteEditor && (AppActivity.Settings.AutosaveInterval == 0 || File.Exists(AppActivity.GetRecoveryFilePath()));
 
             return openRecentTabFragmentView;
         }

@@ -154,25 +154,25 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
 			// More Options is on here only when the license is Pro or higher. The view is still
 			// shown at lower levels, so any premium gating has to happen inside the view or the
 			// button.
-			AppActivity.PhoneActivity.EnableMoreOptions(LicenseManager.LicenseMode >= LicenseMode.Pro);
+			AppActivity.PhoneActivity.EnableMoreOptions(LicenseManager.LicenseMode >= LicenseManager.LicenseModes.AdvancedViewer);
 			AppActivity.PhoneActivity.ShowView(ViewsFragment.Views.Calendar);
 		}
 
 		void NetworkDiagramButton_Click(object sender, EventArgs e)
 		{
-			AppActivity.PhoneActivity.EnableMoreOptions(LicenseManager.LicenseMode >= LicenseMode.Pro);
+			AppActivity.PhoneActivity.EnableMoreOptions(LicenseManager.LicenseMode >= LicenseManager.LicenseModes.AdvancedViewer);
 			AppActivity.PhoneActivity.ShowView(ViewsFragment.Views.NetworkDiagram);
 		}
 
 		void TaskUsageButton_Click(object sender, EventArgs e)
 		{
-			AppActivity.PhoneActivity.EnableMoreOptions(LicenseManager.LicenseMode >= LicenseMode.Pro);
+			AppActivity.PhoneActivity.EnableMoreOptions(LicenseManager.LicenseMode >= LicenseManager.LicenseModes.AdvancedViewer);
 			AppActivity.PhoneActivity.ShowView(ViewsFragment.Views.TaskUsage);
 		}
 
 		void ResourceUsageButton_Click(object sender, EventArgs e)
 		{
-			AppActivity.PhoneActivity.EnableMoreOptions(LicenseManager.LicenseMode >= LicenseMode.Pro);
+			AppActivity.PhoneActivity.EnableMoreOptions(LicenseManager.LicenseMode >= LicenseManager.LicenseModes.AdvancedViewer);
 			AppActivity.PhoneActivity.ShowView(ViewsFragment.Views.ResourceUsage);
 		}
 

@@ -1,0 +1,469 @@
+using System;
+using System.Collections.Generic;
+using AlveTra.PseudoDrawing;
+using AlveTra.PseudoInteractions;
+using ValdeTra.Mpp;
+using Velvario.Print;
+using ArrayList = ValdeTra.Support.Collections.ArrayList;
+
+namespace AlveTra.Screens
+{
+  /// <summary>
+  /// Base of the screens (Gantt chart, sheets, usage): a grid of the view's items beside an
+  /// optional chart. It fills the grid from the file's active view and carries out the
+  /// screen-wide commands (outline levels, expand/collapse, indent, insert and delete) on the
+  /// grid's selection.
+  /// </summary>
+  public class ScreenControl : UserControl, IPrintable
+  {
+    /// <summary>
+    /// Extra data a screen hands to its printout.
+    /// </summary>
+    public class AditionalPrintData
+    {
+    }
+
+    public ViewData View;
+    public MPPFile mFile;
+    public AdvancedPrintSettings PageSettings { get; set; }
+    public VScrollBarAdv vScrollBar = new VScrollBarAdv();
+    public int ZoomIndex = -1;
+    public bool IsLower;
+    public bool CanResizeRowsInGrid = true;
+    /// <summary>
+    /// Reads a subproject's tasks into the file; the platform sets it.
+    /// </summary>
+    public Action<Task> OnLoadSubproject;
+    public event Action<object, ArrayList> SelectionChanged;
+    public event Action<object, int> HighlightMousePositionChanged;
+
+    public ScreenControl()
+    {
+      vScrollBar.ValueChanged += delegate { ScrollVTo(vScrollBar.Value); };
+    }
+
+    /// <summary>
+    /// The grid of the screen.
+    /// </summary>
+    public virtual AlveTra.GridControl.GridControl GetGridControl()
+    {
+      return null;
+    }
+
+    /// <summary>
+    /// The view's tasks in display order (filtered and sorted): the app's list of the view's
+    /// items when it made one, else the view's tasks.
+    /// </summary>
+    public ArrayList AllTasks { get { return View.AllItems ?? View.AllTasks; } }
+
+    public int VScrollBarValue { get { return vScrollBar.Value; } }
+
+    public int HightlightRow
+    {
+      set { GetGridControl().Highlight = value; }
+    }
+
+    /// <summary>
+    /// Fills the screen from the file's view: the grid is built from the items the view lists
+    /// (its filtered and sorted AllTasks or AllResources).
+    /// </summary>
+    public virtual void Fill(MPPFile file, string viewName)
+    {
+      mFile = file;
+      if (View == null)
+        View = file.ActiveViewData;
+      AlveTra.GridControl.GridControl grid = GetGridControl();
+      grid.ScreenControlParent = this;
+      grid.Init(file, View);
+      ScrollRangeUpdate();
+    }
+
+    /// <summary>
+    /// Called by the platform once the screen is shown: brings the rows' expanded state in line
+    /// with the items' collapsed flags.
+    /// </summary>
+    public virtual void ActionsAfterActivated()
+    {
+      GetGridControl().DefaultExpand();
+      ScrollRangeUpdate();
+    }
+
+    /// <summary>
+    /// Repaints; with refill the rows are built again from the view's items.
+    /// </summary>
+    public virtual void RefreshScreen(bool refill)
+    {
+      if (refill && mFile != null)
+        Fill(mFile, View.Name);
+      Invalidate(true);
+    }
+
+    /// <summary>
+    /// The vertical scroll range covers the visible rows.
+    /// </summary>
+    public virtual void ScrollRangeUpdate()
+    {
+      AlveTra.GridControl.GridControl grid = GetGridControl();
+      vScrollBar.RaiseEvents = false;
+      vScrollBar.Maximum = Math.Max(0, grid.GetVisibleRowsCount() - 1);
+      vScrollBar.RaiseEvents = true;
+    }
+
+    /// <summary>
+    /// Scrolls so the visible row with this index is the first one shown.
+    /// </summary>
+    public virtual void ScrollVTo(int index)
+    {
+      vScrollBar.RaiseEvents = false;
+      vScrollBar.Value = index;
+      vScrollBar.RaiseEvents = true;
+      GetGridControl().ScrollVTo(index);
+      Invalidate(true);
+    }
+
+    public void RaiseSelectionChanged(object sender, ArrayList items)
+    {
+      SelectionChanged?.Invoke(sender, items);
+    }
+
+    public void RaiseHighlightMousePositionChanged(object sender, int y)
+    {
+      HighlightMousePositionChanged?.Invoke(sender, y);
+    }
+
+    /// <summary>
+    /// Orders the rows by the view's sort criteria.
+    /// </summary>
+    public void Sort()
+    {
+      RefreshScreen(true);
+    }
+
+    /// <summary>
+    /// The subproject's tasks are read in and the rows built again with them.
+    /// </summary>
+    public void LoadSubproject(Task task)
+    {
+      OnLoadSubproject?.Invoke(task);
+      RefreshScreen(true);
+    }
+
+    /// <summary>
+    /// Shows the outline down to the level: rows above it are expanded, rows at it collapsed.
+    /// </summary>
+    public void ShowLevel(int level)
+    {
+      AlveTra.GridControl.GridControl grid = GetGridControl();
+      for (int i = 0; i < grid.TRows.Count; i++)
+      {
+        AlveTra.GridControl.TRow row = grid.TRows[i];
+        if (!row.HasPlusMinus)
+          continue;
+        if (row.Level < level && !row.Expanded)
+          grid.RaiseBeforeExpand(i, this);
+        else if (row.Level >= level && row.Expanded)
+          grid.RaiseBeforeCollapse(i, this);
+      }
+      ScrollRangeUpdate();
+      Invalidate(true);
+    }
+
+    public void ExpandAll()
+    {
+      ShowLevel(int.MaxValue);
+    }
+
+    public void ExpandSelected()
+    {
+      AlveTra.GridControl.GridControl grid = GetGridControl();
+      foreach (AlveTra.GridControl.TRow row in grid.GetSelectedRows())
+      {
+        int index = grid.TRows.IndexOf(row);
+        if (index >= 0 && row.HasPlusMinus && !row.Expanded)
+          grid.RaiseBeforeExpand(index, this);
+      }
+      ScrollRangeUpdate();
+    }
+
+    public void CollapseSelected()
+    {
+      AlveTra.GridControl.GridControl grid = GetGridControl();
+      foreach (AlveTra.GridControl.TRow row in grid.GetSelectedRows())
+      {
+        int index = grid.TRows.IndexOf(row);
+        if (index >= 0 && row.HasPlusMinus && row.Expanded)
+          grid.RaiseBeforeCollapse(index, this);
+      }
+      ScrollRangeUpdate();
+    }
+
+    /// <summary>
+    /// Opens the zoom dialog of a screen with a timescale.
+    /// </summary>
+    public virtual void ShowZoom()
+    {
+    }
+
+    /// <summary>
+    /// Widens the timescale's units by a quarter.
+    /// </summary>
+    public void ZoomIn()
+    {
+      View.Timescale.Size = View.Timescale.Size * 5 / 4;
+      ZoomChanged();
+    }
+
+    public void ZoomOut()
+    {
+      View.Timescale.Size = Math.Max(1, View.Timescale.Size * 4 / 5);
+      ZoomChanged();
+    }
+
+    /// <summary>
+    /// The timescale's size changed: a screen with a chart lays it out again.
+    /// </summary>
+    public virtual void ZoomChanged()
+    {
+      Invalidate(true);
+    }
+
+    #region Printing
+
+    System.Collections.Generic.List<int> m_PageFirstRows;
+
+    /// <summary>
+    /// A print job starts: the pages are counted again for the job's paper.
+    /// </summary>
+    public void PrintStart(object sender, PrintEventArgs e)
+    {
+      ResetPagesCounters();
+    }
+
+    public void ResetPagesCounters()
+    {
+      m_PageFirstRows = null;
+    }
+
+    /// <summary>
+    /// Height of a page inside the margins, less the header and footer.
+    /// </summary>
+    float PageContentHeight
+    {
+      get
+      {
+        Margins margins = PageSettings.GetMargins();
+        int paperHeight = PageSettings.PrinterSettings.DefaultPageSettings.PaperSize.Height;
+        return paperHeight - margins.Top - margins.Bottom - PageSettings.HeaderHeight - PageSettings.FooterHeight;
+      }
+    }
+
+    /// <summary>
+    /// The first row of each page: the visible rows are laid one after the other under the
+    /// column header, as many as fit on a page.
+    /// </summary>
+    System.Collections.Generic.List<int> PageFirstRows()
+    {
+      if (m_PageFirstRows != null)
+        return m_PageFirstRows;
+      AlveTra.GridControl.GridControl grid = GetGridControl();
+      float rowsHeight = PageContentHeight - grid.TColumns.Height;
+      m_PageFirstRows = new System.Collections.Generic.List<int> { 0 };
+      float used = 0;
+      for (int i = 0; i < grid.TRows.Count; i++)
+      {
+        AlveTra.GridControl.TRow row = grid.TRows[i];
+        if (!row.Visible)
+          continue;
+        if (used > 0 && used + row.Height > rowsHeight)
+        {
+          m_PageFirstRows.Add(i);
+          used = 0;
+        }
+        used += row.Height;
+      }
+      return m_PageFirstRows;
+    }
+
+    public int NumberOfPages { get { return PageFirstRows().Count; } }
+
+    /// <summary>
+    /// Prints the page's rows: the grid's columns on the left (as many as fit) and the screen's
+    /// chart in the rest of the width, under the header.
+    /// </summary>
+    public void PrintPage(PrintPageEventArgs e, int pageIndex)
+    {
+      System.Collections.Generic.List<int> pages = PageFirstRows();
+      int firstRow = pages[pageIndex];
+      int endRow = pageIndex + 1 < pages.Count ? pages[pageIndex + 1] : int.MaxValue;
+      AlveTra.GridControl.GridControl grid = GetGridControl();
+      if (grid.TColumns.Count > 0 && grid.TColumns[0].Width > e.MarginBounds.Width)
+        throw new ColumnTooWideException("The first column is wider than the page.");
+      PageSettings.Current_Page = pageIndex + 1;
+      float ox = e.MarginBounds.X;
+      float oy = e.MarginBounds.Y + PageSettings.HeaderHeight;
+      float height = PageContentHeight;
+      float gridWidth = Math.Min(grid.ShownColumnsWidth(0), e.MarginBounds.Width);
+      grid.DrawPart(e.Graphics, ox, oy, gridWidth, height, firstRow, endRow, 0, false);
+      if (e.MarginBounds.Width > gridWidth)
+        PrintChart(e.Graphics, ox + gridWidth, oy, e.MarginBounds.Width - gridWidth, height, firstRow, endRow);
+    }
+
+    /// <summary>
+    /// Prints the chart beside the grid's rows; a screen without a chart prints nothing there.
+    /// </summary>
+    protected virtual void PrintChart(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow)
+    {
+    }
+
+    #endregion
+
+    #region Item commands
+
+    /// <summary>
+    /// The item of the focused row (a task or resource); null on a blank row.
+    /// </summary>
+    object FocusedItem
+    {
+      get
+      {
+        AlveTra.GridControl.TCell cell = GetGridControl().FocusedCell;
+        return cell != null ? cell.PRow.Tag : null;
+      }
+    }
+
+    /// <summary>
+    /// The view takes the file's items again (filter and sort) and the rows are built anew.
+    /// </summary>
+    void RefillItems()
+    {
+      View.Fill(mFile, View.Name);
+      View.AllTasks = View.AllFiltredTasks;
+      Global.app.changesWereMade = true;
+      RefreshScreen(true);
+    }
+
+    /// <summary>
+    /// Inserts a new task (or, on a resource screen, resource) above the focused row, or at the
+    /// end without one.
+    /// </summary>
+    public void InsertNewItem()
+    {
+      InsertItem(false);
+    }
+
+    /// <summary>
+    /// Inserts an empty row above the focused task.
+    /// </summary>
+    public void InsertBlankItem()
+    {
+      InsertItem(true);
+    }
+
+    void InsertItem(bool blank)
+    {
+      object item = FocusedItem;
+      if (View.ItemsType == ClassType.Resource)
+        mFile.InsertResource(item is Resource ? mFile.AllResources.IndexOf(item) : mFile.AllResources.Count);
+      else
+        mFile.InsertTask(item is Task ? mFile.AllTasks.IndexOf(item) : mFile.AllTasks.Count, blank);
+      RefillItems();
+    }
+
+    /// <summary>
+    /// Deletes the items of the selected rows (tasks with their subtasks).
+    /// </summary>
+    public void DeleteItem()
+    {
+      System.Collections.Generic.List<object> items = new System.Collections.Generic.List<object>();
+      foreach (AlveTra.GridControl.TRow row in GetGridControl().GetSelectedRows())
+        if (row.Tag != null && row.Tag2 == null)
+          items.Add(row.Tag);
+      if (items.Count == 0 && FocusedItem != null)
+        items.Add(FocusedItem);
+      if (items.Count == 0)
+        return;
+      if (View.ItemsType == ClassType.Resource)
+        mFile.DeleteResources(System.Linq.Enumerable.OfType<Resource>(items));
+      else
+        mFile.DeleteTasks(System.Linq.Enumerable.OfType<Task>(items));
+      RefillItems();
+    }
+
+    /// <summary>
+    /// Opens the information dialog of the focused task or resource.
+    /// </summary>
+    public void TaskInformation()
+    {
+      AlveTra.GridControl.GridControl grid = GetGridControl();
+      object item = FocusedItem;
+      if (item is Task)
+        grid.ShowTaskInfo?.Invoke((Task)item, grid.FocusedCell.PColumn.FieldType);
+      else if (item is Resource)
+        grid.ShowResourceInfo?.Invoke((Resource)item);
+    }
+
+    /// <summary>
+    /// Opens the focused task's notes.
+    /// </summary>
+    public void TaskNotes()
+    {
+      object item = FocusedItem;
+      if (item is Task)
+        GetGridControl().ShowTaskInfo?.Invoke((Task)item, FieldConstants.TASK_NOTES);
+    }
+
+    /// <summary>
+    /// Brings the focused task's bar into view; screens without a chart have nothing to scroll.
+    /// </summary>
+    public virtual void ScrollToTask()
+    {
+    }
+
+    /// <summary>
+    /// Inserts a recurring task above the focused row: a summary with one subtask per
+    /// occurrence date, each of the given duration. With shouldDeleteTask the focused task (the
+    /// one being made recurring) is replaced.
+    /// </summary>
+    public void InsertNewRecurringItem(ArrayList occurrences, RecurringTask recurrence, string duration, bool shouldDeleteTask)
+    {
+      Task focused = FocusedItem as Task;
+      int index = focused != null ? mFile.AllTasks.IndexOf(focused) : mFile.AllTasks.Count;
+      Task summary = mFile.InsertTask(index, false);
+      summary.Name = focused != null ? focused.Name : "";
+      summary.Recurring = new MPPBool(mFile, true);
+      summary.RecurringTask = recurrence;
+      summary.Summary.Bool = true;
+      int position = index + 1;
+      int number = 1;
+      foreach (DateTime date in occurrences)
+      {
+        Task occurrence = mFile.InsertTask(position++, false);
+        occurrence.ParentTask?.ChildTasks.Remove(occurrence);
+        summary.addChildTask(occurrence);
+        occurrence.OutlineLevel = summary.OutlineLevel + 1;
+        occurrence.Name = summary.Name + " " + number++;
+        occurrence.SetField(FieldConstants.TASK_DURATION, duration);
+        occurrence.SetField(FieldConstants.TASK_START, date.ToString(System.Globalization.CultureInfo.CurrentCulture));
+      }
+      if (shouldDeleteTask && focused != null)
+        mFile.DeleteTasks(new[] { focused });
+      else
+        mFile.CalculateProject();
+      RefillItems();
+    }
+
+    #endregion
+
+    public void Indent()
+    {
+      GetGridControl().IndentTasks();
+      RefreshScreen(true);
+    }
+
+    public void Outdent()
+    {
+      GetGridControl().OutdentTasks();
+      RefreshScreen(true);
+    }
+  }
+}
