@@ -4,6 +4,8 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using PrinoZa;
+using SubscriptionService;
 using UPSClient_PCL;
 using Xunit;
 
@@ -65,6 +67,28 @@ namespace Tests
 
             request.Wait();
             Assert.Null(response);
+        }
+
+        [Fact]
+        public void LicenceStandIn_ThroughTheSetting_ReportsNoSubscription()
+        {
+            using (var server = SubscriptionServer.Start(0))
+            {
+                UpsServiceUrls.Override = server.BaseUrl;
+                try
+                {
+                    // As UniversalPlatform calls it: the default base URL, here mapped to the stand-in.
+                    var response = new SubscriptionClient(null, 10).GetSubscriptionInfo(new SubscriptionRequest { Email = "a@b.c", Token = "t1" }, 0);
+
+                    Assert.False(new Drive365Consumer().IsSubscriptionValid(response));
+                    Assert.False(response.IsTrial);
+                    Assert.Equal("none", response.SubscriptionStatus.ToLower());
+                }
+                finally
+                {
+                    UpsServiceUrls.Override = null;
+                }
+            }
         }
     }
 }

@@ -573,7 +573,7 @@ namespace ProjectViewer_android
             var prefsReader = appActivity.GetPreferences(FileCreationMode.Private);
 
             var drive365 = new Drive365Consumer(false, false);
-            drive365.config.authorizeUri = "https://www.vendor-portal.example/ups/Account/SignIn";
+            drive365.config.authorizeUri = CloudServiceUrls.Map("https://www.vendor-portal.example/ups/Account/SignIn");
             clouds["drive365"] = drive365;
             if (IsUniversal)
             {
@@ -591,8 +591,8 @@ namespace ProjectViewer_android
             dropbox.config.appKey = "YOUR_DROPBOX_APP_KEY";
             dropbox.config.redirectUri = "https://www.vendor-portal.example/projectviewerfree/Dialogs/AuthenticateCloudService.aspx";
             dropbox.config.appSecret = "YOUR_DROPBOX_APP_SECRET";
-            dropbox.config.authorizeUri = "https://www.dropbox.com/oauth2/authorize";
-            dropbox.config.tokenUri = "https://api.dropbox.com/oauth2/token";
+            dropbox.config.authorizeUri = CloudServiceUrls.Map("https://www.dropbox.com/oauth2/authorize");
+            dropbox.config.tokenUri = CloudServiceUrls.Map("https://api.dropbox.com/oauth2/token");
             clouds["dropbox"] = dropbox;
             if (prefsReader.Contains("dropboxToken"))
             {
@@ -603,8 +603,8 @@ namespace ProjectViewer_android
             box.config.appKey = "YOUR_BOX_CLIENT_ID";
             box.config.appSecret = "YOUR_BOX_CLIENT_SECRET";
             box.config.redirectUri = "https://www.vendor-portal.example/";
-            box.config.authorizeUri = "https://www.box.com/api/oauth2/authorize";
-            box.config.tokenUri = "https://www.box.com/api/oauth2/token";
+            box.config.authorizeUri = CloudServiceUrls.Map("https://www.box.com/api/oauth2/authorize");
+            box.config.tokenUri = CloudServiceUrls.Map("https://www.box.com/api/oauth2/token");
             clouds["box"] = box;
             if (prefsReader.Contains("boxToken"))
             {
@@ -615,8 +615,8 @@ namespace ProjectViewer_android
             gdrive.config.appKey = SignInWithGoogleUtils.CLIENT_ID;
             gdrive.config.appSecret = IsProjectPlan365 ? "YOUR_GOOGLE_DRIVE_CLIENT_SECRET" : "YOUR_GOOGLE_DRIVE_VIEWER_CLIENT_SECRET";
             gdrive.config.redirectUri = "https://www.vendor-portal.example/oauth2callback";
-            gdrive.config.authorizeUri = "https://accounts.google.com/o/oauth2/auth";
-            gdrive.config.tokenUri = "https://accounts.google.com/o/oauth2/token";
+            gdrive.config.authorizeUri = CloudServiceUrls.Map("https://accounts.google.com/o/oauth2/auth");
+            gdrive.config.tokenUri = CloudServiceUrls.Map("https://accounts.google.com/o/oauth2/token");
             gdrive.config.scope = "https://www.googleapis.com/auth/drive";
             clouds["googledrive"] = gdrive;
             if (prefsReader.Contains("googledriveToken"))
@@ -630,8 +630,8 @@ namespace ProjectViewer_android
             onedrive.config.appKey = "YOUR_ONEDRIVE_CLIENT_ID";
             onedrive.config.redirectUri = "https://www.fakeuri.com";
             onedrive.config.appSecret = "YOUR_ONEDRIVE_CLIENT_SECRET";
-            onedrive.config.authorizeUri = "https://login.live.com/oauth20_authorize.srf";
-            onedrive.config.tokenUri = "https://login.live.com/oauth20_token.srf";
+            onedrive.config.authorizeUri = CloudServiceUrls.Map("https://login.live.com/oauth20_authorize.srf");
+            onedrive.config.tokenUri = CloudServiceUrls.Map("https://login.live.com/oauth20_token.srf");
             onedrive.config.scope = "files.readwrite.all User.Read";
             clouds["onedrive"] = onedrive;
             if (prefsReader.Contains("onedriveToken"))
@@ -642,8 +642,8 @@ namespace ProjectViewer_android
             onedriveBusiness.config.appKey = "YOUR_ONEDRIVE_BUSINESS_CLIENT_ID";
             onedriveBusiness.config.redirectUri = "https://login.microsoftonline.com/common/oauth2/nativeclient";
             onedriveBusiness.config.appSecret = "YOUR_ONEDRIVE_BUSINESS_CLIENT_SECRET";
-            onedriveBusiness.config.authorizeUri = "https://login.microsoftonline.com/common/oauth2/authorize";
-            onedriveBusiness.config.tokenUri = "https://login.microsoftonline.com/common/oauth2/token";
+            onedriveBusiness.config.authorizeUri = CloudServiceUrls.Map("https://login.microsoftonline.com/common/oauth2/authorize");
+            onedriveBusiness.config.tokenUri = CloudServiceUrls.Map("https://login.microsoftonline.com/common/oauth2/token");
             onedriveBusiness.config.scope = "files.readwrite.all User.Read";
             clouds["onedrive(business)"] = onedriveBusiness;
 

@@ -27,7 +27,7 @@ namespace UPSClient_PCL
         private const string StartBusinessTrialFromStandardTrialPath = "Account/StartBusinessTrialFromStandardTrial";
         private const string StartBusinessTrialPath = "Account/StartBusinessTrial";
         private const string CancelBusinessTrialPath = "Account/CancelBusinessTrial";
-        private readonly string _apiUrl = "https://api.subscriptions.example/ups/api/";
+        private readonly string _apiUrl = UpsServiceUrls.Map("https://api.subscriptions.example/ups/api/");
         private int _timeOutInSeconds = 0;
 
         /// <summary>

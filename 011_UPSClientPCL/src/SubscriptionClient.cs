@@ -19,7 +19,7 @@ namespace UPSClient_PCL
         /// <summary>
         /// Endpoint paths are appended directly to this value, so it must end with a slash.
         /// </summary>
-        private readonly string _apiUrl = "https://api.subscriptions.example/ups/api/";
+        private readonly string _apiUrl = UpsServiceUrls.Map("https://api.subscriptions.example/ups/api/");
         private int _timeOutInSeconds = 0;
 
         public SubscriptionClient(string apiUrl = null, int timeOutInSeconds = 0)

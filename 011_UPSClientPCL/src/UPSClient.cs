@@ -13,7 +13,7 @@ namespace UPSClient_PCL
     public class UPSClient
     {
         protected readonly string _appSecret = "YOUR_APP_SECRET";
-        private readonly string _apiUrl = "https://api.subscriptions.example/ups/api/";
+        private readonly string _apiUrl = UpsServiceUrls.Map("https://api.subscriptions.example/ups/api/");
         private int _timeOutInSeconds = 0;
 
         /// <summary>

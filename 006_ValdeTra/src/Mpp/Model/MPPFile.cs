@@ -122,8 +122,21 @@ namespace ValdeTra.Mpp
             if (Lang == null) Lang = global.Lang;
             OptionsViewDate = global.OptionsViewDate;
             DatePattern = global.DatePattern;
-            Views = global.Views;
-            ActiveViewData = global.ActiveViewData;
+            // The global's tables, filters and views, as this file's own copies.
+            foreach (Table table in global.Tables)
+                Tables.Add((Table)table.Clone());
+            foreach (Filter filter in global.Filters)
+                Filters.Add((Filter)filter.Clone());
+            Views = new Dictionary<string, ViewData>();
+            foreach (var pair in global.Views)
+            {
+                var view = (ViewData)pair.Value.Clone();
+                view.mFile = this;
+                view.Table = view.Table == null ? null : Tables[global.Tables.IndexOf(view.Table)];
+                view.Filter = view.Filter == null ? null : Filters[global.Filters.IndexOf(view.Filter)];
+                Views[pair.Key] = view;
+            }
+            ActiveViewData = global.ActiveViewData == null ? null : Views.Values.FirstOrDefault(v => v.Name == global.ActiveViewData.Name);
         }
 
         /// <summary>

@@ -48,7 +48,8 @@ namespace ValdeTra.Mpp
     }
 
     /// <summary>
-    /// Project options: the schedule units that new durations and work are entered in.
+    /// Project options: the schedule units that new durations and work are entered in, and how
+    /// time unit labels are shown.
     /// </summary>
     public class ProjectOptions
     {
@@ -58,6 +59,23 @@ namespace ValdeTra.Mpp
             public TimeUnitsEnum WorkTypeUnits { get; set; } = TimeUnitsEnum.HOURS;
         }
 
+        /// <summary>
+        /// How time unit labels are written: each TimeUnits_ value picks one of the language's
+        /// label sets (kDate_0_ "d", kDate_1_ "day", kDate_2_ "day" in full words).
+        /// </summary>
+        public class EditOptions
+        {
+            public int TimeUnits_Minutes { get; set; } = 1;
+            public int TimeUnits_Hours { get; set; } = 1;
+            public int TimeUnits_Days { get; set; } = 2;
+            public int TimeUnits_Weeks { get; set; } = 1;
+            public int TimeUnits_Months { get; set; } = 1;
+            public int TimeUnits_Years { get; set; } = 1;
+            public bool TimeUnits_AddSpaceBeforeLabel { get; set; } = true;
+        }
+
         public ScheduleOptions Schedule { get; } = new ScheduleOptions();
+
+        public EditOptions Edit { get; } = new EditOptions();
     }
 }

@@ -33,7 +33,8 @@ namespace ValdeTra.Mpp
                     ? ((Task)item).GetTaskFieldText(Field, 0, ((Task)item).ParentFile.Lang)
                     : ((Resource)item).GetResourceFieldText(Field, 0, ((Resource)item).ParentFile.Lang);
                 decimal a, b;
-                int c = decimal.TryParse(text, NumberStyles.Any, CultureInfo.CurrentCulture, out a) && decimal.TryParse(Value, NumberStyles.Any, CultureInfo.CurrentCulture, out b)
+                // A percent ("100%", "100.00 %") compares as its number.
+                int c = decimal.TryParse(text.TrimEnd('%', ' ', '\u00a0'), NumberStyles.Any, CultureInfo.CurrentCulture, out a) && decimal.TryParse(Value, NumberStyles.Any, CultureInfo.CurrentCulture, out b)
                     ? a.CompareTo(b) : string.Compare(text, Value, StringComparison.CurrentCultureIgnoreCase);
                 switch (Test)
                 {

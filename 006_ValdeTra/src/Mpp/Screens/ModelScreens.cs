@@ -124,21 +124,20 @@ namespace ValdeTra.Mpp
         }
 
         /// <summary>
-        /// One of the built-in tables: "Entry" has the ID, name, duration, start, finish,
-        /// predecessors and resource names of tasks (for resources: ID, name, initials, group, max
-        /// units, standard rate).
+        /// One of the built-in tables, by its English name (Entry, Cost, Earned Value, Summary,
+        /// Usage, Variance, Work; for resources also Entry - Work Resources and Entry - Material
+        /// Resources), with Microsoft Project's columns for the fields the model has. The name is
+        /// the language's (kTable_...). A name that is not built in gets the Entry columns.
         /// </summary>
         public Table(string name, bool resourceFlag, Lang lang)
         {
-            Name = name;
+            Name = StandardViews.Localized(lang, "kTable_", name);
             ResourceFlag = resourceFlag;
-            int[][] columns = resourceFlag
-                ? new[] { new[] { 0, 6 }, new[] { 1, 24 }, new[] { 2, 8 }, new[] { 3, 10 }, new[] { 4, 10 }, new[] { 6, 12 } }
-                : new[] { new[] { FieldConstants.TASK_ID, 6 }, new[] { FieldConstants.TASK_NAME, 24 }, new[] { FieldConstants.TASK_DURATION, 10 },
-                          new[] { FieldConstants.TASK_START, 14 }, new[] { FieldConstants.TASK_FINISH, 14 }, new[] { FieldConstants.TASK_PREDECESSORS, 12 },
-                          new[] { FieldConstants.TASK_RESOURCE_NAMES, 16 } };
-            foreach (int[] c in columns)
-                Columns.Add(new Column { FieldType = c[0], Width = c[1], Parent = this });
+            int[] fields;
+            if (!(resourceFlag ? StandardViews.ResourceTables : StandardViews.TaskTables).TryGetValue(name, out fields))
+                fields = (resourceFlag ? StandardViews.ResourceTables : StandardViews.TaskTables)["Entry"];
+            foreach (int field in fields)
+                Columns.Add(new Column { FieldType = field, Width = StandardViews.Width(field, resourceFlag), Parent = this });
         }
     }
 

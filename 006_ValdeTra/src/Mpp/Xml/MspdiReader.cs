@@ -51,6 +51,7 @@ namespace ValdeTra.Mpp
             ReadTasks(project);
             ReadResources(project);
             ReadAssignments(project);
+            ReadViews(project);
         }
 
         #region values
@@ -121,6 +122,45 @@ namespace ValdeTra.Mpp
             return new MPPDuration(m_file, Span(e, name).TotalMinutes * 10, format);
         }
         #endregion
+
+        /// <summary>
+        /// The built-in tables, filters and views the file names (Tables/Table/Name, ...), each made
+        /// with Microsoft Project's settings; those the file already has, from its global file, are
+        /// kept. A table name gives the task table and the resource table of that name.
+        /// </summary>
+        private void ReadViews(XElement p)
+        {
+            var lang = m_file.Lang;
+            foreach (var name in Names(p, "Tables", "Table"))
+            {
+                foreach (bool resources in new[] { false, true })
+                {
+                    if (!(resources ? StandardViews.ResourceTables : StandardViews.TaskTables).ContainsKey(name)) continue;
+                    var table = new Table(name, resources, lang);
+                    if (!m_file.Tables.Any(t => t.Name == table.Name && t.ResourceFlag == resources))
+                        m_file.Tables.Add(table);
+                }
+            }
+            foreach (var name in Names(p, "Filters", "Filter"))
+            {
+                var filter = StandardViews.Filter(name, lang);
+                if (filter != null && !m_file.Filters.Any(f => f.Name == filter.Name && f.Type == filter.Type))
+                    m_file.Filters.Add(filter);
+            }
+            foreach (var name in Names(p, "Views", "View"))
+            {
+                if (m_file.Views.ContainsKey(StandardViews.Localized(lang, StandardViews.ViewKey, name))) continue;
+                var view = StandardViews.View(name, m_file);
+                if (view != null)
+                    m_file.Views[view.Name] = view;
+            }
+        }
+
+        private static IEnumerable<string> Names(XElement p, string list, string item)
+        {
+            var e = Child(p, list);
+            return e == null ? Enumerable.Empty<string>() : Children(e, item).Select(i => Text(i, "Name")).Where(n => !string.IsNullOrEmpty(n));
+        }
 
         private void ReadHeader(XElement p)
         {

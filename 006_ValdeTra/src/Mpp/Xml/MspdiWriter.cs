@@ -51,6 +51,9 @@ namespace ValdeTra.Mpp
                 E("WeekStartDay", h.WeekStartDay),
                 Date("StatusDate", h.StatusDate),
                 E("NewTasksAreManual", Bool(s.DefaultTaskMode == MPPTaskModeEnum.Manual)),
+                new XElement(Ns + "Views", f.Views.Values.Select(v => Named("View", StandardViews.English(f.Lang, StandardViews.ViewKey, v.Name)))),
+                new XElement(Ns + "Filters", f.Filters.Select(x => Named("Filter", StandardViews.English(f.Lang, StandardViews.FilterKey, x.Name)))),
+                new XElement(Ns + "Tables", f.Tables.Select(t => StandardViews.English(f.Lang, StandardViews.TableKey, t.Name)).Distinct().Select(n => Named("Table", n))),
                 new XElement(Ns + "Calendars", f.Calendars.Select(WriteCalendar)),
                 new XElement(Ns + "Tasks", f.AllTasks.Cast<Task>().Select(WriteTask)),
                 new XElement(Ns + "Resources", f.AllResources.Cast<Resource>().Select(WriteResource)),
@@ -63,6 +66,12 @@ namespace ValdeTra.Mpp
         private static XElement E(string name, object value)
         {
             return new XElement(Ns + name, value);
+        }
+
+        /// <summary>A view, table or filter by its name: &lt;View&gt;&lt;Name&gt;Gantt Chart&lt;/Name&gt;&lt;/View&gt;.</summary>
+        private static XElement Named(string element, string name)
+        {
+            return new XElement(Ns + element, E("Name", name));
         }
 
         private static int Bool(bool b)

@@ -62,7 +62,14 @@ namespace ProjectViewer_android.Classes.Dialogs.Report
             ReportsStandardEnum.ContractProjectBudgetProjections,
             ReportsStandardEnum.ProjectContractBudgetProjections,
             ReportsStandardEnum.ProjectMonthlyContractProjections,
-            ReportsStandardEnum.ContractMonthlyProjections
+            ReportsStandardEnum.ContractMonthlyProjections,
+            // The standard project reports that HReports builds
+            ReportsStandardEnum.ProjectSummary, ReportsStandardEnum.TopLevelTasks, ReportsStandardEnum.CriticalTasks, ReportsStandardEnum.Milestones, ReportsStandardEnum.WorkingDays,
+            ReportsStandardEnum.UnstartedTasks, ReportsStandardEnum.TasksStartingSoon, ReportsStandardEnum.TasksInProgress, ReportsStandardEnum.CompletedTasks, ReportsStandardEnum.ShouldHaveStartedTasks, ReportsStandardEnum.SlippingTasks,
+            ReportsStandardEnum.CashFlow, ReportsStandardEnum.BudgetReport, ReportsStandardEnum.OverbudgetTasks, ReportsStandardEnum.OverbudgetResources, ReportsStandardEnum.EarnedValue,
+            ReportsStandardEnum.WhoDoesWhat, ReportsStandardEnum.WhoDoesWhatWhen, ReportsStandardEnum.ToDoList, ReportsStandardEnum.OverallocatedResource, ReportsStandardEnum.TaskUsage, ReportsStandardEnum.ResourceUsage,
+            ReportsStandardEnum.Task, ReportsStandardEnum.Resource, ReportsStandardEnum.ResourceMaterial, ReportsStandardEnum.ResourceWork,
+            ReportsStandardEnum.RiskOverview, ReportsStandardEnum.RiskUnstarted, ReportsStandardEnum.RiskShouldHaveStarted, ReportsStandardEnum.RiskCompleted
         };
 
         Button selectButton;
@@ -97,6 +104,13 @@ namespace ProjectViewer_android.Classes.Dialogs.Report
             Names[rpGroups.Status] = new ReportsStandardEnum[]    { ReportsStandardEnum.ContractMonthlyProjections, ReportsStandardEnum.ContractStatusSummary, ReportsStandardEnum.ContractProjectBudgetProjections,
                                                                           ReportsStandardEnum.ProjectProjectedQuantitySummary};
             Names[rpGroups.Graphs] = new ReportsStandardEnum[]    { ReportsStandardEnum.ProjectPCIandDIGraph, ReportsStandardEnum.ProjectSPIandCPIGraph };
+            // The groups the report menus open: the phone backstage names them rpOverview ... rpWorkload, the tablet ribbon
+            // rpLocalStandardReports ... rpResources (rpAssigments is rpAssignments).
+            Names[rpGroups.rpOverview] = Names[rpGroups.rpLocalStandardReports] = new ReportsStandardEnum[] { ReportsStandardEnum.ProjectSummary, ReportsStandardEnum.TopLevelTasks, ReportsStandardEnum.CriticalTasks, ReportsStandardEnum.Milestones, ReportsStandardEnum.WorkingDays };
+            Names[rpGroups.rpCurrentActivities] = Names[rpGroups.rpRunningSchedule] = new ReportsStandardEnum[] { ReportsStandardEnum.UnstartedTasks, ReportsStandardEnum.TasksStartingSoon, ReportsStandardEnum.TasksInProgress, ReportsStandardEnum.CompletedTasks, ReportsStandardEnum.ShouldHaveStartedTasks, ReportsStandardEnum.SlippingTasks };
+            Names[rpGroups.rpCosts] = new ReportsStandardEnum[] { ReportsStandardEnum.CashFlow, ReportsStandardEnum.BudgetReport, ReportsStandardEnum.OverbudgetTasks, ReportsStandardEnum.OverbudgetResources, ReportsStandardEnum.EarnedValue };
+            Names[rpGroups.rpAssignments] = new ReportsStandardEnum[] { ReportsStandardEnum.WhoDoesWhat, ReportsStandardEnum.WhoDoesWhatWhen, ReportsStandardEnum.ToDoList, ReportsStandardEnum.OverallocatedResource };
+            Names[rpGroups.rpWorkload] = Names[rpGroups.rpResources] = new ReportsStandardEnum[] { ReportsStandardEnum.TaskUsage, ReportsStandardEnum.ResourceUsage };
 
             reportsToIcons = new Dictionary<ReportsStandardEnum, string>();
             // Builds icon names from the group's enum value plus one and the 1-based position,

@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ValdeTra.Mpp
+{
+    /// <summary>
+    /// Microsoft Project's built-in views, tables and filters, which a project file names by their
+    /// English names (the Views, Tables and Filters of the start file). In the file they carry the
+    /// language's names: kView_Gantt_Chart, kTable_Entry_Work_Resources,
+    /// kFRMFilter_Filters_DateRange ...
+    /// </summary>
+    internal static class StandardViews
+    {
+        internal const string ViewKey = "kView_";
+        internal const string TableKey = "kTable_";
+        internal const string FilterKey = "kFRMFilter_Filters_";
+
+        /// <summary>The columns of the task tables (fields the model shows).</summary>
+        internal static readonly Dictionary<string, int[]> TaskTables = new Dictionary<string, int[]>
+        {
+            { "Entry", new[] { 23, 14, 29, 35, 36, 47, 49 } },
+            { "Cost", new[] { 23, 14, 8, 5, 6, 7, 10 } },
+            { "Earned Value", new[] { 23, 14, 6, 5, 7 } },
+            { "Summary", new[] { 23, 14, 29, 35, 36, 32, 5, 0 } },
+            { "Usage", new[] { 23, 14, 0, 29, 35, 36 } },
+            { "Variance", new[] { 23, 14, 35, 36, 43, 44 } },
+            { "Work", new[] { 23, 14, 0, 1, 2, 4, 33 } }
+        };
+
+        /// <summary>The columns of the resource tables (GetResourceFieldText numbers).</summary>
+        internal static readonly Dictionary<string, int[]> ResourceTables = new Dictionary<string, int[]>
+        {
+            { "Entry", new[] { 0, 1, 2, 3, 4, 6, 7, 18, 5, 10 } },
+            { "Cost", new[] { 0, 1, 12, 17, 24, 11 } },
+            { "Earned Value", new[] { 0, 1, 17, 12, 11 } },
+            { "Summary", new[] { 0, 1, 3, 4, 6, 7, 12, 13 } },
+            { "Usage", new[] { 0, 1, 13 } },
+            { "Work", new[] { 0, 1, 13, 15, 14 } },
+            { "Entry - Work Resources", new[] { 0, 1, 2, 3, 4, 6, 7, 18, 5, 10 } },
+            { "Entry - Material Resources", new[] { 0, 1, 2, 3, 6, 18, 10 } }
+        };
+
+        /// <summary>Screen, table and items of each view.</summary>
+        private static readonly Dictionary<string, ScreenTypes> Views = new Dictionary<string, ScreenTypes>
+        {
+            { "Gantt Chart", ScreenTypes.GANTT_CHART },
+            { "Tracking Gantt", ScreenTypes.GANTT_CHART },
+            { "Task Sheet", ScreenTypes.TASK_SHEET },
+            { "Task Usage", ScreenTypes.TaskUsage },
+            { "Resource Sheet", ScreenTypes.RESOURCE_SHEET },
+            { "Resource Usage", ScreenTypes.ResourceUsage },
+            { "Network Diagram", ScreenTypes.NetworkDiagram },
+            { "Calendar", ScreenTypes.Calendar }
+        };
+
+        /// <summary>
+        /// The filters: items, whether values are asked for, and the tests (field, test, value;
+        /// a row starting with "or" is joined with Or). Filters that compare two fields of the item
+        /// (Slipping Tasks, Cost Overbudget) or need fields the model lacks are not built.
+        /// </summary>
+        private static readonly Dictionary<string, object[]> Filters = new Dictionary<string, object[]>
+        {
+            { "All Tasks", new object[] { ClassType.Task, false } },
+            { "Completed Tasks", new object[] { ClassType.Task, false, 32, "equals", "100" } },
+            { "Critical", new object[] { ClassType.Task, false, 19, "equals", "Yes" } },
+            { "Date Range...", new object[] { ClassType.Task, true, 36, "is greater than", "", 35, "is less than", "" } },
+            { "In Progress Tasks", new object[] { ClassType.Task, false, 41, "does not equal", "NA", 42, "equals", "NA" } },
+            { "Milestones", new object[] { ClassType.Task, false, 24, "equals", "Yes" } },
+            { "Should Start By...", new object[] { ClassType.Task, true, 35, "is less than", "", 41, "equals", "NA" } },
+            { "Summary Tasks", new object[] { ClassType.Task, false, 92, "equals", "Yes" } },
+            { "Top Level Tasks", new object[] { ClassType.Task, false, 85, "equals", "1" } },
+            { "Unstarted Tasks", new object[] { ClassType.Task, false, 41, "equals", "NA" } },
+            { "Using Resource...", new object[] { ClassType.Task, true, 49, "contains", "" } },
+            { "Work Complete", new object[] { ClassType.Task, false, 33, "equals", "100" } },
+            { "All Resources", new object[] { ClassType.Resource, false } },
+            { "Resource Range...", new object[] { ClassType.Resource, true, 1, "is greater than", "", 1, "is less than", "" } }
+        };
+
+        /// <summary>The key of a built-in name: kTable_Entry_Work_Resources, kFRMFilter_Filters_DateRange.</summary>
+        private static string Key(string prefix, string name)
+        {
+            if (prefix == FilterKey)
+                return prefix + new string(name.Where(char.IsLetterOrDigit).ToArray());
+            return prefix + name.Replace(" - ", "_").Replace(' ', '_');
+        }
+
+        /// <summary>The language's name of a built-in view, table or filter (the English name when it has none).</summary>
+        internal static string Localized(Lang lang, string prefix, string name)
+        {
+            string key = Key(prefix, name);
+            string text = lang != null ? lang.ValueForKey(key) : key;
+            return text == key ? name : text;
+        }
+
+        /// <summary>The English name of a view, table or filter shown under the language's name.</summary>
+        internal static string English(Lang lang, string prefix, string name)
+        {
+            IEnumerable<string> names = prefix == ViewKey ? Views.Keys : prefix == FilterKey ? Filters.Keys : ResourceTables.Keys.Union(TaskTables.Keys);
+            return names.FirstOrDefault(n => Localized(lang, prefix, n) == name) ?? name;
+        }
+
+        /// <summary>The width in characters of a column of the field: wide for names, narrow for IDs.</summary>
+        internal static int Width(int field, bool resourceFlag)
+        {
+            if (field == (resourceFlag ? 0 : FieldConstants.TASK_ID)) return 6;
+            if (field == (resourceFlag ? 1 : FieldConstants.TASK_NAME)) return 24;
+            return field == FieldConstants.TASK_START || field == FieldConstants.TASK_FINISH ? 14 : 12;
+        }
+
+        /// <summary>The built-in filter of that English name, or null when it is not built in.</summary>
+        internal static Filter Filter(string name, Lang lang)
+        {
+            object[] def;
+            if (!Filters.TryGetValue(name, out def)) return null;
+            var filter = new Filter { Name = Localized(lang, FilterKey, name), Type = (ClassType)def[0], RequestValues = (bool)def[1] };
+            for (int i = 2; i < def.Length; i += 3)
+                filter.Rows.Add(new Filter.Row { Field = (int)def[i], Test = (string)def[i + 1], Value = (string)def[i + 2] });
+            return filter;
+        }
+
+        /// <summary>
+        /// The built-in view of that English name on the file, or null when it is not built in. It
+        /// takes the file's table (Usage for the usage screens, else Entry) and its All Tasks or All
+        /// Resources filter, adding them to the file when it has none.
+        /// </summary>
+        internal static ViewData View(string name, MPPFile file)
+        {
+            ScreenTypes screen;
+            if (!Views.TryGetValue(name, out screen)) return null;
+            var view = new ViewData { mFile = file, Name = Localized(file.Lang, ViewKey, name), ScreenType = screen };
+            bool resources = view.ItemsType == ClassType.Resource;
+            string table = Localized(file.Lang, TableKey, screen == ScreenTypes.TaskUsage || screen == ScreenTypes.ResourceUsage ? "Usage" : "Entry");
+            view.Table = file.Tables.FirstOrDefault(t => t.Name == table && t.ResourceFlag == resources);
+            if (view.Table == null)
+            {
+                view.Table = new Table(English(file.Lang, TableKey, table), resources, file.Lang);
+                file.Tables.Add(view.Table);
+            }
+            string filter = Localized(file.Lang, FilterKey, resources ? "All Resources" : "All Tasks");
+            view.Filter = file.Filters.FirstOrDefault(f => f.Name == filter && f.Type == view.ItemsType);
+            if (view.Filter == null)
+            {
+                view.Filter = Filter(resources ? "All Resources" : "All Tasks", file.Lang);
+                file.Filters.Add(view.Filter);
+            }
+            return view;
+        }
+    }
+}
