@@ -107,6 +107,31 @@ namespace Tests
         }
 
         [Fact]
+        public void BlankStartFileLoadedAsTheAppDoesHasTheStandardViews()
+        {
+            // As AppActivity.GetGlobalMPP and LoadFile: the global from start<lang>.dat, then the
+            // blank file read against it.
+            var lang = new Lang();
+            using (var stream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Assets", "English.xml")))
+                lang.LoadLangFile(stream);
+            string start = Path.Combine(AppContext.BaseDirectory, "Assets", "starten.dat");
+            var global = new MPPFile("Global.xml", 0, lang, null);
+            using (var stream = File.OpenRead(start))
+                global.SetGlobal(stream, lang, new OptionsViewDate(lang));
+            var file = new MPPFile("empty", 0, lang, global);
+            using (var stream = File.OpenRead(start))
+                file.Reprocess(stream);
+
+            var gantt = file.Views[lang.ValueForKey("kView_Gantt_Chart")];
+            Assert.Equal(ScreenTypes.GANTT_CHART, gantt.ScreenType);
+            Assert.Same(file, gantt.mFile);
+            Assert.Equal(new[] { FieldConstants.TASK_ID, FieldConstants.TASK_NAME, FieldConstants.TASK_DURATION, FieldConstants.TASK_START,
+                FieldConstants.TASK_FINISH, FieldConstants.TASK_PREDECESSORS, FieldConstants.TASK_RESOURCE_NAMES }, gantt.Table.Columns.Select(c => c.FieldType));
+            Assert.Equal(ClassType.Resource, file.Views["Resource Usage"].Filter.Type);
+            Assert.Equal(8, file.Views.Count);
+        }
+
+        [Fact]
         public void SaveInAnUnknownFormatFails()
         {
             string contentType;

@@ -309,7 +309,7 @@ namespace ProjectViewer_android.Classes.Dialogs
       {
         // The undo action is registered before the insert so it records the table state the insert
         // changes.
-        AppActivity.MPPFile.undoManager.RegisterAction(UndoRedo.ActionType.InsertColumn, null);
+        AppActivity.MPPFile.undoManager.RegisterAction(ValdeTra.Mpp.UndoRedo.ActionType.InsertColumn, null);
         this.mTable.Columns.Insert(this.mIndex, this.mColumn);
       }
 

@@ -222,8 +222,27 @@ namespace ValdeTra.Mpp
     }
 }
 
+namespace ValdeTra.Mpp
+{
+    /// <summary>Task fields by name, as field numbers for Task.SetField.</summary>
+    public enum TaskFieldType
+    {
+        Name = FieldConstants.TASK_NAME,
+        Calendar = FieldConstants.TASK_CALENDARGUID
+    }
+
+    /// <summary>Task field numbers by name.</summary>
+    public static class FieldTypes
+    {
+        public const int Deadline = FieldConstants.TASK_DEADLINE;
+    }
+}
+
 namespace ValdeTra.Mpp.UndoRedo
 {
+    /// <summary>Called after an undo step is registered.</summary>
+    public delegate void NotifyOnRegister(object sender, System.EventArgs e);
+
     /// <summary>What an undo step restores.</summary>
     public enum ActionType
     {

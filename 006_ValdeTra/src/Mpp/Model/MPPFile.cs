@@ -81,6 +81,10 @@ namespace ValdeTra.Mpp
         public Hashtable Task_Enterprise_Extra_Fields { get; } = new Hashtable();
         public Dictionary<string, ViewData> Views { get; private set; } = new Dictionary<string, ViewData>();
         public ViewData ActiveViewData { get; set; }
+        /// <summary>The view shown when the file opens (and, split, in the bottom pane), and the filter applied by default.</summary>
+        public string DefaultViewName { get; set; }
+        public string DefaultViewBottomName { get; set; }
+        public string DefaultFilterName { get; set; }
         #endregion
 
         #region constructors

@@ -29,6 +29,9 @@ namespace ValdeTra.Mpp
         public bool CanUndo { get { return m_undo.Count > 0; } }
         public bool CanRedo { get { return m_redo.Count > 0; } }
 
+        /// <summary>Told when an action is registered (the app updates its undo and redo buttons).</summary>
+        public NotifyOnRegister notifyActionRegistered;
+
         public UndoManager(MPPFile file)
         {
             m_file = file;
@@ -39,6 +42,13 @@ namespace ValdeTra.Mpp
             if (IsRegisteringPaused || task == null) return;
             m_undo.Push(new Entry { Type = type, Task = task, Field = field, Text = Text(task, field), Bulk = bulkOperationGuid });
             m_redo.Clear();
+            notifyActionRegistered?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>An action that changes no task field (as inserting a column): nothing to record without a task.</summary>
+        public void RegisterAction(ActionType type, Task task)
+        {
+            RegisterAction(type, task, ClassType.Task, FieldConstants.TASK_NAME);
         }
 
         public void Undo()

@@ -169,7 +169,7 @@ namespace ValdeTra.Mpp
         /// Orders the items by the sort criteria. Tasks that keep the outline structure are
         /// ordered among their siblings only, each summary staying above its subtasks.
         /// </summary>
-        void SortItems(ArrayList items)
+        internal void SortItems(ArrayList items)
         {
             int[] criteria = { Sort_Criteria_1, Sort_Criteria_2, Sort_Criteria_3 };
             if (criteria.All(c => c == NoSort) || items.Count < 2)

@@ -39,6 +39,24 @@ namespace ValdeTra.Mpp
             return d.m_date;
         }
 
+        public long Ticks
+        {
+            get { return m_date.Ticks; }
+        }
+
+        /// <summary>"NA" for no date, otherwise the culture's short date.</summary>
+        public string ToShortDateString()
+        {
+            if (m_date == DateTime.MinValue || m_date == DateTime.MaxValue)
+                return "NA";
+            return m_date.ToString("d", CultureInfo.CurrentCulture);
+        }
+
+        public string ToShortDate()
+        {
+            return ToShortDateString();
+        }
+
         /// <summary>
         /// "NA" for no date, otherwise the short date and time of the current culture.
         /// </summary>

@@ -88,5 +88,10 @@ namespace ValdeTra.Mpp
         {
             return string.Join(",", this);
         }
+
+        public static explicit operator string(MPPTextList list)
+        {
+            return list?.ToString();
+        }
     }
 }
