@@ -39,5 +39,28 @@ namespace Tests
             Assert.True(b.SetField(FieldConstants.TASK_DURATION, "2d"));
             Assert.Equal(new DateTime(2025, 1, 9, 17, 0, 0), b.Finish.Date);
         }
+
+        [Fact]
+        public void WeeklyExceptionStopsWorkOnItsWeekdaysAndIsSavedAsWeekly()
+        {
+            var file = LoadSchedule();
+            var calendar = file.GetProjectCalendar();
+            var holiday = calendar.addCalendarException(-1);
+            holiday.FromDate = new DateTime(2025, 1, 13);
+            holiday.ToDate = new DateTime(2025, 1, 31);
+            // A new exception covers every day of its range, until it is made weekly.
+            Assert.False(calendar.isWorkingDate(new DateTime(2025, 1, 14)));
+            holiday.Units = MPXCalendarException.RecurrenceType.Week;
+            holiday.WeekDays = holiday.fromDayOfWeek(DayOfWeek.Monday) | holiday.fromDayOfWeek(DayOfWeek.Friday);
+            Assert.True(calendar.isWorkingDate(new DateTime(2025, 1, 14)));
+            string contentType;
+            var saved = new MPPFile(new Lang(), false, null, false, false);
+            saved.ImportFromXML(file.Save("XML", out contentType));
+            calendar = saved.GetProjectCalendar();
+            Assert.False(calendar.isWorkingDate(new DateTime(2025, 1, 13)));
+            Assert.True(calendar.isWorkingDate(new DateTime(2025, 1, 14)));
+            Assert.False(calendar.isWorkingDate(new DateTime(2025, 1, 31)));
+            Assert.True(calendar.isWorkingDate(new DateTime(2025, 2, 3)));
+        }
     }
 }

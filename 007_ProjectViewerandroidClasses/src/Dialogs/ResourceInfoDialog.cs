@@ -406,13 +406,13 @@ namespace ProjectViewer_android.Classes.Dialogs
             // Changing the order in one place means changing it in the other.
             switch (resource.Type.ResourceType)
             {
-                case ValdeTra.Mpp.ResourceType.Work:
+                case ValdeTra.Mpp.MPPResourceTypeEnum.Work:
                     resourceTypeSpinner.SetSelection(0);
                     break;
-                case ValdeTra.Mpp.ResourceType.Material:
+                case ValdeTra.Mpp.MPPResourceTypeEnum.Material:
                     resourceTypeSpinner.SetSelection(1);
                     break;
-                case ValdeTra.Mpp.ResourceType.Cost:
+                case ValdeTra.Mpp.MPPResourceTypeEnum.Cost:
                     resourceTypeSpinner.SetSelection(2);
                     break;
             }

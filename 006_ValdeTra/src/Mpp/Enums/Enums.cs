@@ -51,6 +51,25 @@ namespace ValdeTra.Mpp
         ResultsGraph = 22,
         Tasks = 23,
         Resources = 24,
+        // The app's names of the same screens: the views that the app shows keep their screen
+        // (see Velvario.Web.Utils.RemoveUnknownViews); the phone's portrait screens are the
+        // sheets, the usage sheet and the network diagram.
+        GanttView = GANTT_CHART,
+        TaskView = TASK_SHEET,
+        PortraitTask = TASK_SHEET,
+        PortraitResource = RESOURCE_SHEET,
+        PortraitUsageSheet = TaskUsage,
+        Network = NetworkDiagram,
+        SubprojectView = 25,
+        DetailGantt = 26,
+        PortfolioAnalyzer = 27,
+        PortraitGantt = 28,
+        PortraitNetwork = 29,
+        PortraitPlanning = 30,
+        PortraitRWG = 31,
+        PortraitTrackingGantt = 32,
+        RWG = 33,
+        TeamPlanner = 34,
         None = NONE,
         Null = -1
     }

@@ -1,7 +1,7 @@
 namespace ValdeTra.Mpp
 {
     /// <summary>
-    /// Task field identifiers. Microsoft Project's own fields keep the number that Project gives
+    /// Task and resource field identifiers. Microsoft Project's own fields keep the number that Project gives
     /// them (the low part of its task field ids, as in an MSPDI ExtendedAttribute FieldID:
     /// 188743680 + n). Fields that only this program has are numbered from 28672 (0x7000) up.
     /// </summary>
@@ -196,5 +196,24 @@ namespace ValdeTra.Mpp
         public const int TASK_AGILE_IS_SPRINT = 28681;
         public const int TASK_AGILE_SPRINT_NAME = 28682;
         public const int TASK_KANBAN_BOARD_STATUS_NAME = 28683;
+
+        // Resource fields (Resource.GetResourceFieldText numbers, Project's resource field ids less 205520896).
+        public const int RESOURCE_ID = 0;
+        public const int RESOURCE_NAME = 1;
+        public const int RESOURCE_INITIALS = 2;
+        public const int RESOURCE_GROUP = 3;
+        public const int RESOURCE_MAX_UNITS = 4;
+        public const int RESOURCE_BASE_CALENDAR = 5;
+        public const int RESOURCE_STANDARD_RATE = 6;
+        public const int RESOURCE_OVERTIME_RATE = 7;
+        public const int RESOURCE_CODE = 10;
+        public const int RESOURCE_ACTUAL_COST = 11;
+        public const int RESOURCE_COST = 12;
+        public const int RESOURCE_WORK = 13;
+        public const int RESOURCE_ACTUAL_WORK = 14;
+        public const int RESOURCE_BASELINE_WORK = 15;
+        public const int RESOURCE_BASELINE_COST = 17;
+        public const int RESOURCE_COST_PER_USE = 18;
+        public const int RESOURCE_COST_VARIANCE = 24;
     }
 }

@@ -12,6 +12,31 @@ namespace ValdeTra.Mpp
     /// (Microsoft Project XML, and the .mpp stand-in that keeps the same XML); scheduling is in
     /// MPPFile.Schedule.cs.
     /// </summary>
+    /// <summary>
+    /// A list of calendars (MPXCalendar items), as the app reads the base calendars: a list of
+    /// objects, or an ArrayList copy.
+    /// </summary>
+    public class CalendarList : List<object>
+    {
+        public static implicit operator ArrayList(CalendarList list)
+        {
+            var copy = new ArrayList();
+            copy.AddRange(list);
+            return copy;
+        }
+    }
+
+    /// <summary>The file's calendars; the app reads them as an ArrayList copy too.</summary>
+    public class MPXCalendarList : List<MPXCalendar>
+    {
+        public static implicit operator ArrayList(MPXCalendarList list)
+        {
+            var copy = new ArrayList();
+            copy.AddRange(list);
+            return copy;
+        }
+    }
+
     public partial class MPPFile
     {
         private static bool s_editMode;
@@ -20,7 +45,7 @@ namespace ValdeTra.Mpp
         private readonly ArrayList m_allTasks = new ArrayList();
         private readonly ArrayList m_allResources = new ArrayList();
         private readonly ArrayList m_allResourceAssignments = new ArrayList();
-        private readonly List<MPXCalendar> m_calendars = new List<MPXCalendar>();
+        private readonly MPXCalendarList m_calendars = new MPXCalendarList();
         #endregion
 
         #region properties
@@ -53,8 +78,8 @@ namespace ValdeTra.Mpp
         public ValdeTra.Support.Collections.SortedList<int, Task> TasksIDs { get; set; } = new ValdeTra.Support.Collections.SortedList<int, Task>();
         public Dictionary<int, Task> allTasks { get; set; } = new Dictionary<int, Task>();
         /// <summary>Every calendar: the base calendars and the resource calendars.</summary>
-        public List<MPXCalendar> Calendars { get { return m_calendars; } }
-        public List<MPXCalendar> BaseCalendars { get { return m_calendars.Where(c => c.IsBaseCalendar).ToList(); } }
+        public MPXCalendarList Calendars { get { return m_calendars; } }
+        public CalendarList BaseCalendars { get { var list = new CalendarList(); list.AddRange(m_calendars.Where(c => c.IsBaseCalendar)); return list; } }
 
         /// <summary>The project summary task (unique ID 0).</summary>
         public Task ProjectTask { get; set; }
@@ -253,8 +278,8 @@ namespace ValdeTra.Mpp
         /// </summary>
         public MPXCalendar GetProjectCalendar()
         {
-            var calendar = BaseCalendars.FirstOrDefault(c => string.Equals(c.Name, ProjectHeader.Calendar, StringComparison.OrdinalIgnoreCase))
-                ?? BaseCalendars.FirstOrDefault();
+            var calendar = BaseCalendars.Cast<MPXCalendar>().FirstOrDefault(c => string.Equals(c.Name, ProjectHeader.Calendar, StringComparison.OrdinalIgnoreCase))
+                ?? BaseCalendars.Cast<MPXCalendar>().FirstOrDefault();
             if (calendar == null)
             {
                 calendar = MPXCalendar.CreateStandard(this, ProjectHeader.Calendar, m_calendars.Count == 0 ? 1 : m_calendars.Max(c => c.UniqueID) + 1);

@@ -63,6 +63,12 @@ namespace ValdeTra.Mpp
             else h.SetInterval(start, end, 1);
         }
 
+        /// <summary>The calendar's name, as lists of calendars show it.</summary>
+        public override string ToString()
+        {
+            return Name;
+        }
+
         public MPXCalendarException addCalendarException()
         {
             var e = new MPXCalendarException(ParentFile, this);
@@ -71,20 +77,25 @@ namespace ValdeTra.Mpp
             return e;
         }
 
+        /// <summary>
+        /// Forgets the working hours found for each date, here and in the calendars based on this
+        /// one, after the week or the exceptions changed.
+        /// </summary>
         public void ClearCalendarHoursCache()
         {
             m_cache.Clear();
+            if (ParentFile != null)
+                foreach (var c in ParentFile.Calendars)
+                    if (c.BaseCalendar == this) c.m_cache.Clear();
         }
 
         /// <summary>
         /// The weekday hours, day 1 (Sunday) to 7 (Saturday), taken from the base calendar when
-        /// this calendar does not set them.
+        /// this calendar does not set them, or the default day when no calendar does.
         /// </summary>
         public MPXCalendarHours getCalendarHours(int day)
         {
-            var h = Hours[day - 1];
-            if (h == null && BaseCalendar != null) return BaseCalendar.getCalendarHours(day);
-            return h ?? new MPXCalendarHours(ParentFile, this);
+            return DayHours(day - 1);
         }
 
         /// <summary>

@@ -1,8 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ValdeTra.Mpp
 {
+    /// <summary>Interval 1 to 3 of a day's working hours.</summary>
+    public enum IntervalType
+    {
+        First = 1,
+        Second = 2,
+        Third = 3
+    }
+
     /// <summary>
     /// The working hours of one day: up to three intervals. Times are kept as DateTime.MinValue
     /// plus the time of day (an interval ending at midnight ends a day later); each Interval is
@@ -50,6 +59,34 @@ namespace ValdeTra.Mpp
                 case 2: FromTime2 = f; ToTime2 = t; break;
                 case 3: FromTime3 = f; ToTime3 = t; break;
             }
+        }
+
+        /// <summary>Sets an interval from the times of day of two dates.</summary>
+        public void SetInterval(DateTime from, DateTime to, IntervalType number)
+        {
+            SetInterval(from.TimeOfDay, to.TimeOfDay, (int)number);
+        }
+
+        /// <summary>No working time: every interval emptied.</summary>
+        public void ClearIntervals()
+        {
+            FromTime1 = ToTime1 = FromTime2 = ToTime2 = FromTime3 = ToTime3 = DateTime.MinValue;
+            ParentCalendar?.ClearCalendarHoursCache();
+        }
+
+        /// <summary>The file's default working day (8:00-12:00 and 13:00-17:00 by default).</summary>
+        public void SetDefaultIntervals()
+        {
+            ClearIntervals();
+            MPXCalendar.SetDefaultHours(this, ParentFile);
+        }
+
+        /// <summary>Same working intervals as the other hours.</summary>
+        internal bool SameHours(MPXCalendarHours other)
+        {
+            var a = Ranges();
+            var b = other.Ranges();
+            return a.Count == b.Count && !a.Where((r, i) => !r.Equals(b[i])).Any();
         }
 
         /// <summary>

@@ -157,3 +157,46 @@ namespace ValdeTra.Mpp
         }
     }
 }
+
+namespace ValdeTra.Mpp
+{
+    /// <summary>How an assignment's work is spread over its duration (MSPDI WorkContour 0 to 8).</summary>
+    public enum MPPWorkContourEnum
+    {
+        Flat = 0,
+        BackLoaded = 1,
+        FrontLoaded = 2,
+        DoublePeak = 3,
+        EarlyPeak = 4,
+        LatePeak = 5,
+        Bell = 6,
+        Turtle = 7,
+        Contoured = 8
+    }
+
+    /// <summary>An assignment's work contour.</summary>
+    public class MPPWorkContour : MPPField
+    {
+        public MPPWorkContourEnum WorkContour { get; set; }
+
+        public MPPWorkContour(MPPFile _file, MPPWorkContourEnum _contour)
+        {
+            WorkContour = _contour;
+        }
+    }
+
+    public partial class ResourceAssignment
+    {
+        public MPPWorkContour WorkContour { get; set; }
+        /// <summary>When work on the assignment started and finished; null until then.</summary>
+        public MPPDate ActualStart { get; set; }
+        public MPPDate ActualFinish { get; set; }
+        public string Notes { get; set; } = "";
+
+        /// <summary>The resource the assignment is listed under.</summary>
+        public Resource m_ParentResource
+        {
+            get { return Resource; }
+        }
+    }
+}

@@ -24,6 +24,15 @@ namespace ValdeTra.Mpp
         public DateTime CurrentDate { get; set; } = DateTime.Today.AddHours(8);
         /// <summary>The month the fiscal year starts in (1 is January).</summary>
         public int FiscalYear { get; set; } = 1;
+        /// <summary>Scheduled from the start date (tasks as soon as possible), else from the finish date.</summary>
+        public bool StartSoon { get; set; } = true;
+        public bool ShowExternalPredecessors { get; set; } = true;
+        public bool ShowExternalSuccessors { get; set; } = true;
+        /// <summary>Summary tasks show their expand and collapse symbol.</summary>
+        public bool ShowOutlineSymbol { get; set; } = true;
+        public int Priority { get; set; } = 500;
+        /// <summary>The status date (StatusDate).</summary>
+        public DateTime DateStatus { get { return StatusDate; } }
     }
 
     /// <summary>

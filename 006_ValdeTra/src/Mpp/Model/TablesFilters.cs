@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ValdeTra.Support.Collections;
 
 namespace ValdeTra.Mpp
 {
@@ -27,24 +30,45 @@ namespace ValdeTra.Mpp
             public string Value { get; set; } = "";
             public bool Or { get; set; }
 
+            /// <summary>
+            /// The values the row asks for before the filter is applied (FilterValue); a value
+            /// given there is compared instead of Value.
+            /// </summary>
+            public ArrayList Values { get; } = new ArrayList();
+
             public bool Passes(object item)
             {
-                string text = item is Task
-                    ? ((Task)item).GetTaskFieldText(Field, 0, ((Task)item).ParentFile.Lang)
+                var task = item as Task;
+                string text = task != null
+                    ? task.GetTaskFieldText(Field, 0, task.ParentFile.Lang)
                     : ((Resource)item).GetResourceFieldText(Field, 0, ((Resource)item).ParentFile.Lang);
+                object wanted = Values.Cast<FilterValue>().Where(v => v.ValueType == FilterValue.ValueTypes.Value && v.Value != null).Select(v => v.Value).FirstOrDefault();
+                Type type = MPPFields.GetType(Field, task != null ? ClassType.Task : ClassType.Resource);
+                string value = wanted == null ? Value
+                    : type == typeof(MPPBool) && !(wanted is string) ? (Convert.ToInt32(wanted) != 0 ? "Yes" : "No")
+                    : type == typeof(MPPCost) && !(wanted is string) ? (Convert.ToDecimal(wanted) / 100).ToString(CultureInfo.CurrentCulture)
+                    : wanted is DateTime ? "" : Convert.ToString(wanted, CultureInfo.CurrentCulture);
                 decimal a, b;
-                // A percent ("100%", "100.00 %") compares as its number.
-                int c = decimal.TryParse(text.TrimEnd('%', ' ', '\u00a0'), NumberStyles.Any, CultureInfo.CurrentCulture, out a) && decimal.TryParse(Value, NumberStyles.Any, CultureInfo.CurrentCulture, out b)
-                    ? a.CompareTo(b) : string.Compare(text, Value, StringComparison.CurrentCultureIgnoreCase);
+                int c;
+                var date = task != null && wanted is DateTime ? MPPFields.GetTaskPropertyValue(Field, task) as MPPDate : null;
+                if (date != null)
+                    c = date.Date.Date.CompareTo(((DateTime)wanted).Date);
+                // A number with a unit ("5 days", "100%") compares as its number.
+                else if (decimal.TryParse(s_number.Match(text).Value, NumberStyles.Any, CultureInfo.CurrentCulture, out a) && decimal.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out b))
+                    c = a.CompareTo(b);
+                else
+                    c = string.Compare(text, value, StringComparison.CurrentCultureIgnoreCase);
                 switch (Test)
                 {
                     case "does not equal": return c != 0;
                     case "is greater than": return c > 0;
                     case "is less than": return c < 0;
-                    case "contains": return text.IndexOf(Value, StringComparison.CurrentCultureIgnoreCase) >= 0;
+                    case "contains": return text.IndexOf(value, StringComparison.CurrentCultureIgnoreCase) >= 0;
                     default: return c == 0;
                 }
             }
+
+            private static readonly Regex s_number = new Regex(@"^\s*[-+]?[0-9][0-9.,]*(?=\s*[^0-9.,]*$)");
         }
 
         public string Name { get; set; } = "";
@@ -76,6 +100,39 @@ namespace ValdeTra.Mpp
             filter = _filter;
             file = _file;
         }
+
+        /// <summary>
+        /// The choices for a value of a Yes/No or list field: Yes and No, or the texts the
+        /// file's tasks (resources) have in the field, each once, in order.
+        /// </summary>
+        public string[] GetList(Type fieldType, int field, ClassType type)
+        {
+            if (fieldType == typeof(MPPBool))
+                return new[] { file.Lang != null ? file.Lang.ValueForKey("kYes") : "Yes", file.Lang != null ? file.Lang.ValueForKey("kNo") : "No" };
+            var texts = type == ClassType.Resource
+                ? file.AllResources.Cast<Resource>().Select(r => r.GetResourceFieldText(field, 0, file.Lang))
+                : file.AllTasks.Cast<Task>().Where(t => !t.IsNull).Select(t => t.GetTaskFieldText(field, 0, file.Lang));
+            return texts.SelectMany(t => t.Split(',')).Select(t => t.Trim()).Where(t => t.Length > 0)
+                .Distinct().OrderBy(t => t, StringComparer.CurrentCultureIgnoreCase).ToArray();
+        }
+    }
+
+    /// <summary>
+    /// A value of a filter row: one asked of the user (ValueTypes.Value, with its prompt Text)
+    /// or one written in the filter.
+    /// </summary>
+    public class FilterValue
+    {
+        public enum ValueTypes
+        {
+            Value,
+            Constant
+        }
+
+        public ValueTypes ValueType { get; set; }
+        public string Text { get; set; } = "";
+        /// <summary>The value given: text, a date, a number (cost in cents), or 1/0 for Yes/No.</summary>
+        public object Value { get; set; }
     }
 
     /// <summary>

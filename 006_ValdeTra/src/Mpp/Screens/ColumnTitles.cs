@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 
@@ -19,8 +20,8 @@ namespace ValdeTra.Mpp
         static readonly string[] TaskNames = new string[FieldCount];
         static readonly string[] ResourceNames = new string[FieldCount];
 
-        public readonly string[] TASK_COLUMNS = new string[FieldCount];
-        public readonly string[] RESOURCE_COLUMNS = new string[FieldCount];
+        public readonly List<string> TASK_COLUMNS = new List<string>(new string[FieldCount]);
+        public readonly List<string> RESOURCE_COLUMNS = new List<string>(new string[FieldCount]);
 
         static ColumnTitles()
         {

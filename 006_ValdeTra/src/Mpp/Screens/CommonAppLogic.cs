@@ -42,7 +42,7 @@ namespace ValdeTra.Mpp
     /// <summary>
     /// A field's title in the file: its own name, or the custom name the user gave it.
     /// </summary>
-    public class ColumnTitle
+    public partial class ColumnTitle
     {
         public string Name { get; set; }
         public string CustomName { get; set; }

@@ -113,8 +113,18 @@ namespace ValdeTra.Mpp
             object[] def;
             if (!Filters.TryGetValue(name, out def)) return null;
             var filter = new Filter { Name = Localized(lang, FilterKey, name), Type = (ClassType)def[0], RequestValues = (bool)def[1] };
+            ColumnTitles titles = filter.RequestValues ? new ColumnTitles(lang) : null;
             for (int i = 2; i < def.Length; i += 3)
-                filter.Rows.Add(new Filter.Row { Field = (int)def[i], Test = (string)def[i + 1], Value = (string)def[i + 2] });
+            {
+                var row = new Filter.Row { Field = (int)def[i], Test = (string)def[i + 1], Value = (string)def[i + 2] };
+                // A row without a value asks for it: "Finish is greater than".
+                if (filter.RequestValues && row.Value.Length == 0)
+                {
+                    string field = filter.Type == ClassType.Resource ? titles.RESOURCE_COLUMNS[row.Field] : titles.TASK_COLUMNS[row.Field];
+                    row.Values.Add(new FilterValue { ValueType = FilterValue.ValueTypes.Value, Text = field + " " + row.Test });
+                }
+                filter.Rows.Add(row);
+            }
             return filter;
         }
 

@@ -105,7 +105,12 @@ namespace ValdeTra.Mpp
         {
             Filter clone = new Filter { Name = Name, Type = Type, RequestValues = RequestValues, ID = ID, ShowInMenu = ShowInMenu };
             foreach (Row row in Rows)
-                clone.Rows.Add(new Row { Field = row.Field, Test = row.Test, Value = row.Value, Or = row.Or });
+            {
+                var copy = new Row { Field = row.Field, Test = row.Test, Value = row.Value, Or = row.Or };
+                foreach (FilterValue v in row.Values)
+                    copy.Values.Add(new FilterValue { ValueType = v.ValueType, Text = v.Text, Value = v.Value });
+                clone.Rows.Add(copy);
+            }
             return clone;
         }
 

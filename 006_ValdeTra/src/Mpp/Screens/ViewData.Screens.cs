@@ -22,6 +22,8 @@ namespace ValdeTra.Mpp
     {
         public const int NoField = 65535;
 
+        /// <summary>The style's name ("Task", "Milestone", ...).</summary>
+        public string Style_Name { get; set; } = "";
         /// <summary>Gantt row of the bar (0 the first).</summary>
         public int Style_Row { get; set; }
         /// <summary>The tasks the style is for and not for (Task.StyleTaskFlags).</summary>

@@ -38,6 +38,11 @@ namespace ValdeTra.Mpp
             set { m_bool = value; }
         }
 
+        public bool GetValueOrDefault()
+        {
+            return m_bool;
+        }
+
         public static implicit operator bool(MPPBool b)
         {
             return b != null && b.m_bool;

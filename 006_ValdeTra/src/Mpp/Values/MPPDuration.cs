@@ -81,6 +81,9 @@ namespace ValdeTra.Mpp
 
         public MPPDuration(MPPFile _file, double _mppValue, TimeUnitsEnum _type) : this(_file, _mppValue, (int)_type) { }
 
+        /// <summary>A copy of the duration.</summary>
+        public MPPDuration(MPPFile _file, MPPDuration _duration) : this(_file, _duration.m_mppValue, _duration.m_type) { }
+
         public double MppValue
         {
             get { return m_mppValue; }

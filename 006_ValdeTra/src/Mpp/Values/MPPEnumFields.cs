@@ -33,6 +33,12 @@ namespace ValdeTra.Mpp
         {
             return m_names[Convert.ToInt32(m_value)];
         }
+
+        /// <summary>The choice's name as the language shows it (the English name when it has none).</summary>
+        public string ToString(Lang lang)
+        {
+            return ToString();
+        }
     }
 
     /// <summary>A task's constraint type.</summary>
@@ -45,6 +51,7 @@ namespace ValdeTra.Mpp
         };
 
         public MPPConstraintType(MPPFile _file, int _type) : base(Names, (ConstraintTypeEnum)_type) { }
+        public MPPConstraintType(MPPFile _file, ConstraintTypeEnum _type) : base(Names, _type) { }
         public MPPConstraintType(MPPFile _file, string _type) : base(Names, _type) { }
 
         public ConstraintTypeEnum Type { get { return m_value; } set { m_value = value; } }
@@ -56,6 +63,7 @@ namespace ValdeTra.Mpp
         private static readonly string[] Names = { "Fixed Units", "Fixed Duration", "Fixed Work" };
 
         public MPPTaskType(MPPFile _file, int _type) : base(Names, (MPPTaskTypeEnum)_type) { }
+        public MPPTaskType(MPPFile _file, MPPTaskTypeEnum _type) : base(Names, _type) { }
         public MPPTaskType(MPPFile _file, string _type) : base(Names, _type) { }
 
         public MPPTaskTypeEnum TaskType { get { return m_value; } set { m_value = value; } }

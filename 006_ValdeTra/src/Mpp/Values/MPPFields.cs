@@ -105,6 +105,42 @@ namespace ValdeTra.Mpp
             return field >= 0x8000;
         }
 
+        private static readonly Dictionary<int, string> ResourceProperties = new Dictionary<int, string>
+        {
+            { 0, "ID" }, { 1, "Name" }, { 2, "Initials" }, { 3, "Group" }, { 4, "MaxUnits" }, { 5, "BaseCalendar" },
+            { 6, "StandardRate" }, { 7, "OvertimeRate" }, { 10, "Code" }, { 11, "ActualCost" }, { 12, "Cost" },
+            { 13, "Work" }, { 14, "ActualWork" }, { 15, "BaselineWork" }, { 17, "BaselineCost" }, { 18, "CostPerUse" },
+            { 24, "Cost" }
+        };
+
+        /// <summary>
+        /// The value type of a task or resource field (MPPDate, MPPCost, MPPBool, MPPTextList,
+        /// string ...); string for a number that is no field.
+        /// </summary>
+        public static Type GetType(int field, ClassType type)
+        {
+            PropertyInfo property;
+            if (type == ClassType.Resource)
+            {
+                string name;
+                property = ResourceProperties.TryGetValue(field, out name) ? typeof(Resource).GetProperty(name) : null;
+                return property != null ? property.PropertyType : typeof(string);
+            }
+            property = Property(field);
+            if (property != null) return property.PropertyType;
+            MPPFieldType custom;
+            if (!CustomFields.TryGetValue(field, out custom)) return typeof(string);
+            switch (custom)
+            {
+                case MPPFieldType.DATE: return typeof(MPPDate);
+                case MPPFieldType.DURATION: return typeof(MPPDuration);
+                case MPPFieldType.CURRENCY: return typeof(MPPCost);
+                case MPPFieldType.BOOLEAN: return typeof(MPPBool);
+                case MPPFieldType.NUMBER: return typeof(MPPNumber);
+                default: return typeof(string);
+            }
+        }
+
         internal static MPPFieldType TaskFieldType(int field)
         {
             MPPFieldType type;

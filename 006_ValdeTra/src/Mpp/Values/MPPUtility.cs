@@ -85,6 +85,24 @@ namespace ValdeTra.Mpp
             }
         }
 
+        /// <summary>
+        /// The x-th (1 first to 4 fourth, 5 last) weekday (0 Sunday to 6 Saturday) of the month of
+        /// the date, at the date's time of day.
+        /// </summary>
+        public static DateTime GetXthDayOfWeekInMonth(int x, int dayOfWeek, DateTime month)
+        {
+            var first = new DateTime(month.Year, month.Month, 1);
+            var day = first.AddDays(((dayOfWeek - (int)first.DayOfWeek) % 7 + 7) % 7 + 7 * (Math.Min(x, 5) - 1));
+            while (day.Month != month.Month) day = day.AddDays(-7);
+            return day + month.TimeOfDay;
+        }
+
+        /// <summary>Whether the two dates fall in the same week (weeks start on Sunday).</summary>
+        public static bool InSameWeek(DateTime a, DateTime b)
+        {
+            return a.Date.AddDays(-(int)a.DayOfWeek) == b.Date.AddDays(-(int)b.DayOfWeek);
+        }
+
         private static readonly Regex s_amount = new Regex(@"^\s*([-+]?[0-9]*[.,]?[0-9]+)\s*([a-z%]*)\s*(\??)\s*$", RegexOptions.IgnoreCase);
 
         /// <summary>

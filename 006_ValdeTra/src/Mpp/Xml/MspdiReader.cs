@@ -174,6 +174,7 @@ namespace ValdeTra.Mpp
             if (Child(p, "FinishDate") != null) h.FinishDate = Date(p, "FinishDate");
             h.StatusDate = Date(p, "StatusDate");
             h.WeekStartDay = Int(p, "WeekStartDay");
+            h.StartSoon = Bool(p, "ScheduleFromStart", true);
             if (Child(p, "MinutesPerDay") != null) s.DefaultHoursInDay = Int(p, "MinutesPerDay") / 60.0;
             if (Child(p, "MinutesPerWeek") != null) s.DefaultHoursInWeek = Int(p, "MinutesPerWeek") / 60.0;
             if (Child(p, "DaysPerMonth") != null) s.DefaultDaysPerMonth = Int(p, "DaysPerMonth");
@@ -253,9 +254,9 @@ namespace ValdeTra.Mpp
         }
 
         /// <summary>
-        /// An exception over a date range. A recurring one (daily every n days, weekly on some
-        /// days every n weeks, monthly or yearly on a day of the month) becomes one exception per
-        /// day it falls on; other kinds cover the whole range.
+        /// An exception over a date range. A daily, weekly or yearly (on a day of the month) one
+        /// keeps its recurrence; a monthly one (on a day of the month, every n months) becomes one
+        /// exception per day it falls on; other kinds cover the whole range.
         /// </summary>
         private void ReadException(XElement e, MPXCalendar calendar)
         {
@@ -264,27 +265,35 @@ namespace ValdeTra.Mpp
             DateTime from = Date(period, "FromDate").Date, to = Date(period, "ToDate").Date;
             int type = Int(e, "Type", 1), every = Math.Max(1, Int(e, "Period", 1));
             int days = Int(e, "DaysOfWeek"), month = Int(e, "Month"), monthDay = Int(e, "MonthDay");
-            Func<DateTime, bool> falls;
-            switch (type)
+            if (type == 1 || type == 2 || type == 6)
             {
-                case 1: falls = d => (d - from).Days % every == 0; break;
-                case 2: falls = d => d.Month == month + 1 && d.Day == monthDay; break;
-                case 4: falls = d => d.Day == monthDay && ((d.Year - from.Year) * 12 + d.Month - from.Month) % every == 0; break;
-                case 6: falls = d => (days & (1 << (int)d.DayOfWeek)) != 0 && ((d - from.AddDays(-(int)from.DayOfWeek)).Days / 7) % every == 0; break;
-                default: falls = d => true; break;
+                var x = AddException(e, calendar, from, to);
+                x.Units = type == 6 ? MPXCalendarException.RecurrenceType.Week
+                    : type == 2 ? MPXCalendarException.RecurrenceType.Year : MPXCalendarException.RecurrenceType.Day;
+                x.Every = every;
+                x.WeekDays = (MPXCalendarException.RecurrenceDays)days;
+                // Only the month and day count; year 4 is a leap year, so 29 February is kept too.
+                if (type == 2 && monthDay >= 1) x.YearDate = new DateTime(4, month + 1, monthDay);
+                return;
             }
+            Func<DateTime, bool> falls = d => true;
+            if (type == 4) falls = d => d.Day == monthDay && ((d.Year - from.Year) * 12 + d.Month - from.Month) % every == 0;
             var dates = new List<DateTime>();
             for (var d = from; d <= to; d = d.AddDays(1)) if (falls(d)) dates.Add(d);
             bool whole = dates.Count == (to - from).Days + 1;
             foreach (var d in whole ? new List<DateTime> { from } : dates)
-            {
-                var ex = calendar.addCalendarException();
-                ex.FromDate = d;
-                ex.ToDate = whole ? to : d;
-                ex.Name = Text(e, "Name") ?? "";
-                ex.IsWorking = Bool(e, "DayWorking");
-                if (ex.IsWorking) ReadWorkingTimes(e, ex);
-            }
+                AddException(e, calendar, d, whole ? to : d);
+        }
+
+        private MPXCalendarException AddException(XElement e, MPXCalendar calendar, DateTime from, DateTime to)
+        {
+            var ex = calendar.addCalendarException();
+            ex.FromDate = from;
+            ex.ToDate = to;
+            ex.Name = Text(e, "Name") ?? "";
+            ex.IsWorking = Bool(e, "DayWorking");
+            if (ex.IsWorking) ReadWorkingTimes(e, ex);
+            return ex;
         }
 
         private void ReadTasks(XElement p)
@@ -464,6 +473,10 @@ namespace ValdeTra.Mpp
                 a.ActualWork = new MPPWork(f, Span(e, "ActualWork"));
                 a.Cost = new MPPCost(f, Decimal(e, "Cost") / 100);
                 a.ActualCost = new MPPCost(f, Decimal(e, "ActualCost") / 100);
+                if (Child(e, "ActualStart") != null) a.ActualStart = MppDate(e, "ActualStart");
+                if (Child(e, "ActualFinish") != null) a.ActualFinish = MppDate(e, "ActualFinish");
+                a.Notes = Text(e, "Notes") ?? "";
+                a.WorkContour = new MPPWorkContour(f, (MPPWorkContourEnum)Int(e, "WorkContour"));
                 task.ResourceAssignments.Add(a);
                 f.addResourceAssignment(a);
                 Resource resource;

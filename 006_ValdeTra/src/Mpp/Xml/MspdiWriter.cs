@@ -34,7 +34,7 @@ namespace ValdeTra.Mpp
                 E("Company", h.Company),
                 E("Manager", h.Manager),
                 E("Author", h.Author),
-                E("ScheduleFromStart", 1),
+                E("ScheduleFromStart", Bool(h.StartSoon)),
                 Date("StartDate", h.StartDate),
                 Date("FinishDate", h.FinishDate),
                 E("CurrencyDigits", f.CurrencyFormat.CurrencyDecimalDigits),
@@ -149,15 +149,29 @@ namespace ValdeTra.Mpp
                         E("DayType", d + 1),
                         E("DayWorking", Bool(c.Hours[d].IntervalTotal > 0)),
                         WorkingTimes(c.Hours[d])))),
-                c.Exceptions.Count == 0 ? null : new XElement(Ns + "Exceptions", c.Exceptions.Select(x =>
-                    new XElement(Ns + "Exception",
-                        E("EnteredByOccurrences", 0),
-                        new XElement(Ns + "TimePeriod", Date("FromDate", x.FromDate.Date), Date("ToDate", x.ToDate.Date.AddHours(23).AddMinutes(59))),
-                        E("Occurrences", 1),
-                        E("Name", x.Name ?? ""),
-                        E("Type", 1),
-                        E("DayWorking", Bool(x.IsWorking)),
-                        x.IsWorking ? WorkingTimes(x) : null))));
+                c.Exceptions.Count == 0 ? null : new XElement(Ns + "Exceptions", c.Exceptions.Select(WriteException)));
+        }
+
+        /// <summary>
+        /// An exception with its recurrence: daily (Type 1) every Period days, weekly (Type 6) on
+        /// DaysOfWeek every Period weeks, or yearly (Type 2) on Month/MonthDay.
+        /// </summary>
+        private static XElement WriteException(MPXCalendarException x)
+        {
+            bool weekly = x.Units == MPXCalendarException.RecurrenceType.Week, yearly = x.Units == MPXCalendarException.RecurrenceType.Year;
+            var yearDate = x.YearDate == DateTime.MinValue ? x.FromDate : x.YearDate;
+            return new XElement(Ns + "Exception",
+                E("EnteredByOccurrences", 0),
+                new XElement(Ns + "TimePeriod", Date("FromDate", x.FromDate.Date), Date("ToDate", x.ToDate.Date.AddHours(23).AddMinutes(59))),
+                E("Occurrences", 1),
+                E("Name", x.Name ?? ""),
+                E("Type", weekly ? 6 : yearly ? 2 : 1),
+                yearly ? null : E("Period", Math.Max(1, x.Every)),
+                weekly ? E("DaysOfWeek", (int)x.WeekDays) : null,
+                yearly ? E("Month", yearDate.Month - 1) : null,
+                yearly ? E("MonthDay", yearDate.Day) : null,
+                E("DayWorking", Bool(x.IsWorking)),
+                x.IsWorking ? WorkingTimes(x) : null);
         }
 
         private static XElement WorkingTimes(MPXCalendarHours hours)
@@ -275,12 +289,16 @@ namespace ValdeTra.Mpp
                 // Project writes an assignment to no resource with this resource UID.
                 E("ResourceUID", a.Resource != null ? a.Resource.UniqueID : -65535),
                 E("ActualCost", Cents(a.ActualCost)),
+                Date("ActualFinish", a.ActualFinish),
+                Date("ActualStart", a.ActualStart),
                 Span("ActualWork", a.ActualWork),
                 E("Cost", Cents(a.Cost)),
                 Date("Finish", a.Finish),
+                string.IsNullOrEmpty(a.Notes) ? null : E("Notes", a.Notes),
                 Date("Start", a.Start),
                 E("Units", Number((a.Units != null ? a.Units.Percent : 100m) / 100)),
-                Span("Work", a.Work));
+                Span("Work", a.Work),
+                E("WorkContour", (int)(a.WorkContour != null ? a.WorkContour.WorkContour : MPPWorkContourEnum.Flat)));
         }
     }
 }

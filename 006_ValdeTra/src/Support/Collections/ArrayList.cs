@@ -46,5 +46,11 @@ namespace ValdeTra.Support.Collections
         {
             return GetEnumerator();
         }
+
+        /// <summary>A copy as a list of objects.</summary>
+        public static explicit operator List<object>(ArrayList list)
+        {
+            return new List<object>(list);
+        }
     }
 }

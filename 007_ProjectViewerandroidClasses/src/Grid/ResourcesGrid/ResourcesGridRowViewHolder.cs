@@ -203,7 +203,7 @@ namespace ProjectViewer_android.Classes.Grid.ResourcesGrid
                     });
 
                     // Units Field
-                    if (resource!.Type != ResourceType.Cost)
+                    if (resource!.Type != MPPResourceTypeEnum.Cost)
                     {
                         TriggerEditable(UnitsTextView, UnitsEdit, x, y, () =>
                         {
@@ -233,7 +233,7 @@ namespace ProjectViewer_android.Classes.Grid.ResourcesGrid
 
 
                     // Cost Field
-                    if (resource!.Type == ResourceType.Cost)
+                    if (resource!.Type == MPPResourceTypeEnum.Cost)
                     {
                         TriggerEditable(CostsTextView, CostEdit, x, y, () =>
                         {

@@ -90,7 +90,6 @@ namespace Velvario.Web
                     case ScreenTypes.Calendar:
                     case ScreenTypes.DetailGantt:
                     case ScreenTypes.Gantt:
-                    case ScreenTypes.GanttChart:
                     case ScreenTypes.Network:
                     case ScreenTypes.PortfolioAnalyzer:
                     case ScreenTypes.PortraitGantt:
