@@ -476,7 +476,7 @@ namespace ProjectViewer_android
                     CollaborateUsername = collaborateNode.Attributes["Username"].Value;
                     if (CollaborateUsername == string.Empty)
                     {
-                        string userName = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
+                        string userName = System.Environment.UserName;
                         if (userName.IndexOf("\\") > 0)
                         {
                             userName = userName.Substring(userName.LastIndexOf("\\") + 1);

@@ -65,7 +65,9 @@ namespace AlveTra.Screens
       if (ganttControl.ShowZoomGantt == null)
         return;
       int offset = ganttControl.ShowZoomGantt(View.Timescale, mFile.DatePattern, AllTasks, mFile.EarliestStart, mFile.ProjectHeader.FinishDate, ganttControl.Width, false);
-      ganttControl.AfterShowZoom(offset);
+      // int.MinValue: the dialog has not been answered yet; its OK hands the offset on itself.
+      if (offset != int.MinValue)
+        ganttControl.AfterShowZoom(offset);
     }
 
     /// <summary>

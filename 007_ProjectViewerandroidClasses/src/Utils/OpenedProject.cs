@@ -52,6 +52,8 @@ namespace ProjectViewer_android.Classes.Utils
             this.title = json.Value<string>("fileName");
             this.imageId = json.Value<int>("imageId");
             this.cloudId = json.Value<string>("cloudId");
+            if (location.Equals("device"))
+                fileUri = Uri.Parse(filePath);
         }
 
         /// <summary>

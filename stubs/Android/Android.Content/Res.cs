@@ -260,7 +260,7 @@ namespace Android.Content.PM
 		{
 			if (packageName != Host.PackageName)
 				throw new NameNotFoundException (packageName);
-			var version = Host.AppAssembly?.GetName ().Version ?? new Version (1, 0);
+			var version = Host.AppAssembly?.GetName ().Version ?? new Version (1, 0, 0);
 			return new PackageInfo { PackageName = packageName, VersionName = version.ToString (3), FirstInstallTime = InstallTime () };
 		}
 

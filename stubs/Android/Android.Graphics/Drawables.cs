@@ -43,8 +43,12 @@ namespace Android.Graphics.Drawables
 			var file = ImageFile (id);
 			if (file != null)
 				return new BitmapDrawable (BitmapFactory.DecodeFile (file));
-			if (Content.Res.ResourceTable.NameOf ("Color", id) is string color)
+			if (Content.Res.ResourceTable.NameOf ("Color", id) != null)
 				return new ColorDrawable (new Color (Content.Res.Resources.Instance.GetColor (id)));
+			if (Content.Res.ResourceTable.NameOf ("Color", id, true) is string platformColor)
+				return new ColorDrawable (Color.ParseColor (platformColor));
+			if (id == Android.Resource.Color.Transparent)
+				return new ColorDrawable (Color.Transparent);
 			if (Content.Res.ResourceTable.NameOf ("Drawable", id) == null && Content.Res.ResourceTable.NameOf ("Drawable", id, true) == null)
 				throw new Content.Res.Resources.NotFoundException ("Drawable resource ID #0x" + id.ToString ("x"));
 			return new Drawable ();

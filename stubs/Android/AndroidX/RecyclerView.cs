@@ -9,7 +9,8 @@ using Android.Views;
 
 namespace AndroidX.RecyclerView.Widget
 {
-	/// <summary>A list whose rows come from an adapter: every row is created and bound (there is no recycling).</summary>
+	/// <summary>A list whose rows come from an adapter: the rows that fill the list's height, from the layout manager's
+	/// first position, are created and bound; scrolling binds others.</summary>
 	public class RecyclerView : ViewGroup
 	{
 		Adapter adapter;
@@ -17,6 +18,9 @@ namespace AndroidX.RecyclerView.Widget
 		readonly List<ItemDecoration> decorations = new List<ItemDecoration> ();
 		internal readonly List<ViewHolder> holders = new List<ViewHolder> ();
 		internal ItemTouchHelper touchHelper;
+		int boundExtent = -1;
+		float downY;
+		bool rebindPosted;
 
 		public RecyclerView (Context context) : base (context) { }
 		public RecyclerView (Context context, IAttributeSet attrs) : base (context, attrs) { }
@@ -45,34 +49,72 @@ namespace AndroidX.RecyclerView.Widget
 
 		public void AddItemDecoration (ItemDecoration decor) { decorations.Add (decor); Invalidate (); }
 
+		/// <summary>Binds the rows from the first position until they fill the list (or the screen, before layout).</summary>
 		internal void Rebind ()
 		{
-			foreach (var holder in holders)
-				adapter?.OnViewRecycled (holder);
+			foreach (var old in holders) {
+				old.owner = null;
+				adapter?.OnViewRecycled (old);
+			}
 			holders.Clear ();
 			RemoveAllViews ();
 			if (adapter == null)
 				return;
-			for (int i = 0; i < adapter.ItemCount; i++) {
-				var holder = adapter.OnCreateViewHolder (this, adapter.GetItemViewType (i));
+			int count = adapter.ItemCount;
+			int first = Math.Max (0, Math.Min (layoutManager?.firstPosition ?? 0, count - 1));
+			int extent = Vertical ? Height : Width;
+			boundExtent = extent;
+			if (extent <= 0)
+				extent = Vertical ? Android.App.Host.ScreenHeight : Android.App.Host.ScreenWidth;
+			int crossSpec = Vertical
+				? MeasureSpec.MakeMeasureSpec (Width > 0 ? Width : Android.App.Host.ScreenWidth, Width > 0 ? MeasureSpecMode.Exactly : MeasureSpecMode.AtMost)
+				: MeasureSpec.MakeMeasureSpec (Height > 0 ? Height : Android.App.Host.ScreenHeight, Height > 0 ? MeasureSpecMode.Exactly : MeasureSpecMode.AtMost);
+			int unspecified = MeasureSpec.MakeMeasureSpec (0, MeasureSpecMode.Unspecified);
+			for (int i = first, filled = 0; i < count && filled < extent; i++) {
+				int viewType = adapter.GetItemViewType (i);
+				var holder = adapter.OnCreateViewHolder (this, viewType);
 				holder.position = i;
-				holder.ItemViewType = adapter.GetItemViewType (i);
+				holder.ItemViewType = viewType;
 				holder.owner = this;
 				adapter.OnBindViewHolder (holder, i);
 				holders.Add (holder);
 				AddView (holder.ItemView, holder.ItemView.LayoutParameters ?? new LayoutParams (LayoutParams.MatchParent, LayoutParams.WrapContent));
+				if (Vertical)
+					MeasureChildWithMargins (holder.ItemView, crossSpec, 0, unspecified, 0);
+				else
+					MeasureChildWithMargins (holder.ItemView, unspecified, 0, crossSpec, 0);
+				filled += Math.Max (MinRowExtent, Vertical ? holder.ItemView.MeasuredHeight : holder.ItemView.MeasuredWidth);
 			}
 		}
 
+		/// <summary>Rows smaller than this count as this high when filling the list, so empty rows cannot make it endless.</summary>
+		const int MinRowExtent = 8;
+
 		internal void RebindItem (int position)
 		{
-			if (position >= 0 && position < holders.Count)
-				adapter.OnBindViewHolder (holders[position], position);
+			var holder = FindViewHolderForAdapterPosition (position);
+			if (holder != null)
+				adapter.OnBindViewHolder (holder, position);
 		}
 
-		internal ViewHolder FindViewHolderForAdapterPosition (int position) => position >= 0 && position < holders.Count ? holders[position] : null;
+		internal ViewHolder FindViewHolderForAdapterPosition (int position) => holders.Find (h => h.position == position);
 
 		public override bool DispatchTouchEvent (MotionEvent e) => (touchHelper != null && touchHelper.OnTouch (e)) || base.DispatchTouchEvent (e);
+
+		/// <summary>A vertical drag of more than the touch slop scrolls the list by whole rows.</summary>
+		public override bool OnInterceptTouchEvent (MotionEvent ev)
+		{
+			if (ev.ActionMasked == MotionEventActions.Down)
+				downY = ev.GetY ();
+			else if (ev.ActionMasked == MotionEventActions.Up && Math.Abs (ev.GetY () - downY) > TouchSlop && holders.Count > 0 && layoutManager != null) {
+				int rowHeight = Math.Max (MinRowExtent, holders[0].ItemView.Height);
+				layoutManager.ScrollToPosition (Math.Max (0, holders[0].position - (int) ((ev.GetY () - downY) / rowHeight)));
+				return true;
+			}
+			return false;
+		}
+
+		const int TouchSlop = 16;
 
 		bool Vertical => !(layoutManager is LinearLayoutManager l) || l.Orientation == LinearLayoutManager.Vertical;
 
@@ -96,6 +138,13 @@ namespace AndroidX.RecyclerView.Widget
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)
 		{
+			if ((Vertical ? b - t : r - l) != boundExtent && !rebindPosted) {
+				rebindPosted = true;
+				Android.App.UiQueue.Post (() => {
+					rebindPosted = false;
+					Rebind ();
+				});
+			}
 			int pos = Vertical ? PaddingTop : PaddingLeft;
 			foreach (var holder in holders) {
 				var child = holder.ItemView;
@@ -149,14 +198,22 @@ namespace AndroidX.RecyclerView.Widget
 			protected ViewHolder (View itemView) { ItemView = itemView; }
 
 			public View ItemView { get; }
-			public int AdapterPosition => owner != null ? owner.holders.IndexOf (this) : -1;
+			public int AdapterPosition => owner != null ? position : -1;
 			public int ItemViewType { get; internal set; }
 		}
 
 		public abstract class LayoutManager : Java.Lang.Object
 		{
 			internal RecyclerView recyclerView;
-			public virtual void ScrollToPosition (int position) { }
+			internal int firstPosition;
+
+			/// <summary>Shows the list from this position on.</summary>
+			public virtual void ScrollToPosition (int position)
+			{
+				firstPosition = Math.Max (0, position);
+				recyclerView?.Rebind ();
+			}
+
 			public virtual bool SupportsPredictiveItemAnimations () => true;
 			public View FindViewByPosition (int position) => recyclerView?.FindViewHolderForAdapterPosition (position)?.ItemView;
 		}
@@ -180,29 +237,14 @@ namespace AndroidX.RecyclerView.Widget
 	{
 		public const int Horizontal = 0;
 		public const int Vertical = 1;
-		int firstVisible;
 
 		public LinearLayoutManager (Context context) : this (context, Vertical, false) { }
 		public LinearLayoutManager (Context context, int orientation, bool reverseLayout) { Orientation = orientation; }
 
 		public int Orientation { get; set; }
 
-		/// <summary>The first item whose view reaches into the list's visible area (after a scroll, the item scrolled to).</summary>
-		public int FindFirstVisibleItemPosition () => recyclerView == null || recyclerView.holders.Count == 0 ? -1 : Math.Min (firstVisible, recyclerView.holders.Count - 1);
-
-		public int FindLastVisibleItemPosition ()
-		{
-			if (recyclerView == null || recyclerView.holders.Count == 0)
-				return -1;
-			int first = FindFirstVisibleItemPosition ();
-			int end = recyclerView.holders[first].ItemView.Top + recyclerView.Height;
-			int last = first;
-			while (last + 1 < recyclerView.holders.Count && recyclerView.holders[last + 1].ItemView.Top < end)
-				last++;
-			return last;
-		}
-
-		public override void ScrollToPosition (int position) => firstVisible = Math.Max (0, position);
+		public int FindFirstVisibleItemPosition () => recyclerView == null || recyclerView.holders.Count == 0 ? -1 : recyclerView.holders[0].position;
+		public int FindLastVisibleItemPosition () => recyclerView == null || recyclerView.holders.Count == 0 ? -1 : recyclerView.holders[recyclerView.holders.Count - 1].position;
 		public void ScrollToPositionWithOffset (int position, int offset) => ScrollToPosition (position);
 	}
 

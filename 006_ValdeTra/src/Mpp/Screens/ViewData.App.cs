@@ -43,14 +43,21 @@ namespace ValdeTra.Mpp
             return AllItems ?? items;
         }
 
-        /// <summary>The real tasks the view shows, in order.</summary>
+        /// <summary>The real tasks the view shows, in order; a view not filled yet is filled first.</summary>
         public List<Task> GetVisibleTasks()
         {
+            if (AllItems == null && AllTasks.Count == 0 && mFile != null)
+            {
+                Fill(mFile, Name);
+                AllTasks = AllFiltredTasks;
+            }
             return Shown(AllTasks).Cast<object>().OfType<Task>().Where(t => !t.IsNull).ToList();
         }
 
         public List<Resource> GetVisibleResources()
         {
+            if (AllItems == null && AllResources.Count == 0 && mFile != null)
+                Fill(mFile, Name);
             return Shown(AllResources).Cast<object>().OfType<Resource>().Where(r => !r.IsNull).ToList();
         }
 

@@ -41,8 +41,7 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
             var buttons = new LinearLayout(Activity) { Orientation = Orientation.Horizontal };
             buttonDetails = AddButton(buttons, AppActivity.Internationalize("kExceptionDetails"), (sender, e) => DetailsDoubleTap());
             buttonDelete = AddButton(buttons, AppActivity.Internationalize("kDelete"), (sender, e) => DeleteSelectedException());
-            AddButton(buttons, AppActivity.Internationalize("kWorkWeekDetailsFor"), (sender, e) =>
-                new WorkWeekDetailsDialog(SelectedCalendar).Show(FragmentManager, "WorkWeekDetails Dialog"));
+            AddButton(buttons, AppActivity.Internationalize("kWorkWeekDetailsFor"), (sender, e) => ShowWorkWeek());
             AddButton(buttons, AppActivity.Internationalize("kFile_New"), (sender, e) =>
                 CreateNewCalendarDialog.Show(SelectedCalendar.Name).SetOnOk(calendar => FillCalendars(calendar)));
             AddButton(buttons, AppActivity.Internationalize("kOK"), (sender, e) => Dismiss());
@@ -81,6 +80,27 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
             MPXCalendarException exception = SelectedException();
             if (exception != null)
                 new ExceptionDetailsDialog(exception).Show(FragmentManager, "ExceptionDetails Dialog");
+        }
+
+        /// <summary>
+        /// The work week is edited on a copy of the calendar; OK takes its weekday hours back.
+        /// </summary>
+        private void ShowWorkWeek()
+        {
+            MPXCalendar calendar = SelectedCalendar;
+            var dialog = new WorkWeekDetailsDialog(calendar);
+            dialog.OnOk = () =>
+            {
+                for (int i = 0; i < 7; i++)
+                {
+                    calendar.Hours[i] = dialog.CurrentCalendar.Hours[i];
+                    if (calendar.Hours[i] != null)
+                        calendar.Hours[i].ParentCalendar = calendar;
+                }
+                calendar.ClearCalendarHoursCache();
+                AppActivity.ChangesWereMade = true;
+            };
+            dialog.Show(FragmentManager, "WorkWeekDetails Dialog");
         }
 
         private Button AddButton(LinearLayout parent, string text, EventHandler onClick)
@@ -137,6 +157,7 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
                 return;
 
             SelectedCalendar.Exceptions.Remove(exception);
+            SelectedCalendar.ClearCalendarHoursCache();
             AppActivity.ChangesWereMade = true;
             ShowCalendar();
         }

@@ -39,9 +39,15 @@ namespace ProjectViewer_android.Classes.Layouts.UpAndDown
                     textBox_Leave(sender, EventArgs.Empty);
             };
 
+            // The buttons sit in one row behind the text box, with a separator between them
+            // (child 1: down, separator, up), where the dialogs find them.
+            var buttons = new LinearLayout(context) { Orientation = Orientation.Horizontal };
+            buttons.AddView(downButton);
+            buttons.AddView(new ImageView(context));
+            buttons.AddView(upButton);
+
             AddView(textBox);
-            AddView(downButton);
-            AddView(upButton);
+            AddView(buttons);
         }
 
         public float Amount { get; set; }

@@ -127,7 +127,7 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
 
             // Walks the day cells of the first wrapper child, which is the row of seven day
             // columns. Each cell holds a header and a content view.
-            for (int i = 0, max = ((ViewGroup)((LinearLayout)vh.Wrapper.GetChildAt(0)).GetChildAt(0)).ChildCount; i < max; i++)
+            for (int i = 0, max = ((ViewGroup)((LinearLayout)vh.Wrapper.GetChildAt(0))).ChildCount; i < max; i++)
             {
                 vh.DayHeader[i].Day.Text = weekDays[i].ToString(GetDayFormat(weekDays[i]), culture);
                 vh.DayHeader[i].Day.Date = weekDays[i];
@@ -170,7 +170,7 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
                 calendarView.MonthAndYear.Text = GetWeekDay(week, 6).ToString("MMMM yyyy");
             }
 
-            for (int i = 0, max = ((ViewGroup)((LinearLayout)vh.Wrapper.GetChildAt(0)).GetChildAt(0)).ChildCount; i < max; i++)
+            for (int i = 0, max = ((ViewGroup)((LinearLayout)vh.Wrapper.GetChildAt(0))).ChildCount; i < max; i++)
             {
                 if (DateTime.Compare(((ICalendarDay)((ViewGroup)((LinearLayout)(((ViewGroup)vh.Wrapper.GetChildAt(0)).GetChildAt(i))).GetChildAt(0))).GetDate(), selectedDay) != 0)
                 {
