@@ -147,6 +147,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ZoomKeepsTheScrollUntilItsDialogIsAnswered()
+        {
+            var chart = Gantt(Load(ScreenTypes.GanttChart, false));
+            chart.ganttControl.hScrollBar.Value = 2;
+            // The zoom dialog is not modal: it answers int.MinValue until its OK hands on an offset.
+            chart.ganttControl.ShowZoomGantt = (timescale, pattern, tasks, start, finish, width, usage) => int.MinValue;
+
+            chart.ShowZoom();
+
+            Assert.Equal(2, chart.ganttControl.hScrollBar.Value);
+        }
+
+        [Fact]
         public void ResourceUsageShowsAnAssignmentsWorkPerDay()
         {
             MPPFile file = Load(ScreenTypes.ResourceUsage, true);

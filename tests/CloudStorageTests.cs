@@ -233,7 +233,6 @@ namespace Tests
             var data = consumer.GetDocument(created);
             Assert.Equal("Office Move", data.cloudItem.Name);
             var file = new MPPFile(new Lang(), false, null, false, false);
-            data.fileStream.Position = 0;
             file.ImportFromXML(data.fileStream);
             var names = file.AllTasks.Cast<Task>().Where(t => !t.IsNull).Select(t => t.Name).ToList();
             Assert.Contains("Survey", names);

@@ -734,7 +734,7 @@ namespace PrinoZa
 
 			/* change the authorization endpoint to live.com if user wants to log into a personal account */
 			if (IsOneDriveBusiness)
-				config.authorizeUri = "https://login.live.com/oauth20_authorize.srf";
+				config.authorizeUri = CloudServiceUrls.Map("https://login.live.com/oauth20_authorize.srf");
 
 			token.access_token = null;
 			token.refresh_token = null;

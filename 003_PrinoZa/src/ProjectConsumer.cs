@@ -462,6 +462,7 @@ namespace PrinoZa
             ProjectGetData(project, file);
 
             file.SaveMPP(ret);
+            ret.Position = 0;
             // The delete runs without waiting for its job, so a read is not slowed by the server's
             // queue.
             if (deleteAfterRead)

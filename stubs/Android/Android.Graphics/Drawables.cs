@@ -21,16 +21,17 @@ namespace Android.Graphics.Drawables
 		public virtual void Draw (Canvas canvas) { }
 		public void SetColorFilter (Color color, PorterDuff.Mode mode) => Filter = SKColorFilter.CreateBlendMode (color.ToSK (), mode.SK);
 
-		/// <summary>The image file (png/jpg) of a drawable resource in the app's Resources/drawable* folders, or null.</summary>
+		/// <summary>The image file (png/jpg) of a drawable or mipmap resource in the app's Resources/drawable* or mipmap* folders, or null.</summary>
 		internal static string ImageFile (int id)
 		{
-			var name = Content.Res.ResourceTable.NameOf ("Drawable", id)?.ToLowerInvariant ();
+			var kind = Content.Res.ResourceTable.NameOf ("Drawable", id) != null ? "Drawable" : "Mipmap";
+			var name = Content.Res.ResourceTable.NameOf (kind, id)?.ToLowerInvariant ();
 			if (name == null)
 				return null;
 			var root = App.Host.ResourcesFolder;
 			if (!Directory.Exists (root))
 				return null;
-			foreach (var dir in Directory.GetDirectories (root, "drawable*"))
+			foreach (var dir in Directory.GetDirectories (root, kind.ToLowerInvariant () + "*"))
 				foreach (var ext in new[] { ".png", ".jpg", ".9.png" })
 					if (File.Exists (System.IO.Path.Combine (dir, name + ext)))
 						return System.IO.Path.Combine (dir, name + ext);
@@ -49,7 +50,7 @@ namespace Android.Graphics.Drawables
 				return new ColorDrawable (Color.ParseColor (platformColor));
 			if (id == Android.Resource.Color.Transparent)
 				return new ColorDrawable (Color.Transparent);
-			if (Content.Res.ResourceTable.NameOf ("Drawable", id) == null && Content.Res.ResourceTable.NameOf ("Drawable", id, true) == null)
+			if (Content.Res.ResourceTable.NameOf ("Drawable", id) == null && Content.Res.ResourceTable.NameOf ("Mipmap", id) == null && Content.Res.ResourceTable.NameOf ("Drawable", id, true) == null)
 				throw new Content.Res.Resources.NotFoundException ("Drawable resource ID #0x" + id.ToString ("x"));
 			return new Drawable ();
 		}

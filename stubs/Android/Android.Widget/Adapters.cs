@@ -277,7 +277,7 @@ namespace Android.Widget
 		}
 	}
 
-	/// <summary>Shows the selected item; a change of selection raises ItemSelected on the UI queue, as Android does.</summary>
+	/// <summary>Shows the selected item; a change of selection raises ItemSelected after the next layout, as Android does.</summary>
 	public class Spinner : AdapterView<ISpinnerAdapter>
 	{
 		int selected = InvalidPosition, reported = int.MinValue;
@@ -317,7 +317,14 @@ namespace Android.Widget
 				if (view.Parent == null)
 					AddView (view, new LayoutParams (LayoutParams.MatchParent, LayoutParams.WrapContent));
 			}
-			if (checkPosted)
+			RequestLayout ();
+		}
+
+		/// <summary>As on Android, a new selection is reported after the layout pass that shows it.</summary>
+		protected override void OnLayout (bool changed, int l, int t, int r, int b)
+		{
+			base.OnLayout (changed, l, t, r, b);
+			if (checkPosted || reported == selected)
 				return;
 			checkPosted = true;
 			Android.App.UiQueue.Post (() => {

@@ -41,7 +41,7 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
             var buttons = new LinearLayout(Activity) { Orientation = Orientation.Horizontal };
             buttonDetails = AddButton(buttons, AppActivity.Internationalize("kExceptionDetails"), (sender, e) => DetailsDoubleTap());
             buttonDelete = AddButton(buttons, AppActivity.Internationalize("kDelete"), (sender, e) => DeleteSelectedException());
-            AddButton(buttons, AppActivity.Internationalize("kWorkWeekDetailsFor"), (sender, e) => ShowWorkWeek());
+            AddButton(buttons, string.Format(AppActivity.Internationalize("kWorkWeekDetailsFor"), "[" + AppActivity.Internationalize("kDefault") + "]"), (sender, e) => ShowWorkWeek());
             AddButton(buttons, AppActivity.Internationalize("kFile_New"), (sender, e) =>
                 CreateNewCalendarDialog.Show(SelectedCalendar.Name).SetOnOk(calendar => FillCalendars(calendar)));
             AddButton(buttons, AppActivity.Internationalize("kOK"), (sender, e) => Dismiss());

@@ -21,12 +21,12 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
         /// <summary>
         /// From step 5.
         /// </summary>
-        private const string AUTHORIZATION_ENDPOINT = "https://accounts.google.com/o/oauth2/v2/auth";
+        private static readonly string AUTHORIZATION_ENDPOINT = PrinoZa.CloudServiceUrls.Map("https://accounts.google.com/o/oauth2/v2/auth");
 
         /// <summary>
         /// From step 5.
         /// </summary>
-        private const string TOKEN_ENDPOINT = "https://www.googleapis.com/oauth2/v4/token";
+        private static readonly string TOKEN_ENDPOINT = PrinoZa.CloudServiceUrls.Map("https://www.googleapis.com/oauth2/v4/token");
 
         /// <summary>
         /// From step 8.

@@ -422,7 +422,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
 			// with the native-client redirect.
 			if (consumer is OneDriveConsumer && (consumer as OneDriveConsumer).IsOneDriveBusiness)
 			{
-				url = String.Format("https://login.microsoftonline.com/common/oauth2/v2.0/authorize?client_id={0}&scope={1}&response_type=code&redirect_uri=https://login.microsoftonline.com/common/oauth2/nativeclient", Uri.EscapeDataString(consumer.config.appKey), Uri.EscapeDataString(consumer.config.scope));
+				url = CloudServiceUrls.Map(String.Format("https://login.microsoftonline.com/common/oauth2/v2.0/authorize?client_id={0}&scope={1}&response_type=code&redirect_uri=https://login.microsoftonline.com/common/oauth2/nativeclient", Uri.EscapeDataString(consumer.config.appKey), Uri.EscapeDataString(consumer.config.scope)));
 			}
 			var headers = new Dictionary<string, string>();
 			webView.LoadUrl(url, headers);
