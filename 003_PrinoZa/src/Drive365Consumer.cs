@@ -147,7 +147,7 @@ namespace PrinoZa
             {
                 // The helper always sets the event, even when reading args.Result throws, so the
                 // waiting thread is released and rethrows the captured exception.
-                innerException = TryGetExceptionAndSetResetEvent(() =>
+                TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
                     // Extension matching is case-insensitive and by suffix, so ".xml" also matches
                     // "project.XML"; an empty extension list yields no service items.
@@ -299,7 +299,7 @@ namespace PrinoZa
 
             client.GetRootFolderIdCompleted += (sender, args) =>
             {
-                innerException = TryGetExceptionAndSetResetEvent(() =>
+                TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
                     folderID = args.Result;
                 }, evt);
@@ -324,7 +324,7 @@ namespace PrinoZa
 
             client.SaveOverwriteDocumentCompleted += (sender, args) =>
             {
-                innerException = TryGetExceptionAndSetResetEvent(() =>
+                TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
                     item = CreateCloudItem(args.Result);
                 }, evt);
@@ -363,7 +363,7 @@ namespace PrinoZa
 
             client.SaveCreateDocumentOrgCompleted += (sender, args) =>
             {
-                innerException = TryGetExceptionAndSetResetEvent(() =>
+                TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
                     item = CreateCloudItem(args.Result);
                 }, evt);
@@ -431,7 +431,7 @@ namespace PrinoZa
 
             client.GetFileMetadataAsCloudItemCompleted += (sender, args) =>
             {
-                innerException = TryGetExceptionAndSetResetEvent(() =>
+                TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
                     item = CreateCloudItem(args.Result);
                 }, evt);
@@ -474,7 +474,7 @@ namespace PrinoZa
 
             client.GetDocumentCompleted += (sender, args) =>
             {
-                innerException = TryGetExceptionAndSetResetEvent(() =>
+                TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
                     var file = args.Result.fileByteArray;
                     // The whole file is held in memory; the returned stream starts at position
@@ -538,7 +538,7 @@ namespace PrinoZa
 
                 var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
 
-                innerException = TryGetExceptionAndSetResetEvent(() =>
+                TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
                     var result = httpClient.PostAsync("api/GetDocument", content).Result;
 
@@ -580,7 +580,7 @@ namespace PrinoZa
 
             client.DeleteFileCompleted += (sender, args) =>
             {
-                innerException = TryGetExceptionAndSetResetEvent(() =>
+                TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
                     result = args.Result;
                 }, evt);
@@ -611,9 +611,9 @@ namespace PrinoZa
         /// Returns the exception thrown by the action, or null, and sets the event in every case so
         /// waiters never depend on success.
         /// </summary>
-        private Exception TryGetExceptionAndSetResetEvent(Action action, ManualResetEvent evt)
+        private void TryGetExceptionAndSetResetEvent(ref Exception innerException, Action action, ManualResetEvent evt)
         {
-            Exception innerException = null;
+            innerException = null;
             try
             {
                 action?.Invoke();
@@ -627,8 +627,6 @@ namespace PrinoZa
             {
                 evt.Set();
             }
-
-            return innerException;
         }
 
 
@@ -646,7 +644,7 @@ namespace PrinoZa
 
             client.RenameProjectCompleted += (sender, args) =>
             {
-                innerException = TryGetExceptionAndSetResetEvent(() =>
+                TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
                     result = args.Result;
                 }, evt);

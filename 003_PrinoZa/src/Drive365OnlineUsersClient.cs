@@ -135,7 +135,7 @@ namespace PrinoZa
             {
                 // Reading args.Result rethrows any error from the service call; it is captured
                 // here and rethrown on the calling thread after the wait.
-                innerException = TryGetExceptionAndSetResetEvent(() => { result = args.Result; }, evt);
+                TryGetExceptionAndSetResetEvent(ref innerException, () => { result = args.Result; }, evt);
             };
 
             Task.Run(() => { client.GetConnectedUserAsync(mppId); });
@@ -156,7 +156,7 @@ namespace PrinoZa
 
             client.CanConnectCompleted += (sender, args) =>
             {
-                innerException = TryGetExceptionAndSetResetEvent(() => { result = args.Result; }, evt);
+                TryGetExceptionAndSetResetEvent(ref innerException, () => { result = args.Result; }, evt);
             };
 
             Task.Run(() => { client.CanConnectAsync(Credentials.Email, Credentials.Token, mppId, _guid); });
@@ -183,7 +183,7 @@ namespace PrinoZa
 
                     client.ConnectRequestCompleted += (sender, args) =>
                     {
-                        innerException = TryGetExceptionAndSetResetEvent(() => { result = args.Result; }, evt);
+                        TryGetExceptionAndSetResetEvent(ref innerException, () => { result = args.Result; }, evt);
                     };
 
                     Task.Run(() => { client.ConnectRequestAsync(Credentials.Email, Credentials.Token, mppId, _guid); });
@@ -208,7 +208,7 @@ namespace PrinoZa
 
                     client.DisconnectCompleted += (sender, args) =>
                     {
-                        innerException = TryGetExceptionAndSetResetEvent(() => { }, evt);
+                        TryGetExceptionAndSetResetEvent(ref innerException, () => { }, evt);
                     };
 
                     Task.Run(() => { client.DisconnectAsync(Credentials.Email, Credentials.Token, mppId, _guid); });
@@ -225,9 +225,9 @@ namespace PrinoZa
         /// The event is always set in finally, even when the action throws, so a waiting caller is
         /// released as soon as the callback runs.
         /// </summary>
-        private Exception TryGetExceptionAndSetResetEvent(Action action, ManualResetEvent evt)
+        private void TryGetExceptionAndSetResetEvent(ref Exception result, Action action, ManualResetEvent evt)
         {
-            Exception result = null;
+            result = null;
             try
             {
                 action?.Invoke();
@@ -240,8 +240,6 @@ namespace PrinoZa
             {
                 evt.Set();
             }
-
-            return result;
         }
 
         #endregion
