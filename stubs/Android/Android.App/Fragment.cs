@@ -89,6 +89,8 @@ namespace Android.App
 			OnDestroy ();
 			OnDetach ();
 			IsAdded = false;
+			Activity = null;
+			FragmentManager = null;
 		}
 	}
 
