@@ -148,6 +148,23 @@ namespace Android.Widget
 		protected override bool CheckLayoutParams (ViewGroup.LayoutParams p) => p is LayoutParams;
 		protected override ViewGroup.LayoutParams GenerateLayoutParams (ViewGroup.LayoutParams p) => new LayoutParams (p);
 
+		// As Android's RelativeLayout does, a match_parent child is measured to all the room the layout is offered,
+		// and the layout takes that room with it.
+		protected override void OnMeasure (int widthMeasureSpec, int heightMeasureSpec)
+		{
+			base.OnMeasure (Fill (widthMeasureSpec, true), Fill (heightMeasureSpec, false));
+		}
+
+		int Fill (int spec, bool width)
+		{
+			if (MeasureSpec.GetMode (spec) != MeasureSpecMode.AtMost)
+				return spec;
+			foreach (var child in Children)
+				if (child.Visibility != ViewStates.Gone && (width ? child.LayoutParameters?.Width : child.LayoutParameters?.Height) == ViewGroup.LayoutParams.MatchParent)
+					return MeasureSpec.MakeMeasureSpec (MeasureSpec.GetSize (spec), MeasureSpecMode.Exactly);
+			return spec;
+		}
+
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)
 		{
 			int width = r - l, height = b - t;
