@@ -28,6 +28,7 @@ namespace AndroidHost
 		static readonly Dictionary<string, int> idsByName = new Dictionary<string, int> (StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<int, string> namesById = new Dictionary<int, string> ();
 		static int toastsShown;
+		static string startFolder;
 
 		static int Main (string[] args)
 		{
@@ -35,6 +36,11 @@ namespace AndroidHost
 			int scriptAt = Array.IndexOf (args, "--script");
 			TextReader input = scriptAt >= 0 && scriptAt + 1 < args.Length ? new StreamReader (args[scriptAt + 1]) : Console.In;
 			bool echo = input != Console.In;
+			// file names the user types are read from where the device was started; the app keeps the files it
+			// names without a folder (Settings.ini, its crash copy) in its own data folder, as on Android
+			startFolder = Directory.GetCurrentDirectory ();
+			Directory.CreateDirectory (Host.DataDirectory);
+			Directory.SetCurrentDirectory (Host.DataDirectory);
 
 			// a tablet in landscape (800 dp high), or a phone in portrait (360 dp wide)
 			Host.ScreenWidth = phone ? 1080 : 1920;
@@ -165,7 +171,7 @@ namespace AndroidHost
 			case "answer":
 				if (Host.PendingRequests.Count == 0)
 					Console.WriteLine ("no request is waiting for an answer");
-				Host.AnswerPendingRequest (rest.Length == 0 ? null : Unquote (rest));
+				Host.AnswerPendingRequest (rest.Length == 0 ? null : Path.GetFullPath (Unquote (rest), startFolder));
 				break;
 			case "screen":
 				PrintScreen ();
@@ -174,7 +180,7 @@ namespace AndroidHost
 				var parts = rest.Split (' ', StringSplitOptions.RemoveEmptyEntries);
 				if (parts.Length == 0)
 					throw new InputError ("png <file> [idName]");
-				SavePng (parts[0], parts.Length > 1 ? Find (parts[1]) : null);
+				SavePng (Path.GetFullPath (parts[0], startFolder), parts.Length > 1 ? Find (parts[1]) : null);
 				break;
 			}
 			case "wait":
