@@ -1,0 +1,284 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.Graphics;
+using Android.Views;
+using Android.Widget;
+using AlveTra.GridControl;
+using AlveTra.Screens;
+using ProjectViewer_android;
+using ProjectViewer_android.Classes.Fragments.Tablet;
+using ProjectViewer_android.Classes.Fragments.Views;
+using ProjectViewer_android.Classes.Subscriptions;
+using ProjectViewer_android.Classes.Views.GanttChartView;
+using Xunit;
+using static Tests.AppDevice;
+using MppTask = ValdeTra.Mpp.Task;
+
+namespace Tests
+{
+    // The view, arranging and editing jobs on the tablet, over the sample plan (010's Assets/InitResources/sample.mpp):
+    // Design (Gather requirements, Write specification, Review specification), Build (Develop, Test), Release.
+    public class AppViewJobsTests
+    {
+        [Fact]
+        public void EachViewButtonShowsItsViewOverTheSample()
+        {
+            var tablet = OpenSample();
+            var views = new (int Button, ViewsFragment.Views View, Type Fragment, string Item)[]
+            {
+                (Resource.Id.trackingGanttBtn, ViewsFragment.Views.TrackingGantt, typeof(TrackingGanttFragment), "Gather requirements"),
+                (Resource.Id.taskSheetBtn, ViewsFragment.Views.TaskSheet, typeof(TaskSheetFragment), null), // its grid stays empty: reported
+                (Resource.Id.resourceSheetBtn, ViewsFragment.Views.ResourceSheet, typeof(ResourceSheetFragment), "Anna Berg"),
+                (Resource.Id.calendarBtn, ViewsFragment.Views.Calendar, typeof(CalendarFragment), null),
+                (Resource.Id.networkDiagramBtn, ViewsFragment.Views.NetworkDiagram, typeof(NetworkDiagramFragment), null),
+                (Resource.Id.taskUsageBtn, ViewsFragment.Views.TaskUsage, typeof(TaskUsageFragment), "Gather requirements"),
+                (Resource.Id.resourceUsageBtn, ViewsFragment.Views.ResourceUsage, typeof(ResourceUsageFragment), "Anna Berg"),
+                (Resource.Id.ganttChartBtn, ViewsFragment.Views.GanttChart, typeof(GanttFragment), "Gather requirements"),
+            };
+            foreach (var view in views)
+            {
+                Tap(tablet, view.Button);
+                Frame(tablet);
+
+                var fragment = tablet.ViewsScreen.CurrentFragment;
+                Assert.Equal(view.View, tablet.ViewsScreen.CurrentView);
+                Assert.IsType(view.Fragment, fragment);
+                Assert.True(fragment.IsVisible);
+                Assert.Equal(tablet.FindViewById<TextView>(Resource.Id.title).Text, AppActivity.MPPFile.ActiveViewData.Name);
+                if (view.Item != null)
+                {
+                    var screen = (ScreenControl)fragment.GetType().GetProperty("ScreenControl").GetValue(fragment);
+                    Assert.True(screen.GetGridControl().ToString().Contains(view.Item), view.View + ": " + screen.GetGridControl().ToString());
+                }
+            }
+        }
+
+        [Fact]
+        public void SortByNameReordersTheGrid()
+        {
+            var tablet = OpenSample();
+
+            Tap(tablet, Resource.Id.projectMenuBtn);
+            TapTop(Resource.Id.ribbonSort);
+            TapTop(Resource.Id.buttonTaskByName);
+
+            var names = GridNames(tablet);
+            Assert.Equal(8, names.Count);
+            Assert.Equal(names.OrderBy(n => n, StringComparer.CurrentCulture), names);
+        }
+
+        [Fact]
+        public void MilestonesFilterHidesTheOtherTasks()
+        {
+            var tablet = OpenSample();
+
+            Tap(tablet, Resource.Id.projectMenuBtn);
+            TapTop(Resource.Id.ribbonProjectFilter);
+            TapText("Milestones");
+
+            Assert.Equal(new[] { "Release" }, GridNames(tablet));
+        }
+
+        [Fact]
+        public void ZoomToAMonthChangesTheGanttTimescale()
+        {
+            var tablet = OpenSample();
+            var timescale = AppActivity.MPPFile.ActiveViewData.Timescale;
+            Assert.Equal(ValdeTra.Mpp.UnitsTypes.Days, timescale.BottomTier.Units);
+
+            Tap(tablet, Resource.Id.projectMenuBtn);
+            TapTop(Resource.Id.ribbonProjectZoom);
+            TapTop(Resource.Id.switch1Month);
+            TapTop(Resource.Id.okButton);
+
+            Assert.Empty(Host.Dialogs);
+            Assert.Equal(ValdeTra.Mpp.UnitsTypes.Weeks, timescale.BottomTier.Units);
+        }
+
+        [Fact]
+        public void InsertedTaskTakesTheNameTypedIntoTheGrid()
+        {
+            var tablet = OpenSample();
+
+            TapTop(Resource.Id.ribbonTaskInsert);
+            TapTop(Resource.Id.ribbonTaskInsertNormalBtn);
+            var editor = (EditText)EditCell(tablet, "", "Task Name");
+            editor.RequestFocus();
+            editor.Text = "Deploy";
+            editor.ClearFocus();
+            Settle();
+
+            var deploy = Task("Deploy");
+            Assert.NotNull(deploy);
+            Assert.Equal(9, GridNames(tablet).Count);
+            Assert.Contains("Deploy,1 day,03/03/2025 08:00,03/03/2025 17:00", GridText(Gantt(tablet)));
+        }
+
+        [Fact]
+        public void DeletingATaskRemovesItItsLinksAndShortensItsSummary()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Test", null);
+            TapTop(Resource.Id.ribbonTaskDelete);
+
+            Assert.Null(Task("Test"));
+            Assert.DoesNotContain("Test", GridNames(tablet));
+            Assert.Equal(Task("Develop").Finish.ToString(), Task("Build").Finish.ToString());
+            Assert.Empty(Task("Release").Predecessors);
+        }
+
+        [Fact]
+        public void TaskInformationDialogChangesTheDurationAndTheScheduleFollows()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Develop", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInformation);
+            var duration = (EditText)Windows().First().FindViewById<ViewGroup>(Resource.Id.task_info_duration_counter).GetChildAt(0);
+            duration.RequestFocus();
+            duration.Text = "7 days";
+            duration.ClearFocus();
+            TapTop(Resource.Id.button_ok);
+
+            Assert.Empty(Host.Dialogs);
+            var grid = GridText(Gantt(tablet));
+            Assert.Contains("Develop,7 days,03/12/2025 08:00,03/21/2025 17:00", grid);
+            Assert.Contains("Test,3 days,03/24/2025 08:00,03/26/2025 17:00", grid);
+        }
+
+        [Fact]
+        public void PhoneTaskListDeletesASwipedTaskOnceConfirmed()
+        {
+            var phone = (PhoneMainActivity)StartWithNoWindowsLeft(true);
+            Until(() => phone.FindViewById<View>(Resource.Id.allTasksRecyclerView) != null);
+            Tap(phone, Resource.Id.leftButton);
+            Until(() => phone.FindViewById<View>(Resource.Id.openTabButton) != null);
+            Tap(phone, Resource.Id.openTabButton);
+            Tap(phone, Resource.Id.open_sample_btn);
+            Until(() => Texts(phone.Window.DecorView).Contains("Release"));
+
+            var list = phone.FindViewById<View>(Resource.Id.allTasksRecyclerView);
+            // a swipe across the row from right to left, once the list is laid out
+            Func<View> release = () => (View)Tree(list).OfType<TextView>().First(text => text.Text == "Release").Parent;
+            Until(() => release().Height > 0);
+            var row = release();
+            float y = row.Top + row.Height / 2f;
+            long time = Environment.TickCount64;
+            list.DispatchTouchEvent(MotionEvent.Obtain(time, time, MotionEventActions.Down, list.Width - 10, y, 0));
+            list.DispatchTouchEvent(MotionEvent.Obtain(time, time + 100, MotionEventActions.Up, 10, y, 0));
+            Settle();
+            TapTop(Resource.Id.btnPositive);
+
+            Assert.Null(Task("Release"));
+            Assert.DoesNotContain("Release", Texts(phone.Window.DecorView));
+        }
+
+        static TabletMainActivity OpenSample()
+        {
+            var tablet = (TabletMainActivity)StartWithNoWindowsLeft(false);
+            Until(() => tablet.ViewsScreen.CurrentFragment is GanttFragment gantt && gantt.IsVisible);
+            Tap(tablet, Resource.Id.fileMenuBtn);
+            Until(() => tablet.BackstageScreen.IsVisible);
+            Tap(tablet, Resource.Id.openSample);
+            Until(() => tablet.ViewsScreen.CurrentFragment is GanttFragment gantt && gantt.IsVisible && GridText(gantt).Contains("Gather requirements"));
+            return tablet;
+        }
+
+        /// <summary>A new process has no dialogs or popovers that earlier tests left showing.</summary>
+        static Activity StartWithNoWindowsLeft(bool phone)
+        {
+            foreach (var popup in Host.Popups.ToArray())
+                popup.Dismiss();
+            foreach (var dialog in Host.Dialogs.ToArray())
+                dialog.Dismiss();
+            return Start(phone);
+        }
+
+        static GanttFragment Gantt(TabletMainActivity tablet) => (GanttFragment)tablet.ViewsScreen.CurrentFragment;
+
+        static List<string> GridNames(TabletMainActivity tablet)
+            => Gantt(tablet).ScreenControl.GetGridControl().TRows.Cast<TRow>().Select(row => ((MppTask)row.Tag).Name).ToList();
+
+        static MppTask Task(string name) => AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().FirstOrDefault(task => task.Name == name);
+
+        /// <summary>The windows a touch reaches, top first: popups, the top dialog, the activity.</summary>
+        static IEnumerable<View> Windows()
+        {
+            for (int i = Host.Popups.Count - 1; i >= 0; i--)
+                yield return Host.Popups[i].ContentView.RootView;
+            if (Host.Dialogs.Count > 0)
+                yield return Host.Dialogs[Host.Dialogs.Count - 1].Window.DecorView;
+            yield return Host.CurrentActivity.Window.DecorView;
+        }
+
+        static IEnumerable<View> Tree(View view)
+        {
+            yield return view;
+            if (view is ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    foreach (var child in Tree(group.GetChildAt(i)))
+                        yield return child;
+        }
+
+        /// <summary>A tap on the topmost view with the id (in a popover or dialog, else the screen).</summary>
+        static void TapTop(int id)
+        {
+            Windows().Select(window => window.FindViewById<View>(id)).First(view => view != null).PerformClick();
+            Settle();
+        }
+
+        /// <summary>A tap on the shown button with the text.</summary>
+        static void TapText(string text)
+        {
+            var views = Windows().SelectMany(Tree).ToList();
+            (views.OfType<LockableButton>().FirstOrDefault(button => button.Text == text) ?? (View)views.OfType<TextView>().First(view => view.Text == text)).PerformClick();
+            Settle();
+        }
+
+        /// <summary>A frame passes: the layout that the app asked for runs.</summary>
+        static void Settle()
+        {
+            UiQueue.RunPending();
+            Thread.Sleep(40);
+            UiQueue.RunPending();
+        }
+
+        /// <summary>The display draws the screen: the grid takes its size when it is drawn.</summary>
+        static void Frame(Activity activity)
+        {
+            Settle();
+            using var bitmap = Bitmap.CreateBitmap(Host.ScreenWidth, Host.ScreenHeight, Bitmap.Config.Argb8888);
+            activity.Window.DecorView.Draw(new Canvas(bitmap));
+            Settle();
+        }
+
+        /// <summary>A tap on the grid cell of the task's row in the column with that title (null: the row header).</summary>
+        static NewGridControl TapCell(TabletMainActivity tablet, string taskName, string column)
+        {
+            Frame(tablet);
+            var view = Gantt(tablet).GanttChartViewWrapper.GanttViewController.gridControl;
+            var grid = view.gridControl;
+            var row = grid.TRows.Cast<TRow>().First(r => r.Tag is MppTask task && (task.Name ?? "") == taskName);
+            var cell = row.Cells[column == null ? 0 : grid.TColumns.IndexOf(grid.TColumns.Cast<TColumn>().First(c => c.Title == column))];
+            var at = grid.GetCellLocation(cell);
+            float x = (at.X + cell.Width / 2f) * view.Scale, y = (at.Y + cell.Height / 2f) * view.Scale;
+            Thread.Sleep(300); // not a double tap
+            long time = Environment.TickCount64;
+            view.DispatchTouchEvent(MotionEvent.Obtain(time, time, MotionEventActions.Down, x, y, 0));
+            view.DispatchTouchEvent(MotionEvent.Obtain(time, time + 50, MotionEventActions.Up, x, y, 0));
+            Settle();
+            return view;
+        }
+
+        /// <summary>Two taps on a cell (the second on the focused cell) open the grid's editor over it.</summary>
+        static View EditCell(TabletMainActivity tablet, string taskName, string column)
+        {
+            TapCell(tablet, taskName, column);
+            return TapCell(tablet, taskName, column).EditControl;
+        }
+    }
+}
