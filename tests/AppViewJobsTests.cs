@@ -118,6 +118,21 @@ namespace Tests
         }
 
         [Fact]
+        public void IndentAndOutdentChangeTheSelectedTasksOutlineLevel()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Release", null);
+            TapTop(Resource.Id.ribbonTaskIndent);
+            Assert.Equal(2, Task("Release").OutlineLevel);
+            Assert.Equal("Build", Task("Release").ParentTask.Name);
+
+            TapCell(tablet, "Release", null);
+            TapTop(Resource.Id.ribbonTaskOutdent);
+            Assert.Equal(1, Task("Release").OutlineLevel);
+        }
+
+        [Fact]
         public void DeletingATaskRemovesItItsLinksAndShortensItsSummary()
         {
             var tablet = OpenSample();

@@ -551,10 +551,12 @@ namespace AlveTra.GridControl
 
       public void IndentTasks()
       {
+        OutlineSelected(1);
       }
 
       public void OutdentTasks()
       {
+        OutlineSelected(-1);
       }
 
       #region Private helpers
