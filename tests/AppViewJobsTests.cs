@@ -30,7 +30,7 @@ namespace Tests
             var views = new (int Button, ViewsFragment.Views View, Type Fragment, string Item)[]
             {
                 (Resource.Id.trackingGanttBtn, ViewsFragment.Views.TrackingGantt, typeof(TrackingGanttFragment), "Gather requirements"),
-                (Resource.Id.taskSheetBtn, ViewsFragment.Views.TaskSheet, typeof(TaskSheetFragment), null), // its grid stays empty: reported
+                (Resource.Id.taskSheetBtn, ViewsFragment.Views.TaskSheet, typeof(TaskSheetFragment), "Gather requirements"),
                 (Resource.Id.resourceSheetBtn, ViewsFragment.Views.ResourceSheet, typeof(ResourceSheetFragment), "Anna Berg"),
                 (Resource.Id.calendarBtn, ViewsFragment.Views.Calendar, typeof(CalendarFragment), null),
                 (Resource.Id.networkDiagramBtn, ViewsFragment.Views.NetworkDiagram, typeof(NetworkDiagramFragment), null),
@@ -115,6 +115,21 @@ namespace Tests
             Assert.NotNull(deploy);
             Assert.Equal(9, GridNames(tablet).Count);
             Assert.Contains("Deploy,1 day,03/03/2025 08:00,03/03/2025 17:00", GridText(Gantt(tablet)));
+        }
+
+        [Fact]
+        public void DurationTypedIntoTheGridIsSavedAndTheScheduleFollows()
+        {
+            var tablet = OpenSample();
+
+            var editor = ((ProjectViewer_android.Interfaces.IEditControl)EditCell(tablet, "Develop", "Duration")).GetEditText();
+            editor.RequestFocus();
+            editor.Text = "4 days";
+            editor.ClearFocus();
+            Settle();
+
+            Assert.Equal("4 days", Task("Develop").Duration.ToString());
+            Assert.Contains("Test,3 days,03/19/2025 08:00,03/21/2025 17:00", GridText(Gantt(tablet)));
         }
 
         [Fact]

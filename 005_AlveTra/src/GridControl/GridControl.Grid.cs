@@ -494,6 +494,8 @@ namespace AlveTra.GridControl
       }
       if (IsEditable() && !cell.DisableOutline && MouseButtons == MouseButtons.Left)
         CellStartOutline(e.Location, cell);
+      // A cell without the outline drag opens its editor here when it was already the focused cell.
+      bool wasFocused = cell == FocusedCell;
       if (KeyShift && FocusedCell != null && r >= 0)
         SelectAreaOfCells(TRows.IndexOf(FocusedCell.PRow), TColumns.IndexOf(FocusedCell.PColumn), r, c, true, true);
       else
@@ -501,6 +503,8 @@ namespace AlveTra.GridControl
         FocusedCell = cell;
         SelectCell(cell);
       }
+      if (cell.DisableOutline && wasFocused && SelectedCells.Count == 1 && IsEditable() && MouseButtons == MouseButtons.Left)
+        ShowEditControl(cell, 0);
     }
 
     public void OnMouseUp(MouseEventArgs e)

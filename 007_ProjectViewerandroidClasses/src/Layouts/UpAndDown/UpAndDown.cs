@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using ProjectViewer_android.Interfaces;
 
 namespace ProjectViewer_android.Classes.Layouts.UpAndDown
 {
@@ -11,7 +12,7 @@ namespace ProjectViewer_android.Classes.Layouts.UpAndDown
     /// decide what a step does (Decrement, Increment), how Amount is shown (DisplayValue) and how
     /// typed text is read when the box loses the focus (textBox_Leave).
     /// </summary>
-    public abstract class UpAndDown : LinearLayout
+    public abstract class UpAndDown : LinearLayout, IEditControl
     {
         private readonly EditText textBox;
         private readonly Button downButton;
@@ -36,7 +37,10 @@ namespace ProjectViewer_android.Classes.Layouts.UpAndDown
             textBox.FocusChange += (sender, e) =>
             {
                 if (!e.HasFocus)
+                {
                     textBox_Leave(sender, EventArgs.Empty);
+                    EditingEnded?.Invoke();
+                }
             };
 
             // The buttons sit in one row behind the text box, with a separator between them
@@ -51,6 +55,18 @@ namespace ProjectViewer_android.Classes.Layouts.UpAndDown
         }
 
         public float Amount { get; set; }
+
+        public string TextValue
+        {
+            get { return Text; }
+        }
+
+        public Action EditingEnded { get; set; }
+
+        public EditText GetEditText()
+        {
+            return textBox;
+        }
 
         public float MinimumAmount { get; set; }
 

@@ -34,5 +34,19 @@ namespace Velvario.HPV_Solo.Screens.Task_Sheet
 		{
 			return gridControl;
 		}
+
+		/// <summary>
+		/// The grid lists only Gantt-type screens' tasks by itself, so the sheet hands it the
+		/// view's tasks.
+		/// </summary>
+		public override void Fill(MPPFile file, string viewName)
+		{
+			mFile = file;
+			if (View == null)
+				View = file.ActiveViewData;
+			gridControl.ScreenControlParent = this;
+			gridControl.Init(file, View, (ValdeTra.Support.Collections.ArrayList)AllTasks.Clone());
+			ScrollRangeUpdate();
+		}
 	}
 }
