@@ -133,6 +133,21 @@ namespace Tests
         }
 
         [Fact]
+        public void StartTypedIntoTheDatePickerIsSaved()
+        {
+            var tablet = OpenSample();
+
+            var editor = ((ProjectViewer_android.Interfaces.IEditControl)EditCell(tablet, "Develop", "Start")).GetEditText();
+            editor.RequestFocus();
+            editor.Text = "Mon 3/17/25 8:00 AM";
+            editor.ClearFocus();
+            Settle();
+
+            Assert.Equal(new DateTime(2025, 3, 17, 8, 0, 0), Task("Develop").ConstraintDate.Date);
+            Assert.True(Task("Develop").Start.Date >= new DateTime(2025, 3, 17, 8, 0, 0));
+        }
+
+        [Fact]
         public void IndentAndOutdentChangeTheSelectedTasksOutlineLevel()
         {
             var tablet = OpenSample();

@@ -4,6 +4,7 @@ using Android.App;
 using Android.Content;
 using Android.Widget;
 using ProjectViewer_android.Classes.Adapters;
+using ProjectViewer_android.Interfaces;
 
 namespace ProjectViewer_android.Classes.Layouts.EditTextWithSpinner
 {
@@ -11,7 +12,7 @@ namespace ProjectViewer_android.Classes.Layouts.EditTextWithSpinner
     /// Text field with a list of choices: a click opens the list, and the chosen item becomes the
     /// text. When editable, another value can also be typed.
     /// </summary>
-    public class SingleEditList : EditText
+    public class SingleEditList : EditText, IEditControl
     {
         private List<string> items = new List<string>();
         private AlertDialog listDialog;
@@ -29,10 +30,28 @@ namespace ProjectViewer_android.Classes.Layouts.EditTextWithSpinner
             Focusable = editable;
             FocusableInTouchMode = editable;
             Click += (sender, e) => ShowList();
+            // Losing the focus ends the editing.
+            FocusChange += (sender, e) =>
+            {
+                if (!e.HasFocus)
+                    EditingEnded?.Invoke();
+            };
             InitilizeList(index, items);
         }
 
         public int Index { get; set; } = -1;
+
+        public string TextValue
+        {
+            get { return Text; }
+        }
+
+        public Action EditingEnded { get; set; }
+
+        public EditText GetEditText()
+        {
+            return this;
+        }
 
         /// <summary>
         /// The chosen item; choosing closes the list.
