@@ -19,7 +19,7 @@ namespace Tests
     public class AlveTraScreenTests
     {
         /// <summary>Measures text as 6 px per character, 10 px high; keeps the texts drawn in boxes.</summary>
-        class MeasureGraphics : Graphics
+        internal class MeasureGraphics : Graphics
         {
             public readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
             public override SizeF MeasureString(string text, Font font) => new SizeF((text ?? "").Length * 6, 10);

@@ -382,7 +382,7 @@ namespace AlveTra.Collaborative_Gantt_Chart
         {
             try
             {
-                _hubConnection = new HubConnection(ServerUrl);
+                _hubConnection = new HubConnection(CollaborationHubUrls.Map(ServerUrl));
                 _hubProxy = _hubConnection.CreateHubProxy("mppHub");
 
                 _hubConnection.Closed += OnHubConnectionOnClosed;
