@@ -36,7 +36,7 @@ namespace UPSClient_PCL.src
         public GetAuthEmailDelegate GetAuthEmail;
         public GetAuthTokenDelegate GetAuthToken;
 
-        private readonly Uri m_ApiUrl = new Uri("https://api.service.example/ups/api/");
+        private readonly Uri m_ApiUrl = new Uri(UpsServiceUrls.Map("https://api.service.example/ups/api/"));
         private HttpClient m_HttpClient;
         /// <summary>
         /// Must stay positive; the constructor only copies it to HttpClient when it is greater than

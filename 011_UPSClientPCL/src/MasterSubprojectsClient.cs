@@ -14,7 +14,7 @@ namespace UPSClient_PCL.src
     /// </summary>
     public class MasterSubprojectsClient
     {
-        private readonly string _apiUrl = "https://api.service.example/ups/api/";
+        private readonly string _apiUrl = UpsServiceUrls.Map("https://api.service.example/ups/api/");
         private const string GetSubprojectsInfoPath = "MasterSubprojects/GetSubprojectsInfo";
         private const string SaveSubprojectsInfoPath = "MasterSubprojects/SaveSubprojectsInfo";
         private const string ShouldRefreshSubprojectsPath = "MasterSubprojects/ShouldRefreshSubprojects";

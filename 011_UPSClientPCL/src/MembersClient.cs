@@ -8,7 +8,7 @@ namespace UPSClient_PCL
 {
     public class MembersClient
     {
-        private readonly string _apiUrl = "https://www.planservice.example/ups/api/";
+        private readonly string _apiUrl = UpsServiceUrls.Map("https://www.planservice.example/ups/api/");
 
         private const string GetOrganizationMembersPath = "Members/GetOrganizationMembers";
         private const string AddOrganizationMembersPath = "Members/AddOrganizationMembers";

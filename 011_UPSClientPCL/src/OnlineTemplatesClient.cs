@@ -10,7 +10,7 @@ namespace UPSClient_PCL
 {
     public class OnlineTemplatesClient
     {
-        private readonly string _apiUrl = "https://www.planservice.example/onlinetemplatesservice/api/";
+        private readonly string _apiUrl = UpsServiceUrls.Map("https://www.planservice.example/onlinetemplatesservice/api/");
         private readonly int _timeOutInSeconds = 0;
 
         private const string GetSubscriptionDetailsPath = "Search/";

@@ -22,7 +22,7 @@ namespace UPSClient_PCL.src
         /// <summary>
         /// Default base address; any address passed to the constructor replaces it.
         /// </summary>
-        private readonly string _apiUrl = "https://www.portal.example/ups/api/";
+        private readonly string _apiUrl = UpsServiceUrls.Map("https://www.portal.example/ups/api/");
         private int _timeOutInSeconds = 0;
 
         public ShareClient(string apiUrl = null, int timeOutInSeconds = 0)

@@ -27,7 +27,7 @@ namespace UPSClient_PCL.src
         /// Default base address; a constructor argument replaces it and gains a trailing slash if
         /// it lacks one.
         /// </summary>
-        private readonly string m_ApiUrl = "https://www.portal.example/ups/api/";
+        private readonly string m_ApiUrl = UpsServiceUrls.Map("https://www.portal.example/ups/api/");
         private int m_TimeOutInSeconds = 0;
 
         public TeamClient(string apiUrl = null, int timeOutInSeconds = 0)
