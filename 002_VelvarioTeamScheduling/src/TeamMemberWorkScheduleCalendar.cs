@@ -45,9 +45,18 @@ namespace Velvario.TeamScheduling
             m_Assignments = assignments.ToArray();
         }
 
+        /// <summary>
+        ///     The end of an assignment's finish day: StartDate and FinishDate are days (the plan's
+        ///     dates without their times), so a one-day assignment starts and finishes on one day.
+        /// </summary>
+        private static DateTime End(AssignmentInfo a)
+        {
+            return a.FinishDate.Date.AddDays(1);
+        }
+
         private IEnumerable<AssignmentInfo> Overlapping(DateTime start, DateTime finish)
         {
-            return m_Assignments.Where(a => a.StartDate < finish && a.FinishDate > start);
+            return m_Assignments.Where(a => a.StartDate < finish && End(a) > start);
         }
 
         /// <summary>
@@ -60,7 +69,7 @@ namespace Velvario.TeamScheduling
             foreach (var a in overlappedAssignments)
             {
                 var moment = a.StartDate > start ? a.StartDate : start;
-                var load = overlappedAssignments.Where(o => o.StartDate <= moment && o.FinishDate > moment).Sum(o => o.Peak);
+                var load = overlappedAssignments.Where(o => o.StartDate <= moment && End(o) > moment).Sum(o => o.Peak);
                 if (load > 1.0) return true;
             }
             return false;

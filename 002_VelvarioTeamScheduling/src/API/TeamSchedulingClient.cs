@@ -1,5 +1,6 @@
 using Velvario.TeamScheduling.API.Models;
 using Newtonsoft.Json;
+using UPSClient_PCL;
 using System;
 using System.Net.Http;
 using System.Text;
@@ -65,8 +66,8 @@ namespace Velvario.TeamScheduling.API
             var contentToPost = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
 
             // The endpoint is chosen on every call, so switching to beta services takes effect
-            // without a restart.
-            var response = await m_HttpClient.PostAsync(GetApiEndpoint(), contentToPost);
+            // without a restart; the UPS_SERVICES setting (UpsServiceUrls) replaces its host.
+            var response = await m_HttpClient.PostAsync(UpsServiceUrls.Map(GetApiEndpoint()), contentToPost);
 
             // Throws HttpRequestException on any non-success status rather than returning partial
             // updates.
