@@ -178,6 +178,7 @@ namespace Tests
         public void PrintingAGanttPutsTheRowsThatDoNotFitOnTheNextPage()
         {
             var chart = Gantt(Load(ScreenTypes.GanttChart, false));
+            chart.gridControl.Size = new Size(300, 600); // the chart fits beside the grid
             // Margins take 72 pt and the column header 30, so 140 pt leaves room for two 18 pt rows.
             chart.PageSettings = new AdvancedPrintSettings(SettingType.kColSetting, ScreenTypes.GanttChart, chart.View);
             chart.PageSettings.PrinterSettings.DefaultPageSettings.PaperSize = new PaperSize("test", 800, 140);

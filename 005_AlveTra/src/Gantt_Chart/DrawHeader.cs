@@ -30,8 +30,9 @@ namespace AlveTra.Gantt_Chart
   }
 
   /// <summary>
-  /// The timescale header over a Gantt chart or usage grid: the middle tier above the bottom
-  /// tier, each unit a cell with its label, starting at the set date.
+  /// The timescale header over a Gantt chart or usage grid: the tiers shown (the middle one, the
+  /// bottom one under it, the top one over them), each unit a cell with its label, starting at
+  /// the set date.
   /// </summary>
   public class DrawHeader : DrawHeadBack
   {
@@ -56,32 +57,38 @@ namespace AlveTra.Gantt_Chart
     }
 
     /// <summary>
-    /// Paints the header with its top left corner at (ox, oy), as wide as width.
+    /// Paints the header with its top left corner at (ox, oy), as wide as width, from the x of
+    /// shift on.
     /// </summary>
-    internal void DrawAt(Graphics g, float ox, float oy, float width, bool drawBackground)
+    internal void DrawAt(Graphics g, float ox, float oy, float width, bool drawBackground, float shift = 0)
     {
-      float tierHeight = m_Timescale.Height / 2f;
+      System.Collections.Generic.List<Timescale.Tier> tiers = new System.Collections.Generic.List<Timescale.Tier>();
+      if (m_Timescale.ShowTopTier)
+        tiers.Add(m_Timescale.TopTier);
+      tiers.Add(m_Timescale.MiddleTier);
+      if (m_Timescale.ShowBottomTier)
+        tiers.Add(m_Timescale.BottomTier);
+      float tierHeight = m_Timescale.Height / (float)tiers.Count;
       if (drawBackground)
         g.FillRectangle(BackBrush, new AlveTra.RectangleF(ox, oy, width, m_Timescale.Height));
-      DrawTier(g, m_Timescale.MiddleTier, ox, oy, tierHeight, width);
-      DrawTier(g, m_Timescale.BottomTier, ox, oy + tierHeight, tierHeight, width);
+      for (int i = 0; i < tiers.Count; i++)
+        DrawTier(g, tiers[i], ox, oy + i * tierHeight, tierHeight, width, shift);
     }
 
     /// <summary>
-    /// Cells of one tier; the x of a date uses the bottom tier's pixels per day, as the chart does.
+    /// Cells of one tier; the x of a date uses the lowest tier's pixels per day, as the chart does.
     /// </summary>
-    void DrawTier(Graphics g, Timescale.Tier tier, float ox, float y, float height, float width)
+    void DrawTier(Graphics g, Timescale.Tier tier, float ox, float y, float height, float width, float shift)
     {
-      Timescale.Tier bottom = m_Timescale.BottomTier;
-      float pixelsPerDay = ScreenGantt.UnitWidth(bottom.Units) * m_Timescale.Size / 100f / (float)ScreenGantt.UnitDays(bottom.Units) / Math.Max(1, bottom.Count);
-      DateTime start = ScreenGantt.UnitStart(m_Date, bottom.Units);
-      DateTime unit = ScreenGantt.UnitStart(start, tier.Units);
+      float pixelsPerDay = ScreenGantt.PixelsPerDayOf(m_Timescale);
+      DateTime start = ScreenGantt.UnitStart(m_Date, ScreenGantt.LowestTier(m_Timescale).Units);
+      DateTime unit = ScreenGantt.UnitStart(start.AddDays(shift / pixelsPerDay), tier.Units);
       StringFormat format = new StringFormat { Alignment = StringAlignment.Center };
       while (true)
       {
         DateTime next = ScreenGantt.AddUnits(unit, tier.Units, Math.Max(1, tier.Count));
-        float x1 = (float)((unit - start).TotalDays * pixelsPerDay);
-        float x2 = (float)((next - start).TotalDays * pixelsPerDay);
+        float x1 = (float)((unit - start).TotalDays * pixelsPerDay) - shift;
+        float x2 = (float)((next - start).TotalDays * pixelsPerDay) - shift;
         if (x1 >= width)
           break;
         AlveTra.RectangleF cell = new AlveTra.RectangleF(ox + x1, y, x2 - x1, height);

@@ -55,6 +55,16 @@ namespace AlveTra.Gantt_Chart
     }
 
     /// <summary>
+    /// A double tap on a task's bar (at the point in chart units) opens the task's information.
+    /// </summary>
+    public void OnDoubleClick(MouseEventArgs e)
+    {
+      Task task = gantt.TaskAt(e.X, e.Y);
+      if (task != null)
+        OnShowTaskInfoDialog?.Invoke(task);
+    }
+
+    /// <summary>
     /// After the zoom dialog the chart starts the given number of units after the earliest start.
     /// </summary>
     public void AfterShowZoom(int unitOffset)

@@ -7,9 +7,10 @@ using ValdeTra.Mpp;
 namespace AlveTra.Common.DrawShape
 {
   /// <summary>
-  /// Draws the Gantt chart beside the grid: one bar per task row, placed by its dates on the
-  /// timescale (x = days from StartDate times the pixels per day of the timescale's bottom tier),
-  /// and the links from each predecessor's bar to its successor's.
+  /// Draws the Gantt chart beside the grid: the bars of each task row with the view's bar
+  /// styles, placed by their dates on the timescale (x = days from StartDate times the pixels per
+  /// day of the timescale's lowest shown tier), and the links from each predecessor's bar to its
+  /// successor's.
   /// </summary>
   public class ScreenGantt
   {
@@ -18,13 +19,11 @@ namespace AlveTra.Common.DrawShape
     /// </summary>
     public static Func<GraphicsPath> CreateGraphicsPath;
 
-    static readonly Brush TaskBrush = new Brush(Color.FromArgb(84, 141, 212));
-    static readonly Brush ProgressBrush = new Brush(Color.FromArgb(31, 73, 125));
-    static readonly Brush SummaryBrush = new Brush(Color.Black);
     static readonly Pen LinkPen = new Pen(Color.FromArgb(31, 73, 125));
     static readonly Pen GridPen = new Pen(Color.FromArgb(230, 230, 230));
 
     readonly AlveTra.GridControl.GridControl m_Grid;
+    ViewData m_View;
     public Timescale mTimescale;
     /// <summary>
     /// The date at the chart's left edge.
@@ -38,15 +37,30 @@ namespace AlveTra.Common.DrawShape
     }
 
     /// <summary>
-    /// Takes the view's timescale: the chart starts at the first bottom-tier unit of the
-    /// project's earliest start, moved on by the scrolled units.
+    /// Takes the view's timescale and bar styles: the chart starts at the first lowest-tier unit
+    /// of the project's earliest start, moved on by the scrolled units.
     /// </summary>
     public void SetTimescale(ViewData view, DateTime earliestStart, int scrolledUnits)
     {
+      m_View = view;
       mTimescale = view.Timescale;
-      Timescale.Tier tier = mTimescale.Show > 1 ? mTimescale.BottomTier : mTimescale.MiddleTier;
-      PixelsPerDay = UnitWidth(tier.Units) * mTimescale.Size / 100f / (float)UnitDays(tier.Units) / Math.Max(1, tier.Count);
+      Timescale.Tier tier = LowestTier(mTimescale);
+      PixelsPerDay = PixelsPerDayOf(mTimescale);
       StartDate = AddUnits(UnitStart(earliestStart, tier.Units), tier.Units, tier.Count * scrolledUnits);
+    }
+
+    /// <summary>
+    /// The lowest tier shown: the bottom one, or the middle one when it is shown alone.
+    /// </summary>
+    internal static Timescale.Tier LowestTier(Timescale timescale)
+    {
+      return timescale.Show > 1 ? timescale.BottomTier : timescale.MiddleTier;
+    }
+
+    internal static float PixelsPerDayOf(Timescale timescale)
+    {
+      Timescale.Tier tier = LowestTier(timescale);
+      return UnitWidth(tier.Units) * timescale.Size / 100f / (float)UnitDays(tier.Units) / Math.Max(1, tier.Count);
     }
 
     /// <summary>
@@ -121,17 +135,19 @@ namespace AlveTra.Common.DrawShape
     }
 
     /// <summary>
-    /// The bar of a task row at the row's top y: from its start to its finish, a third of the row
-    /// high and centred; a milestone is a square around its date.
+    /// The box of a task row's bars at the row's top y: from the task's start to its finish, as
+    /// high as the view's bars (at most half the row) and centred; a milestone is a square around
+    /// its date.
     /// </summary>
     public AlveTra.RectangleF GetBarRectangle(Task task, float y, float rowHeight)
     {
       float left = GetX(task.Start.Date);
       float right = GetX(task.Finish.Date);
-      float height = rowHeight / 3;
+      float height = Math.Min(m_View != null ? m_View.GLayout.BarHeight : 12, rowHeight / 2);
+      float top = y + (rowHeight - height) / 2;
       if (task.Milestone.Bool)
-        return new AlveTra.RectangleF(left - height, y + height, 2 * height, height);
-      return new AlveTra.RectangleF(left, y + height, Math.Max(1, right - left), height);
+        return new AlveTra.RectangleF(left - height / 2, top, height, height);
+      return new AlveTra.RectangleF(left, top, Math.Max(1, right - left), height);
     }
 
     /// <summary>
@@ -144,10 +160,35 @@ namespace AlveTra.Common.DrawShape
     }
 
     /// <summary>
-    /// Paints the bars of the visible rows from firstRow up to (not including) endRow with the
-    /// chart's left edge at ox and the first row's top at oy.
+    /// The task whose bar is at the point (chart coordinates, rows from the grid's first
+    /// scrolled-in row), or null.
     /// </summary>
-    internal void DrawPart(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow)
+    public Task TaskAt(float x, float y)
+    {
+      float top = 0;
+      for (int i = Math.Max(0, m_Grid.vScrollBar_Value); i < m_Grid.TRows.Count && top <= y; i++)
+      {
+        TRow row = m_Grid.TRows[i];
+        if (!row.Visible)
+          continue;
+        Task task = row.Tag as Task;
+        if (y < top + row.Height)
+        {
+          if (task == null || row.Tag2 != null || task.IsNull)
+            return null;
+          AlveTra.RectangleF bar = GetBarRectangle(task, top, row.Height);
+          return x >= bar.X - 4 && x <= bar.Right + 4 ? task : null;
+        }
+        top += row.Height;
+      }
+      return null;
+    }
+
+    /// <summary>
+    /// Paints the bars of the visible rows from firstRow up to (not including) endRow with the
+    /// first row's top at oy and the chart's x of shift at ox.
+    /// </summary>
+    internal void DrawPart(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow, float shift = 0)
     {
       Dictionary<Task, AlveTra.RectangleF> bars = new Dictionary<Task, AlveTra.RectangleF>();
       float y = oy;
@@ -161,9 +202,9 @@ namespace AlveTra.Common.DrawShape
         if (task != null && row.Tag2 == null && !task.IsNull)
         {
           AlveTra.RectangleF bar = GetBarRectangle(task, y, row.Height);
-          bar.X += ox;
+          bar.X += ox - shift;
           bars[task] = bar;
-          DrawBar(g, task, bar);
+          DrawBars(g, task, bar, ox - shift);
         }
         y += row.Height;
       }
@@ -174,31 +215,140 @@ namespace AlveTra.Common.DrawShape
           AlveTra.RectangleF from;
           if (relation.RelTask == null || !bars.TryGetValue(relation.RelTask, out from))
             continue;
-          DrawLink(g, from, successor.Value);
+          MPPColor? color = m_View != null ? relation.RelTask.GetLinksColor(m_View.Name) : null;
+          DrawLink(g, color.HasValue ? new Pen(ToColor(color.Value)) : LinkPen, from, successor.Value);
         }
       }
     }
 
-    void DrawBar(Graphics g, Task task, AlveTra.RectangleF bar)
+    /// <summary>
+    /// The task's bars, one for each span of dates that a style fitting the task draws (the
+    /// last such style of the span, as Microsoft Project's styles do), in the order of the
+    /// styles; box is the task's bar box, x0 the x of StartDate.
+    /// </summary>
+    void DrawBars(Graphics g, Task task, AlveTra.RectangleF box, float x0)
     {
-      if (task.Milestone.Bool)
+      if (m_View == null)
+        return;
+      List<BarStyleGanttChart> styles = new List<BarStyleGanttChart>();
+      foreach (BarStyleGanttChart style in m_View.BarStyles)
       {
-        float cx = bar.X + bar.Width / 2;
-        float cy = bar.Y + bar.Height / 2;
-        g.FillPolygon(SummaryBrush, new[] { new PointF(cx, bar.Y), new PointF(bar.Right, cy), new PointF(cx, bar.Bottom), new PointF(bar.X, cy) });
+        if (!Task.CheckStyleGantt(task, style.Style_ShowForTasks, style.Style_HideForTasks))
+          continue;
+        int same = styles.FindIndex(s => s.Style_From == style.Style_From && s.Style_To == style.Style_To && s.Style_Row == style.Style_Row);
+        if (same >= 0)
+          styles[same] = style;
+        else
+          styles.Add(style);
       }
-      else if (task.Summary.Bool)
+      foreach (BarStyleGanttChart style in styles)
       {
-        g.FillRectangle(SummaryBrush, new AlveTra.RectangleF(bar.X, bar.Y, bar.Width, bar.Height / 2));
-        g.FillPolygon(SummaryBrush, new[] { new PointF(bar.X, bar.Y), new PointF(bar.X + bar.Height / 2, bar.Y), new PointF(bar.X, bar.Bottom) });
-        g.FillPolygon(SummaryBrush, new[] { new PointF(bar.Right, bar.Y), new PointF(bar.Right - bar.Height / 2, bar.Y), new PointF(bar.Right, bar.Bottom) });
+        DateTime? from = FieldDate(task, style.Style_From);
+        DateTime? to = FieldDate(task, style.Style_To);
+        if (from == null || to == null || to < from)
+          continue;
+        float left = x0 + GetX(from.Value);
+        float right = x0 + GetX(to.Value);
+        DrawMiddle(g, style, left, Math.Max(right, left + 1), box.Y, box.Height);
+        DrawEnd(g, style.Start_Shape, Brush(style.Start_Color, style.Color_RGB), left, box.Y, box.Height);
+        DrawEnd(g, style.End_Shape, Brush(style.End_Color, style.Color_RGB), right, box.Y, box.Height);
       }
+    }
+
+    /// <summary>
+    /// The style's bar from left to left + width in the box at top, for a legend.
+    /// </summary>
+    internal void DrawSample(Graphics g, BarStyleGanttChart style, float left, float top, float width, float height)
+    {
+      left += height / 2;
+      width -= height;
+      float right = style.Style_From == style.Style_To ? left + width / 2 : left + width;
+      if (style.Style_From != style.Style_To)
+        DrawMiddle(g, style, left, right, top, height);
+      DrawEnd(g, style.Start_Shape, Brush(style.Start_Color, style.Color_RGB), style.Style_From == style.Style_To ? right : left, top, height);
+      DrawEnd(g, style.End_Shape, Brush(style.End_Color, style.Color_RGB), right, top, height);
+    }
+
+    /// <summary>
+    /// The date a bar style runs from or to; null when the task has none.
+    /// </summary>
+    static DateTime? FieldDate(Task task, int field)
+    {
+      MPPDate date;
+      switch (field)
+      {
+        case FieldConstants.TASK_START: date = task.Start; break;
+        case FieldConstants.TASK_FINISH: date = task.Finish; break;
+        case FieldConstants.TASK_BASELINE_START: date = task.BaselineStart; break;
+        case FieldConstants.TASK_BASELINE_FINISH: date = task.BaselineFinish; break;
+        case FieldConstants.TASK_DEADLINE: date = task.Deadline; break;
+        // Complete through: the end of the done part of the bar.
+        case 119:
+        case 372:
+          decimal done = task.PercentComplete != null ? task.PercentComplete.Percent : 0;
+          if (done <= 0)
+            return null;
+          return task.Start.Date + TimeSpan.FromTicks((long)((task.Finish.Date - task.Start.Date).Ticks * (double)done / 100));
+        default: return null;
+      }
+      return date == null || date.Date == DateTime.MinValue ? (DateTime?)null : date.Date;
+    }
+
+    static Color ToColor(MPPColor color)
+    {
+      return Color.FromArgb(color.A, color.R, color.G, color.B);
+    }
+
+    static Brush Brush(int color, int colorRGB)
+    {
+      return new Brush(ToColor(MPPColors.GetColor(color, colorRGB)));
+    }
+
+    /// <summary>
+    /// The bar between the dates in the style's middle shape (PjBarShape: 1 the whole box, 2 its
+    /// top half, 3 its middle third, 4 its bottom half, 5 to 7 a line at its top, middle or
+    /// bottom) and pattern (0 hollow).
+    /// </summary>
+    static void DrawMiddle(Graphics g, BarStyleGanttChart style, float left, float right, float top, float height)
+    {
+      float y, h;
+      switch (style.Middle_Shape)
+      {
+        case 1: y = top; h = height; break;
+        case 2: y = top; h = height / 2; break;
+        case 3: y = top + height / 3; h = height / 3; break;
+        case 4: y = top + height / 2; h = height / 2; break;
+        case 5: y = top; h = 2; break;
+        case 6: y = top + height / 2 - 1; h = 2; break;
+        case 7: y = top + height - 2; h = 2; break;
+        default: return;
+      }
+      AlveTra.RectangleF rect = new AlveTra.RectangleF(left, y, right - left, h);
+      Color color = ToColor(MPPColors.GetColor(style.Middle_Color, style.Color_RGB));
+      if (style.Middle_Pattern == 0)
+        g.DrawRectangle(new Pen(color), rect);
       else
+        g.FillRectangle(new Brush(color), rect);
+    }
+
+    /// <summary>
+    /// A shape at the bar's end (PjBarEndShape: 1 house, 2 upside-down house, 3 diamond) as high
+    /// as the box, centred on x.
+    /// </summary>
+    static void DrawEnd(Graphics g, int shape, Brush brush, float x, float top, float height)
+    {
+      float half = height / 2;
+      switch (shape)
       {
-        g.FillRectangle(TaskBrush, bar);
-        float done = bar.Width * (float)task.PercentComplete.Percent / 100f;
-        if (done > 0)
-          g.FillRectangle(ProgressBrush, new AlveTra.RectangleF(bar.X, bar.Y + bar.Height / 3, done, bar.Height / 3));
+        case 1:
+          g.FillPolygon(brush, new[] { new PointF(x, top), new PointF(x + half, top + half), new PointF(x + half, top + height), new PointF(x - half, top + height), new PointF(x - half, top + half) });
+          break;
+        case 2:
+          g.FillPolygon(brush, new[] { new PointF(x - half, top), new PointF(x + half, top), new PointF(x + half, top + half), new PointF(x, top + height), new PointF(x - half, top + half) });
+          break;
+        case 3:
+          g.FillPolygon(brush, new[] { new PointF(x, top), new PointF(x + half, top + half), new PointF(x, top + height), new PointF(x - half, top + half) });
+          break;
       }
     }
 
@@ -206,15 +356,15 @@ namespace AlveTra.Common.DrawShape
     /// Finish-to-start elbow: out of the predecessor's end, down to the successor's row, into its
     /// start with an arrow head.
     /// </summary>
-    static void DrawLink(Graphics g, AlveTra.RectangleF from, AlveTra.RectangleF to)
+    static void DrawLink(Graphics g, Pen pen, AlveTra.RectangleF from, AlveTra.RectangleF to)
     {
       float x1 = from.Right;
       float y1 = from.Y + from.Height / 2;
       float x2 = Math.Max(to.X, x1 + 4);
       float y2 = to.Y;
-      g.DrawLine(LinkPen, x1, y1, x2, y1);
-      g.DrawLine(LinkPen, x2, y1, x2, y2);
-      g.FillPolygon(new Brush(LinkPen.Color), new[] { new PointF(x2 - 3, y2 - 4), new PointF(x2 + 3, y2 - 4), new PointF(x2, y2) });
+      g.DrawLine(pen, x1, y1, x2, y1);
+      g.DrawLine(pen, x2, y1, x2, y2);
+      g.FillPolygon(new Brush(pen.Color), new[] { new PointF(x2 - 3, y2 - 4), new PointF(x2 + 3, y2 - 4), new PointF(x2, y2) });
     }
   }
 }

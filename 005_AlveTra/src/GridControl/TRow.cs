@@ -137,14 +137,22 @@ namespace AlveTra.GridControl
       Children.Clear();
     }
 
+    /// <summary>
+    /// The row as a line of CSV: the cells' texts joined with the list separator, a text that
+    /// holds the separator, a quote or a line break quoted (its quotes doubled).
+    /// </summary>
     public override string ToString()
     {
       StringBuilder sb = new StringBuilder();
+      string separator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
       for (int i = 0; i < Cells.Count; i++)
       {
         if (i > 0)
-          sb.Append(CultureInfo.CurrentCulture.TextInfo.ListSeparator);
-        sb.Append(Cells[i].Text);
+          sb.Append(separator);
+        string text = Cells[i].Text ?? "";
+        if (text.Contains(separator) || text.IndexOfAny(new[] { '"', '\r', '\n' }) >= 0)
+          text = "\"" + text.Replace("\"", "\"\"") + "\"";
+        sb.Append(text);
       }
       sb.Append(Environment.NewLine);
       return sb.ToString();

@@ -58,29 +58,103 @@ namespace AlveTra.Screens
     }
 
     /// <summary>
-    /// The zoom dialog picks the timescale and the first unit to show.
+    /// The zoom dialog picks the timescale and the first unit to show; it fits the time asked for
+    /// into the chart's width in the units the chart draws in (the bars' panel, once drawn).
     /// </summary>
     public override void ShowZoom()
     {
       if (ganttControl.ShowZoomGantt == null)
         return;
-      int offset = ganttControl.ShowZoomGantt(View.Timescale, mFile.DatePattern, AllTasks, mFile.EarliestStart, mFile.ProjectHeader.FinishDate, ganttControl.Width, false);
+      int width = ganttControl.panelTasks.Width > 0 ? ganttControl.panelTasks.Width : ganttControl.Width;
+      int offset = ganttControl.ShowZoomGantt(View.Timescale, mFile.DatePattern, AllTasks, mFile.EarliestStart, mFile.ProjectHeader.FinishDate, width, false);
       // int.MinValue: the dialog has not been answered yet; its OK hands the offset on itself.
       if (offset != int.MinValue)
         ganttControl.AfterShowZoom(offset);
     }
 
     /// <summary>
-    /// The timescale over the bars of the page's rows.
+    /// The x in the chart of its first lowest-tier unit of the project's start: the printout
+    /// starts there, wherever the chart is scrolled to.
     /// </summary>
-    protected override void PrintChart(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow)
+    float PrintStartX
     {
-      ganttControl.mHeader?.DrawAt(g, ox, oy, width, true);
+      get
+      {
+        Timescale.Tier tier = AlveTra.Common.DrawShape.ScreenGantt.LowestTier(View.Timescale);
+        return ganttControl.gantt.GetX(AlveTra.Common.DrawShape.ScreenGantt.UnitStart(mFile.EarliestStart, tier.Units));
+      }
+    }
+
+    /// <summary>
+    /// From the project's start to the end of the lowest-tier unit of its finish.
+    /// </summary>
+    protected override float ChartPrintWidth
+    {
+      get
+      {
+        if (ganttControl.mHeader == null)
+          return 0;
+        Timescale.Tier tier = AlveTra.Common.DrawShape.ScreenGantt.LowestTier(View.Timescale);
+        DateTime end = AlveTra.Common.DrawShape.ScreenGantt.AddUnits(AlveTra.Common.DrawShape.ScreenGantt.UnitStart(mFile.ProjectHeader.FinishDate, tier.Units), tier.Units, Math.Max(1, tier.Count));
+        return ganttControl.gantt.GetX(end) - PrintStartX;
+      }
+    }
+
+    /// <summary>
+    /// The timescale over the bars of the page's rows, from the x of shift after the project's
+    /// start on.
+    /// </summary>
+    protected override void PrintChart(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow, float shift)
+    {
+      shift += PrintStartX;
       g.Save();
       g.SetClip(new AlveTra.RectangleF(ox, oy, width, height));
-      ganttControl.gantt.DrawPart(g, ox, oy + gridControl.TColumns.Height, width, height - gridControl.TColumns.Height, firstRow, endRow);
+      ganttControl.mHeader?.DrawAt(g, ox, oy, width, true, shift);
+      ganttControl.gantt.DrawPart(g, ox, oy + gridControl.TColumns.Height, width, height - gridControl.TColumns.Height, firstRow, endRow, shift);
       g.Restore();
     }
+
+    const float LegendItemWidth = 160, LegendItemHeight = 16;
+
+    int LegendColumns(float width)
+    {
+      return Math.Max(1, (int)(width / LegendItemWidth));
+    }
+
+    /// <summary>
+    /// A line of LegendItemHeight for each LegendColumns of the view's bar styles.
+    /// </summary>
+    protected override float LegendHeight
+    {
+      get
+      {
+        Velvario.Print.Margins margins = PageSettings.GetMargins();
+        float width = PageSettings.PrinterSettings.DefaultPageSettings.PaperSize.Width - margins.Left - margins.Right;
+        int styles = View.BarStyles.Count;
+        return styles == 0 ? 0 : (float)Math.Ceiling(styles / (double)LegendColumns(width)) * LegendItemHeight + 8;
+      }
+    }
+
+    /// <summary>
+    /// Each bar style of the view: a sample of its bar and its name.
+    /// </summary>
+    protected override void PrintLegend(Graphics g, AlveTra.RectangleF rect)
+    {
+      int columns = LegendColumns(rect.Width);
+      int i = 0;
+      foreach (BarStyleGanttChart style in View.BarStyles)
+      {
+        float x = rect.X + i % columns * LegendItemWidth;
+        float y = rect.Y + 4 + i / columns * LegendItemHeight;
+        ganttControl.gantt.DrawSample(g, style, x + 4, y + 3, 36, LegendItemHeight - 6);
+        g.DrawString(style.Style_Name, LegendFont, LegendBrush, new AlveTra.RectangleF(x + 48, y, LegendItemWidth - 48, LegendItemHeight), new StringFormat());
+        i++;
+      }
+      g.DrawRectangle(new Pen(Color.Black), rect);
+    }
+
+    static readonly Font LegendFont = new Font("Arial", 7.9f);
+    static readonly Brush LegendBrush = new Brush(Color.Black);
 
     /// <summary>
     /// Scrolls the chart so the focused task's bar starts at its left edge.

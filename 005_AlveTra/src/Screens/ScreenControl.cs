@@ -245,7 +245,8 @@ namespace AlveTra.Screens
     }
 
     /// <summary>
-    /// Height of a page inside the margins, less the header and footer.
+    /// Height of a page inside the margins, less the header and footer (and the legend printed
+    /// on every page).
     /// </summary>
     float PageContentHeight
     {
@@ -253,7 +254,17 @@ namespace AlveTra.Screens
       {
         Margins margins = PageSettings.GetMargins();
         int paperHeight = PageSettings.PrinterSettings.DefaultPageSettings.PaperSize.Height;
-        return paperHeight - margins.Top - margins.Bottom - PageSettings.HeaderHeight - PageSettings.FooterHeight;
+        float legend = PageSettings.PrintLegend == LegendType.PRINT_ON_EVEY_PAGE ? LegendHeight : 0;
+        return paperHeight - margins.Top - margins.Bottom - PageSettings.HeaderHeight - PageSettings.FooterHeight - legend;
+      }
+    }
+
+    float PageContentWidth
+    {
+      get
+      {
+        Margins margins = PageSettings.GetMargins();
+        return PageSettings.PrinterSettings.DefaultPageSettings.PaperSize.Width - margins.Left - margins.Right;
       }
     }
 
@@ -284,17 +295,46 @@ namespace AlveTra.Screens
       return m_PageFirstRows;
     }
 
-    public int NumberOfPages { get { return PageFirstRows().Count; } }
+    /// <summary>
+    /// Width of the grid on a page: a screen whose chart goes on over further pages prints the
+    /// columns it shows (as wide as its grid is on screen), the others all columns.
+    /// </summary>
+    float GridPrintWidth(float pageWidth)
+    {
+      AlveTra.GridControl.GridControl grid = GetGridControl();
+      float width = grid.ShownColumnsWidth(0);
+      if (ChartPrintWidth > 0 && grid.Width > 0)
+        width = Math.Min(width, grid.Width);
+      return Math.Min(width, pageWidth);
+    }
 
     /// <summary>
-    /// Prints the page's rows: the grid's columns on the left (as many as fit) and the screen's
-    /// chart in the rest of the width, under the header.
+    /// Pages across for each page of rows: the first with the grid and the chart's start, then
+    /// as many as the rest of the chart takes.
+    /// </summary>
+    int PagesAcross
+    {
+      get
+      {
+        float pageWidth = PageContentWidth;
+        float rest = ChartPrintWidth - (pageWidth - GridPrintWidth(pageWidth));
+        return rest > 0 && pageWidth > 0 ? 1 + (int)Math.Ceiling(rest / pageWidth) : 1;
+      }
+    }
+
+    bool LegendPage { get { return PageSettings.PrintLegend == LegendType.PRINT_ON_LEGEND_PAGE && LegendHeight > 0; } }
+
+    public int NumberOfPages { get { return PageFirstRows().Count * PagesAcross + (LegendPage ? 1 : 0); } }
+
+    /// <summary>
+    /// Prints a page: the pages of rows first, each with the grid's columns on the left and the
+    /// screen's chart in the rest of the width, under the header; then the pages that go on with
+    /// the chart of each page of rows; then the legend page. The legend goes under the rows of
+    /// every page when it is printed on every page.
     /// </summary>
     public void PrintPage(PrintPageEventArgs e, int pageIndex)
     {
       System.Collections.Generic.List<int> pages = PageFirstRows();
-      int firstRow = pages[pageIndex];
-      int endRow = pageIndex + 1 < pages.Count ? pages[pageIndex + 1] : int.MaxValue;
       AlveTra.GridControl.GridControl grid = GetGridControl();
       if (grid.TColumns.Count > 0 && grid.TColumns[0].Width > e.MarginBounds.Width)
         throw new ColumnTooWideException("The first column is wider than the page.");
@@ -302,16 +342,56 @@ namespace AlveTra.Screens
       float ox = e.MarginBounds.X;
       float oy = e.MarginBounds.Y + PageSettings.HeaderHeight;
       float height = PageContentHeight;
-      float gridWidth = Math.Min(grid.ShownColumnsWidth(0), e.MarginBounds.Width);
-      grid.DrawPart(e.Graphics, ox, oy, gridWidth, height, firstRow, endRow, 0, false);
-      if (e.MarginBounds.Width > gridWidth)
-        PrintChart(e.Graphics, ox + gridWidth, oy, e.MarginBounds.Width - gridWidth, height, firstRow, endRow);
+      float pageWidth = e.MarginBounds.Width;
+      if (pageIndex >= pages.Count * PagesAcross)
+      {
+        PrintLegend(e.Graphics, new AlveTra.RectangleF(ox, oy, pageWidth, LegendHeight));
+        return;
+      }
+      int firstRow = pages[pageIndex % pages.Count];
+      int endRow = pageIndex % pages.Count + 1 < pages.Count ? pages[pageIndex % pages.Count + 1] : int.MaxValue;
+      int across = pageIndex / pages.Count;
+      float gridWidth = GridPrintWidth(pageWidth);
+      if (across == 0)
+      {
+        e.Graphics.Save();
+        e.Graphics.SetClip(new AlveTra.RectangleF(ox, oy, gridWidth, height));
+        grid.DrawPart(e.Graphics, ox, oy, gridWidth, height, firstRow, endRow, 0, false);
+        e.Graphics.Restore();
+        if (pageWidth > gridWidth)
+          PrintChart(e.Graphics, ox + gridWidth, oy, pageWidth - gridWidth, height, firstRow, endRow, 0);
+      }
+      else
+        PrintChart(e.Graphics, ox, oy, pageWidth, height, firstRow, endRow, pageWidth - gridWidth + (across - 1) * pageWidth);
+      if (PageSettings.PrintLegend == LegendType.PRINT_ON_EVEY_PAGE && LegendHeight > 0)
+        PrintLegend(e.Graphics, new AlveTra.RectangleF(ox, oy + height, pageWidth, LegendHeight));
     }
 
     /// <summary>
-    /// Prints the chart beside the grid's rows; a screen without a chart prints nothing there.
+    /// Width of the whole chart to print, from its start on, which goes on over further pages;
+    /// 0 when the screen prints its chart only in the room the grid leaves.
     /// </summary>
+    protected virtual float ChartPrintWidth { get { return 0; } }
+
+    /// <summary>
+    /// Prints the chart beside the grid's rows, from the x of shift in the chart on; a screen
+    /// without a chart prints nothing there.
+    /// </summary>
+    protected virtual void PrintChart(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow, float shift)
+    {
+      PrintChart(g, ox, oy, width, height, firstRow, endRow);
+    }
+
     protected virtual void PrintChart(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow)
+    {
+    }
+
+    /// <summary>
+    /// Height of the screen's legend on a page; 0 when it has none.
+    /// </summary>
+    protected virtual float LegendHeight { get { return 0; } }
+
+    protected virtual void PrintLegend(Graphics g, AlveTra.RectangleF rect)
     {
     }
 

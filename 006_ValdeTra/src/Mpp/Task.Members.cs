@@ -634,10 +634,23 @@ namespace ValdeTra.Mpp
             m_WBS = value;
         }
 
-        /// <summary>Only the Gantt views' own link colours are kept, so a reset drops the view's entry.</summary>
+        /// <summary>
+        /// The task's links in the Gantt view take the colour that the bar style drawing its bar
+        /// (the last one from its start to its finish that fits the task) has now.
+        /// </summary>
         public void SetLinksColor(MPPFile file, string viewName)
         {
-            m_linksColor.Remove(viewName);
+            ViewData view = file.Views.Values.FirstOrDefault(v => v.Name == viewName);
+            BarStyleGanttChart style = view?.BarStyles.OfType<BarStyleGanttChart>().LastOrDefault(b => b.Style_From == FieldConstants.TASK_START
+                && b.Style_To == FieldConstants.TASK_FINISH && CheckStyleGantt(this, b.Style_ShowForTasks, b.Style_HideForTasks));
+            if (style != null)
+                m_linksColor[viewName] = MPPColors.GetColor(style.Middle_Color, style.Color_RGB);
+        }
+
+        /// <summary>The colour of the task's links in the view, or null for the chart's own.</summary>
+        public MPPColor? GetLinksColor(string viewName)
+        {
+            return m_linksColor.ContainsKey(viewName) ? (MPPColor?)m_linksColor[viewName] : null;
         }
 
         private readonly Hashtable m_linksColor = new Hashtable();

@@ -42,6 +42,9 @@ namespace ProjectViewer_android.Classes.Printing
                 advancedPrintSettings.PrinterSettings = printerSettings;
                 advancedPrintSettings.mFile = screenControl.View.mFile;
                 advancedPrintSettings.Borders = BordersType.None;
+                // Page Setup's margins, in the enlarged points of the paper size below.
+                var margins = AppActivity.PrintMargins;
+                advancedPrintSettings.PageMargins = new Margins((int)(margins.LeftPts * 1.2), (int)(margins.TopPts * 1.2), (int)(margins.RightPts * 1.2), (int)(margins.BottomPts * 1.2));
                 // PrintStart runs before the page settings below are filled in, so anything it
                 // reads from eventArgs belongs to the previous job.
                 screenControl.PrintStart(this, new PrintEventArgs());

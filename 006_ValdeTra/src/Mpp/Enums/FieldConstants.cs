@@ -10,10 +10,16 @@ namespace ValdeTra.Mpp
         public const int TASK_WORK = 0;
         public const int TASK_BASELINE_WORK = 1;
         public const int TASK_ACTUAL_WORK = 2;
+        public const int TASK_WORK_VARIANCE = 3;
         public const int TASK_REMAINING_WORK = 4;
+        // Field 5 is the Cost; its title comes from the first name given to it here.
+        public const int TASK_COST = 5;
         public const int TASK_ACTUAL_FIXED_COST = 5;
         public const int TASK_BASELINE_COST = 6;
+        public const int TASK_ACTUAL_COST = 7;
         public const int TASK_FIXED_COST = 8;
+        public const int TASK_COST_VARIANCE = 9;
+        public const int TASK_REMAINING_COST = 10;
         public const int TASK_NAME = 14;
         public const int TASK_WBS = 16;
         public const int TASK_CONSTRAINT_TYPE = 17;

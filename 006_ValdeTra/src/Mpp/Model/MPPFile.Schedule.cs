@@ -55,6 +55,7 @@ namespace ValdeTra.Mpp
             {
                 t.ComputeSlacks();
                 t.Critical.Bool = !t.PercentComplete.IsCompleted && t.TotalSlack.Span() <= TimeSpan.Zero;
+                t.SetActualAndRemainingDuration();
                 t.SetAssignments();
                 t.SetWorkCost();
                 t.SetMetrics(false, true);

@@ -159,7 +159,7 @@ namespace ValdeTra.Mpp
         /// The text of a resource field, by Microsoft Project's resource field number (as
         /// pjResource* less 205520896): 0 ID, 1 Name, 2 Initials, 3 Group, 4 Max Units, 5 Base
         /// Calendar, 6 Std. Rate, 7 Ovt. Rate, 10 Code, 11 Actual Cost, 12 Cost, 13 Work, 14 Actual
-        /// Work, 15 Baseline Work, 17 Baseline Cost, 18 Cost/Use, 24 Cost Variance. Other fields
+        /// Work, 15 Baseline Work, 17 Baseline Cost, 18 Cost/Use, 24 Cost Variance, 25 Overallocated. Other fields
         /// are empty.
         /// </summary>
         public string GetResourceFieldText(int field, int dateFormat, Lang lang)
@@ -184,6 +184,7 @@ namespace ValdeTra.Mpp
                 case 17: value = BaselineCost; break;
                 case 18: value = CostPerUse; break;
                 case 24: value = Cost != null && BaselineCost != null ? Cost - BaselineCost : null; break;
+                case 25: value = Overallocated; break;
                 default: value = null; break;
             }
             return value == null ? string.Empty : value.ToString();

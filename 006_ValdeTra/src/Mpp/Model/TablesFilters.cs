@@ -29,6 +29,8 @@ namespace ValdeTra.Mpp
             public string Test { get; set; } = "equals";
             public string Value { get; set; } = "";
             public bool Or { get; set; }
+            /// <summary>A field of the same item compared instead of Value ("Cost is greater than [Baseline Cost]"); -1 for none.</summary>
+            public int ValueField { get; set; } = -1;
 
             /// <summary>
             /// The values the row asks for before the filter is applied (FilterValue); a value
@@ -39,12 +41,11 @@ namespace ValdeTra.Mpp
             public bool Passes(object item)
             {
                 var task = item as Task;
-                string text = task != null
-                    ? task.GetTaskFieldText(Field, 0, task.ParentFile.Lang)
-                    : ((Resource)item).GetResourceFieldText(Field, 0, ((Resource)item).ParentFile.Lang);
+                string text = FieldText(item, Field);
                 object wanted = Values.Cast<FilterValue>().Where(v => v.ValueType == FilterValue.ValueTypes.Value && v.Value != null).Select(v => v.Value).FirstOrDefault();
                 Type type = MPPFields.GetType(Field, task != null ? ClassType.Task : ClassType.Resource);
-                string value = wanted == null ? Value
+                string value = ValueField >= 0 ? FieldText(item, ValueField)
+                    : wanted == null ? Value
                     : type == typeof(MPPBool) && !(wanted is string) ? (Convert.ToInt32(wanted) != 0 ? "Yes" : "No")
                     : type == typeof(MPPCost) && !(wanted is string) ? (Convert.ToDecimal(wanted) / 100).ToString(CultureInfo.CurrentCulture)
                     : wanted is DateTime ? "" : Convert.ToString(wanted, CultureInfo.CurrentCulture);
@@ -54,7 +55,7 @@ namespace ValdeTra.Mpp
                 if (date != null)
                     c = date.Date.Date.CompareTo(((DateTime)wanted).Date);
                 // A number with a unit ("5 days", "100%") compares as its number.
-                else if (decimal.TryParse(s_number.Match(text).Value, NumberStyles.Any, CultureInfo.CurrentCulture, out a) && decimal.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out b))
+                else if (decimal.TryParse(s_number.Match(text).Groups[1].Value, NumberStyles.Any, CultureInfo.CurrentCulture, out a) && decimal.TryParse(ValueField >= 0 ? s_number.Match(value).Groups[1].Value : value, NumberStyles.Any, CultureInfo.CurrentCulture, out b))
                     c = a.CompareTo(b);
                 else
                     c = string.Compare(text, value, StringComparison.CurrentCultureIgnoreCase);
@@ -68,7 +69,16 @@ namespace ValdeTra.Mpp
                 }
             }
 
-            private static readonly Regex s_number = new Regex(@"^\s*[-+]?[0-9][0-9.,]*(?=\s*[^0-9.,]*$)");
+            private static string FieldText(object item, int field)
+            {
+                var task = item as Task;
+                return task != null
+                    ? task.GetTaskFieldText(field, 0, task.ParentFile.Lang)
+                    : ((Resource)item).GetResourceFieldText(field, 0, ((Resource)item).ParentFile.Lang);
+            }
+
+            // A cost compares as its amount too: "$1,200.00".
+            private static readonly Regex s_number = new Regex(@"^\s*\p{Sc}?([-+]?[0-9][0-9.,]*)(?=\s*[^0-9.,]*$)");
         }
 
         public string Name { get; set; } = "";

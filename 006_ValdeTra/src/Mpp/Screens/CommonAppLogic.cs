@@ -24,8 +24,9 @@ namespace ValdeTra.Mpp
 
         /// <summary>
         /// The colour of an index; automatic (16) is black; any other value is the colour given
-        /// as RGB (colorRGB when the index is not a colour of its own, else the value itself as
-        /// ARGB).
+        /// as RGB (colorRGB when the index is not a colour of its own, else the value itself,
+        /// packed with red in the lowest byte and alpha in the highest, as the Format ribbon
+        /// packs a bar colour).
         /// </summary>
         public static MPPColor GetColor(int colorIndex, int colorRGB)
         {
@@ -35,7 +36,8 @@ namespace ValdeTra.Mpp
                 return MPPColor.Black;
             if (colorIndex > 16 && colorIndex < 256)
                 return MPPColor.FromArgb(unchecked((int)0xFF000000) | (colorRGB & 0xFFFFFF));
-            return MPPColor.FromArgb(colorIndex);
+            int alpha = (colorIndex >> 24) & 0xFF;
+            return MPPColor.FromArgb(alpha == 0 ? 255 : alpha, colorIndex & 0xFF, (colorIndex >> 8) & 0xFF, (colorIndex >> 16) & 0xFF);
         }
     }
 

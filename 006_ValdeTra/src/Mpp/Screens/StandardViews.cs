@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using ValdeTra.Support.Collections;
 
 namespace ValdeTra.Mpp
 {
@@ -55,8 +56,8 @@ namespace ValdeTra.Mpp
 
         /// <summary>
         /// The filters: items, whether values are asked for, and the tests (field, test, value;
-        /// a row starting with "or" is joined with Or). Filters that compare two fields of the item
-        /// (Slipping Tasks, Cost Overbudget) or need fields the model lacks are not built.
+        /// a value that is a number is the field of the item compared with). Filters that need
+        /// fields the model lacks (Slipping Tasks, Resources - Work) are not built.
         /// </summary>
         private static readonly Dictionary<string, object[]> Filters = new Dictionary<string, object[]>
         {
@@ -72,8 +73,45 @@ namespace ValdeTra.Mpp
             { "Unstarted Tasks", new object[] { ClassType.Task, false, 41, "equals", "NA" } },
             { "Using Resource...", new object[] { ClassType.Task, true, 49, "contains", "" } },
             { "Work Complete", new object[] { ClassType.Task, false, 33, "equals", "100" } },
+            { "Cost Overbudget", new object[] { ClassType.Task, false, 5, "is greater than", 6, 6, "is greater than", "0" } },
             { "All Resources", new object[] { ClassType.Resource, false } },
+            { "Overallocated Resources", new object[] { ClassType.Resource, false, 25, "equals", "Yes" } },
             { "Resource Range...", new object[] { ClassType.Resource, true, 1, "is greater than", "", 1, "is less than", "" } }
+        };
+
+        /// <summary>The resource filters named as a task filter is.</summary>
+        private static readonly Dictionary<string, object[]> ResourceFilters = new Dictionary<string, object[]>
+        {
+            { "Cost Overbudget", new object[] { ClassType.Resource, false, 12, "is greater than", 17, 17, "is greater than", "0" } }
+        };
+
+        const Task.StyleTaskFlags Normal = Task.StyleTaskFlags.Normal;
+        const int Start = FieldConstants.TASK_START, Finish = FieldConstants.TASK_FINISH, CompleteThrough = 372;
+        const int BaselineStart = FieldConstants.TASK_BASELINE_START, BaselineFinish = FieldConstants.TASK_BASELINE_FINISH;
+        // Colours packed as the Format ribbon packs them (alpha, blue, green, red); small numbers
+        // are colour indexes (0 black, 1 red, 14 gray).
+        const int Blue = unchecked((int)0xFFD48D54), DarkBlue = unchecked((int)0xFF7D491F);
+
+        /// <summary>
+        /// The bar styles of the Gantt views, as Microsoft Project's standard ones: view, name,
+        /// tasks shown, the date fields the bar runs from and to, the shape of its ends
+        /// (PjBarEndShape: 2 house down, 3 diamond), of its middle (PjBarShape: 1 whole, 2 top
+        /// half, 3 middle, 4 bottom half) and its colour. Of two styles over the same dates the
+        /// later draws the bar.
+        /// </summary>
+        private static readonly object[][] GanttBars =
+        {
+            new object[] { "Gantt Chart", "Task", Normal, Start, Finish, 0, 1, Blue },
+            new object[] { "Gantt Chart", "Progress", Normal, Start, CompleteThrough, 0, 3, DarkBlue },
+            new object[] { "Gantt Chart", "Milestone", Task.StyleTaskFlags.Milestone, Finish, Finish, 3, 0, 0 },
+            new object[] { "Gantt Chart", "Summary", Task.StyleTaskFlags.Summary, Start, Finish, 2, 2, 0 },
+            new object[] { "Tracking Gantt", "Baseline", Normal, BaselineStart, BaselineFinish, 0, 4, 14 },
+            new object[] { "Tracking Gantt", "Summary Baseline", Task.StyleTaskFlags.Summary, BaselineStart, BaselineFinish, 0, 4, 14 },
+            new object[] { "Tracking Gantt", "Task", Normal, Start, Finish, 0, 2, Blue },
+            new object[] { "Tracking Gantt", "Critical", Normal | Task.StyleTaskFlags.Critical, Start, Finish, 0, 2, 1 },
+            new object[] { "Tracking Gantt", "Progress", Normal, Start, CompleteThrough, 0, 2, DarkBlue },
+            new object[] { "Tracking Gantt", "Milestone", Task.StyleTaskFlags.Milestone, Finish, Finish, 3, 0, 0 },
+            new object[] { "Tracking Gantt", "Summary", Task.StyleTaskFlags.Summary, Start, Finish, 2, 2, 0 }
         };
 
         /// <summary>The key of a built-in name: kTable_Entry_Work_Resources, kFRMFilter_Filters_DateRange.</summary>
@@ -107,18 +145,21 @@ namespace ValdeTra.Mpp
             return field == FieldConstants.TASK_START || field == FieldConstants.TASK_FINISH ? 14 : 12;
         }
 
-        /// <summary>The built-in filter of that English name, or null when it is not built in.</summary>
-        internal static Filter Filter(string name, Lang lang)
+        /// <summary>
+        /// The built-in filter of that English name (with resources, the resource filter of a
+        /// task filter's name), or null when it is not built in.
+        /// </summary>
+        internal static Filter Filter(string name, Lang lang, bool resources = false)
         {
             object[] def;
-            if (!Filters.TryGetValue(name, out def)) return null;
+            if (!(resources ? ResourceFilters : Filters).TryGetValue(name, out def)) return null;
             var filter = new Filter { Name = Localized(lang, FilterKey, name), Type = (ClassType)def[0], RequestValues = (bool)def[1] };
             ColumnTitles titles = filter.RequestValues ? new ColumnTitles(lang) : null;
             for (int i = 2; i < def.Length; i += 3)
             {
-                var row = new Filter.Row { Field = (int)def[i], Test = (string)def[i + 1], Value = (string)def[i + 2] };
+                var row = new Filter.Row { Field = (int)def[i], Test = (string)def[i + 1], Value = def[i + 2] as string ?? "", ValueField = def[i + 2] is int ? (int)def[i + 2] : -1 };
                 // A row without a value asks for it: "Finish is greater than".
-                if (filter.RequestValues && row.Value.Length == 0)
+                if (filter.RequestValues && row.Value.Length == 0 && row.ValueField < 0)
                 {
                     string field = filter.Type == ClassType.Resource ? titles.RESOURCE_COLUMNS[row.Field] : titles.TASK_COLUMNS[row.Field];
                     row.Values.Add(new FilterValue { ValueType = FilterValue.ValueTypes.Value, Text = field + " " + row.Test });
@@ -146,6 +187,12 @@ namespace ValdeTra.Mpp
                 view.Table = new Table(English(file.Lang, TableKey, table), resources, file.Lang);
                 file.Tables.Add(view.Table);
             }
+            view.BarStyles = new ArrayList(GanttBars.Where(b => (string)b[0] == name).Select(b => new BarStyleGanttChart
+            {
+                Style_Name = (string)b[1], Style_ShowForTasks = (long)(Task.StyleTaskFlags)b[2], Style_From = (int)b[3], Style_To = (int)b[4],
+                Start_Shape = (int)b[5], End_Shape = (int)b[5], Middle_Shape = (int)b[6], Middle_Pattern = 1,
+                Start_Color = (int)b[7], Middle_Color = (int)b[7], End_Color = (int)b[7]
+            }));
             string filter = Localized(file.Lang, FilterKey, resources ? "All Resources" : "All Tasks");
             view.Filter = file.Filters.FirstOrDefault(f => f.Name == filter && f.Type == view.ItemsType);
             if (view.Filter == null)

@@ -85,11 +85,12 @@ namespace ValdeTra.Mpp
             return resource;
         }
 
-        /// <summary>A copy with the same settings and its own timescale and sort.</summary>
+        /// <summary>A copy with the same settings and its own timescale, bar styles and sort.</summary>
         public object Clone()
         {
             ViewData clone = (ViewData)MemberwiseClone();
             clone.Timescale = (Timescale)Timescale.Clone();
+            clone.BarStyles = new ArrayList(BarStyles.Cast<BarStyleGanttChart>().Select(b => b.Copy()));
             clone.Sort = new Sort
             {
                 Sort_Criteria_1 = Sort.Sort_Criteria_1, Sort_Criteria_1_Ascending = Sort.Sort_Criteria_1_Ascending,
@@ -113,7 +114,7 @@ namespace ValdeTra.Mpp
             Filter clone = new Filter { Name = Name, Type = Type, RequestValues = RequestValues, ID = ID, ShowInMenu = ShowInMenu };
             foreach (Row row in Rows)
             {
-                var copy = new Row { Field = row.Field, Test = row.Test, Value = row.Value, Or = row.Or };
+                var copy = new Row { Field = row.Field, Test = row.Test, Value = row.Value, Or = row.Or, ValueField = row.ValueField };
                 foreach (FilterValue v in row.Values)
                     copy.Values.Add(new FilterValue { ValueType = v.ValueType, Text = v.Text, Value = v.Value });
                 clone.Rows.Add(copy);

@@ -51,6 +51,11 @@ namespace ValdeTra.Mpp
         public int Bar_Top { get; set; } = NoField;
         public int Bar_Bottom { get; set; } = NoField;
         public int Bar_Inside { get; set; } = NoField;
+
+        public BarStyleGanttChart Copy()
+        {
+            return (BarStyleGanttChart)MemberwiseClone();
+        }
     }
 
     /// <summary>A bar style set on one task.</summary>

@@ -14,8 +14,8 @@ namespace ValdeTra.Mpp
     {
         private static readonly Dictionary<int, string> TaskProperties = new Dictionary<int, string>
         {
-            { 0, "Work" }, { 1, "BaselineWork" }, { 2, "ActualWork" }, { 4, "RemainingWork" },
-            { 5, "Cost" }, { 6, "BaselineCost" }, { 7, "ActualCost" }, { 8, "FixedCost" }, { 10, "RemainingCost" },
+            { 0, "Work" }, { 1, "BaselineWork" }, { 2, "ActualWork" }, { 3, "WorkVariance" }, { 4, "RemainingWork" },
+            { 5, "Cost" }, { 6, "BaselineCost" }, { 7, "ActualCost" }, { 8, "FixedCost" }, { 9, "CostVariance" }, { 10, "RemainingCost" },
             { 14, "Name" }, { 16, "WBS" }, { 17, "ConstraintType" }, { 18, "ConstraintDate" }, { 19, "Critical" },
             { 20, "LevelingDelay" }, { 21, "FreeSlack" }, { 22, "TotalSlack" }, { 23, "ID" }, { 24, "Milestone" },
             { 25, "Priority" }, { 27, "BaselineDuration" }, { 28, "ActualDuration" }, { 29, "Duration" },
@@ -110,7 +110,7 @@ namespace ValdeTra.Mpp
             { 0, "ID" }, { 1, "Name" }, { 2, "Initials" }, { 3, "Group" }, { 4, "MaxUnits" }, { 5, "BaseCalendar" },
             { 6, "StandardRate" }, { 7, "OvertimeRate" }, { 10, "Code" }, { 11, "ActualCost" }, { 12, "Cost" },
             { 13, "Work" }, { 14, "ActualWork" }, { 15, "BaselineWork" }, { 17, "BaselineCost" }, { 18, "CostPerUse" },
-            { 24, "Cost" }
+            { 24, "Cost" }, { 25, "Overallocated" }
         };
 
         /// <summary>

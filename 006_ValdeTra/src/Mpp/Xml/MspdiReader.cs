@@ -143,9 +143,9 @@ namespace ValdeTra.Mpp
             }
             foreach (var name in Names(p, "Filters", "Filter"))
             {
-                var filter = StandardViews.Filter(name, lang);
-                if (filter != null && !m_file.Filters.Any(f => f.Name == filter.Name && f.Type == filter.Type))
-                    m_file.Filters.Add(filter);
+                foreach (var filter in new[] { StandardViews.Filter(name, lang), StandardViews.Filter(name, lang, true) })
+                    if (filter != null && !m_file.Filters.Any(f => f.Name == filter.Name && f.Type == filter.Type))
+                        m_file.Filters.Add(filter);
             }
             foreach (var name in Names(p, "Views", "View"))
             {
@@ -402,6 +402,7 @@ namespace ValdeTra.Mpp
             t.Cost = new MPPCost(f, Decimal(e, "Cost") / 100);
             t.FixedCost = new MPPCost(f, Decimal(e, "FixedCost") / 100);
             t.ActualCost = new MPPCost(f, Decimal(e, "ActualCost") / 100);
+            t.RemainingCost = new MPPCost(f, Decimal(e, "RemainingCost") / 100);
             t.PercentComplete = new MPPPercent(f, (decimal)Int(e, "PercentComplete"));
             t.PercentWorkComplete = new MPPPercent(f, (decimal)Int(e, "PercentWorkComplete"));
             t.PhysicalPercentComplete = new MPPPercent(f, (decimal)Int(e, "PhysicalPercentComplete"));

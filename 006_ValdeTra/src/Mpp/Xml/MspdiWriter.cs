@@ -221,6 +221,7 @@ namespace ValdeTra.Mpp
                 Span("ActualWork", t.ActualWork),
                 Span("RemainingDuration", t.RemainingDuration),
                 Span("RemainingWork", t.RemainingWork),
+                E("RemainingCost", Cents(t.RemainingCost)),
                 E("ConstraintType", t.ConstraintType != null ? (int)t.ConstraintType.Type : 0),
                 E("CalendarUID", t.TaskCalendar != null ? t.TaskCalendar.UniqueID : -1),
                 Date("ConstraintDate", t.ConstraintDate),

@@ -283,6 +283,7 @@ namespace ProjectViewer_android.Classes.Views.GanttChartView
 		float hScrollValue = 0;
 		float startYLocation = 0;
 		float vScrollValue = 0;
+		DateTime lastDown;
 		/// <summary>
 		/// Down remembers the touch point and scroll values; Move scrolls from those, so the pan
 		/// follows the finger from where the drag began.
@@ -293,6 +294,10 @@ namespace ProjectViewer_android.Classes.Views.GanttChartView
 			{
 				case MotionEventActions.Down:
 					{
+						// A second down within 250 ms is a double tap: the bar under it opens its task.
+						if ((DateTime.Now - lastDown).TotalMilliseconds <= 250)
+							ganttControl.OnDoubleClick(new AlveTra.PseudoInteractions.MouseEventArgs(MouseButtons.Left, 2, (int)(e.GetX() / Scale), (int)(e.GetY() / Scale), 0));
+						lastDown = DateTime.Now;
 						vScrollValue = sGanttChart.vScrollBar.Value;
 						startYLocation = e.GetY();
 						hScrollValue = ganttControl.hScrollBar.Value;
