@@ -104,9 +104,11 @@ namespace Android.App
 			Host.Activities.Add (activity);
 			UiQueue.MarkUiThread ();
 			activity.OnCreate (null);
+			activity.fragmentManager?.ExecutePending ();
 			activity.OnStart ();
 			activity.OnResume ();
-			previous?.OnStop ();
+			activity.fragmentManager?.ExecutePending ();
+			previous?.SaveStateAndStop ();
 			activity.Window.DecorView.RequestLayout ();
 			return activity;
 		}
@@ -140,8 +142,15 @@ namespace Android.App
 		public bool MoveTaskToBack (bool nonRoot)
 		{
 			OnPause ();
-			OnStop ();
+			SaveStateAndStop ();
 			return true;
+		}
+
+		/// <summary>An activity that goes to the back keeps its state before it stops, as Android asks it to.</summary>
+		void SaveStateAndStop ()
+		{
+			OnSaveInstanceState (new Bundle ());
+			OnStop ();
 		}
 
 		public virtual void OnBackPressed ()

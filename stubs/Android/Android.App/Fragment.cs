@@ -116,12 +116,13 @@ namespace Android.App
 			return transaction.Commit ();
 		}
 
+		/// <summary>The dialog goes at once; the fragment is removed by a transaction, which runs later, as on Android.</summary>
 		public virtual void Dismiss ()
 		{
 			if (Dialog != null && Dialog.IsShowing)
 				Dialog.Dismiss ();
 			else if (IsAdded)
-				FragmentManager?.RemoveNow (this);
+				FragmentManager?.BeginTransaction ().Remove (this).Commit ();
 		}
 
 
@@ -134,7 +135,7 @@ namespace Android.App
 			Dialog.SetCancelable (Cancelable);
 			Dialog.Dismissed = d => {
 				if (IsAdded)
-					FragmentManager?.RemoveNow (this);
+					FragmentManager?.BeginTransaction ().Remove (this).Commit ();
 				OnDismiss (d);
 			};
 			Dialog.Canceled = d => OnCancel (d);
@@ -165,13 +166,14 @@ namespace Android.App
 		}
 	}
 
-	/// <summary>Keeps the added fragments and the back stack; transactions run when committed.</summary>
+	/// <summary>Keeps the added fragments and the back stack; committed transactions run on the UI queue after the current work.</summary>
 	public class FragmentManager : Java.Lang.Object
 	{
 		readonly Activity activity;
 		readonly Fragment parent;
 		internal readonly List<Fragment> added = new List<Fragment> ();
 		readonly List<FragmentTransaction> backStack = new List<FragmentTransaction> ();
+		readonly List<FragmentTransaction> pending = new List<FragmentTransaction> ();
 
 		internal FragmentManager (Activity activity, Fragment parent) { this.activity = activity; this.parent = parent; }
 
@@ -181,6 +183,7 @@ namespace Android.App
 		/// <summary>Undoes the last transaction put on the back stack (a back press does this).</summary>
 		public bool PopBackStackImmediate ()
 		{
+			ExecutePending ();
 			if (backStack.Count == 0)
 				return false;
 			var transaction = backStack[backStack.Count - 1];
@@ -190,6 +193,23 @@ namespace Android.App
 		}
 
 		internal void PushBackStack (FragmentTransaction transaction) => backStack.Add (transaction);
+
+		internal void Enqueue (FragmentTransaction transaction)
+		{
+			pending.Add (transaction);
+			if (pending.Count == 1)
+				UiQueue.Post (ExecutePending);
+		}
+
+		/// <summary>Runs the committed transactions in order (the activity also runs them as it starts and resumes).</summary>
+		internal void ExecutePending ()
+		{
+			while (pending.Count > 0) {
+				var transaction = pending[0];
+				pending.RemoveAt (0);
+				transaction.Run ();
+			}
+		}
 
 		ViewGroup Container (int containerId)
 		{
@@ -238,7 +258,7 @@ namespace Android.App
 
 	public class FragmentTransaction : Java.Lang.Object
 	{
-		enum Op { Add, Replace, Attach, Detach }
+		enum Op { Add, Replace, Attach, Detach, Remove }
 		sealed class Step
 		{
 			public Op Op;
@@ -264,14 +284,21 @@ namespace Android.App
 		public FragmentTransaction Replace (int containerViewId, Fragment fragment) => Do (Op.Replace, fragment, containerViewId);
 		public FragmentTransaction Attach (Fragment fragment) => Do (Op.Attach, fragment);
 		public FragmentTransaction Detach (Fragment fragment) => Do (Op.Detach, fragment);
+		public FragmentTransaction Remove (Fragment fragment) => Do (Op.Remove, fragment);
 		public FragmentTransaction AddToBackStack (string name) { addToBackStack = true; return this; }
 
-		/// <summary>Runs the steps now (the stand-in has no separate commit phase); returns the back stack entry or -1.</summary>
+		/// <summary>Queues the steps to run on the UI queue, as Android does; returns the back stack entry or -1.</summary>
 		public int Commit ()
 		{
 			if (committed)
 				throw new Java.Lang.IllegalStateException ("commit already called");
 			committed = true;
+			manager.Enqueue (this);
+			return addToBackStack ? manager.BackStackEntryCount : -1;
+		}
+
+		internal void Run ()
+		{
 			foreach (var step in steps) {
 				switch (step.Op) {
 				case Op.Add:
@@ -285,12 +312,11 @@ namespace Android.App
 					break;
 				case Op.Attach: manager.AttachNow (step.Fragment); break;
 				case Op.Detach: manager.DetachNow (step.Fragment); break;
+				case Op.Remove: manager.RemoveNow (step.Fragment); break;
 				}
 			}
-			if (!addToBackStack)
-				return -1;
-			manager.PushBackStack (this);
-			return manager.BackStackEntryCount - 1;
+			if (addToBackStack)
+				manager.PushBackStack (this);
 		}
 
 		/// <summary>Undoes the steps, last first (a back press on the back stack).</summary>
@@ -307,6 +333,7 @@ namespace Android.App
 					break;
 				case Op.Attach: manager.DetachNow (step.Fragment); break;
 				case Op.Detach: manager.AttachNow (step.Fragment); break;
+				case Op.Remove: manager.AddNow (step.Fragment, step.Fragment.containerId, step.Fragment.tag); break;
 				}
 			}
 		}

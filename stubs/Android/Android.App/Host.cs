@@ -122,10 +122,20 @@ namespace Android.App
 		/// <summary>True on the thread that runs the queue.</summary>
 		public static bool IsUiThread => uiThread == null || uiThread == System.Threading.Thread.CurrentThread;
 
+		/// <summary>Marks the UI thread and gives it the queue's SynchronizationContext, so that an await on it comes back to
+		/// the queue and an exception of an async void method reaches AndroidEnvironment, as on Android's main looper.</summary>
 		internal static void MarkUiThread ()
 		{
 			if (uiThread == null)
 				uiThread = System.Threading.Thread.CurrentThread;
+			if (uiThread == System.Threading.Thread.CurrentThread && !(System.Threading.SynchronizationContext.Current is Context))
+				System.Threading.SynchronizationContext.SetSynchronizationContext (new Context ());
+		}
+
+		sealed class Context : System.Threading.SynchronizationContext
+		{
+			public override void Post (System.Threading.SendOrPostCallback d, object state) => UiQueue.Post (() => d (state));
+			public override System.Threading.SynchronizationContext CreateCopy () => this;
 		}
 
 		public static void Post (Action action) => PostDelayed (action, 0);

@@ -94,6 +94,8 @@ namespace Android.Content
 		public Intent PutExtra (string name, string value) { extras[name] = value; return this; }
 		public Intent PutExtra (string name, Java.Lang.Object value) { extras[name] = value; return this; }
 		public Android.OS.Bundle GetBundleExtra (string name) => extras.TryGetValue (name, out var v) ? v as Android.OS.Bundle : null;
+		public string GetStringExtra (string name) => extras.TryGetValue (name, out var v) ? v as string : null;
+		public Java.Lang.Object GetParcelableExtra (string name) => extras.TryGetValue (name, out var v) ? v as Java.Lang.Object : null;
 
 		public static Intent CreateChooser (Intent target, string title)
 		{

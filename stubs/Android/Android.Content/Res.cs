@@ -85,10 +85,15 @@ namespace Android.Content.Res
 			return ResourceTable.Value ("string", name) ?? throw new NotFoundException ("String resource " + name);
 		}
 
+		/// <summary>A colour, or a drawable whose value is a colour (&lt;drawable name="…"&gt;#FF…&lt;/drawable&gt;), as Android resolves both.</summary>
 		public int GetColor (int id)
 		{
-			var name = ResourceTable.NameOf ("Color", id) ?? throw new NotFoundException ("Color resource ID #0x" + id.ToString ("x"));
-			return ResourceTable.ParseColor (ResourceTable.ColorValue (name));
+			var name = ResourceTable.NameOf ("Color", id);
+			if (name != null)
+				return ResourceTable.ParseColor (ResourceTable.ColorValue (name));
+			var drawable = ResourceTable.NameOf ("Drawable", id);
+			var value = drawable == null ? null : ResourceTable.Value ("drawable", drawable);
+			return value != null ? ResourceTable.ParseColor (value) : throw new NotFoundException ("Color resource ID #0x" + id.ToString ("x"));
 		}
 
 		public float GetDimension (int id)

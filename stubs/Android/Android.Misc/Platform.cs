@@ -143,7 +143,7 @@ namespace Com.Google.Android.Flexbox
 				rowHeight = Math.Max (rowHeight, h);
 			}
 			height += rowHeight;
-			SetMeasuredDimension (GetDefaultSize (width + PaddingLeft + PaddingRight, widthMeasureSpec), GetDefaultSize (height + PaddingTop + PaddingBottom, heightMeasureSpec));
+			SetMeasuredDimension (ResolveSize (width + PaddingLeft + PaddingRight, widthMeasureSpec), ResolveSize (height + PaddingTop + PaddingBottom, heightMeasureSpec));
 		}
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)

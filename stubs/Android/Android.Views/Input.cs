@@ -13,7 +13,7 @@ namespace Android.Views
 	public sealed class MotionEvent : Java.Lang.Object
 	{
 		readonly float[] xs, ys;
-		readonly float offsetX, offsetY;
+		float offsetX, offsetY;
 
 		MotionEvent (MotionEventActions action, float[] xs, float[] ys, float offsetX, float offsetY, long downTime, long eventTime)
 		{
@@ -30,6 +30,13 @@ namespace Android.Views
 
 		internal MotionEvent Offset (float dx, float dy) => new MotionEvent (Action, xs, ys, offsetX + dx, offsetY + dy, DownTime, EventTime);
 
+		/// <summary>Moves the position the view sees; the raw (screen) position stays, as on Android.</summary>
+		public void OffsetLocation (float deltaX, float deltaY)
+		{
+			offsetX += deltaX;
+			offsetY += deltaY;
+		}
+
 		public MotionEventActions Action { get; }
 		public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
 		public int ActionIndex => ((int) Action & (int) MotionEventActions.PointerIndexMask) >> 8;
@@ -40,6 +47,7 @@ namespace Android.Views
 		public float GetY () => ys[0] + offsetY;
 		public float GetX (int pointerIndex) => xs[pointerIndex] + offsetX;
 		public float GetY (int pointerIndex) => ys[pointerIndex] + offsetY;
+		/// <summary>The position on the screen, where the device obtained the event.</summary>
 		public float RawX => xs[0];
 		public float RawY => ys[0];
 		public int GetPointerId (int pointerIndex) => pointerIndex;

@@ -197,7 +197,12 @@ namespace Android.Views
 		}
 
 		// events
-		public event EventHandler Click;
+		EventHandler click;
+		/// <summary>A click handler makes the view clickable, as setOnClickListener does.</summary>
+		public event EventHandler Click {
+			add { click += value; Clickable = true; }
+			remove => click -= value;
+		}
 		public event EventHandler<LongClickEventArgs> LongClick;
 		public event EventHandler<TouchEventArgs> Touch;
 		public event EventHandler<FocusChangeEventArgs> FocusChange;
@@ -206,7 +211,7 @@ namespace Android.Views
 		/// <summary>Raises the click handlers, as a tap does.</summary>
 		public virtual bool PerformClick ()
 		{
-			var handler = Click;
+			var handler = click;
 			if (handler == null)
 				return false;
 			handler (this, EventArgs.Empty);
@@ -251,7 +256,7 @@ namespace Android.Views
 		/// <summary>A press and release is a click; a press held for half a second is a long click.</summary>
 		public virtual bool OnTouchEvent (MotionEvent e)
 		{
-			bool clickable = Clickable || Click != null;
+			bool clickable = Clickable || click != null;
 			if (!Enabled)
 				return clickable;
 			switch (e.ActionMasked) {
@@ -299,17 +304,24 @@ namespace Android.Views
 
 		public void Measure (int widthMeasureSpec, int heightMeasureSpec) => OnMeasure (widthMeasureSpec, heightMeasureSpec);
 
+		/// <summary>A plain view takes the size it is offered (Android's getDefaultSize); the stand-in's widgets wrap their content.</summary>
 		protected virtual void OnMeasure (int widthMeasureSpec, int heightMeasureSpec)
 		{
-			SetMeasuredDimension (GetDefaultSize (Math.Max (MinimumWidth, SuggestedWidth ()), widthMeasureSpec),
-				GetDefaultSize (Math.Max (MinimumHeight, SuggestedHeight ()), heightMeasureSpec));
+			int width = Math.Max (MinimumWidth, SuggestedWidth ()), height = Math.Max (MinimumHeight, SuggestedHeight ());
+			SetMeasuredDimension (WrapsContent ? ResolveSize (width, widthMeasureSpec) : GetDefaultSize (width, widthMeasureSpec),
+				WrapsContent ? ResolveSize (height, heightMeasureSpec) : GetDefaultSize (height, heightMeasureSpec));
 		}
+
+		/// <summary>True for the widgets (text, image, progress) that measure their content as Android's own do.</summary>
+		internal virtual bool WrapsContent => false;
 
 		/// <summary>The content size a view wants when it wraps its content.</summary>
 		internal virtual int SuggestedWidth () => PaddingLeft + PaddingRight + (Background?.IntrinsicWidth > 0 ? Background.IntrinsicWidth : 0);
 		internal virtual int SuggestedHeight () => PaddingTop + PaddingBottom + (Background?.IntrinsicHeight > 0 ? Background.IntrinsicHeight : 0);
 
-		public static int GetDefaultSize (int size, int measureSpec)
+		public static int GetDefaultSize (int size, int measureSpec) => MeasureSpec.GetMode (measureSpec) == MeasureSpecMode.Unspecified ? size : MeasureSpec.GetSize (measureSpec);
+
+		public static int ResolveSize (int size, int measureSpec)
 		{
 			switch (MeasureSpec.GetMode (measureSpec)) {
 			case MeasureSpecMode.Exactly: return MeasureSpec.GetSize (measureSpec);

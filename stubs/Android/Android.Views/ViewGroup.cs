@@ -128,8 +128,8 @@ namespace Android.Views
 				maxW = Math.Max (maxW, child.MeasuredWidth + (m?.LeftMargin + m?.RightMargin ?? 0));
 				maxH = Math.Max (maxH, child.MeasuredHeight + (m?.TopMargin + m?.BottomMargin ?? 0));
 			}
-			SetMeasuredDimension (GetDefaultSize (Math.Max (MinimumWidth, maxW + PaddingLeft + PaddingRight), widthMeasureSpec),
-				GetDefaultSize (Math.Max (MinimumHeight, maxH + PaddingTop + PaddingBottom), heightMeasureSpec));
+			SetMeasuredDimension (ResolveSize (Math.Max (MinimumWidth, maxW + PaddingLeft + PaddingRight), widthMeasureSpec),
+				ResolveSize (Math.Max (MinimumHeight, maxH + PaddingTop + PaddingBottom), heightMeasureSpec));
 		}
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)

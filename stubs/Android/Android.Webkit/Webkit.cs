@@ -1,6 +1,11 @@
-// Stand-in for the Android platform (Android.Webkit): a WebView keeps what it was given to show; it fetches and runs nothing; see README.
+// Stand-in for the Android platform (Android.Webkit): a WebView fetches pages over HTTP for its client (redirects, cookies) and runs no scripts; see README.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
 using Android.Content;
 using Android.Graphics;
 using Android.Runtime;
@@ -41,11 +46,14 @@ namespace Android.Webkit
 		public virtual bool ShouldOverrideUrlLoading (WebView view, string url) => false;
 	}
 
-	/// <summary>Keeps the URL or HTML it was given (the host prints it); page start and finish are reported on the UI queue.</summary>
+	/// <summary>Loads pages over HTTP as Android's WebView does for the app's client: redirects go through ShouldOverrideUrlLoading,
+	/// cookies through CookieManager, and every callback runs on the UI queue. HTML given to it is shown as it is.</summary>
 	public class WebView : ViewGroup
 	{
+		static readonly HttpClient http = new HttpClient (new SocketsHttpHandler { AllowAutoRedirect = false, UseCookies = false });
 		WebViewClient client = new WebViewClient ();
 		readonly List<string> history = new List<string> ();
+		int loading;
 
 		public WebView (Context context) : base (context) { }
 		public WebView (Context context, IAttributeSet attrs) : base (context, attrs) { }
@@ -53,7 +61,7 @@ namespace Android.Webkit
 		protected WebView (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		public WebSettings Settings { get; } = new WebSettings ();
-		/// <summary>What the view shows: the page address, or the HTML it was given and its base address.</summary>
+		/// <summary>What the view shows: the page address, and the page's HTML (fetched or given) with its base address.</summary>
 		public string Url { get; private set; }
 		public string Html { get; private set; }
 		public string BaseUrl { get; private set; }
@@ -65,11 +73,16 @@ namespace Android.Webkit
 
 		public void LoadUrl (string url) => LoadUrl (url, null);
 
+		/// <summary>Fetches an http(s) address on a worker; other addresses are shown as they are.</summary>
 		public void LoadUrl (string url, IDictionary<string, string> additionalHttpHeaders)
 		{
-			Html = null;
 			BaseUrl = null;
-			Show (url);
+			if (url.StartsWith ("http:", StringComparison.OrdinalIgnoreCase) || url.StartsWith ("https:", StringComparison.OrdinalIgnoreCase))
+				Fetch (url, null, additionalHttpHeaders, ++loading);
+			else {
+				Html = null;
+				Show (url);
+			}
 		}
 
 		public void LoadDataWithBaseURL (string baseUrl, string data, string mimeType, string encoding, string historyUrl)
@@ -81,12 +94,133 @@ namespace Android.Webkit
 
 		void Show (string url)
 		{
+			int load = ++loading;
 			Url = url;
 			history.Add (url);
 			UiQueue (() => {
 				client.OnPageStarted (this, url, null);
-				client.OnPageFinished (this, url);
+				if (load == loading)
+					client.OnPageFinished (this, url);
 			});
+		}
+
+		/// <summary>What one request brought back.</summary>
+		sealed class Response
+		{
+			public string Url, Location, Body, Error;
+			public ClientError ErrorCode;
+			public List<string> Cookies = new List<string> ();
+		}
+
+		/// <summary>GETs the address (POSTs the form when there is one) with the cookies kept for its host, not following redirects;
+		/// the answer is handled on the UI queue.</summary>
+		void Fetch (string url, string form, IDictionary<string, string> headers, int load)
+		{
+			var request = new HttpRequestMessage (form == null ? HttpMethod.Get : HttpMethod.Post, StandInHosts.Map (url));
+			request.Headers.TryAddWithoutValidation ("User-Agent", Settings.UserAgentString);
+			var cookie = CookieManager.Instance.GetCookie (url);
+			if (cookie != null)
+				request.Headers.TryAddWithoutValidation ("Cookie", cookie);
+			foreach (var header in headers ?? new Dictionary<string, string> ())
+				request.Headers.TryAddWithoutValidation (header.Key, header.Value);
+			if (form != null)
+				request.Content = new StringContent (form, Encoding.UTF8, "application/x-www-form-urlencoded");
+			System.Threading.Tasks.Task.Run (() => {
+				var response = new Response { Url = url };
+				try {
+					using (var answer = http.Send (request)) {
+						if (answer.Headers.TryGetValues ("Set-Cookie", out var cookies))
+							response.Cookies.AddRange (cookies);
+						if ((int) answer.StatusCode >= 300 && (int) answer.StatusCode < 400 && answer.Headers.Location != null)
+							response.Location = StandInHosts.Unmap (new System.Uri (new System.Uri (url), answer.Headers.Location).AbsoluteUri, url);
+						else
+							response.Body = new System.IO.StreamReader (answer.Content.ReadAsStream ()).ReadToEnd ();
+					}
+				} catch (Exception e) {
+					var error = e as HttpRequestException;
+					response.ErrorCode = error?.HttpRequestError == HttpRequestError.NameResolutionError ? ClientError.HostLookup
+						: error?.HttpRequestError == HttpRequestError.ConnectionError ? ClientError.Connect
+						: e is System.Threading.Tasks.TaskCanceledException ? ClientError.Timeout : ClientError.Unknown;
+					response.Error = e.Message;
+				}
+				UiQueue (() => Arrived (response, load));
+			});
+		}
+
+		/// <summary>Keeps the cookies, then follows a redirect unless the client takes it over, or shows the page (or the error).</summary>
+		void Arrived (Response response, int load)
+		{
+			if (load != loading)
+				return;
+			foreach (var cookie in response.Cookies)
+				CookieManager.Instance.SetCookie (response.Url, cookie);
+			if (response.Location != null) {
+				if (!client.ShouldOverrideUrlLoading (this, response.Location) && load == loading)
+					Fetch (response.Location, null, null, load);
+				return;
+			}
+			Url = response.Url;
+			Html = response.Body;
+			history.Add (Url);
+			client.OnPageStarted (this, Url, null);
+			if (response.Error != null && load == loading)
+				client.OnReceivedError (this, response.ErrorCode, response.Error, Url);
+			if (load == loading)
+				client.OnPageFinished (this, Url);
+		}
+
+		static readonly Regex FormTag = new Regex (@"<(/?form|input|textarea)\b([^>]*)>", RegexOptions.IgnoreCase);
+		static readonly Regex Attribute = new Regex (@"([\w-]+)\s*=\s*(?:""([^""]*)""|'([^']*)'|([^\s>]+))");
+
+		static string AttributeOf (string attributes, string name)
+		{
+			foreach (Match m in Attribute.Matches (attributes))
+				if (string.Equals (m.Groups[1].Value, name, StringComparison.OrdinalIgnoreCase))
+					return WebUtility.HtmlDecode (m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value);
+			return null;
+		}
+
+		/// <summary>The first form of the shown page: its action address, method and fields with their values; null when there is none.</summary>
+		public (string Action, bool Post, List<KeyValuePair<string, string>> Fields)? Form ()
+		{
+			string action = null;
+			bool post = false, inForm = false;
+			var fields = new List<KeyValuePair<string, string>> ();
+			foreach (Match tag in FormTag.Matches (Html ?? "")) {
+				string kind = tag.Groups[1].Value.ToLowerInvariant (), attributes = tag.Groups[2].Value;
+				if (kind == "form" && !inForm) {
+					inForm = true;
+					action = new System.Uri (new System.Uri (Url), AttributeOf (attributes, "action") ?? Url).AbsoluteUri;
+					post = string.Equals (AttributeOf (attributes, "method"), "post", StringComparison.OrdinalIgnoreCase);
+				} else if (kind == "/form" && inForm)
+					break;
+				else if (inForm && AttributeOf (attributes, "name") is string name) {
+					string type = AttributeOf (attributes, "type")?.ToLowerInvariant ();
+					if (kind == "textarea") {
+						int end = Html.IndexOf ("</textarea", tag.Index + tag.Length, StringComparison.OrdinalIgnoreCase);
+						fields.Add (new KeyValuePair<string, string> (name, WebUtility.HtmlDecode (Html.Substring (tag.Index + tag.Length, Math.Max (0, end - tag.Index - tag.Length)))));
+					} else if (type != "submit" && type != "button" && type != "image" && type != "reset"
+						&& (type != "checkbox" && type != "radio" || Regex.IsMatch (attributes, @"\bchecked\b", RegexOptions.IgnoreCase)))
+						fields.Add (new KeyValuePair<string, string> (name, AttributeOf (attributes, "value") ?? (type == "checkbox" || type == "radio" ? "on" : "")));
+				}
+			}
+			return inForm ? (action, post, fields) : null;
+		}
+
+		/// <summary>Fills in the page's form with these values and submits it, as the user would: a POST goes straight to the
+		/// form's action (Android asks the client nothing for it), a GET is a navigation the client may take over.</summary>
+		public bool SubmitForm (IDictionary<string, string> values)
+		{
+			var form = Form ();
+			if (form == null)
+				return false;
+			var fields = form.Value.Fields.Where (f => !values.ContainsKey (f.Key)).Concat (values).ToList ();
+			string data = string.Join ("&", fields.Select (f => System.Uri.EscapeDataString (f.Key) + "=" + System.Uri.EscapeDataString (f.Value)));
+			if (form.Value.Post)
+				Fetch (form.Value.Action, data, null, ++loading);
+			else
+				NavigateTo (form.Value.Action.Split ('?')[0] + "?" + data);
+			return true;
 		}
 
 		/// <summary>Follows a link as a tap on it does: the client may take it over.</summary>
@@ -106,7 +240,8 @@ namespace Android.Webkit
 			Url = history[history.Count - 1];
 		}
 
-		public void StopLoading () { }
+		/// <summary>Drops the page now loading: its answer no longer reaches the client.</summary>
+		public void StopLoading () => loading++;
 		public void ScrollTo (int x, int y) { }
 
 		/// <summary>There is no script engine: the callback gets "null", as for a script without a value.</summary>
@@ -117,6 +252,34 @@ namespace Android.Webkit
 		protected int ComputeVerticalScrollRange () => Height;
 
 		static void UiQueue (Action action) => Android.App.UiQueue.Post (action);
+	}
+
+	/// <summary>Hosts that the code names and that a stand-in serves on this machine (env ANDROID_STANDIN_HOSTS,
+	/// "host=http://127.0.0.1:port" entries split by commas or spaces): the WebView fetches from there, while the app sees
+	/// the original addresses.</summary>
+	static class StandInHosts
+	{
+		static readonly Dictionary<string, string> hosts = (System.Environment.GetEnvironmentVariable ("ANDROID_STANDIN_HOSTS") ?? "")
+			.Split (new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select (e => e.Split (new[] { '=' }, 2)).Where (e => e.Length == 2)
+			.ToDictionary (e => e[0].Trim (), e => e[1].Trim ().TrimEnd ('/'), StringComparer.OrdinalIgnoreCase);
+
+		internal static string Map (string url)
+		{
+			var uri = new System.Uri (url);
+			return hosts.TryGetValue (uri.Host, out var server) ? server + uri.PathAndQuery : url;
+		}
+
+		/// <summary>An address on a stand-in server as the app knows it: on the host it stands in for (with the scheme of the
+		/// address asked for, when that was on the same host).</summary>
+		internal static string Unmap (string url, string asked)
+		{
+			foreach (var host in hosts)
+				if (url.StartsWith (host.Value + "/", StringComparison.OrdinalIgnoreCase)) {
+					var from = new System.Uri (asked);
+					return (string.Equals (from.Host, host.Key, StringComparison.OrdinalIgnoreCase) ? from.Scheme : "https") + "://" + host.Key + url.Substring (host.Value.Length);
+				}
+			return url;
+		}
 	}
 
 	/// <summary>Cookies by host, kept in memory.</summary>

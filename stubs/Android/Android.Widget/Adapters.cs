@@ -263,7 +263,7 @@ namespace Android.Widget
 				h += child.MeasuredHeight + DividerHeight;
 				w = Math.Max (w, child.MeasuredWidth);
 			}
-			SetMeasuredDimension (GetDefaultSize (w + PaddingLeft + PaddingRight, widthMeasureSpec), GetDefaultSize (h + PaddingTop + PaddingBottom, heightMeasureSpec));
+			SetMeasuredDimension (ResolveSize (w + PaddingLeft + PaddingRight, widthMeasureSpec), ResolveSize (h + PaddingTop + PaddingBottom, heightMeasureSpec));
 		}
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)

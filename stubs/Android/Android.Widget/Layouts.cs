@@ -74,8 +74,8 @@ namespace Android.Widget
 				}
 			}
 			int w = vertical ? cross : total, h = vertical ? total : cross;
-			SetMeasuredDimension (GetDefaultSize (Math.Max (MinimumWidth, w + PaddingLeft + PaddingRight), widthMeasureSpec),
-				GetDefaultSize (Math.Max (MinimumHeight, h + PaddingTop + PaddingBottom), heightMeasureSpec));
+			SetMeasuredDimension (ResolveSize (Math.Max (MinimumWidth, w + PaddingLeft + PaddingRight), widthMeasureSpec),
+				ResolveSize (Math.Max (MinimumHeight, h + PaddingTop + PaddingBottom), heightMeasureSpec));
 		}
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)
@@ -317,6 +317,7 @@ namespace Android.Widget
 		public void SetScaleType (ScaleType scaleType) => this.scaleType = scaleType;
 		ScaleType scaleType = ScaleType.FitCenter;
 
+		internal override bool WrapsContent => true;
 		internal override int SuggestedWidth () => PaddingLeft + PaddingRight + Math.Max (0, Drawable?.IntrinsicWidth ?? 0);
 		internal override int SuggestedHeight () => PaddingTop + PaddingBottom + Math.Max (0, Drawable?.IntrinsicHeight ?? 0);
 
@@ -351,6 +352,7 @@ namespace Android.Widget
 	{
 		public ProgressBar (Context context) : base (context) { }
 		public ProgressBar (Context context, IAttributeSet attrs) : base (context, attrs) { }
+		internal override bool WrapsContent => true;
 
 		public bool Indeterminate { get; set; }
 		public int Max { get; set; } = 100;

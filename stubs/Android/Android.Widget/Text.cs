@@ -95,6 +95,7 @@ namespace Android.Widget
 			return Math.Min (MaxWidth, PaddingLeft + PaddingRight + (int) Math.Ceiling (w));
 		}
 
+		internal override bool WrapsContent => true;
 		internal override int SuggestedHeight () => PaddingTop + PaddingBottom + (int) Math.Ceiling (LineCount * paint.TextSize * 1.2f);
 
 		protected override void OnDraw (Canvas canvas)

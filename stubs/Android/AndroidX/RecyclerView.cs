@@ -90,6 +90,18 @@ namespace AndroidX.RecyclerView.Widget
 		/// <summary>Rows smaller than this count as this high when filling the list, so empty rows cannot make it endless.</summary>
 		const int MinRowExtent = 8;
 
+		/// <summary>Rebinds after the current work, once however often it is asked, as Android's next layout pass does.</summary>
+		internal void PostRebind ()
+		{
+			if (rebindPosted)
+				return;
+			rebindPosted = true;
+			Android.App.UiQueue.Post (() => {
+				rebindPosted = false;
+				Rebind ();
+			});
+		}
+
 		internal void RebindItem (int position)
 		{
 			var holder = FindViewHolderForAdapterPosition (position);
@@ -132,19 +144,14 @@ namespace AndroidX.RecyclerView.Widget
 				main += Vertical ? child.MeasuredHeight : child.MeasuredWidth;
 				cross = Math.Max (cross, Vertical ? child.MeasuredWidth : child.MeasuredHeight);
 			}
-			SetMeasuredDimension (GetDefaultSize ((Vertical ? cross : main) + PaddingLeft + PaddingRight, widthMeasureSpec),
-				GetDefaultSize ((Vertical ? main : cross) + PaddingTop + PaddingBottom, heightMeasureSpec));
+			SetMeasuredDimension (ResolveSize ((Vertical ? cross : main) + PaddingLeft + PaddingRight, widthMeasureSpec),
+				ResolveSize ((Vertical ? main : cross) + PaddingTop + PaddingBottom, heightMeasureSpec));
 		}
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)
 		{
-			if ((Vertical ? b - t : r - l) != boundExtent && !rebindPosted) {
-				rebindPosted = true;
-				Android.App.UiQueue.Post (() => {
-					rebindPosted = false;
-					Rebind ();
-				});
-			}
+			if ((Vertical ? b - t : r - l) != boundExtent)
+				PostRebind ();
 			int pos = Vertical ? PaddingTop : PaddingLeft;
 			foreach (var holder in holders) {
 				var child = holder.ItemView;
@@ -184,7 +191,7 @@ namespace AndroidX.RecyclerView.Widget
 			public virtual long GetItemId (int position) => -1;
 			public virtual void OnViewRecycled (Java.Lang.Object holder) { }
 
-			public void NotifyDataSetChanged () { foreach (var r in recyclerViews.ToArray ()) r.Rebind (); }
+			public void NotifyDataSetChanged () { foreach (var r in recyclerViews) r.PostRebind (); }
 			public void NotifyItemChanged (int position) { foreach (var r in recyclerViews.ToArray ()) r.RebindItem (position); }
 			public void NotifyItemRemoved (int position) => NotifyDataSetChanged ();
 			public void NotifyItemInserted (int position) => NotifyDataSetChanged ();
