@@ -5,9 +5,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
 using Android.App;
+using Android.Content;
 using Bitmap = Android.Graphics.Bitmap;
 using Canvas = Android.Graphics.Canvas;
 using Rect = Android.Graphics.Rect;
@@ -25,15 +27,16 @@ namespace AndroidHost
 	static class Program
 	{
 		static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
-		static readonly Dictionary<string, int> idsByName = new Dictionary<string, int> (StringComparer.OrdinalIgnoreCase);
+		static readonly Dictionary<string, int> idsByName = new Dictionary<string, int> ();
+		static readonly Dictionary<string, int> idsByAnyCase = new Dictionary<string, int> (StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<int, string> namesById = new Dictionary<int, string> ();
-		static int toastsShown;
+		static int toastsShown, intentsShown, sharesAnswered;
 		static string startFolder;
 
 		static int Main (string[] args)
 		{
 			bool phone = args.Contains ("--phone");
-			int scriptAt = Array.IndexOf (args, "--script");
+			int scriptAt = Array.IndexOf (args, "--script"), viewAt = Array.IndexOf (args, "--view");
 			TextReader input = scriptAt >= 0 && scriptAt + 1 < args.Length ? new StreamReader (args[scriptAt + 1]) : Console.In;
 			bool echo = input != Console.In;
 			// file names the user types are read from where the device was started; the app keeps the files it
@@ -52,7 +55,10 @@ namespace AndroidHost
 			ReadIds (launcher.Assembly.GetType (launcher.Namespace.Split ('.')[0] + ".Resource+Id"));
 			ReadIds (typeof (Android.Resource.Id));
 
-			Run (() => Host.Launch (launcher));
+			// --view <file>: another app hands the file over, as ACTION_VIEW with its address
+			Intent view = viewAt >= 0 && viewAt + 1 < args.Length
+				? new Intent (Intent.ActionView, Android.Net.Uri.FromFile (new Java.IO.File (Path.GetFullPath (args[viewAt + 1], startFolder)))) : null;
+			Run (() => Host.Launch (launcher, view));
 			Console.WriteLine ("started " + launcher.FullName + "; showing " + Host.CurrentActivity?.GetType ().Name);
 
 			string line;
@@ -97,13 +103,14 @@ namespace AndroidHost
 			foreach (var field in ids.GetFields (BindingFlags.Public | BindingFlags.Static).Where (f => f.FieldType == typeof (int))) {
 				int id = (int) field.GetValue (null);
 				idsByName[field.Name] = id;
+				idsByAnyCase[field.Name] = id;
 				if (!namesById.ContainsKey (id))
 					namesById[id] = field.Name;
 			}
 		}
 
-		/// <summary>Does one input, then runs the UI queue until idle; a crash goes to the app's handler as on Android
-		/// (the UI queue hands its own crashes to it).</summary>
+		/// <summary>Does one input, then runs the UI queue until idle and shows the next frame; a crash goes to the app's handler
+		/// as on Android (the UI queue hands its own crashes to it).</summary>
 		static void Run (Action action)
 		{
 			try {
@@ -116,6 +123,8 @@ namespace AndroidHost
 			}
 			for (int tries = 0; tries < 10; tries++) {
 				try {
+					Idle ();
+					Frame ();
 					Idle ();
 					return;
 				} catch (Exception e) {
@@ -141,6 +150,26 @@ namespace AndroidHost
 			}
 		}
 
+		/// <summary>The next frame: every window is laid out and drawn, as the screen is after each input.</summary>
+		static void Frame ()
+		{
+			try {
+				ViewTreeObserver.PerformTraversal ();
+				using (var bitmap = Bitmap.CreateBitmap (Host.ScreenWidth, Host.ScreenHeight, Bitmap.Config.Argb8888))
+					DrawScreen (new Canvas (bitmap));
+			} catch (Exception e) when (Android.Runtime.AndroidEnvironment.RaiseThrowable (e)) {
+			}
+		}
+
+		/// <summary>Runs the UI queue for a while, as time passes during a gesture.</summary>
+		static void RunFor (int millis)
+		{
+			var end = DateTime.UtcNow.AddMilliseconds (millis);
+			while (DateTime.UtcNow < end)
+				if (UiQueue.RunPending () == 0)
+					Thread.Sleep (10);
+		}
+
 		static void Command (string line)
 		{
 			int space = line.IndexOf (' ');
@@ -155,9 +184,29 @@ namespace AndroidHost
 				break;
 			case "type": {
 				int split = rest.IndexOf (' ');
-				var view = Find (split < 0 ? rest : rest.Substring (0, split)) as EditText ?? throw new InputError ("not a text field: " + rest);
+				var named = FindOrNull (split < 0 ? rest : rest.Substring (0, split)) as EditText;
+				var view = named ?? FocusedField () ?? throw new InputError ("no text field: type <idName> <text>, or type <text> into the focused field");
 				view.RequestFocus ();
-				view.Text = split < 0 ? "" : Unquote (rest.Substring (split + 1).Trim ());
+				view.Text = Unquote (named == null ? rest : split < 0 ? "" : rest.Substring (split + 1).Trim ());
+				break;
+			}
+			case "touch":
+			case "doubletap":
+			case "longpress":
+			case "swipe": {
+				var at = rest.Split (' ', StringSplitOptions.RemoveEmptyEntries).Select (n => float.TryParse (n, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : float.NaN).ToArray ();
+				if (at.Length != (verb == "swipe" ? 4 : 2) || at.Any (float.IsNaN))
+					throw new InputError (verb == "swipe" ? "swipe <x1> <y1> <x2> <y2>" : verb + " <x> <y>");
+				Gesture (verb, at);
+				break;
+			}
+			case "submit": {
+				var page = TouchableWindows ().SelectMany (Shown).OfType<Android.Webkit.WebView> ().FirstOrDefault () ?? throw new InputError ("no web page is shown");
+				var values = new Dictionary<string, string> ();
+				foreach (Match field in Regex.Matches (rest, "([^\\s=]+)=(\"[^\"]*\"|\\S*)"))
+					values[field.Groups[1].Value] = Unquote (field.Groups[2].Value);
+				if (!page.SubmitForm (values))
+					throw new InputError ("the page has no form");
 				break;
 			}
 			case "back":
@@ -168,11 +217,26 @@ namespace AndroidHost
 				else
 					Host.CurrentActivity?.OnBackPressed ();
 				break;
-			case "answer":
-				if (Host.PendingRequests.Count == 0)
+			case "answer": {
+				string path = rest.Length == 0 ? null : Path.GetFullPath (Unquote (rest), startFolder);
+				var share = WaitingShares ().FirstOrDefault ();
+				if (Host.PendingRequests.Count > 0)
+					Host.AnswerPendingRequest (path);
+				else if (share == null)
 					Console.WriteLine ("no request is waiting for an answer");
-				Host.AnswerPendingRequest (rest.Length == 0 ? null : Path.GetFullPath (Unquote (rest), startFolder));
+				else {
+					// the app the user shares with keeps the attached file (or the text) as that file
+					sharesAnswered++;
+					if (path == null)
+						break;
+					if (share.Target.GetParcelableExtra (Intent.ExtraStream) is Android.Net.Uri file)
+						File.Copy (file.Path, path, true);
+					else
+						File.WriteAllText (path, share.Target.GetStringExtra (Intent.ExtraText) ?? "");
+					Console.WriteLine ("shared as " + path);
+				}
 				break;
+			}
 			case "screen":
 				PrintScreen ();
 				break;
@@ -186,7 +250,7 @@ namespace AndroidHost
 			case "wait":
 				break;
 			default:
-				Console.WriteLine ("commands: tap <idName> | tap \"<text>\" | type <idName> <text> | back | answer [<path>] | screen | png <file> [idName] | wait | quit");
+				Console.WriteLine ("commands: tap <idName> | tap \"<text>\" | type [<idName>] <text> | touch|doubletap|longpress <x> <y> | swipe <x1> <y1> <x2> <y2> | submit <name>=<value> ... | back | answer [<path>] | screen | png <file> [idName] | wait | quit");
 				break;
 			}
 		}
@@ -216,11 +280,64 @@ namespace AndroidHost
 						yield return child;
 		}
 
+		/// <summary>The shown view with that id name: the exact name first (btnOK and btnOk are different ids), else in any case.</summary>
 		static View Find (string idName)
 		{
-			if (!idsByName.TryGetValue (idName, out int id))
+			if (!idsByName.TryGetValue (idName, out int id) && !idsByAnyCase.TryGetValue (idName, out id))
 				throw new InputError ("no such id: " + idName);
 			return TouchableWindows ().SelectMany (Shown).FirstOrDefault (v => v.Id == id) ?? throw new InputError ("no shown view with id " + idName);
+		}
+
+		static View FindOrNull (string idName)
+		{
+			try {
+				return Find (idName);
+			} catch (InputError) {
+				return null;
+			}
+		}
+
+		/// <summary>The focused text field, else the only text field of the top dialog.</summary>
+		static EditText FocusedField ()
+		{
+			var focused = TouchableWindows ().SelectMany (Shown).OfType<EditText> ().FirstOrDefault (v => v.IsFocused);
+			if (focused != null || Host.Dialogs.Count == 0)
+				return focused;
+			var fields = Shown (Host.Dialogs[Host.Dialogs.Count - 1].Window.DecorView).OfType<EditText> ().ToList ();
+			return fields.Count == 1 ? fields[0] : null;
+		}
+
+		/// <summary>Touches at screen coordinates, given to the top window that holds the first point in its own coordinates
+		/// (the event's raw position stays the screen's): a tap, two taps in quick succession, a press held until the long press
+		/// falls due, or a drag from one point to another.</summary>
+		static void Gesture (string kind, float[] at)
+		{
+			var window = TouchableWindows ().FirstOrDefault (w => at[0] >= w.Left && at[0] < w.Right && at[1] >= w.Top && at[1] < w.Bottom)
+				?? throw new InputError ("no window takes touches there");
+			var steps = new List<(MotionEventActions Action, float X, float Y, int Millis)> { (MotionEventActions.Down, at[0], at[1], 0) };
+			if (kind == "doubletap")
+				steps.AddRange (new[] { (MotionEventActions.Up, at[0], at[1], 50), (MotionEventActions.Down, at[0], at[1], 150), (MotionEventActions.Up, at[0], at[1], 200) });
+			else if (kind == "swipe") {
+				for (int i = 1; i <= 10; i++)
+					steps.Add ((MotionEventActions.Move, at[0] + (at[2] - at[0]) * i / 10, at[1] + (at[3] - at[1]) * i / 10, i * 20));
+				steps.Add ((MotionEventActions.Up, at[2], at[3], 220));
+			} else
+				steps.Add ((MotionEventActions.Up, at[0], at[1], kind == "longpress" ? 700 : 100));
+			long start = System.Environment.TickCount64, down = start;
+			int time = 0;
+			foreach (var step in steps) {
+				if (kind == "longpress" && step.Millis > time)
+					RunFor (step.Millis - time);
+				time = step.Millis;
+				if (step.Action == MotionEventActions.Down)
+					down = start + time;
+				var e = MotionEvent.Obtain (down, start + time, step.Action, step.X, step.Y, 0);
+				e.OffsetLocation (-window.Left, -window.Top);
+				if (!window.DispatchTouchEvent (e) && step.Action == MotionEventActions.Down) {
+					Console.WriteLine ("the touch was not taken");
+					return;
+				}
+			}
 		}
 
 		/// <summary>A tap on the view: an item of a list (not a button in it) is clicked as a list item; otherwise the touch goes to the view
@@ -238,12 +355,16 @@ namespace AndroidHost
 			long time = System.Environment.TickCount64;
 			var r = new Rect ();
 			view.GetGlobalVisibleRect (r);
+			float x = r.Left + view.Width / 2f, y = r.Top + view.Height / 2f;
 			for (View target = view; target != null; target = target.Parent as View) {
 				var at = new Rect ();
 				target.GetGlobalVisibleRect (at);
-				float x = r.Left - at.Left + view.Width / 2f, y = r.Top - at.Top + view.Height / 2f;
-				if (target.DispatchTouchEvent (MotionEvent.Obtain (time, time, MotionEventActions.Down, x, y, 0))) {
-					target.DispatchTouchEvent (MotionEvent.Obtain (time, time + 100, MotionEventActions.Up, x, y, 0));
+				var down = MotionEvent.Obtain (time, time, MotionEventActions.Down, x, y, 0);
+				down.OffsetLocation (-at.Left, -at.Top);
+				if (target.DispatchTouchEvent (down)) {
+					var up = MotionEvent.Obtain (time, time + 100, MotionEventActions.Up, x, y, 0);
+					up.OffsetLocation (-at.Left, -at.Top);
+					target.DispatchTouchEvent (up);
 					return;
 				}
 			}
@@ -258,22 +379,33 @@ namespace AndroidHost
 			return -1;
 		}
 
-		/// <summary>A tap on the shown text (a button, a list or menu item), else on a spinner's drop-down item with that text.</summary>
+		/// <summary>A tap on the shown text (a button, a list or menu item; of several, the one that takes the tap), else on the
+		/// drop-down item with that text of an enabled spinner.</summary>
 		static void TapText (string text)
 		{
 			var windows = TouchableWindows ().ToList ();
-			var view = windows.SelectMany (Shown).OfType<TextView> ().FirstOrDefault (v => v.Text == text && !InSpinner (v));
+			var views = windows.SelectMany (Shown).OfType<TextView> ().Where (v => v.Text == text && !InSpinner (v)).ToList ();
+			var view = views.FirstOrDefault (TakesTap) ?? views.FirstOrDefault ();
 			if (view != null) {
 				Tap (view);
 				return;
 			}
-			foreach (var spinner in windows.SelectMany (Shown).OfType<Spinner> ())
+			foreach (var spinner in windows.SelectMany (Shown).OfType<Spinner> ().Where (s => s.Enabled))
 				for (int i = 0; i < (spinner.Adapter?.Count ?? 0); i++)
 					if (TextOf (spinner.Adapter.GetDropDownView (i, null, spinner)) == text) {
 						spinner.SetSelection (i);
 						return;
 					}
 			throw new InputError ("no shown item with text \"" + text + "\"");
+		}
+
+		/// <summary>Whether the view, or a parent that a touch goes up to, is clickable, or it is an item of a list.</summary>
+		static bool TakesTap (View view)
+		{
+			for (View v = view; v != null; v = v.Parent as View)
+				if (v.Clickable || v.LongClickable || v.Parent is AdapterView)
+					return true;
+			return false;
 		}
 
 		static bool InSpinner (View view)
@@ -303,10 +435,35 @@ namespace AndroidHost
 			}
 			foreach (var request in Host.PendingRequests)
 				text.AppendLine ("waiting for an answer: " + (request.Intent.Action ?? "request") + " " + request.Intent.Type + " (request " + request.RequestCode + ")");
+			for (; intentsShown < Host.ExternalIntents.Count; intentsShown++)
+				text.AppendLine ("sent to another app: " + Describe (Host.ExternalIntents[intentsShown]));
+			foreach (var share in WaitingShares ())
+				text.AppendLine ("waiting for an answer: share " + Describe (share));
 			for (; toastsShown < Host.Toasts.Count; toastsShown++)
 				text.AppendLine ("toast: " + Host.Toasts[toastsShown]);
 			Console.Write (text);
 		}
+
+		/// <summary>What an intent for another app asks: action, address, type, subject, text and attached file.</summary>
+		static string Describe (Intent intent)
+		{
+			var target = intent.Target;
+			var parts = new List<string> { target.Action };
+			if (target.DataString != null)
+				parts.Add (target.DataString);
+			if (target.Type != null)
+				parts.Add (target.Type);
+			if (target.GetStringExtra (Intent.ExtraSubject) is string subject)
+				parts.Add ("subject \"" + subject + "\"");
+			if (target.GetStringExtra (Intent.ExtraText) is string body)
+				parts.Add ("text \"" + body.Replace ("\n", "\\n") + "\"");
+			if (target.GetParcelableExtra (Intent.ExtraStream) is Android.Net.Uri file)
+				parts.Add ("file " + file.Path);
+			return (intent != target ? "(chooser) " : "") + string.Join (" ", parts);
+		}
+
+		/// <summary>Shares sent to other apps that wait for the user to pick where they go.</summary>
+		static IEnumerable<Intent> WaitingShares () => Host.ExternalIntents.Where (i => i.Target.Action == Intent.ActionSend).Skip (sharesAnswered);
 
 		static void Print (StringBuilder text, View view, int depth)
 		{
@@ -317,6 +474,11 @@ namespace AndroidHost
 				text.Append (" #").Append (name);
 			if (view is TextView textView && textView.Text.Length > 0)
 				text.Append (" \"").Append (textView.Text.Replace ("\n", "\\n")).Append ('"');
+			if (view is Android.Webkit.WebView page && page.Url != null) {
+				text.Append (" <").Append (page.Url).Append ('>');
+				if (page.Form () is var form && form != null)
+					text.Append (" form: ").Append (string.Join (" ", form.Value.Fields.Select (f => f.Key + "=" + f.Value)));
+			}
 			if (!view.Enabled)
 				text.Append (" disabled");
 			if (view is CompoundButton compound ? compound.Checked : view is CheckedTextView checkedText && checkedText.Checked)
@@ -327,35 +489,41 @@ namespace AndroidHost
 					Print (text, group.GetChildAt (i), depth + 1);
 		}
 
-		/// <summary>Draws the view, or the whole screen (the activity, then the dialogs and popups over it), into a PNG file.</summary>
+		/// <summary>Draws the view, or the whole screen, into a PNG file.</summary>
 		static void SavePng (string file, View view)
 		{
-			var roots = new List<View> ();
-			if (view == null) {
-				if (Host.CurrentActivity != null)
-					roots.Add (Host.CurrentActivity.Window.DecorView);
-				roots.AddRange (Host.Dialogs.Select (d => d.Window.DecorView));
-				roots.AddRange (Host.Popups.Select (p => p.ContentView.RootView));
-			}
 			int width = view?.Width ?? Host.ScreenWidth, height = view?.Height ?? Host.ScreenHeight;
 			if (width <= 0 || height <= 0)
 				throw new InputError ("the view has no size");
 			using (var bitmap = Bitmap.CreateBitmap (width, height, Bitmap.Config.Argb8888)) {
 				var canvas = new Canvas (bitmap);
-				canvas.DrawARGB (255, 255, 255, 255);
-				if (view != null)
+				if (view != null) {
+					canvas.DrawARGB (255, 255, 255, 255);
 					view.Draw (canvas);
-				foreach (var root in roots) {
-					canvas.Save ();
-					canvas.Translate (root.Left, root.Top);
-					canvas.ClipRect (0, 0, root.Width, root.Height);
-					root.Draw (canvas);
-					canvas.Restore ();
-				}
+				} else
+					DrawScreen (canvas);
 				using (var stream = File.Create (file))
 					bitmap.Compress (Bitmap.CompressFormat.Png, 100, stream);
 			}
 			Console.WriteLine ("saved " + Path.GetFullPath (file));
+		}
+
+		/// <summary>The whole screen: the activity, then the dialogs and popups over it.</summary>
+		static void DrawScreen (Canvas canvas)
+		{
+			var roots = new List<View> ();
+			if (Host.CurrentActivity != null)
+				roots.Add (Host.CurrentActivity.Window.DecorView);
+			roots.AddRange (Host.Dialogs.Select (d => d.Window.DecorView));
+			roots.AddRange (Host.Popups.Select (p => p.ContentView.RootView));
+			canvas.DrawARGB (255, 255, 255, 255);
+			foreach (var root in roots) {
+				canvas.Save ();
+				canvas.Translate (root.Left, root.Top);
+				canvas.ClipRect (0, 0, root.Width, root.Height);
+				root.Draw (canvas);
+				canvas.Restore ();
+			}
 		}
 	}
 }
