@@ -70,6 +70,11 @@ namespace AndroidHost
 					Console.WriteLine ("> " + line);
 				if (line == "quit")
 					break;
+				if (Host.InBackground) {
+					// the app went behind other apps; the user opens it again before touching it
+					Console.WriteLine ("the app comes back to the front");
+					Run (Host.BringToFront);
+				}
 				Run (() => Command (line));
 				if (Host.Activities.Count == 0) {
 					Console.WriteLine ("the app has finished");

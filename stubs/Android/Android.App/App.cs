@@ -35,7 +35,7 @@ namespace Android.App
 	public class Activity : Context
 	{
 		FragmentManager fragmentManager;
-		internal bool finished;
+		internal bool finished, inBackground;
 
 		public Activity ()
 		{
@@ -119,9 +119,10 @@ namespace Android.App
 				return;
 			finished = true;
 			bool wasCurrent = Host.CurrentActivity == this;
-			if (wasCurrent)
+			if (wasCurrent && !inBackground)
 				OnPause ();
-			OnStop ();
+			if (!inBackground)
+				OnStop ();
 			OnDestroy ();
 			Host.Activities.Remove (this);
 			if (wasCurrent && Host.CurrentActivity is Activity next) {
@@ -138,12 +139,28 @@ namespace Android.App
 				activity.Finish ();
 		}
 
-		/// <summary>The task goes behind other apps: the activity stops but stays.</summary>
+		/// <summary>The task goes behind other apps: its visible activity stops but stays, until the user brings the task back.</summary>
 		public bool MoveTaskToBack (bool nonRoot)
 		{
-			OnPause ();
-			SaveStateAndStop ();
+			var top = Host.CurrentActivity;
+			if (top == null || top.inBackground)
+				return false;
+			top.inBackground = true;
+			top.OnPause ();
+			top.SaveStateAndStop ();
 			return true;
+		}
+
+		/// <summary>The user opens the app again (from the launcher or the recent apps): its stopped activity restarts.</summary>
+		internal void BringToFront ()
+		{
+			if (!inBackground)
+				return;
+			inBackground = false;
+			OnRestart ();
+			OnStart ();
+			OnResume ();
+			Window.DecorView.RequestLayout ();
 		}
 
 		/// <summary>An activity that goes to the back keeps its state before it stops, as Android asks it to.</summary>

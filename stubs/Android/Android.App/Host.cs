@@ -70,6 +70,10 @@ namespace Android.App
 				request.Activity.DeliverResult (request.RequestCode, result, data);
 		}
 
+		/// <summary>True while the app's task is behind other apps (MoveTaskToBack); BringToFront brings it back.</summary>
+		public static bool InBackground => CurrentActivity?.inBackground == true;
+		public static void BringToFront () => CurrentActivity?.BringToFront ();
+
 		/// <summary>Starts an activity of the given type the way the launcher does.</summary>
 		public static Activity Launch (Type activityType, Content.Intent intent = null)
 		{
