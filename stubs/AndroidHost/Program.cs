@@ -162,7 +162,9 @@ namespace AndroidHost
 				ViewTreeObserver.PerformTraversal ();
 				using (var bitmap = Bitmap.CreateBitmap (Host.ScreenWidth, Host.ScreenHeight, Bitmap.Config.Argb8888))
 					DrawScreen (new Canvas (bitmap));
-			} catch (Exception e) when (Android.Runtime.AndroidEnvironment.RaiseThrowable (e)) {
+			} catch (Exception e) {
+				if (!Android.Runtime.AndroidEnvironment.RaiseThrowable (e))
+					Console.WriteLine ("unhandled exception while drawing: " + e);
 			}
 		}
 
