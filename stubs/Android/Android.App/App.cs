@@ -35,7 +35,7 @@ namespace Android.App
 	public class Activity : Context
 	{
 		FragmentManager fragmentManager;
-		internal bool finished;
+		internal bool finished, inBackground;
 
 		public Activity ()
 		{
@@ -104,9 +104,11 @@ namespace Android.App
 			Host.Activities.Add (activity);
 			UiQueue.MarkUiThread ();
 			activity.OnCreate (null);
+			activity.fragmentManager?.ExecutePending ();
 			activity.OnStart ();
 			activity.OnResume ();
-			previous?.OnStop ();
+			activity.fragmentManager?.ExecutePending ();
+			previous?.SaveStateAndStop ();
 			activity.Window.DecorView.RequestLayout ();
 			return activity;
 		}
@@ -117,9 +119,10 @@ namespace Android.App
 				return;
 			finished = true;
 			bool wasCurrent = Host.CurrentActivity == this;
-			if (wasCurrent)
+			if (wasCurrent && !inBackground)
 				OnPause ();
-			OnStop ();
+			if (!inBackground)
+				OnStop ();
 			OnDestroy ();
 			Host.Activities.Remove (this);
 			if (wasCurrent && Host.CurrentActivity is Activity next) {
@@ -136,12 +139,35 @@ namespace Android.App
 				activity.Finish ();
 		}
 
-		/// <summary>The task goes behind other apps: the activity stops but stays.</summary>
+		/// <summary>The task goes behind other apps: its visible activity stops but stays, until the user brings the task back.</summary>
 		public bool MoveTaskToBack (bool nonRoot)
 		{
-			OnPause ();
-			OnStop ();
+			var top = Host.CurrentActivity;
+			if (top == null || top.inBackground)
+				return false;
+			top.inBackground = true;
+			top.OnPause ();
+			top.SaveStateAndStop ();
 			return true;
+		}
+
+		/// <summary>The user opens the app again (from the launcher or the recent apps): its stopped activity restarts.</summary>
+		internal void BringToFront ()
+		{
+			if (!inBackground)
+				return;
+			inBackground = false;
+			OnRestart ();
+			OnStart ();
+			OnResume ();
+			Window.DecorView.RequestLayout ();
+		}
+
+		/// <summary>An activity that goes to the back keeps its state before it stops, as Android asks it to.</summary>
+		void SaveStateAndStop ()
+		{
+			OnSaveInstanceState (new Bundle ());
+			OnStop ();
 		}
 
 		public virtual void OnBackPressed ()
