@@ -771,6 +771,7 @@ namespace ProjectViewer_android
                 // catch block.
                 var oldMpp = MPPFile;
                 var oldLocation = fileLocation;
+                var failed = false;
 
                 // clear old file to prevent memory leaks
                 MPPFile = null;
@@ -809,6 +810,7 @@ namespace ProjectViewer_android
 
                         fileStreamToLoad = null;
                         fileLocation = null;
+                        CurrentFileLocation = null;
 
                         AppActivity.ChangesWereMade = false;
 
@@ -859,10 +861,11 @@ namespace ProjectViewer_android
                 {
                     MPPFile = oldMpp;
                     fileLocation = oldLocation;
+                    failed = true;
                     RunOnUiThreadHelper.Execute(() =>
                     {
                         System.Console.WriteLine(e.StackTrace);
-                        new AlertDialog.Builder(guestActivity).SetTitle("Error").SetMessage(e.Message).Show();
+                        new AlertDialog.Builder(guestActivity).SetTitle("Error").SetMessage(Internationalize(e.Message)).Show();
                     });
                 }
 
@@ -937,6 +940,7 @@ namespace ProjectViewer_android
                         PhoneActivity.SetViewSubtitle(MPPFile.ProjectHeader.ProjectTab);
                     }
 
+                    if (failed) return;
                     if (fileUri != null)
                     {
                         OpenedProject = new OpenedProject(MPPFile.ProjectHeader.ProjectTab,
@@ -1286,7 +1290,7 @@ namespace ProjectViewer_android
 
 
                             d.Dismiss();
-                            LoadFile(resp.GetResponseStream(), url.Substring(url.LastIndexOf("/") + 1));
+                            LoadFile(resp.GetResponseStream(), url.Substring(url.LastIndexOf("/") + 1), isXml: url.ToLower().EndsWith(".xml"));
                         });
                     }
                     catch (System.Exception ex)

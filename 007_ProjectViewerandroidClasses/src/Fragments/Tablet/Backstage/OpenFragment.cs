@@ -232,7 +232,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.Backstage
                             string filePath = openedProject.filePath;
                             // The XML check ignores case, so both "plan.XML" and "plan.xml" are
                             // loaded as XML.
-                            bool isXml = title.ToLower().EndsWith(".xml");
+                            bool isXml = filePath.ToLower().EndsWith(".xml");
 
                             Stream stream;
                             // A fileUri comes from the document picker. Taking the persistable
@@ -249,7 +249,7 @@ namespace ProjectViewer_android.Classes.Fragments.Tablet.Backstage
                                 stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                             }
 
-                            AppActivity.LoadFile(stream, title, null, false, false, null, isXml);
+                            AppActivity.LoadFile(stream, title, openedProject.fileUri, false, false, null, isXml);
                         };
                         AppActivity.OpenFromExternalStorage();
                     }

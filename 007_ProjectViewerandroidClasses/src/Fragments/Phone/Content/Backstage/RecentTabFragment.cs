@@ -117,7 +117,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
                         {
                             string filename = openedProject.title;
                             string filePath = openedProject.filePath;
-                            bool isXml = filename.ToLower().EndsWith(".xml");
+                            bool isXml = filePath.ToLower().EndsWith(".xml");
                             Stream stream;
                             if (openedProject.fileUri != null)
                             {
@@ -132,7 +132,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
                                 stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                             }
 
-                            AppActivity.LoadFile(stream, filename, null, false, false, null, isXml);
+                            AppActivity.LoadFile(stream, filename, openedProject.fileUri, false, false, null, isXml);
                         };
 
                         AppActivity.OpenFromExternalStorage();
