@@ -78,6 +78,8 @@ namespace ProjectViewer_android.Classes.Views.AllTasks
         {
             Task newTask = AppActivity.MPPFile.InsertTask(AppActivity.MPPFile.AllTasks.Count, false);
             AppActivity.ChangesWereMade = true;
+            tasks.Add(newTask);
+            NotifyItemInserted(tasks.Count - 1);
             new TaskInfoDialog(AppActivity.PhoneActivity, newTask, 1, true).Show(AppActivity.PhoneActivity.FragmentManager, null);
         }
 
