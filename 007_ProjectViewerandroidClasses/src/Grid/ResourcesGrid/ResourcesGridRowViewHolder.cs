@@ -43,7 +43,7 @@ namespace ProjectViewer_android.Classes.Grid.ResourcesGrid
         {
             inputMethodManager = (InputMethodManager?)v.Context.GetSystemService(Android.Content.Context.InputMethodService);
 
-            mRow = v.FindViewById<LinearLayout>(Resource.Id.mainRowId);
+            mRow = v.FindViewById<LinearLayout>(Resource.Id.row);
             mRow.SetBackgroundColor(AndroidHelper.Compatibility.Context.GetColor(v.Context, Resource.Color.rowAltBackground));
 
             // One cell per width entry; the code below addresses cells 0 to 3, so at least four
