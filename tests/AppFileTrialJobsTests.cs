@@ -128,7 +128,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PhoneOptionsDialogSavesAutosave()
+        public void PhoneOptionsDialogOpensWithAutosaveOffAndSavesIt()
         {
             var data = Host.DataDirectory;
             Host.DataDirectory = Path.Combine(Path.GetTempPath(), "app-file-trial-" + Guid.NewGuid().ToString("N"));
@@ -137,9 +137,11 @@ namespace Tests
                 var phone = (PhoneMainActivity)Start(true);
                 Until(() => ProjectViewer_android.Classes.License.LicenseManager.IsTrial && phone.FindViewById<View>(Resource.Id.allTasksRecyclerView) != null);
                 Tap(phone, Resource.Id.leftButton);
-                Until(() => phone.FindViewById<View>(Resource.Id.optionsTabButton) != null);
-                Tap(phone, Resource.Id.optionsTabButton);
+                Until(() => phone.FindViewById<View>(Resource.Id.recentTabButton) != null);
+                Tap(phone, Resource.Id.recentTabButton);
+                Tap(phone, Resource.Id.open_unsaved_project_btn);
 
+                Until(() => Host.Dialogs.LastOrDefault()?.FindViewById<Switch>(Resource.Id.SwitchAutosave) != null);
                 var options = Host.Dialogs.Last();
                 options.FindViewById<Switch>(Resource.Id.SwitchAutosave).Checked = true;
                 options.FindViewById<View>(Resource.Id.buttonOK).PerformClick();
