@@ -147,10 +147,14 @@ namespace Tests
                 options.FindViewById<View>(Resource.Id.buttonOK).PerformClick();
                 UiQueue.RunPending();
 
-                Until(() => AppActivity.Settings.AutosaveInterval == 5);
+                Until(() => !Host.Dialogs.Contains(options));
+                Assert.Equal(5, AppActivity.Settings.AutosaveInterval);
             }
             finally
             {
+                // Settings.ini is kept in the app's working folder, which the tests share
+                AppActivity.SetAutoSave(0);
+                AppActivity.Settings.SaveOptions();
                 Host.DataDirectory = data;
             }
         }
