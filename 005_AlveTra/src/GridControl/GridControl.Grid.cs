@@ -251,6 +251,9 @@ namespace AlveTra.GridControl
       foreach (CellPosition p in saved_SelectedCells)
         if (p.Row >= 0 && p.Row < TRows.Count && p.Column >= 0 && p.Column < TColumns.Count)
           AddCell(TRows[p.Row].Cells[p.Column]);
+      CellPosition f = saved_FocusedCell;
+      if (f.Row >= 0 && f.Row < TRows.Count && f.Column >= 0 && f.Column < TColumns.Count)
+        FocusedCell = TRows[f.Row].Cells[f.Column];
       lastSelectedColumn = saved_LastSelectedColumn;
       Invalidate(true);
     }
@@ -341,16 +344,17 @@ namespace AlveTra.GridControl
     }
 
     /// <summary>
-    /// Moves the selected tasks by the number of outline levels.
+    /// Moves the selected tasks by the number of outline levels (undone together).
     /// </summary>
     void OutlineSelected(int levelDelta)
     {
       m_IsInIndentOutdent = true;
+      Guid bulk = Guid.NewGuid();
       foreach (TRow row in GetSelectedRows())
       {
         Task task = row.Tag as Task;
         if (task != null && !task.IsSubprojectTask)
-          task.SetField(FieldConstants.TASK_OUTLINELEVEL, (task.OutlineLevel + levelDelta).ToString());
+          task.SetField(FieldConstants.TASK_OUTLINELEVEL, (task.OutlineLevel + levelDelta).ToString(), true, false, bulk);
       }
       m_IsInIndentOutdent = false;
       Global.app.changesWereMade = true;

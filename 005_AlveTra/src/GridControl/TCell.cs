@@ -133,6 +133,16 @@ namespace AlveTra.GridControl
         int fieldId = PColumn.FieldType;
         if (Tag is Task && !MPPFile.IsFieldEditable(ClassType.Task, fieldId, (Task)Tag, ScreenTypes.NONE, false))
           return InputType.None;
+        // Fields chosen from a list: a task's calendar, mode and resources, a resource's base calendar.
+        if (PRow.Tag2 == null && Tag is Task && !PColumn.ResourceColumn)
+        {
+          if (fieldId == FieldConstants.TASK_CALENDARGUID || fieldId == FieldConstants.TASK_MODE)
+            return InputType.ComboBoxWithText;
+          if (fieldId == FieldConstants.TASK_RESOURCE_NAMES)
+            return InputType.ComboBoxWithCheckBox;
+        }
+        if (PRow.Tag2 == null && Tag is Resource && fieldId == FieldConstants.RESOURCE_BASE_CALENDAR)
+          return InputType.ComboBoxWithText;
         switch (fieldId)
         {
           case FieldConstants.TASK_DURATION:

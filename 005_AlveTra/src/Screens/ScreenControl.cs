@@ -421,15 +421,17 @@ namespace AlveTra.Screens
 
     /// <summary>
     /// Inserts a recurring task above the focused row: a summary with one subtask per
-    /// occurrence date, each of the given duration. With shouldDeleteTask the focused task (the
-    /// one being made recurring) is replaced.
+    /// occurrence date, each of the given duration, named as the recurrence. With
+    /// shouldDeleteTask the focused task (the one being made recurring) is replaced. It is undone
+    /// in one step.
     /// </summary>
     public void InsertNewRecurringItem(ArrayList occurrences, RecurringTask recurrence, string duration, bool shouldDeleteTask)
     {
       Task focused = FocusedItem as Task;
       int index = focused != null ? mFile.AllTasks.IndexOf(focused) : mFile.AllTasks.Count;
-      Task summary = mFile.InsertTask(index, false);
-      summary.Name = focused != null ? focused.Name : "";
+      Guid bulk = Guid.NewGuid();
+      Task summary = mFile.InsertTask(index, false, bulk);
+      summary.Name = recurrence.Name;
       summary.Recurring = new MPPBool(mFile, true);
       summary.RecurringTask = recurrence;
       summary.Summary.Bool = true;
@@ -437,16 +439,16 @@ namespace AlveTra.Screens
       int number = 1;
       foreach (DateTime date in occurrences)
       {
-        Task occurrence = mFile.InsertTask(position++, false);
+        Task occurrence = mFile.InsertTask(position++, false, bulk);
         occurrence.ParentTask?.ChildTasks.Remove(occurrence);
         summary.addChildTask(occurrence);
         occurrence.OutlineLevel = summary.OutlineLevel + 1;
         occurrence.Name = summary.Name + " " + number++;
-        occurrence.SetField(FieldConstants.TASK_DURATION, duration);
-        occurrence.SetField(FieldConstants.TASK_START, date.ToString(System.Globalization.CultureInfo.CurrentCulture));
+        occurrence.SetField(FieldConstants.TASK_DURATION, duration, true, false, bulk);
+        occurrence.SetField(FieldConstants.TASK_START, date.ToString(System.Globalization.CultureInfo.CurrentCulture), true, false, bulk);
       }
       if (shouldDeleteTask && focused != null)
-        mFile.DeleteTasks(new[] { focused });
+        mFile.DeleteTasks(new[] { focused }, bulk);
       else
         mFile.CalculateProject();
       RefillItems();
@@ -454,16 +456,17 @@ namespace AlveTra.Screens
 
     #endregion
 
+    /// <summary>
+    /// Indents the selected tasks; the grid refreshes and keeps its selection.
+    /// </summary>
     public void Indent()
     {
       GetGridControl().IndentTasks();
-      RefreshScreen(true);
     }
 
     public void Outdent()
     {
       GetGridControl().OutdentTasks();
-      RefreshScreen(true);
     }
   }
 }

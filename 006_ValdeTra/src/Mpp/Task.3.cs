@@ -160,7 +160,7 @@ namespace ValdeTra.Mpp
 
                     case (FieldConstants.TASK_RESOURCE_NAMES):
                         if (UniqueID == 0) break;
-                        var oldItems = m_ResourceNames.getItems(m_parentfile);
+                        var oldItems = new MPPTextList(ResourceNames).getItems(m_parentfile);
 						m_ResourceNames = new MPPTextList(m_parentfile, value);
 						var newItems = m_ResourceNames.getItems(m_parentfile);
 

@@ -506,7 +506,25 @@ namespace ValdeTra.Mpp
         public MPPRelationList Successors { get { return m_Successors; } set { m_Successors = value; } }
         public MPPRelationList UniqueIDPredecessors { get; set; }
         public MPPRelationList UniqueIDSuccessors { get; set; }
-        public MPPTextList ResourceNames { get { return m_ResourceNames; } set { m_ResourceNames = value; } }
+        /// <summary>
+        /// The resources of the task's assignments, as the Resource Names column shows them
+        /// ("Anna Berg,Ben Carter[50.00 %]"); a list set here (as a file gives it) is kept as given.
+        /// </summary>
+        public string ResourceNames
+        {
+            get { return string.Join(",", m_assignments.Cast<ResourceAssignment>().Where(ra => ra.Resource != null).Select(AssignedName)); }
+            set { m_ResourceNames = new MPPTextList(m_parentfile, value); }
+        }
+
+        /// <summary>
+        /// An assigned resource's name, with units other than 100 % in brackets (a material's
+        /// amount with its label).
+        /// </summary>
+        private static string AssignedName(ResourceAssignment ra)
+        {
+            if (ra.Units == null || ra.Units.Percent == 100 || ra.Resource.IsCost()) return ra.ResourceName;
+            return ra.ResourceName + "[" + (ra.Resource.IsMaterial() ? ra.Units.Percent / 100 + " " + ra.Resource.MaterialLabel : ra.Units.ToString()) + "]";
+        }
 
         public string ManualStartText { get { return m_ManualStartText; } set { m_ManualStartText = value; } }
         public string ManualFinishText { get { return m_ManualFinishText; } set { m_ManualFinishText = value; } }
@@ -857,9 +875,12 @@ namespace ValdeTra.Mpp
             return field;
         }
 
+        /// <summary>The text of the field; a date in the date format (see MPPDate.ToString(int)).</summary>
         public string GetTaskFieldText(int field, int dateFormat, Lang lang)
         {
             var value = MPPFields.GetTaskPropertyValue(field, this);
+            if (value is MPPDate date)
+                return date.ToString(dateFormat);
             return value == null ? string.Empty : value.ToString();
         }
 

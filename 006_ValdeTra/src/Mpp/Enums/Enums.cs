@@ -75,41 +75,41 @@ namespace ValdeTra.Mpp
     }
 
     /// <summary>
-    /// Units of a duration or of work. The values are Microsoft Project's duration formats (as in
-    /// MSPDI DurationFormat): elapsed units follow their plain unit, and an estimated unit is the
-    /// plain one plus 32. Years, which Project does not store, take the free numbers 13 and 14.
+    /// Units of a duration or of work, in the order the app lists them: minutes 0 to years 5, then
+    /// percent. An elapsed unit is its plain unit plus 7, an estimated unit the plain one plus 32.
+    /// The files keep Microsoft Project's duration formats instead (MPPUtility.ToFileUnits).
     /// </summary>
     public enum TimeUnitsEnum
     {
-        MINUTES = 3,
-        ELAPSED_MINUTES = 4,
-        HOURS = 5,
-        ELAPSED_HOURS = 6,
-        DAYS = 7,
-        ELAPSED_DAYS = 8,
-        WEEKS = 9,
+        MINUTES = 0,
+        HOURS = 1,
+        DAYS = 2,
+        WEEKS = 3,
+        MONTHS = 4,
+        YEARS = 5,
+        PERCENT = 6,
+        ELAPSED_MINUTES = 7,
+        ELAPSED_HOURS = 8,
+        ELAPSED_DAYS = 9,
         ELAPSED_WEEKS = 10,
-        MONTHS = 11,
-        ELAPSED_MONTHS = 12,
-        PERCENT = 19,
-        ELAPSED_PERCENT = 20,
-        NULL = 21,
-        MINUTES_ESTIMATED = 35,
-        ELAPSED_MINUTES_ESTIMATED = 36,
-        HOURS_ESTIMATED = 37,
-        ELAPSED_HOURS_ESTIMATED = 38,
-        DAYS_ESTIMATED = 39,
-        ELAPSED_DAYS_ESTIMATED = 40,
-        WEEKS_ESTIMATED = 41,
+        ELAPSED_MONTHS = 11,
+        ELAPSED_YEARS = 12,
+        ELAPSED_PERCENT = 13,
+        NULL = 14,
+        MINUTES_ESTIMATED = 32,
+        HOURS_ESTIMATED = 33,
+        DAYS_ESTIMATED = 34,
+        WEEKS_ESTIMATED = 35,
+        MONTHS_ESTIMATED = 36,
+        YEARS_ESTIMATED = 37,
+        PERCENT_ESTIMATED = 38,
+        ELAPSED_MINUTES_ESTIMATED = 39,
+        ELAPSED_HOURS_ESTIMATED = 40,
+        ELAPSED_DAYS_ESTIMATED = 41,
         ELAPSED_WEEKS_ESTIMATED = 42,
-        MONTHS_ESTIMATED = 43,
-        ELAPSED_MONTHS_ESTIMATED = 44,
-        PERCENT_ESTIMATED = 51,
-        ELAPSED_PERCENT_ESTIMATED = 52,
-        YEARS = 13,
-        ELAPSED_YEARS = 14,
-        YEARS_ESTIMATED = 45,
-        ELAPSED_YEARS_ESTIMATED = 46,
+        ELAPSED_MONTHS_ESTIMATED = 43,
+        ELAPSED_YEARS_ESTIMATED = 44,
+        ELAPSED_PERCENT_ESTIMATED = 45,
 
         Minutes = MINUTES,
         Hours = HOURS,
@@ -190,12 +190,23 @@ namespace ValdeTra.Mpp
         START_NO_EARLIER_THAN = 4,
         START_NO_LATER_THAN = 5,
         FINISH_NO_EARLIER_THAN = 6,
-        FINISH_NO_LATER_THAN = 7,
-        ASAP = AS_SOON_AS_POSSIBLE,
-        ALAP = AS_LATE_AS_POSSIBLE,
-        MFO = MUST_FINISH_ON,
-        FNET = FINISH_NO_EARLIER_THAN,
-        FNLT = FINISH_NO_LATER_THAN
+        FINISH_NO_LATER_THAN = 7
+    }
+
+    /// <summary>
+    /// The constraints' short names (ConstraintTypeEnum.ASAP ...). They are not members of the
+    /// enum, so that its values list each constraint once (the Task Information dialog lists them).
+    /// </summary>
+    public static class ConstraintTypeShortNames
+    {
+        extension(ConstraintTypeEnum)
+        {
+            public static ConstraintTypeEnum ASAP => ConstraintTypeEnum.AS_SOON_AS_POSSIBLE;
+            public static ConstraintTypeEnum ALAP => ConstraintTypeEnum.AS_LATE_AS_POSSIBLE;
+            public static ConstraintTypeEnum MFO => ConstraintTypeEnum.MUST_FINISH_ON;
+            public static ConstraintTypeEnum FNET => ConstraintTypeEnum.FINISH_NO_EARLIER_THAN;
+            public static ConstraintTypeEnum FNLT => ConstraintTypeEnum.FINISH_NO_LATER_THAN;
+        }
     }
 
     /// <summary>Link type (MSPDI PredecessorLink Type).</summary>

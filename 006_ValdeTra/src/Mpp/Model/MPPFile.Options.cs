@@ -10,9 +10,16 @@ namespace ValdeTra.Mpp
     /// </summary>
     public partial class MPPFile
     {
-        /// <summary>Moves the project start; the schedule follows.</summary>
+        /// <summary>
+        /// Moves the project start; the tasks' constraint dates move by the same number of days,
+        /// and the schedule follows.
+        /// </summary>
         public void SetStartDate(DateTime date)
         {
+            int days = (date - ProjectHeader.StartDate).Days;
+            foreach (Task t in AllTasks.Cast<Task>().Where(t => t != null && !t.IsNull && t.ConstraintDate != null))
+                if (t.ConstraintDate.Date != DateTime.MinValue && t.ConstraintDate.Date != DateTime.MaxValue)
+                    t.ConstraintDate.Date = t.ConstraintDate.Date.AddDays(days);
             ProjectHeader.StartDate = date;
             EarliestStart = date.Date;
             CalculateProject();

@@ -139,7 +139,7 @@ namespace ValdeTra.Mpp
             return calendar;
         }
 
-        private int NextCalendarID()
+        internal int NextCalendarID()
         {
             return Calendars.Count == 0 ? 1 : Calendars.Max(c => c.UniqueID) + 1;
         }

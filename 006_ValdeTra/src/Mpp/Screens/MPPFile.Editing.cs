@@ -10,10 +10,11 @@ namespace ValdeTra.Mpp
         /// <summary>
         /// Inserts a task at the position in AllTasks, at the outline level of the task it goes
         /// above (under the same summary); a blank task is an empty row. Tasks are numbered again
-        /// and the project rescheduled.
+        /// and the project rescheduled. The insert is undone with the edits of the bulk operation.
         /// </summary>
-        public Task InsertTask(int index, bool blank)
+        public Task InsertTask(int index, bool blank, Guid? bulkOperationGuid = null)
         {
+            undoManager.RegisterStructure(bulkOperationGuid);
             index = Math.Max(ProjectTask != null ? AllTasks.IndexOf(ProjectTask) + 1 : 0, Math.Min(index, AllTasks.Count));
             Task below = index < AllTasks.Count ? (Task)AllTasks[index] : null;
             Task task = new Task(this);
@@ -44,8 +45,9 @@ namespace ValdeTra.Mpp
         /// Deletes the tasks with their subtasks, their links and their assignments; tasks are
         /// numbered again and the project rescheduled.
         /// </summary>
-        public void DeleteTasks(IEnumerable<Task> tasks)
+        public void DeleteTasks(IEnumerable<Task> tasks, Guid? bulkOperationGuid = null)
         {
+            undoManager.RegisterStructure(bulkOperationGuid);
             HashSet<Task> deleted = new HashSet<Task>();
             foreach (Task task in tasks)
                 AddWithSubtasks(task, deleted);
@@ -84,7 +86,7 @@ namespace ValdeTra.Mpp
         }
 
         /// <summary>A task's ID is its row in the project; the unique ID tables follow.</summary>
-        void RenumberTasks()
+        internal void RenumberTasks()
         {
             TasksIDs.Clear();
             for (int i = 0; i < AllTasks.Count; i++)
@@ -99,8 +101,9 @@ namespace ValdeTra.Mpp
         }
 
         /// <summary>Inserts a resource at the position in AllResources.</summary>
-        public Resource InsertResource(int index)
+        public Resource InsertResource(int index, Guid? bulkOperationGuid = null)
         {
+            undoManager.RegisterStructure(bulkOperationGuid);
             Resource resource = new Resource(this, false);
             resource.UniqueID = AllResources.Cast<Resource>().Select(r => r.UniqueID).DefaultIfEmpty(0).Max() + 1;
             resource.Name = "";
@@ -110,13 +113,15 @@ namespace ValdeTra.Mpp
             return resource;
         }
 
-        /// <summary>Deletes the resources with their assignments.</summary>
+        /// <summary>Deletes the resources with their assignments; the tasks' work and cost follow.</summary>
         public void DeleteResources(IEnumerable<Resource> resources)
         {
+            undoManager.RegisterStructure();
             CutResources(resources.ToList());
             CutResourcesBuffer.Clear();
             for (int i = 0; i < AllResources.Count; i++)
                 ((Resource)AllResources[i]).ID = i + 1;
+            CalculateProject();
         }
     }
 }

@@ -37,7 +37,8 @@ namespace ValdeTra.Mpp
 
         /// <summary>
         /// Sets a field from its text (fields as in GetResourceFieldText); false when the field
-        /// cannot be set or the text is not a value of it.
+        /// cannot be set or the text is not a value of it. A new rate or base calendar reschedules
+        /// the project, so the tasks' costs and dates follow.
         /// </summary>
         public bool SetField(int field, string value)
         {
@@ -53,9 +54,37 @@ namespace ValdeTra.Mpp
                         return false;
                     MaxUnits = new MPPPercent(ParentFile, units);
                     return true;
+                case 5:
+                    MPXCalendar calendar = ParentFile.BaseCalendars.Cast<MPXCalendar>().FirstOrDefault(c => c.Name == value);
+                    if (calendar == null)
+                        return false;
+                    if (ResourceCalendar == null)
+                    {
+                        // The resource's own calendar, on the base calendar.
+                        ResourceCalendar = new MPXCalendar(ParentFile) { Name = Name, UniqueID = ParentFile.NextCalendarID() };
+                        ParentFile.Calendars.Add(ResourceCalendar);
+                        foreach (ResourceAssignment assignment in ResourceAssignments)
+                            assignment.Calendar = ResourceCalendar;
+                    }
+                    ResourceCalendar.BaseCalendar = calendar;
+                    ResourceCalendar.ClearCalendarHoursCache();
+                    BaseCalendar = calendar.Name;
+                    break;
+                case 6:
+                case 7:
+                case 18:
+                    var cost = new MPPCost(ParentFile, value);
+                    if (!cost.correct || cost.Cost < 0)
+                        return false;
+                    if (field == 6) StandardRate = cost;
+                    else if (field == 7) OvertimeRate = cost;
+                    else CostPerUse = cost;
+                    break;
                 default:
                     return false;
             }
+            ParentFile.CalculateProject();
+            return true;
         }
     }
 
@@ -97,8 +126,8 @@ namespace ValdeTra.Mpp
                 case FieldConstants.TASK_NAME: return assignment.ResourceName;
                 case FieldConstants.TASK_WORK: return assignment.Work.ToString();
                 case FieldConstants.TASK_ACTUAL_WORK: return assignment.ActualWork.ToString();
-                case FieldConstants.TASK_START: return assignment.Start.ToString();
-                case FieldConstants.TASK_FINISH: return assignment.Finish.ToString();
+                case FieldConstants.TASK_START: return assignment.Start.ToString(dateFormat);
+                case FieldConstants.TASK_FINISH: return assignment.Finish.ToString(dateFormat);
                 default: return "";
             }
         }
@@ -115,8 +144,11 @@ namespace ValdeTra.Mpp
 
     public partial class Table
     {
-        /// <summary>The date format of the table's date columns (an OptionsViewDate format).</summary>
-        public int DateFormat { get; set; }
+        /// <summary>
+        /// The date format of the table's date columns (an OptionsViewDate format; 255, the
+        /// default, is the file's format in use).
+        /// </summary>
+        public int DateFormat { get; set; } = 255;
         public bool ShowInMenu { get; set; } = true;
 
         public Table()

@@ -58,17 +58,20 @@ namespace ValdeTra.Mpp
         }
 
         /// <summary>
-        /// "NA" for no date, otherwise the short date and time of the current culture.
-        /// </summary>
-        /// <summary>
-        /// The date in a view date format (OptionsViewDate.Default); every format number shows the
-        /// short date and time here.
+        /// The date in a view date format (an OptionsViewDate number; 255, a table's default, is
+        /// the file's format in use). A number that is no format shows the short date and time.
         /// </summary>
         public string ToString(int dateFormat)
         {
-            return ToString();
+            OptionsViewDate options = m_file != null ? m_file.OptionsViewDate : null;
+            if (options == null)
+                return ToString();
+            return options.GetDate(m_date, dateFormat == 255 ? options.Default : dateFormat, m_file);
         }
 
+        /// <summary>
+        /// "NA" for no date, otherwise the short date and time of the current culture.
+        /// </summary>
         public override string ToString()
         {
             if (m_date == DateTime.MinValue || m_date == DateTime.MaxValue)

@@ -31,7 +31,7 @@ namespace ValdeTra.Mpp
             m_file = _file;
             TimeUnitsEnum defaultUnits = _file?.Options?.Schedule?.DurationTypeUnits ?? TimeUnitsEnum.DAYS;
             if (elapsedByDefault == true && !MPPUtility.IsElapsed(defaultUnits))
-                defaultUnits = (TimeUnitsEnum)((int)MPPUtility.getDurationUnits(defaultUnits) + 1);
+                defaultUnits = (TimeUnitsEnum)((int)MPPUtility.getDurationUnits(defaultUnits) + MPPUtility.ElapsedStep);
             decimal amount;
             TimeUnitsEnum units;
             correct = MPPUtility.ParseAmount(_duration, defaultUnits, out amount, out units);

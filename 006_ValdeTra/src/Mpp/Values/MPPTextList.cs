@@ -86,10 +86,10 @@ namespace ValdeTra.Mpp
 
         public override string ToString()
         {
-            return string.Join(",", this);
+            return string.Join(",", (IEnumerable<string>)this);
         }
 
-        public static explicit operator string(MPPTextList list)
+        public static implicit operator string(MPPTextList list)
         {
             return list?.ToString();
         }

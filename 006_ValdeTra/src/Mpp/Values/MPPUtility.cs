@@ -23,6 +23,35 @@ namespace ValdeTra.Mpp
             return Math.Round((decimal)value, 2, MidpointRounding.AwayFromZero);
         }
 
+        /// <summary>An elapsed unit is its plain unit plus this.</summary>
+        internal const int ElapsedStep = 7;
+
+        private static readonly int[] s_fileUnits = { 3, 5, 7, 9, 11, 13, 19 };
+
+        /// <summary>
+        /// The unit as the files keep it, Microsoft Project's duration format (MSPDI DurationFormat,
+        /// LagFormat): 3 minutes, 5 hours, 7 days, 9 weeks, 11 months, 19 percent; an elapsed unit
+        /// one more and an estimated unit 32 more. Years, which Project does not store, take the free
+        /// numbers 13 and 14; 21 is no unit.
+        /// </summary>
+        internal static int ToFileUnits(TimeUnitsEnum units)
+        {
+            if (units == TimeUnitsEnum.NULL) return 21;
+            TimeUnitsEnum plain = getDurationUnits(units);
+            bool elapsed = IsElapsed(plain);
+            int code = s_fileUnits[(int)plain - (elapsed ? ElapsedStep : 0)] + (elapsed ? 1 : 0);
+            return IsEstimated(units) ? code + 32 : code;
+        }
+
+        /// <summary>The unit of a file's duration format (see ToFileUnits); NULL for a number that is none.</summary>
+        internal static TimeUnitsEnum FromFileUnits(int code)
+        {
+            int estimated = code >= 32 ? 32 : 0;
+            int plain = Array.IndexOf(s_fileUnits, code - estimated), elapsed = Array.IndexOf(s_fileUnits, code - estimated - 1);
+            if (plain >= 0) return (TimeUnitsEnum)(plain + estimated);
+            return elapsed >= 0 ? (TimeUnitsEnum)(elapsed + ElapsedStep + estimated) : TimeUnitsEnum.NULL;
+        }
+
         /// <summary>
         /// The plain unit of a duration unit: the estimated flag (32) is dropped, so DAYS_ESTIMATED
         /// gives DAYS.
@@ -131,7 +160,7 @@ namespace ValdeTra.Mpp
                 }
                 if (plain == null)
                     return false;
-                units = elapsed ? (TimeUnitsEnum)((int)plain.Value + 1) : plain.Value;
+                units = elapsed ? (TimeUnitsEnum)((int)plain.Value + ElapsedStep) : plain.Value;
             }
             if (match.Groups[3].Value == "?")
                 units = (TimeUnitsEnum)((int)getDurationUnits(units) + 32);
@@ -163,7 +192,7 @@ namespace ValdeTra.Mpp
             TimeUnitsEnum plain = getDurationUnits(units);
             bool elapsed = IsElapsed(plain);
             if (elapsed)
-                plain = (TimeUnitsEnum)((int)plain - 1);
+                plain = (TimeUnitsEnum)((int)plain - ElapsedStep);
             bool one = amount == 1;
             string unit;
             switch (plain)

@@ -117,9 +117,14 @@ namespace ValdeTra.Mpp
 
         private MPPDuration Duration(XElement e, string name, string formatName)
         {
-            int format = Int(e, formatName, (int)TimeUnitsEnum.DAYS);
-            if (format == (int)TimeUnitsEnum.NULL) format = (int)TimeUnitsEnum.DAYS;
-            return new MPPDuration(m_file, Span(e, name).TotalMinutes * 10, format);
+            return new MPPDuration(m_file, Span(e, name).TotalMinutes * 10, Units(e, formatName));
+        }
+
+        /// <summary>The unit of a duration format element (days when there is none).</summary>
+        private static TimeUnitsEnum Units(XElement e, string formatName)
+        {
+            TimeUnitsEnum units = MPPUtility.FromFileUnits(Int(e, formatName, 7));
+            return units == TimeUnitsEnum.NULL ? TimeUnitsEnum.DAYS : units;
         }
         #endregion
 
@@ -182,7 +187,7 @@ namespace ValdeTra.Mpp
             s.DefaultTaskMode = Bool(p, "NewTasksAreManual") ? MPPTaskModeEnum.Manual : MPPTaskModeEnum.Automatic;
             if (Child(p, "DefaultStartTime") != null) m_file.DateTimeSettings.DefaultStartTime = Time(Text(p, "DefaultStartTime"));
             if (Child(p, "DefaultFinishTime") != null) m_file.DateTimeSettings.DefaultEndTime = Time(Text(p, "DefaultFinishTime"));
-            if (Child(p, "DurationFormat") != null) m_file.Options.Schedule.DurationTypeUnits = (TimeUnitsEnum)Int(p, "DurationFormat");
+            if (Child(p, "DurationFormat") != null) m_file.Options.Schedule.DurationTypeUnits = Units(p, "DurationFormat");
             if (Child(p, "WorkFormat") != null) m_file.Options.Schedule.WorkTypeUnits = WorkUnits(Int(p, "WorkFormat"));
             if (Child(p, "CurrencySymbol") != null) m_file.CurrencyFormat.CurrencySymbol = Text(p, "CurrencySymbol");
             if (Child(p, "CurrencyDigits") != null) m_file.CurrencyFormat.CurrencyDecimalDigits = Int(p, "CurrencyDigits");
@@ -333,7 +338,7 @@ namespace ValdeTra.Mpp
                         Task pred;
                         if (!m_tasks.TryGetValue(Int(link, "PredecessorUID", -1), out pred)) continue;
                         var type = (RelationEnum)Int(link, "Type", (int)RelationEnum.FINISH_START);
-                        var lag = new MPPDuration(m_file, Int(link, "LinkLag"), Int(link, "LagFormat", (int)TimeUnitsEnum.DAYS));
+                        var lag = new MPPDuration(m_file, Int(link, "LinkLag"), Units(link, "LagFormat"));
                         var r1 = task.addPredecessor(pred, m_file);
                         r1.Type = type;
                         r1.Duration = lag;
@@ -395,7 +400,7 @@ namespace ValdeTra.Mpp
             t.ScheduledDuration = Duration(e, "Duration", "DurationFormat");
             t.ActualDuration = Duration(e, "ActualDuration", "DurationFormat");
             t.RemainingDuration = Duration(e, "RemainingDuration", "DurationFormat");
-            t.LevelingDelay = new MPPDuration(f, Int(e, "LevelingDelay"), Int(e, "LevelingDelayFormat", (int)TimeUnitsEnum.DAYS));
+            t.LevelingDelay = new MPPDuration(f, Int(e, "LevelingDelay"), Units(e, "LevelingDelayFormat"));
             t.Work = new MPPWork(f, Span(e, "Work"));
             t.ActualWork = new MPPWork(f, Span(e, "ActualWork"));
             t.RemainingWork = new MPPWork(f, Span(e, "RemainingWork"));
@@ -485,7 +490,7 @@ namespace ValdeTra.Mpp
                 {
                     resource.addResourceAssignment(a);
                     a.Calendar = resource.ResourceCalendar;
-                    task.ResourceNames.AddNew(resource.Name);
+                    task.m_ResourceNames.AddNew(resource.Name);
                 }
             }
         }

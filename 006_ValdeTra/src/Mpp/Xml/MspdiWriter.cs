@@ -46,7 +46,7 @@ namespace ValdeTra.Mpp
                 E("MinutesPerWeek", (int)Math.Round(s.DefaultHoursInWeek * 60)),
                 E("DaysPerMonth", (int)Math.Round(s.DefaultDaysPerMonth)),
                 E("DefaultTaskType", (int)s.DefaultTaskType),
-                E("DurationFormat", (int)f.Options.Schedule.DurationTypeUnits),
+                E("DurationFormat", MPPUtility.ToFileUnits(f.Options.Schedule.DurationTypeUnits)),
                 E("WorkFormat", WorkFormat(f.Options.Schedule.WorkTypeUnits)),
                 E("WeekStartDay", h.WeekStartDay),
                 Date("StatusDate", h.StatusDate),
@@ -184,7 +184,7 @@ namespace ValdeTra.Mpp
 
         private XElement WriteTask(Task t)
         {
-            var durationFormat = t.Duration != null ? (int)t.Duration.Type : (int)TimeUnitsEnum.DAYS;
+            var durationFormat = MPPUtility.ToFileUnits(t.Duration != null ? t.Duration.Type : TimeUnitsEnum.DAYS);
             return new XElement(Ns + "Task",
                 E("UID", t.UniqueID),
                 E("ID", t.ID),
@@ -226,7 +226,7 @@ namespace ValdeTra.Mpp
                 Date("ConstraintDate", t.ConstraintDate),
                 Date("Deadline", t.Deadline),
                 E("LevelingDelay", (long)(t.LevelingDelay != null ? t.LevelingDelay.MppValue : 0)),
-                E("LevelingDelayFormat", t.LevelingDelay != null ? (int)t.LevelingDelay.Type : durationFormat),
+                E("LevelingDelayFormat", t.LevelingDelay != null ? MPPUtility.ToFileUnits(t.LevelingDelay.Type) : durationFormat),
                 t.Hyperlink != null ? E("Hyperlink", t.Hyperlink) : null,
                 t.HyperlinkAddress != null ? E("HyperlinkAddress", t.HyperlinkAddress) : null,
                 t.HyperlinkSubAddress != null ? E("HyperlinkSubAddress", t.HyperlinkSubAddress) : null,
@@ -241,7 +241,7 @@ namespace ValdeTra.Mpp
                         E("Type", (int)r.Type),
                         E("CrossProject", 0),
                         E("LinkLag", (long)(r.Duration != null ? r.Duration.MppValue : 0)),
-                        E("LagFormat", r.Duration != null ? (int)r.Duration.Type : (int)TimeUnitsEnum.DAYS))),
+                        E("LagFormat", MPPUtility.ToFileUnits(r.Duration != null ? r.Duration.Type : TimeUnitsEnum.DAYS)))),
                 BaselineOf(t),
                 E("Active", Bool(t.Active == null || t.Active.Bool)),
                 E("Manual", Bool(t.IsManual)));
@@ -255,7 +255,7 @@ namespace ValdeTra.Mpp
                 Date("Start", t.BaselineStart),
                 Date("Finish", t.BaselineFinish),
                 Span("Duration", t.BaselineDuration),
-                E("DurationFormat", t.BaselineDuration != null ? (int)t.BaselineDuration.Type : (int)TimeUnitsEnum.DAYS),
+                E("DurationFormat", MPPUtility.ToFileUnits(t.BaselineDuration != null ? t.BaselineDuration.Type : TimeUnitsEnum.DAYS)),
                 Span("Work", t.BaselineWork),
                 E("Cost", Cents(t.BaselineCost)));
         }

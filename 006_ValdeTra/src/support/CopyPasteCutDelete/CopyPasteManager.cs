@@ -12,7 +12,8 @@ namespace ValdeTra.support.CopyPasteCutDelete
     /// Copy and paste of grid cells. A selection is the same rows in every selected column
     /// (BitMatrix rows are positions in the view's items, columns positions in its table); the
     /// copied cells go to the clipboard as tab-separated text, an HTML table and the program's
-    /// JSON (the field numbers and texts), and are pasted from the first selected cell on.
+    /// JSON (the field numbers and texts), and are pasted from the first selected cell on; whole
+    /// rows are pasted as new items above the first selected row.
     /// </summary>
     public static class CopyPasteManager
     {
@@ -20,6 +21,8 @@ namespace ValdeTra.support.CopyPasteCutDelete
         private class ClipboardCells
         {
             public ClassType ItemsType;
+            /// <summary>Every column of the table was copied: whole rows.</summary>
+            public bool WholeRows;
             public List<int> Fields = new List<int>();
             public List<List<string>> Rows = new List<List<string>>();
         }
@@ -34,7 +37,7 @@ namespace ValdeTra.support.CopyPasteCutDelete
             var columns = ValidatorBitMatrix.ValidateAndReturnColumns(selection).OrderBy(c => c).ToList();
             var rows = selection.GetSelectedCellsInColumn(columns[0]).Distinct().OrderBy(r => r).ToList();
             var items = Items(view);
-            var cells = new ClipboardCells { ItemsType = view.ItemsType };
+            var cells = new ClipboardCells { ItemsType = view.ItemsType, WholeRows = columns.Count == view.Table.Columns.Count };
             cells.Fields.AddRange(columns.Select(c => view.Table.Columns[c].FieldType));
             foreach (int row in rows.Where(r => r < items.Count))
                 cells.Rows.Add(cells.Fields.Select(f => Text(items[row], f, view.mFile)).ToList());
@@ -53,10 +56,11 @@ namespace ValdeTra.support.CopyPasteCutDelete
 
         /// <summary>
         /// Pastes the clipboard's cells from the first selected cell on: row by row into the
-        /// view's items, column by column into the table's columns. The program's own data is
-        /// pasted by field when it was copied from the same kind of items, otherwise by
-        /// position; plain text is split at tabs and line breaks. Cells past the last item or
-        /// column are left out. The task edits are undone together.
+        /// view's items, column by column into the fields of the table's columns (a value that is
+        /// not one of the field's is refused); plain text is split at tabs and line breaks. Cells
+        /// past the last item or column are left out. Whole rows copied from the same kind of
+        /// items are inserted as new items above the first selected row instead. The edits are
+        /// undone together.
         /// </summary>
         public static void Paste(ClipboardData data, ViewData view, BitMatrix selection, Guid? bulkOperationGuid = null)
         {
@@ -64,35 +68,53 @@ namespace ValdeTra.support.CopyPasteCutDelete
             int firstRow = selection.GetSelectedCells().Min(c => c.row);
             int firstColumn = selection.GetSelectedCells().Min(c => c.col);
             List<List<string>> rows;
-            List<int> fields = null;
             var cells = string.IsNullOrEmpty(data.ClipboardFormatJson) ? null : JsonConvert.DeserializeObject<ClipboardCells>(data.ClipboardFormatJson);
             if (cells != null)
-            {
                 rows = cells.Rows;
-                if (cells.ItemsType == view.ItemsType)
-                    fields = cells.Fields;
-            }
             else
-            {
                 rows = (data.UnicodeText ?? "").Replace("\r\n", "\n").TrimEnd('\n').Split('\n')
                     .Select(line => line.Split('\t').ToList()).ToList();
-            }
 
             var items = Items(view);
             var bulk = bulkOperationGuid ?? Guid.NewGuid();
-            for (int r = 0; r < rows.Count && firstRow + r < items.Count; r++)
+            if (cells != null && cells.WholeRows && cells.ItemsType == view.ItemsType)
             {
-                for (int c = 0; c < rows[r].Count && firstColumn + c < view.Table.Columns.Count; c++)
-                {
-                    int field = view.Table.Columns[firstColumn + c].FieldType;
-                    // Copied from the same kind of items, each value goes to its own field.
-                    if (fields != null && fields.Count == rows[r].Count && view.Table.Columns.Any(col => col.FieldType == fields[c]))
-                        field = fields[c];
-                    SetText(items[firstRow + r], field, rows[r][c], bulk);
-                }
+                InsertRows(view, cells, firstRow < items.Count ? items[firstRow] : null, bulk);
+                return;
             }
+            for (int r = 0; r < rows.Count && firstRow + r < items.Count; r++)
+                for (int c = 0; c < rows[r].Count && firstColumn + c < view.Table.Columns.Count; c++)
+                    SetText(items[firstRow + r], view.Table.Columns[firstColumn + c].FieldType, rows[r][c], bulk);
             view.mFile.CalculateProject();
         }
+
+        /// <summary>
+        /// Inserts a new task or resource for each copied row above the item (at the end without
+        /// one) and sets the copied fields on it. A task's start, finish and links are left to the
+        /// schedule, so it gets no constraint and no link.
+        /// </summary>
+        static void InsertRows(ViewData view, ClipboardCells cells, object before, Guid bulk)
+        {
+            MPPFile file = view.mFile;
+            foreach (var row in cells.Rows)
+            {
+                object item = view.ItemsType == ClassType.Resource
+                    ? (object)file.InsertResource(before != null ? file.AllResources.IndexOf(before) : file.AllResources.Count, bulk)
+                    : file.InsertTask(before != null ? file.AllTasks.IndexOf(before) : file.AllTasks.Count, false, bulk);
+                for (int c = 0; c < row.Count && c < cells.Fields.Count; c++)
+                    if (item is Resource || !ScheduledFields.Contains(cells.Fields[c]))
+                        SetText(item, cells.Fields[c], row[c], bulk);
+            }
+            file.CalculateProject();
+            view.Fill(file, view.Name);
+            if (view.ItemsType != ClassType.Resource)
+                view.AllTasks = view.AllFiltredTasks;
+        }
+
+        static readonly int[] ScheduledFields =
+        {
+            FieldConstants.TASK_START, FieldConstants.TASK_FINISH, FieldConstants.TASK_PREDECESSORS, FieldConstants.TASK_SUCCESSORS
+        };
 
         /// <summary>The items the grid rows show.</summary>
         internal static List<object> Items(ViewData view)

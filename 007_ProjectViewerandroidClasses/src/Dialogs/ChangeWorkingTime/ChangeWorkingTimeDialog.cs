@@ -55,6 +55,10 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
         public override void OnDismiss(IDialogInterface dialog)
         {
             base.OnDismiss(dialog);
+            // The calendars' edits take effect: the project is scheduled again.
+            foreach (MPXCalendar calendar in calendars)
+                calendar.ClearCalendarHoursCache();
+            AppActivity.MPPFile.CalculateProject();
             AppActivity.RefreshCurrentScreen(true);
         }
 
@@ -73,13 +77,13 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
         }
 
         /// <summary>
-        /// Opens the details of the selected exception.
+        /// Opens the details of the selected exception; its OK shows the exception again.
         /// </summary>
         public void DetailsDoubleTap()
         {
             MPXCalendarException exception = SelectedException();
             if (exception != null)
-                new ExceptionDetailsDialog(exception).Show(FragmentManager, "ExceptionDetails Dialog");
+                new ExceptionDetailsDialog(exception) { OnOkCallback = ShowCalendar }.Show(FragmentManager, "ExceptionDetails Dialog");
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Android.App;
@@ -5,6 +6,7 @@ using Android.Content;
 using Android.Widget;
 using ValdeTra.Mpp;
 using ProjectViewer_android.Classes.Adapters;
+using ProjectViewer_android.Interfaces;
 using Task = ValdeTra.Mpp.Task;
 
 namespace ProjectViewer_android.Classes.Layouts.EditTextWithSpinner
@@ -13,7 +15,7 @@ namespace ProjectViewer_android.Classes.Layouts.EditTextWithSpinner
     /// Resource names of a task: a click opens the project's resources with the named ones
     /// checked, and the checked names become the text, separated by the list separator.
     /// </summary>
-    public class MultipleEditList : EditText
+    public class MultipleEditList : EditText, IEditControl
     {
         private readonly List<string> resourceNames = new List<string>();
 
@@ -29,9 +31,27 @@ namespace ProjectViewer_android.Classes.Layouts.EditTextWithSpinner
             }
 
             Click += (sender, e) => ShowList();
+            // Losing the focus ends the editing.
+            FocusChange += (sender, e) =>
+            {
+                if (!e.HasFocus)
+                    EditingEnded?.Invoke();
+            };
         }
 
         public bool IsCheckBoxesChanged { get; set; }
+
+        public string TextValue
+        {
+            get { return Text; }
+        }
+
+        public Action EditingEnded { get; set; }
+
+        public EditText GetEditText()
+        {
+            return this;
+        }
 
         private static string Separator => CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 
