@@ -114,7 +114,7 @@ namespace Tests
             var deploy = Task("Deploy");
             Assert.NotNull(deploy);
             Assert.Equal(9, GridNames(tablet).Count);
-            Assert.Contains("Deploy,1 day,03/03/2025 08:00,03/03/2025 17:00", GridText(Gantt(tablet)));
+            Assert.Contains("Deploy,1 day,Mon 3/3/25 8:00 AM,Mon 3/3/25 5:00 PM", GridText(Gantt(tablet)));
         }
 
         [Fact]
@@ -129,7 +129,7 @@ namespace Tests
             Settle();
 
             Assert.Equal("4 days", Task("Develop").Duration.ToString());
-            Assert.Contains("Test,3 days,03/19/2025 08:00,03/21/2025 17:00", GridText(Gantt(tablet)));
+            Assert.Contains("Test,3 days,Wed 3/19/25 8:00 AM,Fri 3/21/25 5:00 PM", GridText(Gantt(tablet)));
         }
 
         [Fact]
@@ -191,8 +191,8 @@ namespace Tests
 
             Assert.Empty(Host.Dialogs);
             var grid = GridText(Gantt(tablet));
-            Assert.Contains("Develop,7 days,03/12/2025 08:00,03/21/2025 17:00", grid);
-            Assert.Contains("Test,3 days,03/24/2025 08:00,03/26/2025 17:00", grid);
+            Assert.Contains("Develop,7 days,Wed 3/12/25 8:00 AM,Fri 3/21/25 5:00 PM", grid);
+            Assert.Contains("Test,3 days,Mon 3/24/25 8:00 AM,Wed 3/26/25 5:00 PM", grid);
         }
 
         [Fact]
@@ -222,7 +222,7 @@ namespace Tests
             Assert.DoesNotContain("Release", Texts(phone.Window.DecorView));
         }
 
-        static TabletMainActivity OpenSample()
+        internal static TabletMainActivity OpenSample()
         {
             var tablet = (TabletMainActivity)StartWithNoWindowsLeft(false);
             Until(() => tablet.ViewsScreen.CurrentFragment is GanttFragment gantt && gantt.IsVisible);
@@ -243,15 +243,15 @@ namespace Tests
             return Start(phone);
         }
 
-        static GanttFragment Gantt(TabletMainActivity tablet) => (GanttFragment)tablet.ViewsScreen.CurrentFragment;
+        internal static GanttFragment Gantt(TabletMainActivity tablet) => (GanttFragment)tablet.ViewsScreen.CurrentFragment;
 
-        static List<string> GridNames(TabletMainActivity tablet)
+        internal static List<string> GridNames(TabletMainActivity tablet)
             => Gantt(tablet).ScreenControl.GetGridControl().TRows.Cast<TRow>().Select(row => ((MppTask)row.Tag).Name).ToList();
 
-        static MppTask Task(string name) => AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().FirstOrDefault(task => task.Name == name);
+        internal static MppTask Task(string name) => AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().FirstOrDefault(task => task.Name == name);
 
         /// <summary>The windows a touch reaches, top first: popups, the top dialog, the activity.</summary>
-        static IEnumerable<View> Windows()
+        internal static IEnumerable<View> Windows()
         {
             for (int i = Host.Popups.Count - 1; i >= 0; i--)
                 yield return Host.Popups[i].ContentView.RootView;
@@ -260,7 +260,7 @@ namespace Tests
             yield return Host.CurrentActivity.Window.DecorView;
         }
 
-        static IEnumerable<View> Tree(View view)
+        internal static IEnumerable<View> Tree(View view)
         {
             yield return view;
             if (view is ViewGroup group)
@@ -270,14 +270,14 @@ namespace Tests
         }
 
         /// <summary>A tap on the topmost view with the id (in a popover or dialog, else the screen).</summary>
-        static void TapTop(int id)
+        internal static void TapTop(int id)
         {
             Windows().Select(window => window.FindViewById<View>(id)).First(view => view != null).PerformClick();
             Settle();
         }
 
         /// <summary>A tap on the shown button with the text.</summary>
-        static void TapText(string text)
+        internal static void TapText(string text)
         {
             var views = Windows().SelectMany(Tree).ToList();
             (views.OfType<LockableButton>().FirstOrDefault(button => button.Text == text) ?? (View)views.OfType<TextView>().First(view => view.Text == text)).PerformClick();
@@ -285,7 +285,7 @@ namespace Tests
         }
 
         /// <summary>A frame passes: the layout that the app asked for runs.</summary>
-        static void Settle()
+        internal static void Settle()
         {
             UiQueue.RunPending();
             Thread.Sleep(40);
@@ -293,7 +293,7 @@ namespace Tests
         }
 
         /// <summary>The display draws the screen: the grid takes its size when it is drawn.</summary>
-        static void Frame(Activity activity)
+        internal static void Frame(Activity activity)
         {
             Settle();
             using var bitmap = Bitmap.CreateBitmap(Host.ScreenWidth, Host.ScreenHeight, Bitmap.Config.Argb8888);

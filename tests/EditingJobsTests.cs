@@ -1,0 +1,289 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.Views;
+using Android.Widget;
+using AlveTra.GridControl;
+using ProjectViewer_android;
+using ProjectViewer_android.Classes.Grid.ChangeWorkingTimeGrid;
+using ProjectViewer_android.Classes.Layouts.EditTextWithSpinner;
+using ProjectViewer_android.Classes.Helpers;
+using ProjectViewer_android.Classes.Pickers;
+using ProjectViewer_android.Classes.Views.GanttChartView;
+using ValdeTra.Mpp;
+using Resource = ProjectViewer_android.Resource;
+using Xunit;
+using static Tests.AppDevice;
+using static Tests.AppViewJobsTests;
+using MppTask = ValdeTra.Mpp.Task;
+
+namespace Tests
+{
+    // Editing the plan on the tablet, over the sample plan (see AppViewJobsTests): the grid's
+    // editors, Task Information, the task structure, the clipboard, undo, the Resource Sheet,
+    // Change Working Time and Options.
+    public class EditingJobsTests
+    {
+        [Fact]
+        public void DropDownCellAssignsTheCheckedResource()
+        {
+            var tablet = OpenSample();
+
+            var editor = (MultipleEditList)EditCell(tablet, "Release", "Resource Names");
+            editor.RequestFocus();
+            editor.PerformClick();
+            var list = Tree(Windows().First()).OfType<ListView>().Single();
+            int anna = Enumerable.Range(0, list.ChildCount).First(i => ((TextView)list.GetChildAt(i)).Text == "Anna Berg");
+            list.PerformItemClick(list.GetChildAt(anna), anna, anna);
+            Host.Dialogs.Last().Dismiss();
+            editor.ClearFocus();
+            Settle();
+
+            Assert.Equal("Anna Berg", Task("Release").ResourceNames);
+            Assert.Equal("Anna Berg", Task("Release").ResourceAssignments.Cast<ResourceAssignment>().Single().ResourceName);
+        }
+
+        [Fact]
+        public void ConstraintPickedInTaskInformationIsSaved()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Develop", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInformation);
+            var dialog = Windows().First();
+            var type = dialog.FindViewById<Spinner>(Resource.Id.task_info_advanced_constraint_type);
+            Assert.Equal(8, type.Adapter.Count);
+            type.SetSelection(Enumerable.Range(0, 8).First(i => type.Adapter.GetItem(i).ToString() == "Start No Earlier Than"));
+            dialog.FindViewById<CustomDateTimePicker>(Resource.Id.task_info_advanced_constraint_date_picker).DateTime = new DateTime(2025, 3, 24, 8, 0, 0);
+            TapTop(Resource.Id.button_ok);
+
+            var develop = Task("Develop");
+            Assert.Equal(ConstraintTypeEnum.START_NO_EARLIER_THAN, develop.ConstraintType.Type);
+            Assert.Equal(new DateTime(2025, 3, 24, 8, 0, 0), develop.Start.Date);
+            // the resources are kept as they were, without units
+            Assert.Equal("Ben Carter,Chris Dale", develop.ResourceNames);
+        }
+
+        [Fact]
+        public void RecurringTaskTakesItsNameAndUnit()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Release", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInsert);
+            TapTop(Resource.Id.ribbonTaskInsertRecurringBtn);
+            Host.Popups.Single().Dismiss();
+            var dialog = Windows().First();
+            var unit = dialog.FindViewById<Spinner>(Resource.Id.recurring_task_duration_unit);
+            Assert.Equal("days", unit.SelectedItem.ToString());
+            dialog.FindViewById<EditText>(Resource.Id.recurring_task_name).Text = "Weekly review";
+            dialog.FindViewById<IncrementerDecrementerDoubleLayout>(Resource.Id.recurring_task_duration).Value = 2;
+            unit.SetSelection(1);
+            dialog.FindViewById<Switch>(Resource.Id.recurring_task_weekly_recurrence_monday_switch).Checked = true;
+            TapTop(Resource.Id.recurring_task_ok_btn);
+            // some occurrences fall on the company holiday: they are moved
+            TapText("OK");
+
+            var summary = Task("Weekly review");
+            Assert.True(summary.Summary.Bool);
+            Assert.Equal("Weekly review 1", summary.ChildTasks[0].Name);
+            Assert.Equal("2 hrs", summary.ChildTasks[0].Duration.ToString());
+            Assert.Equal("Release", Task("Release").Name);
+        }
+
+        [Fact]
+        public void OptionsOkKeepsTheDurations()
+        {
+            var tablet = OpenSample();
+
+            Options(tablet);
+            TapTop(Resource.Id.okButton);
+            Until(() => Host.Dialogs.Count == 0);
+
+            Assert.Equal(TimeUnitsEnum.DAYS, AppActivity.MPPFile.Options.Schedule.DurationTypeUnits);
+            Assert.Equal("5 days", Task("Develop").Duration.ToString());
+        }
+
+        [Fact]
+        public void IndentTwiceMovesTheSameTaskTwoLevels()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Release", null);
+            TapTop(Resource.Id.ribbonTaskIndent);
+            TapTop(Resource.Id.ribbonTaskIndent);
+
+            Assert.Equal(3, Task("Release").OutlineLevel);
+            Assert.Equal("Test", Task("Release").ParentTask.Name);
+            Assert.Equal(2, Task("Test").OutlineLevel);
+        }
+
+        [Fact]
+        public void PastedCellTakesTheTargetFieldAndPastedRowGoesAbove()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Develop", "Task Name");
+            TapTop(Resource.Id.ribbonTaskCopy);
+            TapCell(tablet, "Test", "Duration");
+            TapTop(Resource.Id.ribbonTaskPaste);
+            Assert.NotNull(Task("Test"));
+            Assert.Equal("3 days", Task("Test").Duration.ToString());
+
+            TapCell(tablet, "Release", null);
+            TapTop(Resource.Id.ribbonTaskCopy);
+            TapCell(tablet, "Design", null);
+            TapTop(Resource.Id.ribbonTaskPaste);
+
+            var names = GridNames(tablet);
+            Assert.Equal("Release", names[names.IndexOf("Design") - 1]);
+            var copy = AppActivity.MPPFile.AllTasks.Cast<MppTask>().First(t => t.Name == "Release");
+            Assert.Equal(ConstraintTypeEnum.AS_SOON_AS_POSSIBLE, copy.ConstraintType.Type);
+            Assert.Equal(2, AppActivity.MPPFile.AllTasks.Cast<MppTask>().Count(t => t.Name == "Release"));
+        }
+
+        [Fact]
+        public void UndoOfADeleteBringsTheTaskBackAndRedoDeletesItAgain()
+        {
+            var tablet = OpenSample();
+            Task("Develop").SetField(FieldConstants.TASK_DURATION, "4 days");
+
+            TapCell(tablet, "Test", null);
+            TapTop(Resource.Id.ribbonTaskDelete);
+            Assert.Null(Task("Test"));
+
+            TapTop(Resource.Id.ribbonTaskUndo);
+            Assert.Contains("Test", GridNames(tablet));
+            Assert.Equal("Test", Task("Release").Predecessors.Single().RelTask.Name);
+            // the edit before the delete stays
+            Assert.Equal("4 days", Task("Develop").Duration.ToString());
+
+            TapTop(Resource.Id.ribbonTaskRedo);
+            Assert.Null(Task("Test"));
+        }
+
+        [Fact]
+        public void ResourceRateTypedInTheSheetSetsTheTasksCosts()
+        {
+            var tablet = OpenSample();
+            Tap(tablet, Resource.Id.resourceSheetBtn);
+            Frame(tablet);
+
+            var editor = (EditText)EditCell(tablet, "Anna Berg", "Standard Rate");
+            editor.RequestFocus();
+            editor.Text = "60";
+            editor.ClearFocus();
+            Settle();
+
+            var anna = AppActivity.MPPFile.AllResources.Cast<ValdeTra.Mpp.Resource>().First(r => r.Name == "Anna Berg");
+            Assert.Equal(60m, anna.StandardRate.Cost);
+            // Gather requirements: 3 days of 8 hours
+            Assert.Equal(24 * 60m, Task("Gather requirements").Cost.Cost);
+        }
+
+        [Fact]
+        public void CalendarExceptionReschedulesOnOk()
+        {
+            var tablet = OpenSample();
+
+            Tap(tablet, Resource.Id.projectMenuBtn);
+            TapTop(Resource.Id.ribbonProjectChangeWorkingTime);
+            var dialog = Host.Dialogs.Last();
+            // the calendar list picks its calendar once laid out, and the grid shows it
+            Draw(dialog.Window.DecorView);
+            Draw(dialog.Window.DecorView);
+            var grid = Tree(dialog.Window.DecorView).OfType<ChangeWorkingTimeGrid>().Single();
+            // a second tap on the start cell of the first empty row opens its date picker
+            var start = Tree(grid).OfType<TextView>().Where(t => t.Text == "").ElementAt(1);
+            Touch(grid, start);
+            Touch(grid, start);
+            var picker = Tree(grid).OfType<EditableDateTimePicker>().Single();
+            picker.Text = "03/12/2025";
+            Draw(dialog.Window.DecorView);
+            Touch(grid, Tree(grid).OfType<TextView>().First(t => t.Text == "Company holiday"));
+            Assert.Equal(2, AppActivity.MPPFile.GetProjectCalendar().Exceptions.Count);
+            TapText("OK");
+
+            Assert.Equal(new DateTime(2025, 3, 13, 8, 0, 0), Task("Develop").Start.Date);
+        }
+
+        [Fact]
+        public void DateFormatChosenInOptionsShowsInTheGrid()
+        {
+            var tablet = OpenSample();
+            int format = AppActivity.OptionsViewDate.Default;
+            try
+            {
+                Options(tablet);
+                var spinner = Windows().First().FindViewById<Spinner>(Resource.Id.comboDateFormat);
+                spinner.SetSelection(Enumerable.Range(0, spinner.Adapter.Count).First(i => spinner.Adapter.GetItem(i).ToString() == "1/28/2002"));
+                TapTop(Resource.Id.okButton);
+                Until(() => Host.Dialogs.Count == 0);
+                Frame(tablet);
+                Assert.Contains("Gather requirements,3 days,3/3/2025,3/5/2025", GridText(Gantt(tablet)));
+            }
+            finally
+            {
+                AppActivity.OptionsViewDate.Default = AppActivity.Settings.DateFormat = format;
+                AppActivity.Settings.SaveOptions();
+            }
+        }
+
+        /// <summary>
+        /// The Options dialog, as the backstage's Options button opens it over the views (the
+        /// button itself fails on the Android stand-in, whose fragment transactions run at once:
+        /// the backstage has no fragment manager left when the button shows the dialog).
+        /// </summary>
+        static void Options(TabletMainActivity tablet)
+        {
+            var type = typeof(AppActivity).Assembly.GetType("ProjectViewer_android.OptionsDialog");
+            ((DialogFragment)Activator.CreateInstance(type, AppActivity.MPPFile, tablet, AppActivity.Settings)).Show(tablet.FragmentManager, "Options Dialog");
+            Settle();
+        }
+
+        /// <summary>Two taps on a cell of the shown grid (the second on the focused cell) open its editor.</summary>
+        static View EditCell(TabletMainActivity tablet, string name, string column)
+        {
+            TapCell(tablet, name, column);
+            return TapCell(tablet, name, column).EditControl;
+        }
+
+        /// <summary>A tap on the cell of the task's or resource's row in the column with that title (null: the row header).</summary>
+        static NewGridControl TapCell(TabletMainActivity tablet, string name, string column)
+        {
+            Frame(tablet);
+            var view = Tree(tablet.ViewsScreen.CurrentFragment.View).OfType<NewGridControl>().First();
+            var grid = view.gridControl;
+            var row = grid.TRows.Cast<TRow>().First(r => (r.Tag as MppTask)?.Name == name || (r.Tag as ValdeTra.Mpp.Resource)?.Name == name);
+            var cell = row.Cells[column == null ? 0 : grid.TColumns.IndexOf(grid.TColumns.Cast<TColumn>().First(c => c.Title == column))];
+            var at = grid.GetCellLocation(cell);
+            Touch(view, (at.X + cell.Width / 2f) * view.Scale, (at.Y + cell.Height / 2f) * view.Scale);
+            return view;
+        }
+
+        /// <summary>A tap on the view (its middle, in screen coordinates) given to the grid that takes it.</summary>
+        static void Touch(View grid, View target)
+        {
+            var at = new int[2];
+            target.GetLocationOnScreen(at);
+            Touch(grid, at[0] + target.Width / 2f, at[1] + target.Height / 2f);
+        }
+
+        static void Touch(View view, float x, float y)
+        {
+            Thread.Sleep(300); // not a double tap
+            long time = Environment.TickCount64;
+            view.DispatchTouchEvent(MotionEvent.Obtain(time, time, MotionEventActions.Down, x, y, 0));
+            view.DispatchTouchEvent(MotionEvent.Obtain(time, time + 50, MotionEventActions.Up, x, y, 0));
+            Settle();
+        }
+
+        static void Draw(View window)
+        {
+            using var bitmap = Android.Graphics.Bitmap.CreateBitmap(Host.ScreenWidth, Host.ScreenHeight, Android.Graphics.Bitmap.Config.Argb8888);
+            window.Draw(new Android.Graphics.Canvas(bitmap));
+            Settle();
+        }
+    }
+}
