@@ -48,6 +48,7 @@ namespace Tests
             Assert.Equal("anna@example.com", anna.EmailAddress);
             Assert.Equal("Standard", anna.ResourceCalendar.BaseCalendar.Name);
             Assert.True(file.AllResources.Cast<Resource>().Single(r => r.Name == "Boxes").IsMaterial());
+            Assert.Equal("Work", anna.Type.ToString());
             var onLayout = anna.ResourceAssignments.Cast<ResourceAssignment>().Single(a => a.Task == layout);
             Assert.Equal(50m, onLayout.Units.Percent);
             Assert.Equal(TimeSpan.FromHours(12), onLayout.Work.Span());

@@ -81,14 +81,13 @@ namespace ValdeTra.Mpp
     }
 
     /// <summary>A resource's type: material, work or cost.</summary>
-    public class MPPResourceType : MPPField
+    public class MPPResourceType : MPPChoiceField<MPPResourceTypeEnum>
     {
-        public MPPResourceTypeEnum ResourceType { get; set; }
+        private static readonly string[] Names = { "Material", "Work", "Cost" };
 
-        public MPPResourceType(MPPFile _file, MPPResourceTypeEnum _type)
-        {
-            ResourceType = _type;
-        }
+        public MPPResourceType(MPPFile _file, MPPResourceTypeEnum _type) : base(Names, _type) { }
+
+        public MPPResourceTypeEnum ResourceType { get { return m_value; } set { m_value = value; } }
     }
 
     /// <summary>A resource's booking type.</summary>
