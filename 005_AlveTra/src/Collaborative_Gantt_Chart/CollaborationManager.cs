@@ -153,31 +153,6 @@ namespace AlveTra.Collaborative_Gantt_Chart
                     switch (result.Item1)
                     {
                         case ConnectResult.Success:
-
-                            // Handlers are registered only after Connect succeeds, on the proxy
-                            // that Connect just created. Each new connection builds a new proxy,
-                            // so handlers do not build up across reconnects.
-                            _hubProxy.On("updateProject", async () =>
-                            {
-                                await UpdateProject();
-                            });
-                            
-                            _hubProxy.On<IEnumerable<FocusCellModel>>("updateFocusCells", focusedCells =>
-                            {
-                                _collaborativeGanttChart.UpdateFocusCells(focusedCells, true);
-                            });
-                            
-                            _hubProxy.On("updateUsers", async () =>
-                            {
-                                await UpdateUsers();
-                                await UpdateFocusCells();
-                            });
-
-                            _hubProxy.On<bool>("projectSaveStatus", saving =>
-                            {
-                                SetUIForSaving(saving);
-                            });
-                                
                             SetTimerForAutoCloseSession();  
                             
                             // A disconnect can happen while Connect is awaiting. If so, the new
@@ -384,6 +359,31 @@ namespace AlveTra.Collaborative_Gantt_Chart
             {
                 _hubConnection = new HubConnection(CollaborationHubUrls.Map(ServerUrl));
                 _hubProxy = _hubConnection.CreateHubProxy("mppHub");
+
+                // The handlers go on the proxy that was just created, before the connection
+                // starts, so no call that the hub pushes while the join and the first loads run
+                // is lost. Each new connection builds a new proxy, so handlers do not build up
+                // across reconnects.
+                _hubProxy.On("updateProject", async () =>
+                {
+                    await UpdateProject();
+                });
+                
+                _hubProxy.On<IEnumerable<FocusCellModel>>("updateFocusCells", focusedCells =>
+                {
+                    _collaborativeGanttChart.UpdateFocusCells(focusedCells, true);
+                });
+                
+                _hubProxy.On("updateUsers", async () =>
+                {
+                    await UpdateUsers();
+                    await UpdateFocusCells();
+                });
+
+                _hubProxy.On<bool>("projectSaveStatus", saving =>
+                {
+                    SetUIForSaving(saving);
+                });
 
                 _hubConnection.Closed += OnHubConnectionOnClosed;
                 _hubConnection.Reconnected += OnHubConnectionOnReconnected;
