@@ -99,6 +99,31 @@ namespace Tests
         }
 
         [Fact]
+        public void PhoneEntireProjectPresetFitsTheProjectIntoTheChart()
+        {
+            var phone = (PhoneMainActivity)StartWithNoWindowsLeft(true);
+            Until(() => phone.FindViewById<View>(Resource.Id.allTasksRecyclerView) != null);
+            Tap(phone, Resource.Id.leftButton);
+            Until(() => phone.FindViewById<View>(Resource.Id.openTabButton) != null);
+            Tap(phone, Resource.Id.openTabButton);
+            Tap(phone, Resource.Id.open_sample_btn);
+            Until(() => Texts(phone.Window.DecorView).Contains("Release"));
+            Tap(phone, Resource.Id.leftButton);
+            TapTop(Resource.Id.viewsTabButton);
+            TapTop(Resource.Id.buttonGanttChart);
+            Frame(phone);
+
+            Tap(phone, Resource.Id.rightButton);
+            TapTop(Resource.Id.timescale);
+            TapText("Entire project");
+            Frame(phone);
+
+            // The 21 days from the sample's first start to its last finish take the chart's width.
+            var chart = ((SGanttChart)((GanttFragment)phone.ViewsScreen.CurrentFragment).ScreenControl).ganttControl;
+            Assert.InRange(21 * chart.gantt.PixelsPerDay, 0.9 * chart.panelTasks.Width, chart.panelTasks.Width);
+        }
+
+        [Fact]
         public void InsertedTaskTakesTheNameTypedIntoTheGrid()
         {
             var tablet = OpenSample();

@@ -643,10 +643,10 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                     {
                         Android.Graphics.Rect r = new Android.Graphics.Rect();
                         AppActivity.PhoneActivity.ViewsScreen.View.GetGlobalVisibleRect(r);
-                        // The zoom width is the view's visible width divided by zoomScale. For
-                        // example, a 1080-pixel-wide rect with zoomScale 2 passes 540. The rect is
-                        // read when the tap happens, so it reflects the current layout.
-                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 1, null, null, (int)(r.Width() / AppActivity.zoomScale));
+                        // The zoom width is that of the chart, in the units it draws in (see
+                        // ZoomWidth). It is read when the tap happens, so it reflects the current
+                        // layout.
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 1, null, null, ZoomWidth(r));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -669,7 +669,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                         // Unlike the other entries, this one dismisses the popover before
                         // measuring. The unit and count strings are passed along with the zoom
                         // level.
-                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 2, "Week(s)", "2", (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 2, "Week(s)", "2", ZoomWidth(r));
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
                 }
@@ -685,7 +685,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                     {
                         Android.Graphics.Rect r = new Android.Graphics.Rect();
                         AppActivity.PhoneActivity.ViewsScreen.View.GetGlobalVisibleRect(r);
-                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 3, null, null, (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 3, null, null, ZoomWidth(r));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -702,7 +702,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                     {
                         Android.Graphics.Rect r = new Android.Graphics.Rect();
                         AppActivity.PhoneActivity.ViewsScreen.View.GetGlobalVisibleRect(r);
-                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 4, null, null, (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 4, null, null, ZoomWidth(r));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -719,7 +719,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                     {
                         Android.Graphics.Rect r = new Android.Graphics.Rect();
                         AppActivity.PhoneActivity.ViewsScreen.View.GetGlobalVisibleRect(r);
-                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 7, "Year(s)", "1", (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 7, "Year(s)", "1", ZoomWidth(r));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -736,7 +736,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                     {
                         Android.Graphics.Rect r = new Android.Graphics.Rect();
                         AppActivity.PhoneActivity.ViewsScreen.View.GetGlobalVisibleRect(r);
-                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 6, null, null, (int)(r.Width() / AppActivity.zoomScale));
+                        global::Velvario.Web.Utils.ZoomTo(AppActivity.MPPFile, 6, null, null, ZoomWidth(r));
                         popoverDialog.Dismiss();
                         AppActivity.PhoneActivity.RefreshScreen();
                     }
@@ -747,6 +747,21 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
             // the timescale button, as for the filter and table popovers.
             new PopoverDialog(AppActivity.PhoneActivity, AppActivity.Internationalize("kFRMTimescale"), timescaleOptions.ToArray(), timescaleBtn.RequiredLicense, LicenseManager.LicenseMode < LicenseManager.LicenseModes.AdvancedViewer).Show(FragmentManager, null);
             Dismiss();
+        }
+
+        /// <summary>
+        /// The width that a timescale preset fits its time into, in the units the chart draws in:
+        /// the panel of the Gantt bars, or of the usage view's periods, as last drawn (its pixel
+        /// width over the view's scale), as the tablet's zoom hands it. Before the view is drawn,
+        /// it is the view's visible width over the zoom.
+        /// </summary>
+        private static int ZoomWidth(Android.Graphics.Rect r)
+        {
+            var screen = (AppActivity.CurrentViewFragment as IPclView)?.ScreenControl;
+            int width = screen is AlveTra.Screens.SGanttChart gantt ? gantt.ganttControl.panelTasks.Width
+                : screen is global::Velvario.HPV_Solo.Screens.Task_Usage.STaskUsage taskUsage ? taskUsage.panelTaskUsage.Width
+                : screen is global::Velvario.HPV_Solo.Screens.Resource_Usage.SResourceUsage resourceUsage ? resourceUsage.panelResUsage.Width : 0;
+            return width > 0 ? width : (int)(r.Width() / AppActivity.zoomScale);
         }
 
         private void ProjectInformationBtn_Click(object sender, EventArgs e)
