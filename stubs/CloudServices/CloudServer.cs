@@ -90,7 +90,7 @@ namespace CloudServices
         private void Dispatch(Call call)
         {
             var path = call.Path;
-            if (path.Contains("/_api/") || path.Contains("/_vti_bin/") || path.Contains("/_layouts/"))
+            if (path.Contains("/_api/") || path.Contains("/_vti_bin/") || path.Contains("/_layouts/") || path.StartsWith("/sites/"))
                 SharePoint(call);
             else if (path.StartsWith("/drive365"))
                 Drive365(call);

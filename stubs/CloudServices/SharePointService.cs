@@ -1,6 +1,8 @@
 // Stand-in for a SharePoint site's REST calls that SharepointConsumer makes (contextinfo, web,
-// folders and files by server-relative URL, download, add and overwrite) and for its sign-in
-// page (_layouts/15/landing.aspx), which sets the FedAuth and rtFa session cookies. Project
+// folders and files by server-relative URL, download, add and overwrite), for the site's page
+// (without a session it sends the browser to the sign-in) and for its sign-in page
+// (_layouts/15/landing.aspx), which sets the FedAuth and rtFa session cookies and sends the
+// browser back to the site. Project
 // Online's calls on the same site go on to ProjectServerService.cs.
 using System;
 using System.Collections.Concurrent;
@@ -19,23 +21,35 @@ namespace CloudServices
         {
             var path = call.Path;
             var marker = Regex.Match(path, "/_(api|vti_bin|layouts)/");
-            var site = path.Substring(0, marker.Index);
-            var rest = path.Substring(marker.Index);
+            // The site address itself (no marker): the site's home page.
+            var site = marker.Success ? path.Substring(0, marker.Index) : path.TrimEnd('/');
+            var rest = marker.Success ? path.Substring(marker.Index) : "";
             var siteUrl = BaseUrl + site;
 
             if (rest == "/_layouts/15/landing.aspx")
             {
-                // Signing in on the site: the session cookies are set and the landing page shown.
+                // Signing in on the site: the session cookies are set and the user sent back to
+                // the page asked for (Source), else to the site.
                 var fedAuth = Guid.NewGuid().ToString("N");
                 sessions[fedAuth] = true;
                 call.Context.Response.AppendHeader("Set-Cookie", "FedAuth=" + fedAuth + "; path=/; HttpOnly");
                 call.Context.Response.AppendHeader("Set-Cookie", "rtFa=" + Guid.NewGuid().ToString("N") + "; path=/; HttpOnly");
-                call.Text("<html><body>Signed in</body></html>", 200, "text/html");
+                call.Redirect(call.Query("Source") ?? siteUrl);
                 return;
             }
 
             var cookie = call.Context.Request.Cookies["FedAuth"];
-            if (cookie == null || !sessions.ContainsKey(cookie.Value))
+            var signedIn = cookie != null && sessions.ContainsKey(cookie.Value);
+            if (rest == "")
+            {
+                // The site's page: without a session, to the sign-in first.
+                if (signedIn)
+                    call.Text("<html><body><h1>" + site + "</h1></body></html>", 200, "text/html");
+                else
+                    call.Redirect(siteUrl + "/_layouts/15/landing.aspx?Source=" + Uri.EscapeDataString(siteUrl));
+                return;
+            }
+            if (!signedIn)
             {
                 call.Text("Access denied", 403);
                 return;

@@ -9,8 +9,14 @@
 // call, and an empty array for an unknown token.
 // One HttpListener on 127.0.0.1; the path is matched by its last two segments, so any base path
 // (/ups/api/, /upsbeta/api/, /UPS/api/) works.
+// The web sign-in page that the app's SignInDialog shows (/ups/Account/SignIn, outside /api/) is a
+// plain form: a POST with an email and a password sets the UPSEmail and UPSToken cookies (the token
+// made here for that email) and answers 302 to /ups/Account/Home, a plain page. It checks no
+// password and grants nothing: the subscription answer stays "no subscription". Its "Sign in with
+// Google" link is one that the app takes over (to Google's sign-in in the browser).
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -29,6 +35,7 @@ namespace SubscriptionService
 
         private readonly HttpListener listener = new HttpListener();
         private readonly ConcurrentDictionary<string, string> teamUpdates = new ConcurrentDictionary<string, string>();
+        private readonly ConcurrentDictionary<string, string> tokens = new ConcurrentDictionary<string, string>();
 
         public string BaseUrl { get; private set; }
 
@@ -81,7 +88,9 @@ namespace SubscriptionService
         {
             var segments = context.Request.Url.AbsolutePath.Trim('/').Split('/');
             var call = segments.Length >= 2 ? segments[segments.Length - 2] + "/" + segments[segments.Length - 1] : "";
-            if (context.Request.HttpMethod == "POST" && call == "TeamScheduling/GetUpdates")
+            if (!context.Request.Url.AbsolutePath.Contains("/api/") && (call == "Account/SignIn" || call == "Account/Home"))
+                Page(context, call);
+            else if (context.Request.HttpMethod == "POST" && call == "TeamScheduling/GetUpdates")
                 Reply(context, 200, TeamUpdates(context.Request));
             else if (context.Request.HttpMethod != "POST" || !(call.StartsWith("Subscription/") || call.StartsWith("Account/")))
                 Reply(context, 404, "{\"Message\":\"not found\"}");
@@ -89,6 +98,59 @@ namespace SubscriptionService
                 Reply(context, 200, NoSubscription);
             else
                 Reply(context, 403, "{\"IsLangKey\":false,\"Message\":\"Refused: this licence server grants no subscription or trial.\",\"ErrorDetails\":[]}");
+        }
+
+        /// <summary>
+        /// The web sign-in: the form, a filled-in form (cookies and 302 to the home page), or the
+        /// home page.
+        /// </summary>
+        private void Page(HttpListenerContext context, string call)
+        {
+            var response = context.Response;
+            if (call == "Account/Home")
+            {
+                Html(response, "<h1>Account</h1><p>Signed in.</p>");
+                return;
+            }
+            var form = context.Request.HttpMethod == "POST" ? Form(context.Request) : new Dictionary<string, string>();
+            form.TryGetValue("Email", out var email);
+            form.TryGetValue("Password", out var password);
+            email = email?.Trim();
+            if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(password))
+            {
+                var message = context.Request.HttpMethod == "POST" ? "<p class=\"error\">Enter your email and password.</p>" : "";
+                Html(response, "<h1>Sign In</h1>" + message + "<form method=\"post\">"
+                    + "<input type=\"email\" name=\"Email\" value=\"" + WebUtility.HtmlEncode(email ?? "") + "\">"
+                    + "<input type=\"password\" name=\"Password\"><input type=\"submit\" value=\"Sign In\"></form>"
+                    + "<p><a href=\"/ups/ThirdPartySignIn/Google\">Sign in with Google</a></p>");
+                return;
+            }
+            var token = tokens.GetOrAdd(email, e => Guid.NewGuid().ToString("N"));
+            response.AppendHeader("Set-Cookie", "UPSEmail=" + email + "; path=/");
+            response.AppendHeader("Set-Cookie", "UPSToken=" + token + "; path=/");
+            response.StatusCode = 302;
+            response.RedirectLocation = "/ups/Account/Home";
+            response.Close();
+        }
+
+        private static Dictionary<string, string> Form(HttpListenerRequest request)
+        {
+            var form = new Dictionary<string, string>();
+            foreach (var pair in new StreamReader(request.InputStream).ReadToEnd().Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = pair.Split('=', 2);
+                form[WebUtility.UrlDecode(parts[0])] = parts.Length > 1 ? WebUtility.UrlDecode(parts[1]) : "";
+            }
+            return form;
+        }
+
+        private static void Html(HttpListenerResponse response, string body)
+        {
+            var bytes = Encoding.UTF8.GetBytes("<!DOCTYPE html><html><body>" + body + "</body></html>");
+            response.ContentType = "text/html; charset=utf-8";
+            response.ContentLength64 = bytes.Length;
+            response.OutputStream.Write(bytes, 0, bytes.Length);
+            response.Close();
         }
 
         private string TeamUpdates(HttpListenerRequest request)
