@@ -1,5 +1,6 @@
 // Stand-in: starts the subscription-service (licence server) stand-in (SubscriptionServer) on
-// 127.0.0.1. It always answers "no subscription" and refuses every trial, store and sign-up request.
+// 127.0.0.1. It always answers "no subscription" and refuses every trial, store and sign-up request;
+// its web sign-in page only sets the account's cookies.
 // Usage: dotnet run --project stubs/SubscriptionService -- [port=5090] [token updates.json]
 // (with a token and a file, TeamScheduling/GetUpdates answers that token the file's team updates).
 // Then point the app at it with UPS_SERVICES=http://127.0.0.1:<port>.
