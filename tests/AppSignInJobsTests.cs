@@ -138,6 +138,7 @@ namespace Tests
         public void SubscriptionSignInShowsTheUserAndTheLicenceStaysInForce()
         {
             var tablet = StartTablet();
+            var earlier = Host.Dialogs.ToList();
             Views(tablet.Window.DecorView).OfType<Button>().First(b => b.Text == "Sign In").PerformClick();
             Until(() => Page()?.Form() != null);
 
@@ -147,7 +148,8 @@ namespace Tests
             Assert.Null(SignedInEmail);
 
             Page().SubmitForm(new Dictionary<string, string> { ["Email"] = "user@example.com", ["Password"] = "secret" });
-            Until(() => Page() == null && SignedInEmail != null && Host.Dialogs.Count == 0);
+            // the sign-in and the subscription's loading dialogs are gone
+            Until(() => Page() == null && SignedInEmail != null && Host.Dialogs.All(earlier.Contains));
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_account);
             Until(() => Views(tablet.Window.DecorView).OfType<TextView>().Count(t => t.Text == "user@example.com") >= 2);
 
