@@ -21,8 +21,9 @@ using Resource = ProjectViewer_android.Resource;
 namespace Tests
 {
     /// <summary>
-    /// Both stand-ins, started once for the test process: the web view reaches the subscription service's sign-in
-    /// page through ANDROID_STANDIN_HOSTS, which the Android stand-in reads on its first page fetch.
+    /// Both stand-ins, started once for these tests: the web view reaches the subscription service's sign-in page
+    /// through ANDROID_STANDIN_HOSTS, which the Android stand-in reads on the process's first page fetch (no other
+    /// tests fetch pages).
     /// </summary>
     public class SignInStandIns : IDisposable
     {
