@@ -37,8 +37,7 @@ namespace Tests
             int anna = Enumerable.Range(0, list.ChildCount).First(i => ((TextView)list.GetChildAt(i)).Text == "Anna Berg");
             list.PerformItemClick(list.GetChildAt(anna), anna, anna);
             Host.Dialogs.Last().Dismiss();
-            editor.ClearFocus();
-            Settle();
+            TapCell(tablet, "Design", "Task Name"); // a tap elsewhere on the grid ends the editing
 
             Assert.Equal("Anna Berg", Task("Release").ResourceNames);
             Assert.Equal("Anna Berg", Task("Release").ResourceAssignments.Cast<ResourceAssignment>().Single().ResourceName);
@@ -222,6 +221,11 @@ namespace Tests
                 Until(() => Host.Dialogs.Count == 0);
                 Frame(tablet);
                 Assert.Contains("Gather requirements,3 days,3/3/2025,3/5/2025", GridText(Gantt(tablet)));
+                // Task Information shows its dates so too: OK with nothing changed sets no date
+                TapCell(tablet, "Gather requirements", "Task Name");
+                TapTop(Resource.Id.ribbonTaskInformation);
+                TapTop(Resource.Id.button_ok);
+                Assert.Equal(ConstraintTypeEnum.AS_SOON_AS_POSSIBLE, Task("Gather requirements").ConstraintType.Type);
             }
             finally
             {

@@ -450,6 +450,9 @@ namespace AlveTra.GridControl
     public void OnMouseDown(MouseEventArgs e)
     {
       Focus();
+      // The grid takes the focus from an open editor: its editing ends and its text is kept.
+      if (ExistEditControl != null && ExistEditControl())
+        HideEditControl();
       MouseButtons = e.Button;
       if (TColumns == null || TColumns.Count < 2)
         return;

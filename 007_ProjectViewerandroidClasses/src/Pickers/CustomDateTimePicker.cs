@@ -7,9 +7,10 @@ using Android.Widget;
 namespace ProjectViewer_android.Classes.Pickers
 {
     /// <summary>
-    /// Text field that holds a date and time. DateTime is shown with Format (the date part) and
-    /// the culture's short time pattern (the time part); IsDateAvailable and IsTimeAvailable hide
-    /// either part. Typed text is read back with the same patterns.
+    /// Text field that holds a date and time. DateTime is shown with Format (as
+    /// DateTime.ToString(Format) gives it), or with the culture's short time pattern when
+    /// IsDateAvailable is off. Typed text is read back with the same pattern; a part that the text
+    /// does not show (IsTimeAvailable off, or a format without a time) keeps the current value's.
     /// </summary>
     public class CustomDateTimePicker : EditText
     {
@@ -88,15 +89,15 @@ namespace ProjectViewer_android.Classes.Pickers
         public bool ParseDate(string text, out DateTime date)
         {
             CultureInfo culture = CultureInfo.CurrentCulture;
-            if (!DateTime.TryParseExact(text, Pattern, culture, DateTimeStyles.AllowWhiteSpaces, out date)
-                && !DateTime.TryParse(text, culture, DateTimeStyles.AllowWhiteSpaces, out date))
+            bool exact = DateTime.TryParseExact(text, Pattern, culture, DateTimeStyles.AllowWhiteSpaces, out date);
+            if (!exact && !DateTime.TryParse(text, culture, DateTimeStyles.AllowWhiteSpaces, out date))
             {
                 return false;
             }
 
             if (!IsDateAvailable)
                 date = dateTime.Date + date.TimeOfDay;
-            else if (!IsTimeAvailable)
+            else if (!IsTimeAvailable || exact && format.IndexOfAny(new[] { 'H', 'h', 'm' }) < 0)
                 date = date.Date + dateTime.TimeOfDay;
 
             return true;
@@ -107,12 +108,7 @@ namespace ProjectViewer_android.Classes.Pickers
             get
             {
                 string timePattern = CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern;
-                if (!IsDateAvailable)
-                    return timePattern;
-                // A pattern that already holds a time part is used as it is.
-                if (!IsTimeAvailable || format.IndexOfAny(new[] { 'H', 'h', 'm' }) >= 0)
-                    return format;
-                return format + " " + timePattern;
+                return IsDateAvailable ? format : timePattern;
             }
         }
 
