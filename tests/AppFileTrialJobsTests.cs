@@ -149,6 +149,13 @@ namespace Tests
 
                 Until(() => !Host.Dialogs.Contains(options));
                 Assert.Equal(5, AppActivity.Settings.AutosaveInterval);
+
+                // the backstage's Options tab opens the same dialog, autosave on
+                Tap(phone, Resource.Id.leftButton);
+                Until(() => phone.FindViewById<View>(Resource.Id.optionsTabButton) != null);
+                Tap(phone, Resource.Id.optionsTabButton);
+                Assert.True(Host.Dialogs.Last().FindViewById<Switch>(Resource.Id.SwitchAutosave).Checked);
+                Host.Dialogs.Last().Dismiss();
             }
             finally
             {
@@ -169,8 +176,12 @@ namespace Tests
 
             Tree(list).OfType<TextView>().Single(t => t.Text == AppActivity.Internationalize("kIOSAddTask")).PerformClick();
             UiQueue.RunPending();
-
             Assert.Equal(rows + 1, list.ChildCount);
+            Host.Dialogs.Last().FindViewById<EditText>(Resource.Id.task_info_general_name_input).Text = "Phone task";
+            Host.Dialogs.Last().FindViewById<View>(Resource.Id.task_info_mobile_button_ok).PerformClick();
+            UiQueue.RunPending();
+
+            Assert.Contains("Phone task", Texts(list));
         }
     }
 }

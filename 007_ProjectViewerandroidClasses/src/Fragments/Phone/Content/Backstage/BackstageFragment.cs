@@ -225,7 +225,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
         /// </summary>
         void OptionsTabButton_Click(object sender, System.EventArgs e)
         {
-            OptionsDialog optionsDialog = new OptionsDialog(AppActivity.MPPFile, this.Activity, AppActivity.Settings);
+            Phone.Dialogs.OptionsDialog optionsDialog = new Phone.Dialogs.OptionsDialog(AppActivity.MPPFile, this.Activity, AppActivity.Settings);
             optionsDialog.Show(this.FragmentManager, null);
         }
 
