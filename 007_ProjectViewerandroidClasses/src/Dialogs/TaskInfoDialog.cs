@@ -301,7 +301,7 @@ namespace ProjectViewer_android.Classes.Dialogs
             {
               
                 // For a newly added task, Cancel undoes the last recorded change before closing.
-                if (isNewTask) { AppActivity.MPPFile.undoManager.Undo(); }
+                if (isNewTask) { AppActivity.MPPFile.undoManager.Undo(); AppActivity.RefreshCurrentScreen(); }
 
                 Dialog.Dismiss();
             };

@@ -78,6 +78,10 @@ namespace ProjectViewer_android.Classes.Views.AllTasks
         {
             Task newTask = AppActivity.MPPFile.InsertTask(AppActivity.MPPFile.AllTasks.Count, false);
             AppActivity.ChangesWereMade = true;
+            // The view takes the tasks again, so the list keeps the new task when it is refreshed.
+            ViewData viewData = AppActivity.MPPFile.ActiveViewData;
+            viewData.Fill(AppActivity.MPPFile, viewData.Name);
+            viewData.AllTasks = viewData.AllFiltredTasks;
             tasks.Add(newTask);
             NotifyItemInserted(tasks.Count - 1);
             new TaskInfoDialog(AppActivity.PhoneActivity, newTask, 1, true).Show(AppActivity.PhoneActivity.FragmentManager, null);
