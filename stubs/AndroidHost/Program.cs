@@ -31,6 +31,7 @@ namespace AndroidHost
 		static readonly Dictionary<string, int> idsByAnyCase = new Dictionary<string, int> (StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<int, string> namesById = new Dictionary<int, string> ();
 		static int toastsShown, intentsShown, sharesAnswered;
+		static Spinner dropDown;
 		static string startFolder;
 
 		static int Main (string[] args)
@@ -182,10 +183,14 @@ namespace AndroidHost
 			int space = line.IndexOf (' ');
 			string verb = space < 0 ? line : line.Substring (0, space);
 			string rest = space < 0 ? "" : line.Substring (space + 1).Trim ();
+			var open = dropDown;
+			dropDown = null;
 			switch (verb) {
 			case "tap":
 				if (rest.StartsWith ("\"", StringComparison.Ordinal))
-					TapText (Unquote (rest));
+					TapText (Unquote (rest), open);
+				else if (Find (rest) is Spinner spinner && spinner.Enabled)
+					dropDown = spinner; // its drop-down list opens: the next tap "<text>" picks from it
 				else
 					Tap (Find (rest));
 				break;
@@ -347,10 +352,20 @@ namespace AndroidHost
 			}
 		}
 
-		/// <summary>A tap on the view: an item of a list (not a button in it) is clicked as a list item; otherwise the touch goes to the view
-		/// and, when it does not take it, to its parents in turn, as Android hands an unused touch up.</summary>
+		/// <summary>A tap on the view: where a clickable view is drawn over its centre, the touch goes there (a full-size overlay takes it); an
+		/// item of a list (not a button in it) is clicked as a list item; otherwise the touch goes to the view and, when it does not take
+		/// it, to its parents in turn, as Android hands an unused touch up.</summary>
 		static void Tap (View view)
 		{
+			var r = new Rect ();
+			view.GetGlobalVisibleRect (r);
+			float x = r.Left + view.Width / 2f, y = r.Top + view.Height / 2f;
+			for (View item = view; item.Parent is ViewGroup parent; item = parent)
+				for (int i = IndexOf (parent, item) + 1; i < parent.ChildCount; i++)
+					if (TakesTouchAt (parent.GetChildAt (i), x, y)) {
+						Gesture ("touch", new[] { x, y });
+						return;
+					}
 			for (View item = view; item?.Parent is View parent; item = parent) {
 				if (parent is ListView list) {
 					list.PerformItemClick (item, IndexOf (list, item), IndexOf (list, item));
@@ -360,9 +375,6 @@ namespace AndroidHost
 					break;
 			}
 			long time = System.Environment.TickCount64;
-			var r = new Rect ();
-			view.GetGlobalVisibleRect (r);
-			float x = r.Left + view.Width / 2f, y = r.Top + view.Height / 2f;
 			for (View target = view; target != null; target = target.Parent as View) {
 				var at = new Rect ();
 				target.GetGlobalVisibleRect (at);
@@ -378,6 +390,15 @@ namespace AndroidHost
 			Console.WriteLine ("the tap was not taken");
 		}
 
+		/// <summary>Whether a shown, clickable view holds the screen point, found as a touch finds it: down through the views that hold it.</summary>
+		static bool TakesTouchAt (View view, float x, float y)
+		{
+			var r = new Rect ();
+			view.GetGlobalVisibleRect (r);
+			return view.Visibility == ViewStates.Visible && r.Contains ((int) x, (int) y)
+				&& (view.Clickable || view is ViewGroup group && Enumerable.Range (0, group.ChildCount).Any (i => TakesTouchAt (group.GetChildAt (i), x, y)));
+		}
+
 		static int IndexOf (ViewGroup group, View child)
 		{
 			for (int i = 0; i < group.ChildCount; i++)
@@ -387,9 +408,11 @@ namespace AndroidHost
 		}
 
 		/// <summary>A tap on the shown text (a button, a list or menu item; of several, the one that takes the tap), else on the
-		/// drop-down item with that text of an enabled spinner.</summary>
-		static void TapText (string text)
+		/// drop-down item with that text of an enabled spinner; an open drop-down list (a spinner just tapped) comes first.</summary>
+		static void TapText (string text, Spinner open)
 		{
+			if (open != null && PickItem (open, text))
+				return;
 			var windows = TouchableWindows ().ToList ();
 			var views = windows.SelectMany (Shown).OfType<TextView> ().Where (v => v.Text == text && !InSpinner (v)).ToList ();
 			var view = views.FirstOrDefault (TakesTap) ?? views.FirstOrDefault ();
@@ -398,12 +421,20 @@ namespace AndroidHost
 				return;
 			}
 			foreach (var spinner in windows.SelectMany (Shown).OfType<Spinner> ().Where (s => s.Enabled))
-				for (int i = 0; i < (spinner.Adapter?.Count ?? 0); i++)
-					if (TextOf (spinner.Adapter.GetDropDownView (i, null, spinner)) == text) {
-						spinner.SetSelection (i);
-						return;
-					}
+				if (PickItem (spinner, text))
+					return;
 			throw new InputError ("no shown item with text \"" + text + "\"");
+		}
+
+		/// <summary>Picks the spinner's drop-down item with that text.</summary>
+		static bool PickItem (Spinner spinner, string text)
+		{
+			for (int i = 0; i < (spinner.Adapter?.Count ?? 0); i++)
+				if (TextOf (spinner.Adapter.GetDropDownView (i, null, spinner)) == text) {
+					spinner.SetSelection (i);
+					return true;
+				}
+			return false;
 		}
 
 		/// <summary>Whether the view, or a parent that a touch goes up to, is clickable, or it is an item of a list.</summary>
