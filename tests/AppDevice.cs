@@ -21,6 +21,17 @@ namespace Tests
     // lifecycle, then taps on views by their resource ids.
     internal static class AppDevice
     {
+        /// <summary>
+        /// A fresh install for this test run: the device runs the app in its own data folder (Settings.ini, the crash
+        /// and recovery copies), so nothing that an earlier run left behind reaches it.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void FreshInstall()
+        {
+            Host.DataDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app-device-" + Guid.NewGuid().ToString("N"))).FullName;
+            Directory.SetCurrentDirectory(Host.DataDirectory);
+        }
+
         internal static Activity Start(bool phone)
         {
             // a new process on the device: no main activity of an earlier start
