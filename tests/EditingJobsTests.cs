@@ -163,7 +163,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ResourceRateTypedInTheSheetSetsTheTasksCosts()
+        public void ResourceSheetTakesATypedRateAndAPickedType()
         {
             var tablet = OpenSample();
             Tap(tablet, Resource.Id.resourceSheetBtn);
@@ -179,6 +179,11 @@ namespace Tests
             Assert.Equal(60m, anna.StandardRate.Cost);
             // Gather requirements: 3 days of 8 hours
             Assert.Equal(24 * 60m, Task("Gather requirements").Cost.Cost);
+
+            // the type is picked from its list
+            ((SingleEditList)EditCell(tablet, "Anna Berg", "Type")).CurrentItem = "Material";
+            TapCell(tablet, "Ben Carter", "Initials");
+            Assert.True(anna.IsMaterial());
         }
 
         [Fact]

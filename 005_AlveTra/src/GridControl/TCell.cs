@@ -141,7 +141,7 @@ namespace AlveTra.GridControl
           if (fieldId == FieldConstants.TASK_RESOURCE_NAMES)
             return InputType.ComboBoxWithCheckBox;
         }
-        if (PRow.Tag2 == null && Tag is Resource && fieldId == FieldConstants.RESOURCE_BASE_CALENDAR)
+        if (PRow.Tag2 == null && Tag is Resource && (fieldId == FieldConstants.RESOURCE_BASE_CALENDAR || fieldId == FieldConstants.RESOURCE_TYPE))
           return InputType.ComboBoxWithText;
         switch (fieldId)
         {

@@ -221,5 +221,6 @@ namespace ValdeTra.Mpp
         public const int RESOURCE_BASELINE_COST = 17;
         public const int RESOURCE_COST_PER_USE = 18;
         public const int RESOURCE_COST_VARIANCE = 24;
+        public const int RESOURCE_TYPE = 300;
     }
 }

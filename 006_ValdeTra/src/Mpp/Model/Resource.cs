@@ -185,6 +185,7 @@ namespace ValdeTra.Mpp
                 case 18: value = CostPerUse; break;
                 case 24: value = Cost != null && BaselineCost != null ? Cost - BaselineCost : null; break;
                 case 25: value = Overallocated; break;
+                case 300: value = Type; break;
                 default: value = null; break;
             }
             return value == null ? string.Empty : value.ToString();

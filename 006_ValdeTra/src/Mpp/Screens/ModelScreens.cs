@@ -80,6 +80,12 @@ namespace ValdeTra.Mpp
                     else if (field == 7) OvertimeRate = cost;
                     else CostPerUse = cost;
                     break;
+                case 300:
+                    var type = new MPPResourceType(ParentFile, value);
+                    if (!type.correct)
+                        return false;
+                    Type = type;
+                    break;
                 default:
                     return false;
             }

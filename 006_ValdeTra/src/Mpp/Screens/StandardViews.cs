@@ -31,7 +31,7 @@ namespace ValdeTra.Mpp
         /// <summary>The columns of the resource tables (GetResourceFieldText numbers).</summary>
         internal static readonly Dictionary<string, int[]> ResourceTables = new Dictionary<string, int[]>
         {
-            { "Entry", new[] { 0, 1, 2, 3, 4, 6, 7, 18, 5, 10 } },
+            { "Entry", new[] { 0, 1, 300, 2, 3, 4, 6, 7, 18, 5, 10 } },
             { "Cost", new[] { 0, 1, 12, 17, 24, 11 } },
             { "Earned Value", new[] { 0, 1, 17, 12, 11 } },
             { "Summary", new[] { 0, 1, 3, 4, 6, 7, 12, 13 } },

@@ -86,6 +86,7 @@ namespace ValdeTra.Mpp
         private static readonly string[] Names = { "Material", "Work", "Cost" };
 
         public MPPResourceType(MPPFile _file, MPPResourceTypeEnum _type) : base(Names, _type) { }
+        public MPPResourceType(MPPFile _file, string _type) : base(Names, _type) { }
 
         public MPPResourceTypeEnum ResourceType { get { return m_value; } set { m_value = value; } }
     }
