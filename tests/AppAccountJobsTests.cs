@@ -63,17 +63,8 @@ namespace Tests
 
         static void Press(View root, string text)
         {
-            Views(root).OfType<Button>().First(b => b.Text == text && b.Visibility == ViewStates.Visible).PerformClick();
+            Tree(root).OfType<Button>().First(b => b.Text == text && b.Visibility == ViewStates.Visible).PerformClick();
             UiQueue.RunPending();
-        }
-
-        static IEnumerable<View> Views(View view)
-        {
-            yield return view;
-            if (view is ViewGroup group)
-                for (int i = 0; i < group.ChildCount; i++)
-                    foreach (var v in Views(group.GetChildAt(i)))
-                        yield return v;
         }
 
         static string DialogTexts() => string.Join("\n", Host.Dialogs.SelectMany(d => Texts(d.Window.DecorView)));

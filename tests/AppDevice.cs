@@ -34,6 +34,9 @@ namespace Tests
 
         internal static Activity Start(bool phone)
         {
+            // each test starts without the crash or recovery copy that an earlier one may have left
+            File.Delete(AppActivity.GetCrashFilePath());
+            File.Delete(AppActivity.GetRecoveryFilePath());
             // a new process on the device: no main activity of an earlier start
             foreach (var activity in Host.Activities.ToArray())
                 activity.Finish();
@@ -73,6 +76,16 @@ namespace Tests
             var stream = new MemoryStream();
             gantt.ExportToCsv(new StreamWriter(stream));
             return Encoding.UTF8.GetString(stream.ToArray());
+        }
+
+        /// <summary>The view and every view under it.</summary>
+        internal static IEnumerable<View> Tree(View view)
+        {
+            yield return view;
+            if (view is ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    foreach (var child in Tree(group.GetChildAt(i)))
+                        yield return child;
         }
 
         internal static IEnumerable<string> Texts(View view)

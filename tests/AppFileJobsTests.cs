@@ -43,19 +43,10 @@ namespace Tests
         // taps the view that shows this text: the tap goes to it or to the nearest parent that listens
         static void TapText(View root, string text)
         {
-            View view = Views(root).First(v => v is TextView t && t.Text == text);
+            View view = Tree(root).First(v => v is TextView t && t.Text == text);
             while (!view.PerformClick() && view.Parent is View parent)
                 view = parent;
             UiQueue.RunPending();
-        }
-
-        static IEnumerable<View> Views(View view)
-        {
-            yield return view;
-            if (view is ViewGroup group)
-                for (int i = 0; i < group.ChildCount; i++)
-                    foreach (var v in Views(group.GetChildAt(i)))
-                        yield return v;
         }
 
         static Dialog TopDialog => Host.Dialogs.Last();
@@ -295,8 +286,8 @@ namespace Tests
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_account);
             TapText(tablet.Window.DecorView, "Product Key");
             var dialog = TopDialog;
-            Views(dialog.Window.DecorView).OfType<EditText>().Single().Text = "ABCD-1234-EFGH-5678";
-            Views(dialog.Window.DecorView).OfType<Button>().First(b => b.Text == AppActivity.Internationalize("kLicense_Register")).PerformClick();
+            Tree(dialog.Window.DecorView).OfType<EditText>().Single().Text = "ABCD-1234-EFGH-5678";
+            Tree(dialog.Window.DecorView).OfType<Button>().First(b => b.Text == AppActivity.Internationalize("kLicense_Register")).PerformClick();
             UiQueue.RunPending();
 
             Assert.Contains("Error type:", string.Join("\n", Host.Dialogs.SelectMany(d => Texts(d.Window.DecorView))));

@@ -60,9 +60,6 @@ namespace Tests
             Tap(tablet, Resource.Id.containerButtonSave);
         }
 
-        static IEnumerable<View> Tree(View view) =>
-            new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : Enumerable.Empty<View>());
-
         static string DialogTexts() => string.Join("\n", Host.Dialogs.SelectMany(d => Texts(d.Window.DecorView)));
 
         [Fact]

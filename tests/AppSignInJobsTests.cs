@@ -81,24 +81,15 @@ namespace Tests
             Tap(tablet, tab);
         }
 
-        static IEnumerable<View> Views(View view)
-        {
-            yield return view;
-            if (view is ViewGroup group)
-                for (int i = 0; i < group.ChildCount; i++)
-                    foreach (var v in Views(group.GetChildAt(i)))
-                        yield return v;
-        }
-
         static View TopWindow => Host.Dialogs.Count > 0 ? Host.Dialogs.Last().Window.DecorView : Host.CurrentActivity.Window.DecorView;
 
-        static bool Shows(string text) => Views(TopWindow).OfType<TextView>().Any(t => t.Text == text);
+        static bool Shows(string text) => Tree(TopWindow).OfType<TextView>().Any(t => t.Text == text);
 
         // taps the shown text as the device does: a list item is clicked as an item, else the view or its parents
         static void TapText(string text)
         {
             Until(() => Shows(text));
-            View view = Views(TopWindow).OfType<TextView>().First(t => t.Text == text);
+            View view = Tree(TopWindow).OfType<TextView>().First(t => t.Text == text);
             for (View item = view; item.Parent is View parent; item = parent)
                 if (parent is ListView list)
                 {
@@ -115,11 +106,11 @@ namespace Tests
         // types into the only text field of the top dialog
         static void Type(string text)
         {
-            Until(() => Views(TopWindow).OfType<EditText>().Any());
-            Views(TopWindow).OfType<EditText>().Single().Text = text;
+            Until(() => Tree(TopWindow).OfType<EditText>().Any());
+            Tree(TopWindow).OfType<EditText>().Single().Text = text;
         }
 
-        static WebView Page() => Host.Dialogs.SelectMany(d => Views(d.Window.DecorView)).OfType<WebView>().LastOrDefault();
+        static WebView Page() => Host.Dialogs.SelectMany(d => Tree(d.Window.DecorView)).OfType<WebView>().LastOrDefault();
 
         static string SignedInEmail => UPSHelper.Provider.UserInformation?.Email;
 
@@ -140,7 +131,7 @@ namespace Tests
         {
             var tablet = StartTablet();
             var earlier = Host.Dialogs.ToList();
-            Views(tablet.Window.DecorView).OfType<Button>().First(b => b.Text == "Sign In").PerformClick();
+            Tree(tablet.Window.DecorView).OfType<Button>().First(b => b.Text == "Sign In").PerformClick();
             Until(() => Page()?.Form() != null);
 
             Page().SubmitForm(new Dictionary<string, string> { ["Email"] = "user@example.com", ["Password"] = "" });
@@ -152,7 +143,7 @@ namespace Tests
             // the sign-in and the subscription's loading dialogs are gone
             Until(() => Page() == null && SignedInEmail != null && Host.Dialogs.All(earlier.Contains));
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_account);
-            Until(() => Views(tablet.Window.DecorView).OfType<TextView>().Count(t => t.Text == "user@example.com") >= 2);
+            Until(() => Tree(tablet.Window.DecorView).OfType<TextView>().Count(t => t.Text == "user@example.com") >= 2);
 
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_open);
             Tap(tablet, Resource.Id.openFromDrive365);

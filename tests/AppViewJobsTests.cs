@@ -285,15 +285,6 @@ namespace Tests
             yield return Host.CurrentActivity.Window.DecorView;
         }
 
-        internal static IEnumerable<View> Tree(View view)
-        {
-            yield return view;
-            if (view is ViewGroup group)
-                for (int i = 0; i < group.ChildCount; i++)
-                    foreach (var child in Tree(group.GetChildAt(i)))
-                        yield return child;
-        }
-
         /// <summary>A tap on the topmost view with the id (in a popover or dialog, else the screen).</summary>
         internal static void TapTop(int id)
         {

@@ -109,20 +109,11 @@ namespace Tests
             Tap(tablet, Resource.Id.reportMenuBtn);
             Tap(tablet, group);
             var dialog = Host.Dialogs.Last();
-            Views(dialog.Window.DecorView).OfType<Android.Widget.TextView>().First(t => t.Text == report).PerformClick();
+            Tree(dialog.Window.DecorView).OfType<Android.Widget.TextView>().First(t => t.Text == report).PerformClick();
             dialog.FindViewById<View>(Resource.Id.button_Select).PerformClick();
             UiQueue.RunPending();
             Until(() => tablet.ViewsScreen.CurrentFragment is ReportFragment r && r.IsVisible);
             return tablet.FindViewById<WebView>(Resource.Id.contentView).Html;
-        }
-
-        static IEnumerable<View> Views(View view)
-        {
-            yield return view;
-            if (view is ViewGroup group)
-                for (int i = 0; i < group.ChildCount; i++)
-                    foreach (var v in Views(group.GetChildAt(i)))
-                        yield return v;
         }
 
         // Gantt chart
