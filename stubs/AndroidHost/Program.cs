@@ -354,7 +354,7 @@ namespace AndroidHost
 
 		/// <summary>A tap on the view: where a clickable view is drawn over its centre, the touch goes there (a full-size overlay takes it); an
 		/// item of a list (not a button in it) is clicked as a list item; otherwise the touch goes to the view and, when it does not take
-		/// it, to its parents in turn, as Android hands an unused touch up.</summary>
+		/// it, to each parent's own handling in turn (not again to its children), as Android hands an unused touch up.</summary>
 		static void Tap (View view)
 		{
 			var r = new Rect ();
@@ -380,10 +380,11 @@ namespace AndroidHost
 				target.GetGlobalVisibleRect (at);
 				var down = MotionEvent.Obtain (time, time, MotionEventActions.Down, x, y, 0);
 				down.OffsetLocation (-at.Left, -at.Top);
-				if (target.DispatchTouchEvent (down)) {
+				Func<MotionEvent, bool> send = target == view ? target.DispatchTouchEvent : target.DispatchToSelf;
+				if (send (down)) {
 					var up = MotionEvent.Obtain (time, time + 100, MotionEventActions.Up, x, y, 0);
 					up.OffsetLocation (-at.Left, -at.Top);
-					target.DispatchTouchEvent (up);
+					send (up);
 					return;
 				}
 			}

@@ -29,6 +29,7 @@ namespace Android.Views
 			=> new MotionEvent (action, xs, ys, 0, 0, downTime, eventTime);
 
 		internal MotionEvent Offset (float dx, float dy) => new MotionEvent (Action, xs, ys, offsetX + dx, offsetY + dy, DownTime, EventTime);
+		internal MotionEvent Cancelled () => new MotionEvent (MotionEventActions.Cancel, xs, ys, offsetX, offsetY, DownTime, EventTime);
 
 		/// <summary>Moves the position the view sees; the raw (screen) position stays, as on Android.</summary>
 		public void OffsetLocation (float deltaX, float deltaY)

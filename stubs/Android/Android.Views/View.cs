@@ -172,6 +172,8 @@ namespace Android.Views
 		// focus
 		public bool RequestFocus ()
 		{
+			if (focused)
+				return true;
 			if (RootView is View root)
 				ClearFocusIn (root);
 			focused = true;
@@ -237,7 +239,11 @@ namespace Android.Views
 		}
 
 		/// <summary>Delivers a touch: the touch listener first, then OnTouchEvent.</summary>
-		public virtual bool DispatchTouchEvent (MotionEvent e)
+		public virtual bool DispatchTouchEvent (MotionEvent e) => DispatchToSelf (e);
+
+		/// <summary>The view's own part of a touch, without its children: the touch listener first, then OnTouchEvent (what a group
+		/// does with a touch that none of its children took; the device hands a tap up its parents so).</summary>
+		public bool DispatchToSelf (MotionEvent e)
 		{
 			if (Touch != null) {
 				var args = new TouchEventArgs (true, e);
@@ -253,7 +259,8 @@ namespace Android.Views
 		MotionEvent pressed;
 		bool longPressed;
 
-		/// <summary>A press and release is a click; a press held for half a second is a long click.</summary>
+		/// <summary>A press and release is a click (a view focusable in touch mode takes the focus instead, when it has not got it);
+		/// a press held for half a second is a long click.</summary>
 		public virtual bool OnTouchEvent (MotionEvent e)
 		{
 			bool clickable = Clickable || click != null;
@@ -272,7 +279,8 @@ namespace Android.Views
 			case MotionEventActions.Up:
 				bool wasLong = longPressed;
 				pressed = null;
-				if (!wasLong && clickable)
+				bool focusTaken = (clickable || LongClickable) && Focusable && FocusableInTouchMode && !focused && RequestFocus ();
+				if (!wasLong && clickable && !focusTaken)
 					PerformClick ();
 				return clickable || LongClickable;
 			case MotionEventActions.Cancel:

@@ -83,22 +83,39 @@ namespace Android.Views
 
 		public virtual bool OnInterceptTouchEvent (MotionEvent ev) => false;
 
-		/// <summary>Hands a touch to the child under it (unless this group intercepts it), else handles it here.</summary>
+		View touchTarget;
+
+		/// <summary>Hands a press to the child under it that takes it (unless this group intercepts it), else handles it here; the rest
+		/// of the gesture goes where the press went, as on Android (an intercepting group cancels it in the child and takes the rest).</summary>
 		public override bool DispatchTouchEvent (MotionEvent e)
 		{
-			if (!OnInterceptTouchEvent (e)) {
-				for (int i = children.Count - 1; i >= 0; i--) {
-					var child = children[i];
-					if (child.Visibility != ViewStates.Visible)
-						continue;
-					float x = e.GetX () - child.GetX (), y = e.GetY () - child.GetY ();
-					if (x < 0 || y < 0 || x >= child.Width || y >= child.Height)
-						continue;
-					if (child.DispatchTouchEvent (e.Offset (-child.GetX (), -child.GetY ())))
-						return true;
+			var action = e.ActionMasked;
+			if (action == MotionEventActions.Down) {
+				touchTarget = null;
+				if (!OnInterceptTouchEvent (e)) {
+					for (int i = children.Count - 1; i >= 0; i--) {
+						var child = children[i];
+						if (child.Visibility != ViewStates.Visible)
+							continue;
+						float x = e.GetX () - child.GetX (), y = e.GetY () - child.GetY ();
+						if (x < 0 || y < 0 || x >= child.Width || y >= child.Height)
+							continue;
+						if (child.DispatchTouchEvent (e.Offset (-child.GetX (), -child.GetY ()))) {
+							touchTarget = child;
+							return true;
+						}
+					}
 				}
 			}
-			return base.DispatchTouchEvent (e);
+			var target = touchTarget;
+			if (target == null || target.Parent != this) {
+				touchTarget = null;
+				return DispatchToSelf (e);
+			}
+			bool intercepted = OnInterceptTouchEvent (e);
+			if (intercepted || action == MotionEventActions.Up || action == MotionEventActions.Cancel)
+				touchTarget = null;
+			return target.DispatchTouchEvent ((intercepted ? e.Cancelled () : e).Offset (-target.GetX (), -target.GetY ()));
 		}
 
 		protected override void DispatchDraw (Canvas canvas)

@@ -241,6 +241,24 @@ namespace Android.Widget
 			return base.PerformItemClick (view, position, id) || ChoiceMode != ChoiceMode.None;
 		}
 
+		int pressedPosition = InvalidPosition;
+
+		/// <summary>As Android's AbsListView, the list takes every touch that its items leave: a press and release on one item clicks it.</summary>
+		public override bool OnTouchEvent (MotionEvent e)
+		{
+			if (!Enabled)
+				return Clickable || LongClickable;
+			int position = InvalidPosition;
+			for (int i = 0; i < ChildCount; i++)
+				if (e.GetY () >= GetChildAt (i).Top && e.GetY () < GetChildAt (i).Bottom)
+					position = i;
+			if (e.ActionMasked == MotionEventActions.Down)
+				pressedPosition = position;
+			else if (e.ActionMasked == MotionEventActions.Up && position >= 0 && position == pressedPosition)
+				PerformItemClick (GetChildAt (position), position, position);
+			return true;
+		}
+
 		internal override void OnDataChanged ()
 		{
 			RemoveAllViews ();

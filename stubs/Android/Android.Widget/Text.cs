@@ -115,11 +115,12 @@ namespace Android.Widget
 		}
 	}
 
+	/// <summary>A text field: as Android's, it is clickable and focusable in touch mode, so a touch gives it the focus.</summary>
 	public class EditText : TextView
 	{
-		public EditText (Context context) : base (context) { Focusable = FocusableInTouchMode = true; }
-		public EditText (Context context, IAttributeSet attrs) : base (context, attrs) { Focusable = FocusableInTouchMode = true; }
-		public EditText (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { Focusable = FocusableInTouchMode = true; }
+		public EditText (Context context) : base (context) { Clickable = Focusable = FocusableInTouchMode = true; }
+		public EditText (Context context, IAttributeSet attrs) : base (context, attrs) { Clickable = Focusable = FocusableInTouchMode = true; }
+		public EditText (Context context, IAttributeSet attrs, int defStyleAttr) : base (context, attrs, defStyleAttr) { Clickable = Focusable = FocusableInTouchMode = true; }
 		protected EditText (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
 		int selection;

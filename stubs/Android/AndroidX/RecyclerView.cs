@@ -128,6 +128,9 @@ namespace AndroidX.RecyclerView.Widget
 
 		const int TouchSlop = 16;
 
+		/// <summary>As Android's, the list takes every touch that its rows leave (a list with a layout manager scrolls by it).</summary>
+		public override bool OnTouchEvent (MotionEvent e) => layoutManager != null;
+
 		bool Vertical => !(layoutManager is LinearLayoutManager l) || l.Orientation == LinearLayoutManager.Vertical;
 
 		protected override void OnMeasure (int widthMeasureSpec, int heightMeasureSpec)
