@@ -119,6 +119,51 @@ namespace Tests
         }
 
         [Fact]
+        public void InsertAndTaskInformationOkKeepTheFocusedRow()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Develop", "Task Name");
+            for (int i = 0; i < 2; i++)
+            {
+                TapTop(Resource.Id.ribbonTaskInsert);
+                TapTop(Resource.Id.ribbonTaskInsertNormalBtn);
+                Host.Popups.Single().Dismiss();
+            }
+            // the focus stays on the new task's row: the second goes there too, above Develop
+            Assert.Equal(new[] { "Build", "", "", "Develop" }, GridNames(tablet).Skip(4).Take(4));
+            Assert.Equal(5, Focused(tablet).Index);
+
+            TapCell(tablet, "Test", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInformation);
+            Windows().First().FindViewById<EditText>(Resource.Id.task_info_general_name_input).Text = "Test all";
+            TapTop(Resource.Id.button_ok);
+            Frame(tablet);
+            Assert.Equal("Test all", ((MppTask)Focused(tablet).Tag).Name);
+            // Task Information opens on it again
+            Assert.Same(Task("Test all"), AppActivity.appActivity.SelectedTaskOrResource);
+        }
+
+        [Fact]
+        public void SortThenByOrdersTasksOfEqualDurationByStart()
+        {
+            var tablet = OpenSample();
+
+            Tap(tablet, Resource.Id.projectMenuBtn);
+            TapTop(Resource.Id.ribbonSort);
+            TapTop(Resource.Id.buttonSortTasksMore);
+            foreach (var (id, field) in new[] { (Resource.Id.FirstColumnSpinner, "Duration"), (Resource.Id.SecondColumnSpinner, "Start") })
+            {
+                var spinner = Windows().First().FindViewById<Spinner>(id);
+                spinner.SetSelection(Enumerable.Range(0, spinner.Adapter.Count).First(i => spinner.Adapter.GetItem(i).ToString() == field));
+            }
+            TapTop(Resource.Id.sortByOKButton);
+
+            // Gather requirements and Test take 3 days; they start on 3/3 and 3/20
+            Assert.Equal(new[] { "Release", "Review specification", "Write specification", "Gather requirements", "Test", "Develop", "Design", "Build" }, GridNames(tablet));
+        }
+
+        [Fact]
         public void PastedCellTakesTheTargetFieldAndPastedRowGoesAbove()
         {
             var tablet = OpenSample();
@@ -244,6 +289,13 @@ namespace Tests
             var type = typeof(AppActivity).Assembly.GetType("ProjectViewer_android.OptionsDialog");
             ((DialogFragment)Activator.CreateInstance(type, AppActivity.MPPFile, tablet, AppActivity.Settings)).Show(tablet.FragmentManager, "Options Dialog");
             Settle();
+        }
+
+        /// <summary>The focused row of the shown grid, and its position.</summary>
+        static (object Tag, int Index) Focused(TabletMainActivity tablet)
+        {
+            var grid = Gantt(tablet).ScreenControl.GetGridControl();
+            return (grid.FocusedCell.PRow.Tag, grid.TRows.IndexOf(grid.FocusedCell.PRow));
         }
 
         /// <summary>Two taps on a cell of the shown grid (the second on the focused cell) open its editor.</summary>

@@ -64,8 +64,15 @@ namespace AlveTra.Screens
     }
 
     /// <summary>
+    /// The screen filled last; a screen built anew for the same view takes over its selection.
+    /// </summary>
+    static ScreenControl lastFilled;
+
+    /// <summary>
     /// Fills the screen from the file's view: the grid is built from the items the view lists
-    /// (its filtered and sorted AllTasks or AllResources).
+    /// (its filtered and sorted AllTasks or AllResources). The selection and the focused cell
+    /// stay at their rows, also when the platform builds a new screen for the view (it does
+    /// after a dialog's OK).
     /// </summary>
     public virtual void Fill(MPPFile file, string viewName)
     {
@@ -74,7 +81,18 @@ namespace AlveTra.Screens
         View = file.ActiveViewData;
       AlveTra.GridControl.GridControl grid = GetGridControl();
       grid.ScreenControlParent = this;
+      AlveTra.GridControl.GridControl shown = lastFilled != null && lastFilled.View == View ? lastFilled.GetGridControl() : null;
+      shown?.SaveSelection();
       grid.Init(file, View);
+      if (shown != null)
+      {
+        grid.saved_SelectedRows = shown.saved_SelectedRows;
+        grid.saved_SelectedColumns = shown.saved_SelectedColumns;
+        grid.saved_SelectedCells = shown.saved_SelectedCells;
+        grid.saved_FocusedCell = shown.saved_FocusedCell;
+        grid.RestoreSelection();
+      }
+      lastFilled = this;
       ScrollRangeUpdate();
     }
 
@@ -110,10 +128,13 @@ namespace AlveTra.Screens
     }
 
     /// <summary>
-    /// Scrolls so the visible row with this index is the first one shown.
+    /// Scrolls so the visible row with this index is the first one shown. A grid not laid out
+    /// yet (no height) keeps its scroll: it shows no row to bring into view.
     /// </summary>
     public virtual void ScrollVTo(int index)
     {
+      if (GetGridControl().Height <= 0)
+        index = vScrollBar.Value;
       vScrollBar.RaiseEvents = false;
       vScrollBar.Value = index;
       vScrollBar.RaiseEvents = true;

@@ -225,9 +225,22 @@ namespace ValdeTra.Mpp
             return order == null ? items : order.ToList();
         }
 
-        /// <summary>A number when the field's text is one, else the text.</summary>
+        /// <summary>
+        /// A number when the field's text is one, else the text; a task's dates, durations, work
+        /// and percentages sort by their value, not by their text ("3/20/25" is after "3/3/25",
+        /// "2 hrs" before "1 day", "50%" before "100%").
+        /// </summary>
         object SortKey(object item, int field)
         {
+            object value = item is Task ? MPPFields.GetTaskPropertyValue(field, (Task)item) : null;
+            if (value is MPPDate)
+                return (decimal)((MPPDate)value).Date.Ticks;
+            if (value is MPPDuration)
+                return (decimal)((MPPDuration)value).Span().TotalMinutes;
+            if (value is MPPWork)
+                return (decimal)((MPPWork)value).Span().TotalMinutes;
+            if (value is MPPPercent)
+                return ((MPPPercent)value).Percent;
             string text = item is Task
                 ? ((Task)item).GetTaskFieldText(field, 0, mFile.Lang)
                 : ((Resource)item).GetResourceFieldText(field, 0, mFile.Lang);

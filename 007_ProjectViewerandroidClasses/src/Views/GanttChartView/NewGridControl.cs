@@ -172,7 +172,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
         }
 
         //Set default selected column
-        SetColumnAndItemSelected(0, true);
+        SetColumnAndItemSelected(gridControl.FocusedCell != null ? Math.Max(0, gridControl.TRows.IndexOf(gridControl.FocusedCell.PRow)) : 0, true);
     }
 
     #region IOnGestureListener
