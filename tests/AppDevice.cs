@@ -53,7 +53,8 @@ namespace Tests
             return Host.CurrentActivity;
         }
 
-        /// <summary>Runs the UI queue until the condition holds (the app loads files on workers that post back).</summary>
+        /// <summary>Runs the UI queue until the condition holds (the app loads files on workers that post back); then the next
+        /// frame lays the screen out, as it does before the user can touch what shows.</summary>
         internal static void Until(Func<bool> done)
         {
             var end = DateTime.UtcNow.AddSeconds(30);
@@ -63,6 +64,7 @@ namespace Tests
                 if (UiQueue.RunPending() == 0)
                     Thread.Sleep(10);
             }
+            ViewTreeObserver.PerformTraversal();
         }
 
         internal static void Tap(Activity activity, int id)

@@ -119,7 +119,9 @@ namespace Android.Views
 		public int MinimumWidth { get; private set; }
 		public int MinimumHeight { get; private set; }
 		public Android.OS.IBinder WindowToken => RootView is DecorView decor ? decor.Token : null;
-		public ViewTreeObserver ViewTreeObserver => ViewTreeObserver.Instance;
+		/// <summary>The observer of the view's window; a view outside any window keeps its own until it is attached to one, as on Android.</summary>
+		public ViewTreeObserver ViewTreeObserver => RootView is DecorView decor ? decor.Observer : floatingObserver ?? (floatingObserver = new ViewTreeObserver ());
+		internal ViewTreeObserver floatingObserver;
 		public bool IsFocused => focused;
 		internal bool IsShown {
 			get {
@@ -308,7 +310,12 @@ namespace Android.Views
 		protected virtual void DispatchDraw (Canvas canvas) { }
 
 		// layout
-		public virtual void RequestLayout () => ViewTreeObserver.ScheduleTraversal ();
+		public virtual void RequestLayout ()
+		{
+			if (RootView is DecorView decor)
+				decor.Observer.layoutRequested = true;
+			ViewTreeObserver.ScheduleTraversal ();
+		}
 
 		public void Measure (int widthMeasureSpec, int heightMeasureSpec) => OnMeasure (widthMeasureSpec, heightMeasureSpec);
 
@@ -452,6 +459,7 @@ namespace Android.Views
 	sealed class DecorView : Android.Widget.FrameLayout
 	{
 		internal readonly Android.OS.IBinder Token = new Android.OS.Binder ();
+		internal readonly ViewTreeObserver Observer = new ViewTreeObserver ();
 		public DecorView (Context context) : base (context) { }
 	}
 
@@ -508,12 +516,13 @@ namespace Android.Views
 		}
 	}
 
-	/// <summary>Runs the layout pass of every window and then tells the global-layout listeners.</summary>
+	/// <summary>The global-layout listeners of one window (a view outside any window has its own until it is attached); the layout
+	/// pass lays out every window and tells the listeners of each window that asked for a layout since the last pass.</summary>
 	public sealed class ViewTreeObserver : Java.Lang.Object
 	{
-		internal static readonly ViewTreeObserver Instance = new ViewTreeObserver ();
 		static bool traversalScheduled;
 		readonly List<IOnGlobalLayoutListener> listeners = new List<IOnGlobalLayoutListener> ();
+		internal bool layoutRequested;
 
 		public event EventHandler GlobalLayout;
 
@@ -521,6 +530,20 @@ namespace Android.Views
 		public void RemoveOnGlobalLayoutListener (IOnGlobalLayoutListener victim) => listeners.Remove (victim);
 		public void RemoveGlobalOnLayoutListener (IOnGlobalLayoutListener victim) => listeners.Remove (victim);
 		public bool IsAlive => true;
+
+		/// <summary>A view and its children join a window: the listeners added while they were outside it move to its observer.</summary>
+		internal static void Attach (View view, ViewTreeObserver window)
+		{
+			var floating = view.floatingObserver;
+			if (floating != null) {
+				view.floatingObserver = null;
+				window.listeners.AddRange (floating.listeners);
+				window.GlobalLayout += floating.GlobalLayout;
+			}
+			if (view is ViewGroup group)
+				for (int i = 0; i < group.ChildCount; i++)
+					Attach (group.GetChildAt (i), window);
+		}
 
 		/// <summary>Layout runs once a frame, after the work that asked for it.</summary>
 		const int FrameMillis = 16;
@@ -545,6 +568,7 @@ namespace Android.Views
 				roots.Add (dialog.Window.DecorView);
 			foreach (var popup in Android.App.Host.Popups)
 				roots.Add (popup.Decor);
+			var laidOut = new List<ViewTreeObserver> ();
 			foreach (var root in roots) {
 				var lp = root.LayoutParameters;
 				bool full = lp == null || lp.Width == ViewGroup.LayoutParams.MatchParent;
@@ -552,8 +576,14 @@ namespace Android.Views
 					View.MeasureSpec.MakeMeasureSpec (lp != null && lp.Height > 0 ? lp.Height : h, lp == null || lp.Height == ViewGroup.LayoutParams.MatchParent || lp.Height > 0 ? MeasureSpecMode.Exactly : MeasureSpecMode.AtMost));
 				int left = (w - root.MeasuredWidth) / 2, top = (h - root.MeasuredHeight) / 2;
 				root.Layout (left, top, left + root.MeasuredWidth, top + root.MeasuredHeight);
+				var observer = ((DecorView) root).Observer;
+				if (observer.layoutRequested) {
+					observer.layoutRequested = false;
+					laidOut.Add (observer);
+				}
 			}
-			Instance.DispatchOnGlobalLayout ();
+			foreach (var observer in laidOut)
+				observer.DispatchOnGlobalLayout ();
 		}
 
 		void DispatchOnGlobalLayout ()

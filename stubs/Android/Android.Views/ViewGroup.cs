@@ -39,6 +39,8 @@ namespace Android.Views
 				throw new Java.Lang.IllegalStateException ("The specified child already has a parent. You must call removeView() on the child's parent first.");
 			child.LayoutParameters = CheckLayoutParams (@params) ? @params : GenerateLayoutParams (@params);
 			child.Parent = this;
+			if (RootView is DecorView decor)
+				ViewTreeObserver.Attach (child, decor.Observer);
 			if (index < 0 || index > children.Count)
 				children.Add (child);
 			else
