@@ -101,13 +101,7 @@ namespace Tests
         [Fact]
         public void PhoneEntireProjectPresetFitsTheProjectIntoTheChart()
         {
-            var phone = (PhoneMainActivity)StartWithNoWindowsLeft(true);
-            Until(() => phone.FindViewById<View>(Resource.Id.allTasksRecyclerView) != null);
-            Tap(phone, Resource.Id.leftButton);
-            Until(() => phone.FindViewById<View>(Resource.Id.openTabButton) != null);
-            Tap(phone, Resource.Id.openTabButton);
-            Tap(phone, Resource.Id.open_sample_btn);
-            Until(() => Texts(phone.Window.DecorView).Contains("Release"));
+            var phone = OpenSampleOnPhone();
             Tap(phone, Resource.Id.leftButton);
             TapTop(Resource.Id.viewsTabButton);
             TapTop(Resource.Id.buttonGanttChart);
@@ -223,13 +217,7 @@ namespace Tests
         [Fact]
         public void PhoneTaskListDeletesASwipedTaskOnceConfirmed()
         {
-            var phone = (PhoneMainActivity)StartWithNoWindowsLeft(true);
-            Until(() => phone.FindViewById<View>(Resource.Id.allTasksRecyclerView) != null);
-            Tap(phone, Resource.Id.leftButton);
-            Until(() => phone.FindViewById<View>(Resource.Id.openTabButton) != null);
-            Tap(phone, Resource.Id.openTabButton);
-            Tap(phone, Resource.Id.open_sample_btn);
-            Until(() => Texts(phone.Window.DecorView).Contains("Release"));
+            var phone = OpenSampleOnPhone();
 
             var list = phone.FindViewById<View>(Resource.Id.allTasksRecyclerView);
             // a swipe across the row from right to left, once the list is laid out
@@ -256,6 +244,18 @@ namespace Tests
             Tap(tablet, Resource.Id.openSample);
             Until(() => tablet.ViewsScreen.CurrentFragment is GanttFragment gantt && gantt.IsVisible && GridText(gantt).Contains("Gather requirements"));
             return tablet;
+        }
+
+        static PhoneMainActivity OpenSampleOnPhone()
+        {
+            var phone = (PhoneMainActivity)StartWithNoWindowsLeft(true);
+            Until(() => phone.FindViewById<View>(Resource.Id.allTasksRecyclerView) != null);
+            Tap(phone, Resource.Id.leftButton);
+            Until(() => phone.FindViewById<View>(Resource.Id.openTabButton) != null);
+            Tap(phone, Resource.Id.openTabButton);
+            Tap(phone, Resource.Id.open_sample_btn);
+            Until(() => Texts(phone.Window.DecorView).Contains("Release"));
+            return phone;
         }
 
         /// <summary>A new process has no dialogs or popovers that earlier tests left showing.</summary>

@@ -4,7 +4,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Android.App;
 using Android.Graphics;
 using Android.Print;
@@ -16,6 +15,7 @@ using ProjectViewer_android.Classes.Views.GanttChartView;
 using SkiaSharp;
 using Xunit;
 using static Tests.AppDevice;
+using static Tests.AppViewJobsTests;
 using MppTask = ValdeTra.Mpp.Task;
 using Path = System.IO.Path;
 using Resource = ProjectViewer_android.Resource;
@@ -28,31 +28,9 @@ namespace Tests
     {
         static TabletMainActivity OpenSample()
         {
-            var tablet = (TabletMainActivity)Start(false);
-            Until(() => tablet.ViewsScreen.CurrentFragment is GanttFragment gantt && gantt.IsVisible);
-            Tap(tablet, Resource.Id.fileMenuBtn);
-            Until(() => tablet.BackstageScreen.IsVisible);
-            Tap(tablet, Resource.Id.openSample);
-            Until(() => tablet.ViewsScreen.CurrentFragment is GanttFragment gantt && gantt.IsVisible && GridText(gantt).Contains("Develop"));
+            var tablet = AppViewJobsTests.OpenSample();
             Frame(tablet);
             return tablet;
-        }
-
-        static void Frame(Activity activity)
-        {
-            UiQueue.RunPending();
-            Thread.Sleep(40);
-            using (var bitmap = Bitmap.CreateBitmap(Host.ScreenWidth, Host.ScreenHeight, Bitmap.Config.Argb8888))
-                activity.Window.DecorView.Draw(new Canvas(bitmap));
-            UiQueue.RunPending();
-        }
-
-        static void TapTop(int id)
-        {
-            View view = Host.Popups.Select(p => p.ContentView.FindViewById<View>(id)).FirstOrDefault(v => v != null)
-                ?? Host.CurrentActivity.FindViewById<View>(id);
-            view.PerformClick();
-            UiQueue.RunPending();
         }
 
         static NewGanttControl Chart(TabletMainActivity tablet)
