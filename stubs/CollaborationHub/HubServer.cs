@@ -55,7 +55,10 @@ namespace CollaborationHub
         {
             foreach (var connection in connections.Values)
                 connection.Close();
-            listener.Close();
+            // A request that a client sends while the hub closes (the abort of a client that
+            // stops) can make the listener fail on that connection; the hub is gone all the same.
+            try { listener.Close(); }
+            catch (Exception) { }
         }
 
         private async Task Loop()
