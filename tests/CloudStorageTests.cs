@@ -247,6 +247,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ProjectOnline_SummaryTaskReadsBackWithItsDates()
+        {
+            var consumer = SignedInProjectOnline();
+            var created = consumer.SaveCreateDocument(ProjectXml(), "Summary Dates.mpp");
+
+            var file = new MPPFile(new Lang(), false, null, false, false);
+            file.ImportFromXML(consumer.GetDocument(created).fileStream);
+            var planning = file.AllTasks.Cast<Task>().Single(t => t.Name == "Planning");
+            Assert.Equal(new DateTime(2025, 3, 3, 8, 0, 0), planning.Start.Date);
+            Assert.Equal(new DateTime(2025, 3, 11, 17, 0, 0), planning.Finish.Date);
+            Assert.Equal(TimeSpan.FromHours(56), planning.Duration.Span());
+            Assert.Equal(0, (int)planning.ConstraintType.Type);
+        }
+
+        [Fact]
         public void ProjectOnline_MissingProject_IsReportedAsDeletedOrMoved()
         {
             var e = Assert.Throws<Exception>(() => SignedInProjectOnline().GetDocument("Missing.mpp"));

@@ -3,12 +3,14 @@
 // draft and published entity collections), _api/$batch (draft adds and updates, reads of
 // deferred entities) and _vti_bin/client.svc/ProcessQuery. A project is kept as one JSON file
 // (its properties and its tasks, links, resources and assignments) under projectonline/. Publish
-// only checks the project in; the values are served as they were saved (no scheduling).
+// only checks the project in; the values are served as they were saved (no scheduling), with what
+// the server fills in: a task's default constraint and a summary's dates and duration.
 using System;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
 using Newtonsoft.Json.Linq;
 
 namespace CloudServices
@@ -178,6 +180,8 @@ namespace CloudServices
             var uri = api + "Projects('" + project["Id"] + "')/" + collection + "('" + stored["Id"] + "')";
             var entity = (JObject)stored.DeepClone();
             entity["__metadata"] = new JObject(new JProperty("uri", uri));
+            if (collection == "Tasks")
+                Schedule(project, entity, stored == project["SummaryTask"] ? null : stored["Id"].ToString());
             if (collection == "Tasks" && stored != project["SummaryTask"])
             {
                 var tasks = ((JArray)project["Tasks"]).Cast<JObject>().ToList();
@@ -199,6 +203,34 @@ namespace CloudServices
                 entity["Resource"] = Ref(uri + "/Resource");
             }
             return entity;
+        }
+
+        /// <summary>
+        /// What the server fills in on a task: as soon as possible when it has no constraint and,
+        /// on an automatic summary (the project's summary over the top tasks), the start and
+        /// finish of its subtasks and the working time between them on the server's standard
+        /// calendar (Monday to Friday, 8-12 and 13-17).
+        /// </summary>
+        private static void Schedule(JObject project, JObject entity, string id)
+        {
+            if (entity["ConstraintType"] == null) entity["ConstraintType"] = 1;
+            var subtasks = ((JArray)project["Tasks"]).Cast<JObject>().Where(t => t["ParentId"]?.ToString() == id).Select(t =>
+            {
+                var subtask = (JObject)t.DeepClone();
+                Schedule(project, subtask, t["Id"].ToString());
+                return subtask;
+            }).Where(t => t["Start"] != null && t["Finish"] != null).ToList();
+            if (subtasks.Count == 0 || (bool?)entity["IsManual"] == true) return;
+            var start = subtasks.Min(t => (DateTime)t["Start"]);
+            var finish = subtasks.Max(t => (DateTime)t["Finish"]);
+            double hours = 0;
+            for (var day = start.Date; day <= finish; day = day.AddDays(1))
+                if (day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday)
+                    foreach (var (from, to) in new[] { (8, 12), (13, 17) })
+                        hours += Math.Max(0, Math.Min(finish.Ticks, day.AddHours(to).Ticks) - Math.Max(start.Ticks, day.AddHours(from).Ticks)) / (double)TimeSpan.TicksPerHour;
+            entity["Start"] = start;
+            entity["Finish"] = finish;
+            entity["DurationTimeSpan"] = XmlConvert.ToString(TimeSpan.FromHours(hours));
         }
 
         private static JObject Ref(string uri)
