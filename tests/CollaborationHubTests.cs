@@ -116,6 +116,19 @@ namespace Tests
         }
 
         [Fact]
+        public void IndentMakesTheTaskASubtaskAndKeepsItsLinks()
+        {
+            var (manager, file, chart) = Start("plan.xml");
+            Until(() => chart.gridControl.TRows.Any(r => (r.Tag as Task)?.Name == "Move"));
+
+            manager.Indent(new List<int> { 4 });
+            Until(() => TaskOf(file, 4).OutlineLevel == 2);
+            Assert.Equal("Planning", TaskOf(file, 4).ParentTask.Name);
+            Assert.Contains(TaskOf(file, 4).Predecessors, r => r.RelTask.Name == "Layout");
+            manager.DisconnectAndExitFromTaskUpdate();
+        }
+
+        [Fact]
         public void AWrongPasswordIsRefused()
         {
             File.WriteAllText(Path.Combine(folder, "plan.xml.password"), "secret");

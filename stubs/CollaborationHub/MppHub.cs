@@ -1,9 +1,11 @@
 // Stand-in: the hub "mppHub" of the collaboration service, written from the calls of 005's
 // CollaborationManager (the method names of 001's MppHub). A plan is a file of the plans folder,
 // named by the file id the manager joins with (Microsoft Project XML, or the .mpp that 006 writes);
-// it is read and saved with 006's MPPFile and turned into 001's models by 001's MppConvertor. Edits
-// change the plan through 006, save it back to its file and push "updateProject" to every
-// connection on that plan; focus moves push "updateFocusCells", joins and leaves "updateUsers".
+// it is read and saved with 006's MPPFile, opened as the app opens a plan (with the views of the
+// app's start project, the Gantt chart active), and turned into 001's models by 001's MppConvertor.
+// Edits change the plan through 006, save it back to its file and push "updateProject" to every
+// connection on that plan (a change that 006 refuses answers a hub error instead); focus moves push
+// "updateFocusCells", joins and leaves "updateUsers".
 // A plan with a "<file id>.password" file beside it opens only with that password (JoinMpp answers
 // WrongPassword otherwise). Paste, Delete, MoveTask, the bar styles and the split actions are not
 // served: they answer a hub error.
@@ -102,10 +104,15 @@ namespace CollaborationHub
 
         private static Plan Open(string path)
         {
-            var file = new MPPFile(new Lang(), false, null, false, false);
+            var lang = new Lang();
+            var global = new MPPFile("Global.xml", 0, lang, null);
+            using (var stream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Assets", "starten.dat")))
+                global.SetGlobal(stream, lang, new OptionsViewDate(lang));
+            var file = new MPPFile(lang, false, global, false, false);
             using (var stream = File.OpenRead(path))
                 file.ImportFromXML(stream);
             file.PostProcessing();
+            file.ActiveViewData = file.Views.Values.First(v => v.ScreenType == ScreenTypes.GanttChart);
             var plan = new Plan { Path = path, File = file, Convertor = new MppConvertor(file) };
             // The convertor pauses undo for the bulk rebuild of UpdateMpp, which the hub never
             // runs: the hub's plan keeps its edits for Undo and Redo.
@@ -132,6 +139,10 @@ namespace CollaborationHub
         {
             MPPFile file = plan.File;
             MppTask Task(JToken uniqueId) => (MppTask)file.TasksUniqueIDs[(int)uniqueId] ?? throw new ArgumentException("No task " + uniqueId);
+            void SetField(MppTask task, int field, string value)
+            {
+                if (!task.SetField(field, value)) throw new InvalidOperationException("Task " + task.UniqueID + " refused the change.");
+            }
             switch (method)
             {
                 case "GetProjectModelTimeStamp":
@@ -156,7 +167,7 @@ namespace CollaborationHub
                     PushAll(plan, "updateFocusCells", FocusCells(plan));
                     return null;
                 case "SetField":
-                    Task(args[0]).SetField((int)args[1], (string)args[2]);
+                    SetField(Task(args[0]), (int)args[1], (string)args[2]);
                     break;
                 case "SetTextStyle":
                     var style = args[0].ToObject<TextStyleEx>();
@@ -192,7 +203,7 @@ namespace CollaborationHub
                 case "Indent":
                 case "Outdent":
                     foreach (var task in args[0].Select(Task).ToList())
-                        task.SetField(FieldConstants.TASK_OUTLINELEVEL, (task.OutlineLevel + (method == "Indent" ? 1 : -1)).ToString());
+                        SetField(task, FieldConstants.TASK_OUTLINELEVEL, (task.OutlineLevel + (method == "Indent" ? 1 : -1)).ToString());
                     break;
                 case "Undo":
                     file.undoManager.Undo();
