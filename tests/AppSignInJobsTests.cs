@@ -171,6 +171,32 @@ namespace Tests
         }
 
         [Fact]
+        public void AFailedDropboxOpenLeavesSaveOnThePlansOwnFile()
+        {
+            var bad = PlanIn("dropbox").Replace("plan.mpp", "bad.mpp");
+            File.WriteAllText(bad, "no plan");
+            var local = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sign-in-local-" + Guid.NewGuid().ToString("N"))).FullName, "plan.mpp");
+            File.Copy(Path.Combine(Host.AssetsFolder, "InitResources", "sample.mpp"), local);
+            var tablet = StartTablet();
+            Backstage(tablet, Resource.Id.content_backstage_actionButtons_open);
+            Tap(tablet, Resource.Id.openFromDevice);
+            Host.AnswerPendingRequest(local);
+            Until(() => AppActivity.CurrentFileLocation != null);
+            Backstage(tablet, Resource.Id.content_backstage_actionButtons_open);
+            Tap(tablet, Resource.Id.openFromDropBox);
+            TapText("bad.mpp");
+            Until(() => Shows("The file cannot be read."));
+
+            AppActivity.MPPFile.AllTasks.Cast<ValdeTra.Mpp.Task>().First(t => t.Name == FirstTask).Name = "Edited";
+            Backstage(tablet, Resource.Id.content_backstage_actionButtons_save);
+            Tap(tablet, Resource.Id.containerButtonSave);
+
+            Until(() => File.ReadAllText(local).Contains("Edited"));
+            Assert.Equal("no plan", File.ReadAllText(bad));
+            Assert.DoesNotContain(AppActivity.appActivity.backstageOpenRecentProjectsList, p => p.title == "bad.mpp");
+        }
+
+        [Fact]
         public void SharePointSignInOpensAPlanOfTheSite()
         {
             PlanIn("sharepoint/sites/team");

@@ -861,6 +861,7 @@ namespace ProjectViewer_android
                 {
                     MPPFile = oldMpp;
                     fileLocation = oldLocation;
+                    cloudFileToLoad = null;
                     failed = true;
                     RunOnUiThreadHelper.Execute(() =>
                     {
@@ -1574,14 +1575,13 @@ namespace ProjectViewer_android
 
                             RunOnUiThreadHelper.Execute(() =>
                             {
-                                CurrentFileLocation = new CloudFileLocation(cloudFileData.cloudItem);
                                 d.Dismiss();
-                                onSuccess?.Invoke(openedProjectFromCloud);
                                 fileOpened?.Invoke();
                                 // cloudFileToLoad must be set before LoadFile so that LoadFile
-                                // takes the cloud branch.
+                                // takes the cloud branch; LoadFile sets CurrentFileLocation, and
+                                // onSuccess runs only once the file has loaded.
                                 cloudFileToLoad = cloudFileData;
-                                AppActivity.LoadFile(cloudFileData.fileStream, cloudFileData.cloudItem.Name, null, false, false, null, cloudFileData.cloudItem.Name.ToLower().EndsWith(".xml"));
+                                AppActivity.LoadFile(cloudFileData.fileStream, cloudFileData.cloudItem.Name, null, false, false, () => onSuccess?.Invoke(openedProjectFromCloud), cloudFileData.cloudItem.Name.ToLower().EndsWith(".xml"));
 
                             });
 
