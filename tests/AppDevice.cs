@@ -32,7 +32,8 @@ namespace Tests
             Directory.SetCurrentDirectory(Host.DataDirectory);
         }
 
-        internal static Activity Start(bool phone)
+        /// <summary>Starts the app; with <paramref name="view"/>, as another app hands that file over (ACTION_VIEW).</summary>
+        internal static Activity Start(bool phone, string view = null)
         {
             // each test starts without the crash or recovery copy that an earlier one may have left
             File.Delete(AppActivity.GetCrashFilePath());
@@ -48,7 +49,7 @@ namespace Tests
             Host.ScreenHeight = phone ? 1920 : 1200;
             Host.Density = phone ? 3f : 1.5f;
             Host.AppAssembly = typeof(AppActivity).Assembly;
-            Host.Launch(typeof(AppActivity));
+            Host.Launch(typeof(AppActivity), view == null ? null : new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.FromFile(new Java.IO.File(view))));
             Until(() => Host.CurrentActivity is TabletMainActivity || Host.CurrentActivity is PhoneMainActivity);
             return Host.CurrentActivity;
         }

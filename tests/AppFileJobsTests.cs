@@ -203,6 +203,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AnXmlPlanHandedOverByAnotherAppSavesAsXml()
+        {
+            var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app-file-jobs-" + Guid.NewGuid().ToString("N"))).FullName, "plan.xml");
+            File.Copy(Path.Combine(Host.AssetsFolder, "InitResources", "sample.mpp"), path);
+            var tablet = (TabletMainActivity)Start(false, path);
+            Until(() => ShownGrid(tablet).Contains(SampleTasks[0]));
+            AppActivity.MPPFile.AllTasks.Cast<Task>().First(t => t.Name == "Develop").Name = "Develop v2";
+
+            Backstage(tablet, Resource.Id.content_backstage_actionButtons_save);
+            Tap(tablet, Resource.Id.containerButtonSave);
+
+            Until(() => File.ReadAllText(path).Contains("Develop v2"));
+            Assert.True(AppActivity.MPPFile.IsXML);
+        }
+
+        [Fact]
         public void ExportsTheGanttChartToPdf()
         {
             var tablet = StartTablet();

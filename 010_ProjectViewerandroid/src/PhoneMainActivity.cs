@@ -98,7 +98,7 @@ namespace ProjectViewer_android
                 && ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.ReadExternalStorage) == Permission.Granted)
             {
                 Android.Net.Uri uriFile = Android.Net.Uri.Parse(extras.GetString("file"));
-                AppActivity.LoadFile(new StreamReader(ContentResolver.OpenInputStream(uriFile)).BaseStream, AppActivity.appActivity.GetFileName(uriFile), uriFile, false, false, () => { UPSHelper.CheckIfExpired(); });
+                AppActivity.LoadFile(new StreamReader(ContentResolver.OpenInputStream(uriFile)).BaseStream, AppActivity.appActivity.GetFileName(uriFile), uriFile, false, false, () => { UPSHelper.CheckIfExpired(); }, uriFile.ToString().ToLower().EndsWith(".xml"));
             }
             else if (extras == null || string.IsNullOrEmpty(extras.GetString("file")))
             {

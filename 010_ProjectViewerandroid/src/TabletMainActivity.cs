@@ -126,7 +126,7 @@ namespace ProjectViewer_android
                     Android.Net.Uri uriFile = Android.Net.Uri.Parse(extras.GetString("file"));
                     // The file's URI is passed along with the stream, while the starter and
                     // recovered files pass null.
-                    AppActivity.LoadFile(new StreamReader(ContentResolver.OpenInputStream(uriFile)).BaseStream, AppActivity.appActivity.GetFileName(uriFile), uriFile, false, false, () => { UPSHelper.CheckIfExpired(); });
+                    AppActivity.LoadFile(new StreamReader(ContentResolver.OpenInputStream(uriFile)).BaseStream, AppActivity.appActivity.GetFileName(uriFile), uriFile, false, false, () => { UPSHelper.CheckIfExpired(); }, uriFile.ToString().ToLower().EndsWith(".xml"));
                 }
                 else
                 {
