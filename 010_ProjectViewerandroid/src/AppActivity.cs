@@ -1348,9 +1348,10 @@ namespace ProjectViewer_android
 
                     RunOnUiThreadHelper.Execute(() =>
                     {
+                        // OpenFileFromCloud shows its own progress and failures from here on.
+                        d.Dismiss();
                         AppActivity.OpenFileFromCloud(project, openedProject =>
                                         {
-                                            d.Dismiss();
                                             AppActivity.OpenedProject = openedRecentProject;
                                         });
                     });
