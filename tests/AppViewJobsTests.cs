@@ -118,6 +118,24 @@ namespace Tests
         }
 
         [Fact]
+        public void PhoneBackOnTheMenuReturnsToTheViews()
+        {
+            var phone = (PhoneMainActivity)StartWithNoWindowsLeft(true);
+            Until(() => phone.FindViewById<View>(Resource.Id.allTasksRecyclerView) != null);
+            Tap(phone, Resource.Id.leftButton);
+            TapTop(Resource.Id.viewsTabButton);
+            TapTop(Resource.Id.buttonGanttChart);
+            Tap(phone, Resource.Id.leftButton);
+
+            phone.OnBackPressed();
+            Settle();
+
+            Assert.True(phone.ViewsScreen.IsVisible && phone.ViewsScreen.CurrentFragment is GanttFragment);
+            Assert.NotNull(phone.FindViewById<View>(Resource.Id.screenHolder));
+            Assert.False(Host.InBackground);
+        }
+
+        [Fact]
         public void InsertedTaskTakesTheNameTypedIntoTheGrid()
         {
             var tablet = OpenSample();

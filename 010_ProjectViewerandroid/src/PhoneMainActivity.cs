@@ -127,6 +127,16 @@ namespace ProjectViewer_android
             base.OnDestroy();
         }
 
+        public override void OnBackPressed()
+        {
+            // The menu returns to the views; elsewhere, as on the tablet, Back moves the task to
+            // the background, so the open project stays loaded.
+            if (PhoneScreen == PhoneScreens.Backstage)
+                ShowScreen(PhoneScreens.Views);
+            else
+                AppActivity.appActivity.MoveTaskToBack(true);
+        }
+
         protected override void OnSaveInstanceState(Bundle outState)
         {
             AppActivity.SaveRecoveryFile();
