@@ -98,7 +98,7 @@ namespace ProjectViewer_android
                 && ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.ReadExternalStorage) == Permission.Granted)
             {
                 Android.Net.Uri uriFile = Android.Net.Uri.Parse(extras.GetString("file"));
-                AppActivity.LoadFile(new StreamReader(ContentResolver.OpenInputStream(uriFile)).BaseStream, AppActivity.appActivity.GetFileName(uriFile), uriFile, false, false, () => { UPSHelper.CheckIfExpired(); });
+                AppActivity.LoadFile(new StreamReader(ContentResolver.OpenInputStream(uriFile)).BaseStream, AppActivity.appActivity.GetFileName(uriFile), uriFile, false, false, () => { UPSHelper.CheckIfExpired(); }, uriFile.ToString().ToLower().EndsWith(".xml"));
             }
             else if (extras == null || string.IsNullOrEmpty(extras.GetString("file")))
             {
@@ -125,6 +125,16 @@ namespace ProjectViewer_android
             SubscriptionsManager.Instance.Cleanup();
 
             base.OnDestroy();
+        }
+
+        public override void OnBackPressed()
+        {
+            // The menu returns to the views; elsewhere, as on the tablet, Back moves the task to
+            // the background, so the open project stays loaded.
+            if (PhoneScreen == PhoneScreens.Backstage)
+                ShowScreen(PhoneScreens.Views);
+            else
+                AppActivity.appActivity.MoveTaskToBack(true);
         }
 
         protected override void OnSaveInstanceState(Bundle outState)
