@@ -119,6 +119,20 @@ namespace Tests
         }
 
         [Fact]
+        public void IndentUnderAPredecessorKeepsTheFinishItsLinksGive()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Test", null);
+            TapTop(Resource.Id.ribbonTaskIndent);
+
+            // Develop, now Test's summary, loses its link to Test; its own link from Review still holds for Test
+            Assert.Empty(Task("Test").Predecessors);
+            Assert.Equal(new DateTime(2025, 3, 12, 8, 0, 0), Task("Test").Start.Date);
+            Assert.Equal(new DateTime(2025, 3, 14, 17, 0, 0), AppActivity.MPPFile.ProjectHeader.FinishDate);
+        }
+
+        [Fact]
         public void InsertAndTaskInformationOkKeepTheFocusedRow()
         {
             var tablet = OpenSample();

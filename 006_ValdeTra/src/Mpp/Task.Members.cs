@@ -600,12 +600,14 @@ namespace ValdeTra.Mpp
             return m_children.Where(t => !t.IsNull).ToList();
         }
 
+        /// <summary>The task's links from its predecessors and those of its summaries, which hold for it too.</summary>
         internal List<MPPRelation> GetAllPredecessors2PDM()
         {
             var list = new List<MPPRelation>();
-            if (m_Predecessors == null) return list;
-            foreach (MPPRelation r in m_Predecessors)
-                if (r.RelTask != null) list.Add(r);
+            for (var t = this; t != null && t != t.m_parent; t = t.m_parent)
+                if (t.m_Predecessors != null)
+                    foreach (MPPRelation r in t.m_Predecessors)
+                        if (r.RelTask != null) list.Add(r);
             return list;
         }
 

@@ -330,7 +330,8 @@ namespace ValdeTra.Mpp
 
         /// <summary>
         /// True when the link from predecessor to successor would close a loop: the successor
-        /// already leads, through successor links or as a parent, to the predecessor.
+        /// already leads, through successor links or as a parent, to the predecessor or to one of its
+        /// subtasks, or the two are a summary and its own subtask.
         /// </summary>
         public bool CheckForCicles(Task predecessor, Task successor)
         {
@@ -341,7 +342,8 @@ namespace ValdeTra.Mpp
             while (stack.Count > 0)
             {
                 var t = stack.Pop();
-                if (t == predecessor) return true;
+                for (var p = t; p != null; p = p.ParentTask)
+                    if (p == predecessor) return true;
                 if (!seen.Add(t)) continue;
                 if (t.Successors != null)
                     foreach (MPPRelation r in t.Successors)
