@@ -133,6 +133,24 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoOfAnOutdentRestoresTheParent()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Write specification", null);
+            TapTop(Resource.Id.ribbonTaskOutdent);
+            Assert.Equal("Write specification", Task("Review specification").ParentTask.Name);
+
+            TapTop(Resource.Id.ribbonTaskUndo);
+            Assert.Equal("Design", Task("Review specification").ParentTask.Name);
+            Assert.Equal(2, Task("Write specification").OutlineLevel);
+            Assert.Equal("2 days", Task("Write specification").Duration.ToString());
+
+            TapTop(Resource.Id.ribbonTaskRedo);
+            Assert.Equal("Write specification", Task("Review specification").ParentTask.Name);
+        }
+
+        [Fact]
         public void InsertAndTaskInformationOkKeepTheFocusedRow()
         {
             var tablet = OpenSample();

@@ -9,7 +9,7 @@ namespace ValdeTra.Mpp
     /// Undo and redo of task field edits and of structural edits (tasks and resources inserted,
     /// deleted or pasted). RegisterAction keeps the field's text before the edit; Undo writes it
     /// back through Task.SetField (as an undo edit) and keeps the replaced text for Redo.
-    /// RegisterStructure keeps where the tasks, resources and assignments are before the edit;
+    /// RegisterStructure (and an outline level edit) keeps where the tasks, resources and assignments are before the edit;
     /// Undo puts them back and reschedules. Actions registered with the same bulk operation id are
     /// undone together.
     /// </summary>
@@ -27,8 +27,8 @@ namespace ValdeTra.Mpp
 
         /// <summary>
         /// The lists a structural edit changes: the file's tasks, resources and assignments in
-        /// their order, and each task's parent, subtasks, summary flag, links, assignments and
-        /// resource names, and each resource's assignments.
+        /// their order, and each task's parent, subtasks, outline level, summary flag, duration,
+        /// links, assignments and resource names, and each resource's assignments.
         /// </summary>
         private class Structure
         {
@@ -45,6 +45,8 @@ namespace ValdeTra.Mpp
                     Task t = task, parent = task.ParentTask;
                     var children = t.ChildTasks.ToList();
                     bool summary = t.Summary.Bool;
+                    int level = t.OutlineLevel;
+                    MPPDuration duration = t.Duration;
                     MPPRelationList predecessors = t.Predecessors, successors = t.Successors;
                     var links = new[] { predecessors.ToList(), successors.ToList() };
                     var assignments = t.ResourceAssignments.Cast<object>().ToList();
@@ -55,6 +57,8 @@ namespace ValdeTra.Mpp
                         t.ChildTasks.Clear();
                         t.ChildTasks.AddRange(children);
                         t.Summary.Bool = summary;
+                        t.OutlineLevel = t.OutlineLevelOriginal = level;
+                        t.Duration = duration;
                         t.Predecessors = Refill(predecessors, links[0]);
                         t.Successors = Refill(successors, links[1]);
                         Refill(t.ResourceAssignments, assignments);
@@ -116,6 +120,12 @@ namespace ValdeTra.Mpp
         public void RegisterAction(ActionType type, Task task, ClassType classType, int field, Guid? bulkOperationGuid = null)
         {
             if (IsRegisteringPaused || task == null) return;
+            // Indent and outdent move tasks under other summaries: their undo puts the structure back.
+            if (type == ActionType.TaskOutlineLevel)
+            {
+                RegisterStructure(bulkOperationGuid);
+                return;
+            }
             m_undo.Push(new Entry { Type = type, Task = task, Field = field, Text = Text(task, field), Bulk = bulkOperationGuid });
             m_redo.Clear();
             notifyActionRegistered?.Invoke(this, EventArgs.Empty);
