@@ -86,6 +86,20 @@ namespace Tests
             AssertProject(file);
         }
 
+        [Fact]
+        public void ResourceTypedIntoResourceNamesSurvivesSaveAndReopen()
+        {
+            var file = LoadProject();
+            Assert.True(file.getTaskByUniqueID(2).SetField(FieldConstants.TASK_RESOURCE_NAMES, "Anna,Carl"));
+            string contentType;
+            var reopened = new MPPFile("project.mpp", 0, new Lang(), null);
+            reopened.Reprocess(file.Save("MPP", out contentType));
+            var carl = reopened.AllResources.Cast<Resource>().Single(r => r.Name == "Carl");
+            Assert.Equal("Anna,Carl", reopened.getTaskByUniqueID(2).ResourceNames);
+            Assert.Equal(3, carl.UniqueID);
+            Assert.Same(carl, reopened.getTaskByUniqueID(2).ResourceAssignments.Cast<ResourceAssignment>().Last().Resource);
+        }
+
         [Theory]
         [InlineData("")]
         [InlineData("<Tasks><Task/></Tasks>")]

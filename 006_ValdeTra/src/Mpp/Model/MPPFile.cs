@@ -227,8 +227,11 @@ namespace ValdeTra.Mpp
 
         public Resource addResource()
         {
+            // the next ids, as InsertResource gives them (the reader then sets the file's own)
             var resource = new Resource(this, false);
+            resource.UniqueID = m_allResources.Cast<Resource>().Select(r => r.UniqueID).DefaultIfEmpty(0).Max() + 1;
             m_allResources.Add(resource);
+            resource.ID = m_allResources.Count;
             return resource;
         }
 
