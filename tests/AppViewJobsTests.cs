@@ -137,6 +137,25 @@ namespace Tests
         }
 
         [Fact]
+        public void NameTypedIntoABlankRowMakesATaskUnderTheRowsParent()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Write specification", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInsert);
+            TapTop(Resource.Id.ribbonTaskInsertNullBtn);
+            Assert.Contains("\n,,,,,", GridText(Gantt(tablet)).Replace("\r", ""));
+            var editor = (EditText)EditCell(tablet, "", "Task Name");
+            editor.RequestFocus();
+            editor.Text = "Draft";
+            editor.ClearFocus();
+            Settle();
+
+            Assert.Equal("Design", Task("Draft").ParentTask.Name);
+            Assert.Equal(2, Task("Draft").OutlineLevel);
+        }
+
+        [Fact]
         public void DurationTypedIntoTheGridIsSavedAndTheScheduleFollows()
         {
             var tablet = OpenSample();

@@ -89,6 +89,9 @@ namespace AlveTra.GridControl
           ClassType classType = PColumn.ResourceColumn ? ClassType.Resource : ClassType.Task;
           return assignment.GetAssignmentFieldText(fieldId, assignment, classType, datePattern, assignment.ParentFile.Lang);
         }
+        // a blank row shows empty cells
+        if (Tag is Task && ((Task)Tag).IsNull)
+          return string.Empty;
         if (Tag is Task)
           return ((Task)Tag).GetTaskFieldText(fieldId, datePattern, ((Task)Tag).ParentFile.Lang);
         if (Tag is Resource)

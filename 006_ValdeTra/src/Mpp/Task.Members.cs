@@ -677,6 +677,9 @@ namespace ValdeTra.Mpp
 
         internal void SetNull(bool isNull)
         {
+            // a blank row that takes a value becomes a task at its place, as an inserted one
+            if (m_isnull && !isNull)
+                m_parentfile.PlaceTask(this, m_parentfile.AllTasks.IndexOf(this) + 1);
             m_isnull = isNull;
         }
 

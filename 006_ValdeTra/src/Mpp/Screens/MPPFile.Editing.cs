@@ -16,29 +16,36 @@ namespace ValdeTra.Mpp
         {
             undoManager.RegisterStructure(bulkOperationGuid);
             index = Math.Max(ProjectTask != null ? AllTasks.IndexOf(ProjectTask) + 1 : 0, Math.Min(index, AllTasks.Count));
-            Task below = index < AllTasks.Count ? (Task)AllTasks[index] : null;
             Task task = new Task(this);
             task.IsNull = blank;
             task.UniqueID = AllTasks.Cast<Task>().Select(t => t.UniqueID).DefaultIfEmpty(0).Max() + 1;
             if (!blank)
-            {
-                task.Name = "";
-                // The task it goes above, else the nearest task above it, sets its level.
-                Task reference = below != null && !below.IsNull ? below
-                    : AllTasks.Cast<Task>().Take(index).LastOrDefault(t => !t.IsNull && t != ProjectTask);
-                Task parent = reference != null ? reference.ParentTask : ProjectTask;
-                task.OutlineLevel = reference != null ? reference.OutlineLevel : 1;
-                if (parent != null)
-                    parent.addChildTask(task);
-                task.Start.Date = ProjectHeader.StartDate;
-                task.Finish.Date = ProjectHeader.StartDate;
-                task.Duration = new MPPDuration(this, "1d");
-            }
+                PlaceTask(task, index);
             AllTasks.Insert(index, task);
             RenumberTasks();
             if (!blank)
                 CalculateProject();
             return task;
+        }
+
+        /// <summary>
+        /// A new task (or a blank row that takes a value) at the position in AllTasks: the task
+        /// below it, else the nearest task above it, sets its level and parent; it lasts a day
+        /// from the project start.
+        /// </summary>
+        internal void PlaceTask(Task task, int index)
+        {
+            task.Name = task.Name ?? "";
+            Task below = index < AllTasks.Count ? (Task)AllTasks[index] : null;
+            Task reference = below != null && below != task && !below.IsNull ? below
+                : AllTasks.Cast<Task>().Take(index).LastOrDefault(t => !t.IsNull && t != ProjectTask);
+            Task parent = reference != null ? reference.ParentTask : ProjectTask;
+            task.OutlineLevel = reference != null ? reference.OutlineLevel : 1;
+            if (parent != null)
+                parent.addChildTask(task);
+            task.Start.Date = ProjectHeader.StartDate;
+            task.Finish.Date = ProjectHeader.StartDate;
+            task.Duration = new MPPDuration(this, "1d");
         }
 
         /// <summary>
