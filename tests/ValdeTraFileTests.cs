@@ -100,6 +100,18 @@ namespace Tests
             Assert.Same(carl, reopened.getTaskByUniqueID(2).ResourceAssignments.Cast<ResourceAssignment>().Last().Resource);
         }
 
+        [Fact]
+        public void EuroSurvivesSaveAndReopen()
+        {
+            var file = LoadProject();
+            file.CurrencySettings.CurrencyName = Array.IndexOf(CurrencySettings.CURRENCIES, "EUR");
+            file.CurrencySettings.CurrencySymbol = "€";
+            file.CurrencySettings.SymbolPosition = 3;
+            string contentType;
+            var reopened = Load(file.Save("XML", out contentType)).CurrencySettings;
+            Assert.Equal(("EUR", "€", 3), (reopened.getCurrencyName(), reopened.CurrencySymbol, reopened.SymbolPosition));
+        }
+
         [Theory]
         [InlineData("")]
         [InlineData("<Tasks><Task/></Tasks>")]

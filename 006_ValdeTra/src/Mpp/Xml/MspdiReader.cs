@@ -192,6 +192,7 @@ namespace ValdeTra.Mpp
             if (Child(p, "CurrencySymbol") != null) m_file.CurrencyFormat.CurrencySymbol = Text(p, "CurrencySymbol");
             if (Child(p, "CurrencyDigits") != null) m_file.CurrencyFormat.CurrencyDecimalDigits = Int(p, "CurrencyDigits");
             if (Child(p, "CurrencyCode") != null) m_file.CurrencySettings.CurrencyCode = Text(p, "CurrencyCode");
+            if (Child(p, "CurrencySymbolPosition") != null) m_file.CurrencySettings.SymbolPosition = Int(p, "CurrencySymbolPosition");
         }
 
         /// <summary>MSPDI WorkFormat: 1 minutes, 2 hours, 3 days, 4 weeks, 5 months.</summary>

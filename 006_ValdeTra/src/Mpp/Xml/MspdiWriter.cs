@@ -39,6 +39,8 @@ namespace ValdeTra.Mpp
                 Date("FinishDate", h.FinishDate),
                 E("CurrencyDigits", f.CurrencyFormat.CurrencyDecimalDigits),
                 E("CurrencySymbol", f.CurrencyFormat.CurrencySymbol),
+                E("CurrencyCode", f.CurrencySettings.getCurrencyName()),
+                E("CurrencySymbolPosition", f.CurrencySettings.SymbolPosition),
                 E("CalendarUID", projectCalendar.UniqueID),
                 E("DefaultStartTime", Time(f.DateTimeSettings.DefaultStartTime)),
                 E("DefaultFinishTime", Time(f.DateTimeSettings.DefaultEndTime)),
