@@ -70,10 +70,13 @@ namespace ValdeTra.Mpp
         }
 
         /// <summary>
-        /// "NA" for no date, otherwise the short date and time of the current culture.
+        /// "NA" for no date, otherwise the date in the project's format in use (as the grid shows
+        /// it), or without a file the short date and time of the current culture.
         /// </summary>
         public override string ToString()
         {
+            if (m_file != null && m_file.OptionsViewDate != null)
+                return m_file.OptionsViewDate.GetDefaultDate(m_date, m_file);
             if (m_date == DateTime.MinValue || m_date == DateTime.MaxValue)
                 return "NA";
             return m_date.ToString("g", CultureInfo.CurrentCulture);
