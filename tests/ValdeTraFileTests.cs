@@ -112,6 +112,20 @@ namespace Tests
             Assert.Equal(("EUR", "€", 3), (reopened.getCurrencyName(), reopened.CurrencySymbol, reopened.SymbolPosition));
         }
 
+        [Fact]
+        public void RecurringTaskSurvivesSaveAndReopen()
+        {
+            var file = LoadProject();
+            var planning = file.getTaskByUniqueID(1);
+            planning.Recurring = new MPPBool(file, true);
+            planning.RecurringTask = new RecurringTask(file) { Name = "Planning", NumberOfOccurrences = 2, WeeklyBoxDayOfWeekIndex = "0100000", StartDate = new DateTime(2025, 3, 3, 8, 0, 0) };
+            string contentType;
+            var reopened = Load(file.Save("XML", out contentType)).getTaskByUniqueID(1);
+            Assert.True(reopened.Recurring.Bool);
+            var pattern = reopened.RecurringTask;
+            Assert.Equal((2, "0100000", new DateTime(2025, 3, 3, 8, 0, 0)), (pattern.NumberOfOccurrences, pattern.WeeklyBoxDayOfWeekIndex, pattern.StartDate));
+        }
+
         [Theory]
         [InlineData("")]
         [InlineData("<Tasks><Task/></Tasks>")]

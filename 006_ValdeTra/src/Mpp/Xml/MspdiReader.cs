@@ -379,6 +379,15 @@ namespace ValdeTra.Mpp
             t.Milestone = new MPPBool(f, Bool(e, "Milestone"));
             t.Critical = new MPPBool(f, Bool(e, "Critical"));
             t.Estimated = new MPPBool(f, Bool(e, "Estimated"));
+            t.Recurring = new MPPBool(f, Bool(e, "Recurring"));
+            var recurrence = Child(e, "RecurringData");
+            if (recurrence != null)
+            {
+                var pattern = t.addRecurringTask();
+                foreach (var p in typeof(RecurringTask).GetProperties().Where(p => Child(recurrence, p.Name) != null))
+                    p.SetValue(pattern, p.PropertyType == typeof(DateTime) ? DateTime.Parse(Text(recurrence, p.Name), CultureInfo.InvariantCulture)
+                        : Convert.ChangeType(Text(recurrence, p.Name), p.PropertyType, CultureInfo.InvariantCulture));
+            }
             t.HideBar = new MPPBool(f, Bool(e, "HideBar"));
             t.Rollup = new MPPBool(f, Bool(e, "Rollup"));
             t.IgnoreResourceCalendar = new MPPBool(f, Bool(e, "IgnoreResourceCalendar"));

@@ -203,6 +203,7 @@ namespace ValdeTra.Mpp
                 Span("Work", t.Work),
                 Date("Stop", t.Stop),
                 Date("Resume", t.Resume),
+                E("Recurring", Bool(t.Recurring != null && t.Recurring.Bool)),
                 E("Estimated", Bool(t.Estimated != null && t.Estimated.Bool)),
                 E("Milestone", Bool(t.Milestone != null && t.Milestone.Bool)),
                 E("Summary", Bool(t.Summary != null && t.Summary.Bool)),
@@ -247,7 +248,16 @@ namespace ValdeTra.Mpp
                         E("LagFormat", MPPUtility.ToFileUnits(r.Duration != null ? r.Duration.Type : TimeUnitsEnum.DAYS)))),
                 BaselineOf(t),
                 E("Active", Bool(t.Active == null || t.Active.Bool)),
-                E("Manual", Bool(t.IsManual)));
+                E("Manual", Bool(t.IsManual)),
+                RecurrenceOf(t));
+        }
+
+        /// <summary>A recurring task's pattern, as the Recurring Task Information dialog set it: RecurringTask's values by name.</summary>
+        private static XElement RecurrenceOf(Task t)
+        {
+            if (t.RecurringTask == null) return null;
+            return new XElement(Ns + "RecurringData", typeof(RecurringTask).GetProperties().Select(p => p.PropertyType == typeof(DateTime)
+                ? Date(p.Name, (DateTime)p.GetValue(t.RecurringTask)) : E(p.Name, p.GetValue(t.RecurringTask))));
         }
 
         private static XElement BaselineOf(Task t)
