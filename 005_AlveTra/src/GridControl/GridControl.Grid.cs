@@ -123,6 +123,8 @@ namespace AlveTra.GridControl
     {
       if (!KeyControl)
         ClearSelection();
+      // the selected column, not the focused cell's, is the one a header double tap formats
+      FocusedCell = null;
       if (!column.Selected)
       {
         column.Selected = true;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ValdeTra.Support.Collections;
 
 namespace ValdeTra.Mpp
@@ -134,9 +135,9 @@ namespace ValdeTra.Mpp
 
     public partial class MPPFile
     {
-        /// <summary>The titles the file gives the task and resource fields, by field id.</summary>
-        public Dictionary<int, ColumnTitle> ColumnsTask { get; } = new Dictionary<int, ColumnTitle>();
-        public Dictionary<int, ColumnTitle> ColumnsResource { get; } = new Dictionary<int, ColumnTitle>();
+        /// <summary>The titles of the task and resource fields, by field id.</summary>
+        public Dictionary<int, ColumnTitle> ColumnsTask { get { return ColumnsTaskTitle.ToDictionary(c => c.ID); } }
+        public Dictionary<int, ColumnTitle> ColumnsResource { get { return ColumnsResourceTitle.ToDictionary(c => c.ID); } }
         /// <summary>The custom fields (CustomField) by field id.</summary>
         public Hashtable Task_Custom_Fields { get; } = new Hashtable();
         public Hashtable Resource_Custom_Fields { get; } = new Hashtable();
