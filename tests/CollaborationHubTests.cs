@@ -103,6 +103,11 @@ namespace Tests
             Until(() => TaskOf(file, 2).Name == "Site survey");
             Assert.Contains("Site survey", File.ReadAllText(Path.Combine(folder, "plan.xml")));
 
+            // An insert goes to the hub as well: no filter is on, though the summary task is hidden.
+            int tasks = file.AllTasks.Count;
+            manager.AddTaskAbove(4, 1, false);
+            Until(() => file.AllTasks.Count == tasks + 1);
+
             using (var second = new HubConnection(hub.BaseUrl + "/collaborationservice"))
             {
                 var proxy = second.CreateHubProxy("mppHub");

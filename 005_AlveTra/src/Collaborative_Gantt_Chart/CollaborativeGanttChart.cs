@@ -81,17 +81,10 @@ namespace AlveTra.Collaborative_Gantt_Chart
                     SaveGridSelection();
                     ClearGridSelection();
 
-                    // Count of tasks the view would show unfiltered. The task with UniqueID 0 is
-                    // dropped when the summary task is hidden, so any remaining difference means a
-                    // filter is active.
-                    int count = mFile.AllTasks.Count; // perhaps summary row has been removed
-                    if (!mFile.ProjectHeader.ShowProjectSummaryTask)
-                    {
-                        if (mFile.TasksUniqueIDs.Contains(0))
-                        {
-                            count--;
-                        }
-                    }
+                    // Count of tasks the view would show unfiltered: ViewData.Fill keeps the task
+                    // with UniqueID 0 even when the summary task is hidden, so any difference means
+                    // a filter is active.
+                    int count = mFile.AllTasks.Count;
                     View.Fill(mFile, "Collaborative Gantt Chart");
                     View.AllTasks = View.AllFiltredTasks;
                     IsFilterOrAutoFilterUsed = !(count == View.AllTasks.Count); // perhaps summary row has been filtered out
