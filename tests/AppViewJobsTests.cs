@@ -144,7 +144,7 @@ namespace Tests
             TapCell(tablet, "Write specification", "Task Name");
             TapTop(Resource.Id.ribbonTaskInsert);
             TapTop(Resource.Id.ribbonTaskInsertNullBtn);
-            Assert.Contains("\n,,,,,", GridText(Gantt(tablet)).Replace("\r", ""));
+            Assert.Contains("\n3,,,,,,", GridText(Gantt(tablet)).Replace("\r", ""));
             var editor = (EditText)EditCell(tablet, "", "Task Name");
             editor.RequestFocus();
             editor.Text = "Draft";

@@ -89,8 +89,8 @@ namespace AlveTra.GridControl
           ClassType classType = PColumn.ResourceColumn ? ClassType.Resource : ClassType.Task;
           return assignment.GetAssignmentFieldText(fieldId, assignment, classType, datePattern, assignment.ParentFile.Lang);
         }
-        // a blank row shows empty cells
-        if (Tag is Task && ((Task)Tag).IsNull)
+        // a blank row shows empty cells (and its number)
+        if (Tag is Task && ((Task)Tag).IsNull && fieldId != FieldConstants.TASK_ID)
           return string.Empty;
         if (Tag is Task)
           return ((Task)Tag).GetTaskFieldText(fieldId, datePattern, ((Task)Tag).ParentFile.Lang);
