@@ -119,6 +119,38 @@ namespace Tests
         }
 
         [Fact]
+        public void IndentUnderAPredecessorKeepsTheFinishItsLinksGive()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Test", null);
+            TapTop(Resource.Id.ribbonTaskIndent);
+
+            // Develop, now Test's summary, loses its link to Test; its own link from Review still holds for Test
+            Assert.Empty(Task("Test").Predecessors);
+            Assert.Equal(new DateTime(2025, 3, 12, 8, 0, 0), Task("Test").Start.Date);
+            Assert.Equal(new DateTime(2025, 3, 14, 17, 0, 0), AppActivity.MPPFile.ProjectHeader.FinishDate);
+        }
+
+        [Fact]
+        public void UndoOfAnOutdentRestoresTheParent()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Write specification", null);
+            TapTop(Resource.Id.ribbonTaskOutdent);
+            Assert.Equal("Write specification", Task("Review specification").ParentTask.Name);
+
+            TapTop(Resource.Id.ribbonTaskUndo);
+            Assert.Equal("Design", Task("Review specification").ParentTask.Name);
+            Assert.Equal(2, Task("Write specification").OutlineLevel);
+            Assert.Equal("2 days", Task("Write specification").Duration.ToString());
+
+            TapTop(Resource.Id.ribbonTaskRedo);
+            Assert.Equal("Write specification", Task("Review specification").ParentTask.Name);
+        }
+
+        [Fact]
         public void InsertAndTaskInformationOkKeepTheFocusedRow()
         {
             var tablet = OpenSample();

@@ -86,6 +86,46 @@ namespace Tests
             AssertProject(file);
         }
 
+        [Fact]
+        public void ResourceTypedIntoResourceNamesSurvivesSaveAndReopen()
+        {
+            var file = LoadProject();
+            Assert.True(file.getTaskByUniqueID(2).SetField(FieldConstants.TASK_RESOURCE_NAMES, "Anna,Carl"));
+            string contentType;
+            var reopened = new MPPFile("project.mpp", 0, new Lang(), null);
+            reopened.Reprocess(file.Save("MPP", out contentType));
+            var carl = reopened.AllResources.Cast<Resource>().Single(r => r.Name == "Carl");
+            Assert.Equal("Anna,Carl", reopened.getTaskByUniqueID(2).ResourceNames);
+            Assert.Equal(3, carl.UniqueID);
+            Assert.Same(carl, reopened.getTaskByUniqueID(2).ResourceAssignments.Cast<ResourceAssignment>().Last().Resource);
+        }
+
+        [Fact]
+        public void EuroSurvivesSaveAndReopen()
+        {
+            var file = LoadProject();
+            file.CurrencySettings.CurrencyName = Array.IndexOf(CurrencySettings.CURRENCIES, "EUR");
+            file.CurrencySettings.CurrencySymbol = "€";
+            file.CurrencySettings.SymbolPosition = 3;
+            string contentType;
+            var reopened = Load(file.Save("XML", out contentType)).CurrencySettings;
+            Assert.Equal(("EUR", "€", 3), (reopened.getCurrencyName(), reopened.CurrencySymbol, reopened.SymbolPosition));
+        }
+
+        [Fact]
+        public void RecurringTaskSurvivesSaveAndReopen()
+        {
+            var file = LoadProject();
+            var planning = file.getTaskByUniqueID(1);
+            planning.Recurring = new MPPBool(file, true);
+            planning.RecurringTask = new RecurringTask(file) { Name = "Planning", NumberOfOccurrences = 2, WeeklyBoxDayOfWeekIndex = "0100000", StartDate = new DateTime(2025, 3, 3, 8, 0, 0) };
+            string contentType;
+            var reopened = Load(file.Save("XML", out contentType)).getTaskByUniqueID(1);
+            Assert.True(reopened.Recurring.Bool);
+            var pattern = reopened.RecurringTask;
+            Assert.Equal((2, "0100000", new DateTime(2025, 3, 3, 8, 0, 0)), (pattern.NumberOfOccurrences, pattern.WeeklyBoxDayOfWeekIndex, pattern.StartDate));
+        }
+
         [Theory]
         [InlineData("")]
         [InlineData("<Tasks><Task/></Tasks>")]

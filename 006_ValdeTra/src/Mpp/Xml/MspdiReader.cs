@@ -192,6 +192,7 @@ namespace ValdeTra.Mpp
             if (Child(p, "CurrencySymbol") != null) m_file.CurrencyFormat.CurrencySymbol = Text(p, "CurrencySymbol");
             if (Child(p, "CurrencyDigits") != null) m_file.CurrencyFormat.CurrencyDecimalDigits = Int(p, "CurrencyDigits");
             if (Child(p, "CurrencyCode") != null) m_file.CurrencySettings.CurrencyCode = Text(p, "CurrencyCode");
+            if (Child(p, "CurrencySymbolPosition") != null) m_file.CurrencySettings.SymbolPosition = Int(p, "CurrencySymbolPosition");
         }
 
         /// <summary>MSPDI WorkFormat: 1 minutes, 2 hours, 3 days, 4 weeks, 5 months.</summary>
@@ -378,6 +379,15 @@ namespace ValdeTra.Mpp
             t.Milestone = new MPPBool(f, Bool(e, "Milestone"));
             t.Critical = new MPPBool(f, Bool(e, "Critical"));
             t.Estimated = new MPPBool(f, Bool(e, "Estimated"));
+            t.Recurring = new MPPBool(f, Bool(e, "Recurring"));
+            var recurrence = Child(e, "RecurringData");
+            if (recurrence != null)
+            {
+                var pattern = t.addRecurringTask();
+                foreach (var p in typeof(RecurringTask).GetProperties().Where(p => Child(recurrence, p.Name) != null))
+                    p.SetValue(pattern, p.PropertyType == typeof(DateTime) ? DateTime.Parse(Text(recurrence, p.Name), CultureInfo.InvariantCulture)
+                        : Convert.ChangeType(Text(recurrence, p.Name), p.PropertyType, CultureInfo.InvariantCulture));
+            }
             t.HideBar = new MPPBool(f, Bool(e, "HideBar"));
             t.Rollup = new MPPBool(f, Bool(e, "Rollup"));
             t.IgnoreResourceCalendar = new MPPBool(f, Bool(e, "IgnoreResourceCalendar"));
