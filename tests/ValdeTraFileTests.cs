@@ -120,7 +120,7 @@ namespace Tests
             planning.Recurring = new MPPBool(file, true);
             planning.RecurringTask = new RecurringTask(file) { Name = "Planning", NumberOfOccurrences = 2, WeeklyBoxDayOfWeekIndex = "0100000", StartDate = new DateTime(2025, 3, 3, 8, 0, 0) };
             string contentType;
-            var reopened = Load(file.Save("XML", out contentType)).getTaskByUniqueID(1);
+            var reopened = Load(file.Save("MPP", out contentType)).getTaskByUniqueID(1);
             Assert.True(reopened.Recurring.Bool);
             var pattern = reopened.RecurringTask;
             Assert.Equal((2, "0100000", new DateTime(2025, 3, 3, 8, 0, 0)), (pattern.NumberOfOccurrences, pattern.WeeklyBoxDayOfWeekIndex, pattern.StartDate));

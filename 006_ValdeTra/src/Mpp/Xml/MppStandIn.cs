@@ -6,7 +6,8 @@ namespace ValdeTra.Mpp
     // package reads .mpp files. These members keep a project "as .mpp" in the same Microsoft
     // Project XML (MSPDI) that ImportFromXML and Save("XML") read and write, so what the app saves
     // as .mpp it reads back; .mpp files made by other programs are not read (they fail with
-    // MPXException("kException_ErrReading")).
+    // MPXException("kException_ErrReading")). As .mpp does, it keeps recurring tasks' patterns
+    // (a RecurringData element of each such task), which MSPDI has no place for.
     public partial class MPPFile
     {
         /// <summary>
@@ -31,7 +32,7 @@ namespace ValdeTra.Mpp
         /// </summary>
         public void SaveMPP(Stream stream)
         {
-            new MspdiWriter(this).Write(stream);
+            new MspdiWriter(this, true).Write(stream);
         }
     }
 }

@@ -15,10 +15,13 @@ namespace ValdeTra.Mpp
     {
         private static readonly XNamespace Ns = MspdiReader.Ns;
         private readonly MPPFile m_file;
+        private readonly bool m_recurrence;
 
-        internal MspdiWriter(MPPFile file)
+        /// <param name="recurrence">writes recurring tasks' patterns, which .mpp holds and MSPDI does not</param>
+        internal MspdiWriter(MPPFile file, bool recurrence = false)
         {
             m_file = file;
+            m_recurrence = recurrence;
         }
 
         internal void Write(Stream stream)
@@ -249,7 +252,7 @@ namespace ValdeTra.Mpp
                 BaselineOf(t),
                 E("Active", Bool(t.Active == null || t.Active.Bool)),
                 E("Manual", Bool(t.IsManual)),
-                RecurrenceOf(t));
+                m_recurrence ? RecurrenceOf(t) : null);
         }
 
         /// <summary>A recurring task's pattern, as the Recurring Task Information dialog set it: RecurringTask's values by name.</summary>
