@@ -151,6 +151,33 @@ namespace Tests
             Assert.Contains("Develop", AppDevice.Texts(Host.Dialogs.Last().Window.DecorView));
         }
 
+        [Fact]
+        public void ASidewaysDragMovesTheTimescalesFirstDate()
+        {
+            var tablet = OpenSample();
+            var chart = Chart(tablet);
+            System.Func<byte[]> timescale = () =>
+            {
+                Frame(tablet);
+                var view = chart.GetChildAt(0);
+                using var bitmap = Bitmap.CreateBitmap(view.Width, view.Height, Bitmap.Config.Argb8888);
+                view.Draw(new Canvas(bitmap));
+                var png = new MemoryStream();
+                bitmap.Compress(Bitmap.CompressFormat.Png, 100, png);
+                return png.ToArray();
+            };
+            var before = timescale();
+
+            var bars = chart.GetChildAt(1);
+            long time = System.Environment.TickCount64;
+            bars.DispatchTouchEvent(MotionEvent.Obtain(time, time, MotionEventActions.Down, 600, 100, 0));
+            bars.DispatchTouchEvent(MotionEvent.Obtain(time, time + 50, MotionEventActions.Move, 100, 100, 0));
+            bars.DispatchTouchEvent(MotionEvent.Obtain(time, time + 100, MotionEventActions.Up, 100, 100, 0));
+
+            Assert.NotEqual(0, chart.ganttControl.hScrollBar.Value);
+            Assert.NotEqual(before, timescale());
+        }
+
         // Print and export
 
         [Fact]

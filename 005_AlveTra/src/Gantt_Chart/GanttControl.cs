@@ -50,7 +50,11 @@ namespace AlveTra.Gantt_Chart
         hScrollBar.RaiseEvents = true;
       }
       gantt.SetTimescale(view, file.EarliestStart, hScrollBar.Value);
-      mHeader = new DrawHeader(view, view.Timescale, gantt.StartDate, file.EarliestStart, file.ProjectHeader.FinishDate, file.DatePattern, this);
+      // one header for the timescale view that drew it at set-up; it follows the chart's start date
+      if (mHeader == null)
+        mHeader = new DrawHeader(view, view.Timescale, gantt.StartDate, file.EarliestStart, file.ProjectHeader.FinishDate, file.DatePattern, this);
+      else
+        mHeader.SetDate(gantt.StartDate);
       Invalidate(true);
     }
 
