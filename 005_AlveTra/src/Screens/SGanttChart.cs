@@ -66,7 +66,12 @@ namespace AlveTra.Screens
       if (ganttControl.ShowZoomGantt == null)
         return;
       int width = ganttControl.panelTasks.Width > 0 ? ganttControl.panelTasks.Width : ganttControl.Width;
-      int offset = ganttControl.ShowZoomGantt(View.Timescale, mFile.DatePattern, AllTasks, mFile.EarliestStart, mFile.ProjectHeader.FinishDate, width, false);
+      // "Selected tasks" fits the selected rows' tasks; all of them when none is selected
+      ValdeTra.Support.Collections.ArrayList tasks = new ValdeTra.Support.Collections.ArrayList();
+      foreach (AlveTra.GridControl.TRow row in gridControl.GetSelectedRows())
+        if (row.Tag is Task)
+          tasks.Add(row.Tag);
+      int offset = ganttControl.ShowZoomGantt(View.Timescale, mFile.DatePattern, tasks.Count > 0 ? tasks : AllTasks, mFile.EarliestStart, mFile.ProjectHeader.FinishDate, width, false);
       // int.MinValue: the dialog has not been answered yet; its OK hands the offset on itself.
       if (offset != int.MinValue)
         ganttControl.AfterShowZoom(offset);
