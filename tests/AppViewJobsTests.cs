@@ -83,6 +83,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ResourceCostOverbudgetFilterListsTheResourceOverBudget()
+        {
+            var tablet = OpenSample();
+            var anna = AppActivity.MPPFile.AllResources.Cast<ValdeTra.Mpp.Resource>().First(r => r.Name == "Anna Berg");
+            anna.BaselineCost = new ValdeTra.Mpp.MPPCost(AppActivity.MPPFile, 1m); // the others have no baseline
+            Tap(tablet, Resource.Id.resourceSheetBtn);
+            Frame(tablet);
+
+            Tap(tablet, Resource.Id.projectMenuBtn);
+            TapTop(Resource.Id.ribbonProjectFilter);
+            TapText("Cost Overbudget");
+
+            var screen = ((ResourceSheetFragment)tablet.ViewsScreen.CurrentFragment).ScreenControl;
+            Assert.Equal(new[] { "Anna Berg" }, screen.GetGridControl().TRows.Cast<TRow>().Select(row => ((ValdeTra.Mpp.Resource)row.Tag).Name));
+        }
+
+        [Fact]
         public void ZoomToAMonthChangesTheGanttTimescale()
         {
             var tablet = OpenSample();

@@ -31,11 +31,11 @@ namespace ValdeTra.Mpp
             set { Table = mFile.Tables.FirstOrDefault(t => t.Name == value) ?? Table; }
         }
 
-        /// <summary>The view's filter, chosen by name among the file's filters.</summary>
+        /// <summary>The view's filter, chosen by name among the file's filters of the view's items.</summary>
         public string FilterName
         {
             get { return Filter != null ? Filter.Name : ""; }
-            set { Filter = mFile.Filters.FirstOrDefault(f => f.Name == value) ?? Filter; }
+            set { Filter = mFile.Filters.FirstOrDefault(f => f.Name == value && f.Type == ItemsType) ?? Filter; }
         }
 
         ArrayList Shown(ArrayList items)
