@@ -81,7 +81,8 @@ namespace ValdeTra.Mpp
 
         /// <summary>
         /// Shows or hides the critical path: adds a red bar style for critical tasks after the
-        /// others (the last matching style draws the bar), or removes it.
+        /// others (the last matching style draws the bar), or removes it. The links take their
+        /// bars' colour again.
         /// </summary>
         public void ToggleCriticalPath()
         {
@@ -89,6 +90,7 @@ namespace ValdeTra.Mpp
             if (critical != null)
             {
                 BarStyles.Remove(critical);
+                SetLinksColors();
                 return;
             }
             var task = BarStyles.Cast<BarStyleGanttChart>().FirstOrDefault(b => b.Style_Name == "Task");
@@ -100,6 +102,13 @@ namespace ValdeTra.Mpp
                 Middle_Pattern = 1,
                 Middle_Color = 1
             });
+            SetLinksColors();
+        }
+
+        void SetLinksColors()
+        {
+            foreach (Task task in mFile.AllTasks.Cast<object>().OfType<Task>())
+                task.SetLinksColor(mFile, Name);
         }
 
         const string CriticalStyle = "Critical";
