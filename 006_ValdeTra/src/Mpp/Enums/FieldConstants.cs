@@ -34,6 +34,7 @@ namespace ValdeTra.Mpp
         public const int TASK_DURATION = 29;
         public const int TASK_REMAINING_DURATION = 31;
         public const int TASK_PERCENT_COMPLETE = 32;
+        public const int TASK_PERCENT_WORK_COMPLETE = 33;
         public const int TASK_START = 35;
         public const int TASK_FINISH = 36;
         public const int TASK_ACTUAL_START = 41;
