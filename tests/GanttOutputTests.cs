@@ -180,22 +180,40 @@ namespace Tests
 
         // Print and export
 
-        [Fact]
-        public void AGanttPdfPageHoldsTheBars()
+        /// <summary>The pages of the shown view exported to PDF from the backstage.</summary>
+        static List<string> ExportedPdfPages(TabletMainActivity tablet)
         {
-            var tablet = OpenSample();
             Tap(tablet, Resource.Id.fileMenuBtn);
             Until(() => tablet.BackstageScreen.IsVisible);
             Tap(tablet, Resource.Id.content_backstage_actionButtons_export);
             Tap(tablet, Resource.Id.containerButtonExportToPdf);
             var dialog = Host.Dialogs.Last();
-            dialog.FindViewById<Android.Widget.EditText>(Resource.Id.filenameEditText).Text = "gantt-" + System.Guid.NewGuid().ToString("N");
+            dialog.FindViewById<Android.Widget.EditText>(Resource.Id.filenameEditText).Text = "view-" + System.Guid.NewGuid().ToString("N");
             var path = Path.Combine(Host.ExternalStorage, Android.OS.Environment.DirectoryDownloads, dialog.FindViewById<Android.Widget.EditText>(Resource.Id.filenameEditText).Text + ".pdf");
             dialog.FindViewById<View>(Resource.Id.saveBtn).PerformClick();
             UiQueue.RunPending();
+            return PdfPages(File.ReadAllBytes(path));
+        }
+
+        [Fact]
+        public void AGanttPdfPageHoldsTheBars()
+        {
+            var tablet = OpenSample();
 
             // the Task bars' blue (84, 141, 212) fills rectangles
-            Assert.Contains(PdfPages(File.ReadAllBytes(path)), page => page.Contains(".3294 .5529 .8314 rg"));
+            Assert.Contains(ExportedPdfPages(tablet), page => page.Contains(".3294 .5529 .8314 rg"));
+        }
+
+        [Fact]
+        public void ATaskUsagePdfPageHoldsTheTimePhasedPart()
+        {
+            var tablet = OpenSample();
+            Tap(tablet, Resource.Id.taskUsageBtn);
+            Frame(tablet);
+            Frame(tablet); // the usage screen sizes its grid in its first two draws
+
+            // the timescale's cell lines (192, 192, 192) over the work per period
+            Assert.Contains(ExportedPdfPages(tablet), page => page.Contains(".7529 .7529 .7529 RG"));
         }
 
         [Fact]

@@ -317,14 +317,14 @@ namespace AlveTra.Screens
     }
 
     /// <summary>
-    /// Width of the grid on a page: a screen whose chart goes on over further pages prints the
+    /// Width of the grid on a page: a screen that prints a chart beside its grid prints the
     /// columns it shows (as wide as its grid is on screen), the others all columns.
     /// </summary>
     float GridPrintWidth(float pageWidth)
     {
       AlveTra.GridControl.GridControl grid = GetGridControl();
       float width = grid.ShownColumnsWidth(0);
-      if (ChartPrintWidth > 0 && grid.Width > 0)
+      if (PrintsChart && grid.Width > 0)
         width = Math.Min(width, grid.Width);
       return Math.Min(width, pageWidth);
     }
@@ -393,6 +393,12 @@ namespace AlveTra.Screens
     /// 0 when the screen prints its chart only in the room the grid leaves.
     /// </summary>
     protected virtual float ChartPrintWidth { get { return 0; } }
+
+    /// <summary>
+    /// The screen prints a chart beside its grid: one that goes on over further pages, or the
+    /// usage screens' time-phased part.
+    /// </summary>
+    protected virtual bool PrintsChart { get { return ChartPrintWidth > 0; } }
 
     /// <summary>
     /// Prints the chart beside the grid's rows, from the x of shift in the chart on; a screen

@@ -43,6 +43,8 @@ namespace Velvario.HPV_Solo.Screens.Resource_Usage
 			resUsage.Init(file, View);
 		}
 
+		protected override bool PrintsChart { get { return true; } }
+
 		/// <summary>
 		/// The timescale over the work per period of the page's rows.
 		/// </summary>

@@ -53,6 +53,8 @@ namespace Velvario.HPV_Solo.Screens.Task_Usage
 			ScrollRangeUpdate();
 		}
 
+		protected override bool PrintsChart { get { return true; } }
+
 		/// <summary>
 		/// The timescale over the work per period of the page's rows.
 		/// </summary>
