@@ -267,6 +267,17 @@ namespace Tests
         }
 
         [Fact]
+        public void CashFlowTotalOfTheSampleEqualsItsCost()
+        {
+            var tablet = OpenSample();
+
+            ReportHtml(tablet, Resource.Id.ribbonReportCosts, "Cash Flow");
+
+            var total = (PrileFen.CashFlowReport.CFItem)((PrileFen.CashFlowReport)ReportFragment.Report).Items.Cast<object>().Last();
+            Assert.Equal(AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().Single(t => t.UniqueID == 0).Cost.Cost, total.values.Last());
+        }
+
+        [Fact]
         public void CriticalTasksReportListsTheSamplesCriticalTasks()
         {
             var tablet = OpenSample();

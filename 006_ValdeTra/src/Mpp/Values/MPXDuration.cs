@@ -67,6 +67,8 @@ namespace ValdeTra.Mpp
     /// <summary>The resource types, as the reports name them.</summary>
     public static class ExtResourceType
     {
-        public const MPPResourceTypeEnum Work = MPPResourceTypeEnum.Work;
+        // The Cash Flow's "Work" assignments are those whose cost is spread over the task as a
+        // whole (cost resources): a work resource's cost comes from its time-phased hours at its rate.
+        public const MPPResourceTypeEnum Work = MPPResourceTypeEnum.Cost;
     }
 }
