@@ -7,8 +7,8 @@ namespace ValdeTra.Mpp
     {
         mwpDuration,
         /// <summary>
-        /// The value is a work (in tenths of minutes) times 100, shown as a percentage of one unit
-        /// of the duration's type: 30000 with hours is "50%".
+        /// The value is a work (in tenths of minutes) times 100, shown as a percentage of a working
+        /// day: 480000 (8 hours) is "100%" with the standard 8-hour day.
         /// </summary>
         mwpPercentComplete
     }
@@ -46,7 +46,7 @@ namespace ValdeTra.Mpp
         public string ToString(Lang lang, MPPFile file)
         {
             if (m_durationType == DurationType.mwpPercentComplete)
-                return MPPUtility.FormatAmount((decimal)(Duration / (MPPUtility.MinutesPerUnit(file, m_units) * 10)), TimeUnitsEnum.PERCENT);
+                return MPPUtility.FormatAmount((decimal)(Duration / (MPPUtility.MinutesPerUnit(file, TimeUnitsEnum.DAYS) * 10)), TimeUnitsEnum.PERCENT);
             return MPPUtility.FormatAmount((decimal)Duration, m_units);
         }
     }
