@@ -89,7 +89,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TaskUsageReportBooksWorkInTheStartWeekAndTotalsIt()
+        public void TaskUsageReportBooksWorkInTheWeeksItIsDoneAndTotalsIt()
         {
             var file = LoadProject();
             var report = new UsageReport(file, Settings(file), new UsageReport.rpDefinition { Name = "Task Usage" });
@@ -98,7 +98,8 @@ namespace Tests
             Assert.Equal(4, report.HItems.Count);
             var total = (UsageReport.CFItem)report.Items[report.Items.Count - 1];
             Assert.Equal("Total", total.name);
-            Assert.Equal(new[] { 28m, 0m, 0m, 28m }, total.values);
+            // Survey 16 h and Layout's Thursday (4 h at 50%), then Layout's Monday and Tuesday
+            Assert.Equal(new[] { 20m, 8m, 0m, 28m }, total.values);
         }
 
         [Fact]

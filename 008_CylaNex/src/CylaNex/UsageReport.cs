@@ -270,23 +270,20 @@ namespace CylaNex
 						if (h.date > DateTime.MinValue)  //   If not total
 						{
 							DateTime date1 = h.date.AddDays(7);
-							// All of a task's work is booked to the single week containing its
-							// start date; it is not spread over the task's duration.
-							if (aC.task.Start >= h.date && aC.task.Start < date1)      //  if start is in week   
+							// A task's work is booked to the weeks it is done in, as its
+							// assignments' time-phased data gives it.
+							if (aC.task.Start < date1 && aC.task.Finish > h.date)      //  if the task works in the week
 							{
 								if (aC.isResource == false)
-									aC.values[k1] = aC.task.Work.Work;
+									aC.values[k1] = WorkInWeek(aC.task, null, h.date, date1);
 								else
-									aC.values[k1] = aC.assignment.Work.Work;
+									aC.values[k1] = WorkInWeek(aC.task, aC.assignment, h.date, date1);
 								// Summary rows get their values filled but are flagged hidden, so
 								// their work is left out of the row total and their cells are
 								// drawn blank.
 								aC.hidden = aC.task.Summary;
 								if (!aC.hidden)
-									if (aC.isResource == false)
-										aSum += aC.task.Work.Work;
-									else
-										aSum += aC.assignment.Work.Work;
+									aSum += aC.values[k1];
 							}
 						}
 						else
@@ -315,10 +312,7 @@ namespace CylaNex
 						// each task.
 						if (!aTask.IsNull && aTask.UniqueID > 0 && !aTask.Summary && IsVisible(aTask))
 						{
-							if (aTask.Start >= h2.date && aTask.Start < date1)      //  if start is in week
-							{
-								aSum += aTask.Work.Work;
-							}
+							aSum += WorkInWeek(aTask, null, h2.date, date1);
 						}
 					}
 					// With no items there is no Total row, so the column totals are skipped. For
@@ -429,20 +423,17 @@ namespace CylaNex
 
 							if (aC.isResource)
 							{
-								// A resource row adds up every assignment for that resource on any
-								// task starting in the week, including summary tasks.
+								// A resource row adds up the work of every assignment for that
+								// resource in the week, including summary tasks.
 								decimal summa = 0;
 								foreach (ValdeTra.Mpp.Task aTask in mReportFile.AllTasks)
 								{
-									if ((aTask.Start >= h.date) && (aTask.Start < date1))
+									foreach (ResourceAssignment aRA in aTask.ResourceAssignments)
 									{
-										foreach (ResourceAssignment aRA in aTask.ResourceAssignments)
-										{
-											// Resources are matched by name, not by identity, so
-											// two resources with the same name share their totals.
-											if (aRA.ResourceName == aC.resource.Name)
-												summa += aRA.Work.Work;
-										}
+										// Resources are matched by name, not by identity, so
+										// two resources with the same name share their totals.
+										if (aRA.ResourceName == aC.resource.Name)
+											summa += WorkInWeek(aTask, aRA, h.date, date1);
 									}
 								}
 								aC.values[k1] = summa;
@@ -450,10 +441,10 @@ namespace CylaNex
 							}
 							else
 							{
-								if (aC.task.Start >= h.date && aC.task.Start < date1)      //  if start is in week
+								if (aC.task.Start < date1 && aC.task.Finish > h.date)      //  if the task works in the week
 								{
-									aC.values[k1] = aC.assignment.Work.Work;
-									aSum += aC.assignment.Work.Work;
+									aC.values[k1] = WorkInWeek(aC.task, aC.assignment, h.date, date1);
+									aSum += aC.values[k1];
 								}
 							}
 						}
@@ -480,10 +471,7 @@ namespace CylaNex
 						// report does not filter on visibility.
 						if (!aTask.IsNull && aTask.UniqueID > 0 && !aTask.Summary)
 						{
-							if (aTask.Start >= h2.date && aTask.Start < date1)      //  if start is in week
-							{
-								aSum += aTask.Work.Work;
-							}
+							aSum += WorkInWeek(aTask, null, h2.date, date1);
 						}
 					}
 					if (Items.Count > 0)
@@ -500,6 +488,19 @@ namespace CylaNex
 
 				k1 += 1;
 			}
+		}
+
+		/// <summary>
+		/// The hours of work from start until next of the assignment (null: of all the task's work
+		/// assignments), as the time-phased data gives them at the assignment's units.
+		/// </summary>
+		static decimal WorkInWeek(ValdeTra.Mpp.Task task, ResourceAssignment assignment, DateTime start, DateTime next)
+		{
+			decimal work = 0;
+			foreach (ResourceAssignment aRA in task.ResourceAssignments)
+				if (aRA == assignment || (assignment == null && aRA.Resource != null && aRA.Resource.IsWork()))
+					work += (decimal)aRA.TPDList.GetDurationForInterval(start, next, false).Duration * aRA.AssignmentPeakUnits;
+			return work;
 		}
 
 		private bool IsVisible(ValdeTra.Mpp.Task task)
