@@ -278,6 +278,18 @@ namespace Tests
         }
 
         [Fact]
+        public void SlippingTasksReportListsTheSlippedTask()
+        {
+            var tablet = OpenSample();
+            var develop = AppViewJobsTests.Task("Develop");
+            develop.BaselineFinish = new ValdeTra.Mpp.MPPDate(AppActivity.MPPFile, develop.Finish.Date.AddDays(-1)); // the others have no baseline
+
+            ReportHtml(tablet, Resource.Id.ribbonReportCurrentActivities, "Slipping Tasks");
+
+            Assert.Equal(new[] { "Develop" }, ((CylaNex.SimpleReport)ReportFragment.Report).mGrid.TRows.Select(r => ((MppTask)r.Tag).Name));
+        }
+
+        [Fact]
         public void CriticalTasksReportListsTheSamplesCriticalTasks()
         {
             var tablet = OpenSample();

@@ -52,8 +52,12 @@ namespace ValdeTra.Mpp
                 decimal a, b;
                 int c;
                 var date = task != null && wanted is DateTime ? MPPFields.GetTaskPropertyValue(Field, task) as MPPDate : null;
+                // a date compared with another date field of the task ("Finish is greater than [Baseline Finish]")
+                var other = task != null && ValueField >= 0 ? MPPFields.GetTaskPropertyValue(ValueField, task) as MPPDate : null;
                 if (date != null)
                     c = date.Date.Date.CompareTo(((DateTime)wanted).Date);
+                else if (other != null && MPPFields.GetTaskPropertyValue(Field, task) is MPPDate mine)
+                    c = mine.Date.CompareTo(other.Date);
                 // A number with a unit ("5 days", "100%") compares as its number.
                 else if (decimal.TryParse(s_number.Match(text).Groups[1].Value, NumberStyles.Any, CultureInfo.CurrentCulture, out a) && decimal.TryParse(ValueField >= 0 ? s_number.Match(value).Groups[1].Value : value, NumberStyles.Any, CultureInfo.CurrentCulture, out b))
                     c = a.CompareTo(b);

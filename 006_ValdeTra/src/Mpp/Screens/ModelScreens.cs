@@ -163,14 +163,15 @@ namespace ValdeTra.Mpp
 
         /// <summary>
         /// One of the built-in tables, by its English name (Entry, Cost, Earned Value, Summary,
-        /// Usage, Variance, Work; for resources also Entry - Work Resources and Entry - Material
-        /// Resources), with Microsoft Project's columns for the fields the model has. The name is
+        /// Usage, Variance, Work, the risk reports' Risk Report Table; for resources also Entry - Work
+        /// Resources and Entry - Material Resources), with Microsoft Project's columns for the fields the model has. The name is
         /// the language's (kTable_...). A name that is not built in gets the Entry columns.
         /// </summary>
         public Table(string name, bool resourceFlag, Lang lang)
         {
             Name = StandardViews.Localized(lang, "kTable_", name);
             ResourceFlag = resourceFlag;
+            ShowInMenu = name != "Risk Report Table"; // the risk reports' table
             int[] fields;
             if (!(resourceFlag ? StandardViews.ResourceTables : StandardViews.TaskTables).TryGetValue(name, out fields))
                 fields = (resourceFlag ? StandardViews.ResourceTables : StandardViews.TaskTables)["Entry"];

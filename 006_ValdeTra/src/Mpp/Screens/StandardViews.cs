@@ -25,7 +25,8 @@ namespace ValdeTra.Mpp
             { "Summary", new[] { 23, 14, 29, 35, 36, 32, 5, 0 } },
             { "Usage", new[] { 23, 14, 0, 29, 35, 36 } },
             { "Variance", new[] { 23, 14, 35, 36, 43, 44 } },
-            { "Work", new[] { 23, 14, 0, 1, 2, 4, 33 } }
+            { "Work", new[] { 23, 14, 0, 1, 2, 4, 33 } },
+            { "Risk Report Table", new[] { 23, 14, 29, 35, 36, 49 } }
         };
 
         /// <summary>The columns of the resource tables (GetResourceFieldText numbers).</summary>
@@ -57,7 +58,7 @@ namespace ValdeTra.Mpp
         /// <summary>
         /// The filters: items, whether values are asked for, and the tests (field, test, value;
         /// a value that is a number is the field of the item compared with). Filters that need
-        /// fields the model lacks (Slipping Tasks, Resources - Work) are not built.
+        /// fields the model lacks (Resources - Work) are not built.
         /// </summary>
         private static readonly Dictionary<string, object[]> Filters = new Dictionary<string, object[]>
         {
@@ -68,6 +69,7 @@ namespace ValdeTra.Mpp
             { "In Progress Tasks", new object[] { ClassType.Task, false, 41, "does not equal", "NA", 42, "equals", "NA" } },
             { "Milestones", new object[] { ClassType.Task, false, 24, "equals", "Yes" } },
             { "Should Start By...", new object[] { ClassType.Task, true, 35, "is less than", "", 41, "equals", "NA" } },
+            { "Slipping Tasks", new object[] { ClassType.Task, false, 42, "equals", "NA", 44, "does not equal", "NA", 36, "is greater than", 44 } },
             { "Summary Tasks", new object[] { ClassType.Task, false, 92, "equals", "Yes" } },
             { "Top Level Tasks", new object[] { ClassType.Task, false, 85, "equals", "1" } },
             { "Unstarted Tasks", new object[] { ClassType.Task, false, 41, "equals", "NA" } },
