@@ -151,24 +151,69 @@ namespace Tests
             Assert.Contains("Develop", AppDevice.Texts(Host.Dialogs.Last().Window.DecorView));
         }
 
-        // Print and export
-
         [Fact]
-        public void AGanttPdfPageHoldsTheBars()
+        public void ASidewaysDragMovesTheTimescalesFirstDate()
         {
             var tablet = OpenSample();
+            var chart = Chart(tablet);
+            System.Func<byte[]> timescale = () =>
+            {
+                Frame(tablet);
+                var view = chart.GetChildAt(0);
+                using var bitmap = Bitmap.CreateBitmap(view.Width, view.Height, Bitmap.Config.Argb8888);
+                view.Draw(new Canvas(bitmap));
+                var png = new MemoryStream();
+                bitmap.Compress(Bitmap.CompressFormat.Png, 100, png);
+                return png.ToArray();
+            };
+            var before = timescale();
+
+            var bars = chart.GetChildAt(1);
+            long time = System.Environment.TickCount64;
+            bars.DispatchTouchEvent(MotionEvent.Obtain(time, time, MotionEventActions.Down, 600, 100, 0));
+            bars.DispatchTouchEvent(MotionEvent.Obtain(time, time + 50, MotionEventActions.Move, 100, 100, 0));
+            bars.DispatchTouchEvent(MotionEvent.Obtain(time, time + 100, MotionEventActions.Up, 100, 100, 0));
+
+            Assert.NotEqual(0, chart.ganttControl.hScrollBar.Value);
+            Assert.NotEqual(before, timescale());
+        }
+
+        // Print and export
+
+        /// <summary>The pages of the shown view exported to PDF from the backstage.</summary>
+        static List<string> ExportedPdfPages(TabletMainActivity tablet)
+        {
             Tap(tablet, Resource.Id.fileMenuBtn);
             Until(() => tablet.BackstageScreen.IsVisible);
             Tap(tablet, Resource.Id.content_backstage_actionButtons_export);
             Tap(tablet, Resource.Id.containerButtonExportToPdf);
             var dialog = Host.Dialogs.Last();
-            dialog.FindViewById<Android.Widget.EditText>(Resource.Id.filenameEditText).Text = "gantt-" + System.Guid.NewGuid().ToString("N");
+            dialog.FindViewById<Android.Widget.EditText>(Resource.Id.filenameEditText).Text = "view-" + System.Guid.NewGuid().ToString("N");
             var path = Path.Combine(Host.ExternalStorage, Android.OS.Environment.DirectoryDownloads, dialog.FindViewById<Android.Widget.EditText>(Resource.Id.filenameEditText).Text + ".pdf");
             dialog.FindViewById<View>(Resource.Id.saveBtn).PerformClick();
             UiQueue.RunPending();
+            return PdfPages(File.ReadAllBytes(path));
+        }
+
+        [Fact]
+        public void AGanttPdfPageHoldsTheBars()
+        {
+            var tablet = OpenSample();
 
             // the Task bars' blue (84, 141, 212) fills rectangles
-            Assert.Contains(PdfPages(File.ReadAllBytes(path)), page => page.Contains(".3294 .5529 .8314 rg"));
+            Assert.Contains(ExportedPdfPages(tablet), page => page.Contains(".3294 .5529 .8314 rg"));
+        }
+
+        [Fact]
+        public void ATaskUsagePdfPageHoldsTheTimePhasedPart()
+        {
+            var tablet = OpenSample();
+            Tap(tablet, Resource.Id.taskUsageBtn);
+            Frame(tablet);
+            Frame(tablet); // the usage screen sizes its grid in its first two draws
+
+            // the timescale's cell lines (192, 192, 192) over the work per period
+            Assert.Contains(ExportedPdfPages(tablet), page => page.Contains(".7529 .7529 .7529 RG"));
         }
 
         [Fact]
@@ -219,6 +264,29 @@ namespace Tests
 
             Assert.Contains("Chris Dale", html);
             Assert.DoesNotContain("Ben Carter", html);
+        }
+
+        [Fact]
+        public void CashFlowTotalOfTheSampleEqualsItsCost()
+        {
+            var tablet = OpenSample();
+
+            ReportHtml(tablet, Resource.Id.ribbonReportCosts, "Cash Flow");
+
+            var total = (PrileFen.CashFlowReport.CFItem)((PrileFen.CashFlowReport)ReportFragment.Report).Items.Cast<object>().Last();
+            Assert.Equal(AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().Single(t => t.UniqueID == 0).Cost.Cost, total.values.Last());
+        }
+
+        [Fact]
+        public void SlippingTasksReportListsTheSlippedTask()
+        {
+            var tablet = OpenSample();
+            var develop = AppViewJobsTests.Task("Develop");
+            develop.BaselineFinish = new ValdeTra.Mpp.MPPDate(AppActivity.MPPFile, develop.Finish.Date.AddDays(-1)); // the others have no baseline
+
+            ReportHtml(tablet, Resource.Id.ribbonReportCurrentActivities, "Slipping Tasks");
+
+            Assert.Equal(new[] { "Develop" }, ((CylaNex.SimpleReport)ReportFragment.Report).mGrid.TRows.Select(r => ((MppTask)r.Tag).Name));
         }
 
         [Fact]
