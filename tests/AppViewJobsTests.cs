@@ -57,6 +57,25 @@ namespace Tests
         }
 
         [Fact]
+        public void DoubleTapOnACalendarDayOpensItsDialogAndTheScreenIdles()
+        {
+            var tablet = OpenSample();
+            Tap(tablet, Resource.Id.calendarBtn);
+            Frame(tablet);
+
+            var day = Tree(tablet.Window.DecorView).OfType<ProjectViewer_android.Classes.Views.CalendarView.CalendarDayTextView>().First();
+            long time = Environment.TickCount64;
+            foreach (var at in new[] { time, time + 100 })
+            {
+                day.DispatchTouchEvent(MotionEvent.Obtain(at, at, MotionEventActions.Down, 10, 10, 0));
+                day.DispatchTouchEvent(MotionEvent.Obtain(at, at + 50, MotionEventActions.Up, 10, 10, 0));
+            }
+
+            Until(() => Host.Dialogs.Count == 1 && UiQueue.Count == 0);
+            Assert.Equal("Timescale", Windows().First().FindViewById<TextView>(Resource.Id.tvCalendarTitle).Text);
+        }
+
+        [Fact]
         public void SortByNameReordersTheGrid()
         {
             var tablet = OpenSample();

@@ -45,7 +45,8 @@ namespace Android.Widget
 				var old = text;
 				text = value;
 				TextChanged?.Invoke (this, new TextChangedEventArgs (value, 0, old.Length, value.Length));
-				RequestLayout ();
+				if (value != old)
+					RequestLayout ();
 			}
 		}
 
