@@ -183,5 +183,21 @@ namespace Tests
             TapText("plan.mpp");
             Until(() => ShowsCloudPlan(tablet));
         }
+
+        [Fact]
+        public void EmptySharePointAddressBringsTheAddressPromptBack()
+        {
+            var tablet = StartTablet();
+            Backstage(tablet, Resource.Id.content_backstage_actionButtons_open);
+            Tap(tablet, Resource.Id.openFromSharePoint);
+            Type("");
+            TapText("Ok");
+
+            // the page fails: the app shows the error and forgets the address
+            Until(() => Shows("Error"));
+            Host.Dialogs.Last().Dismiss();
+            Tap(tablet, Resource.Id.openFromSharePoint);
+            Until(() => Shows("Type in the Sharepoint Online server URL"));
+        }
     }
 }

@@ -14,7 +14,7 @@ using Android.Views;
 
 namespace Android.Webkit
 {
-	public enum ClientError { Unknown = -1, HostLookup = -2, Connect = -6, Timeout = -8 }
+	public enum ClientError { Unknown = -1, HostLookup = -2, Connect = -6, Timeout = -8, BadUrl = -12 }
 
 	[AttributeUsage (AttributeTargets.Method)]
 	public sealed class JavascriptInterfaceAttribute : Attribute { }
@@ -113,9 +113,13 @@ namespace Android.Webkit
 		}
 
 		/// <summary>GETs the address (POSTs the form when there is one) with the cookies kept for its host, not following redirects;
-		/// the answer is handled on the UI queue.</summary>
+		/// the answer (or, for a malformed address, the error) is handled on the UI queue.</summary>
 		void Fetch (string url, string form, IDictionary<string, string> headers, int load)
 		{
+			if (!System.Uri.TryCreate (url, UriKind.Absolute, out _)) {
+				UiQueue (() => Arrived (new Response { Url = url, ErrorCode = ClientError.BadUrl, Error = "net::ERR_INVALID_URL" }, load));
+				return;
+			}
 			var request = new HttpRequestMessage (form == null ? HttpMethod.Get : HttpMethod.Post, StandInHosts.Map (url));
 			request.Headers.TryAddWithoutValidation ("User-Agent", Settings.UserAgentString);
 			var cookie = CookieManager.Instance.GetCookie (url);
