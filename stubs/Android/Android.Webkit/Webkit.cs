@@ -286,11 +286,38 @@ namespace Android.Webkit
 		}
 	}
 
-	/// <summary>Cookies by host, kept in memory.</summary>
+	/// <summary>Cookies by host, kept in app_webview/cookies under the app's data folder (one line a cookie: "host name=value"),
+	/// so that they outlive the app's start, as Android keeps them.</summary>
 	public class CookieManager : Java.Lang.Object
 	{
-		readonly Dictionary<string, Dictionary<string, string>> cookies = new Dictionary<string, Dictionary<string, string>> ();
+		Dictionary<string, Dictionary<string, string>> jars;
+		string jarsFile;
 		public static CookieManager Instance { get; } = new CookieManager ();
+
+		static string StoreFile => System.IO.Path.Combine (Android.App.Host.DataDirectory, "app_webview", "cookies");
+
+		Dictionary<string, Dictionary<string, string>> cookies {
+			get {
+				if (jarsFile != StoreFile) {
+					jarsFile = StoreFile;
+					jars = new Dictionary<string, Dictionary<string, string>> ();
+					foreach (var line in System.IO.File.Exists (jarsFile) ? System.IO.File.ReadAllLines (jarsFile) : new string[0]) {
+						var parts = line.Split (new[] { ' ' }, 2);
+						int eq = parts[1].IndexOf ('=');
+						if (!jars.ContainsKey (parts[0]))
+							jars[parts[0]] = new Dictionary<string, string> ();
+						jars[parts[0]][parts[1].Substring (0, eq)] = parts[1].Substring (eq + 1);
+					}
+				}
+				return jars;
+			}
+		}
+
+		void Save ()
+		{
+			System.IO.Directory.CreateDirectory (System.IO.Path.GetDirectoryName (StoreFile));
+			System.IO.File.WriteAllLines (StoreFile, cookies.SelectMany (jar => jar.Value.Select (c => jar.Key + " " + c.Key + "=" + c.Value)));
+		}
 
 		public bool AcceptCookie { get; private set; } = true;
 		public void SetAcceptCookie (bool accept) => AcceptCookie = accept;
@@ -308,6 +335,7 @@ namespace Android.Webkit
 			if (!cookies.TryGetValue (Host (url), out var jar))
 				cookies[Host (url)] = jar = new Dictionary<string, string> ();
 			jar[pair.Substring (0, eq).Trim ()] = pair.Substring (eq + 1).Trim ();
+			Save ();
 		}
 
 		public string GetCookie (string url)
@@ -323,11 +351,12 @@ namespace Android.Webkit
 		public void RemoveAllCookies (IValueCallback callback)
 		{
 			cookies.Clear ();
+			Save ();
 			callback?.OnReceiveValue (new Java.Lang.Boolean (true));
 		}
 
-		public void RemoveAllCookie () => cookies.Clear ();
-		public void RemoveSessionCookie () => cookies.Clear ();
+		public void RemoveAllCookie () => RemoveAllCookies (null);
+		public void RemoveSessionCookie () => RemoveAllCookies (null);
 		public void Flush () { }
 	}
 
