@@ -36,7 +36,7 @@ namespace AndroidX.RecyclerView.Widget
 				this.adapter.recyclerViews.Remove (this);
 			this.adapter = adapter;
 			adapter?.recyclerViews.Add (this);
-			Rebind ();
+			PostRebind ();
 		}
 
 		public void SetLayoutManager (LayoutManager layout)
