@@ -128,7 +128,8 @@ namespace Android.Widget
 		}
 	}
 
-	/// <summary>Children placed by their rules: parent edges, centre, and beside or below a sibling.</summary>
+	/// <summary>Children placed by their rules (parent edges, centre, beside, above or below a sibling, aligned with one), each
+	/// after the siblings that it is placed against.</summary>
 	public class RelativeLayout : ViewGroup
 	{
 		public const int True = -1;
@@ -149,10 +150,19 @@ namespace Android.Widget
 		protected override ViewGroup.LayoutParams GenerateLayoutParams (ViewGroup.LayoutParams p) => new LayoutParams (p);
 
 		// As Android's RelativeLayout does, a match_parent child is measured to all the room the layout is offered,
-		// and the layout takes that room with it.
+		// and the layout takes that room with it; otherwise it wraps the children as they are placed.
 		protected override void OnMeasure (int widthMeasureSpec, int heightMeasureSpec)
 		{
-			base.OnMeasure (Fill (widthMeasureSpec, true), Fill (heightMeasureSpec, false));
+			widthMeasureSpec = Fill (widthMeasureSpec, true);
+			heightMeasureSpec = Fill (heightMeasureSpec, false);
+			int right = 0, bottom = 0;
+			foreach (var (child, place) in Place (widthMeasureSpec, heightMeasureSpec, true)) {
+				var m = child.LayoutParameters as MarginLayoutParams;
+				right = Math.Max (right, place.Right + (m?.RightMargin ?? 0));
+				bottom = Math.Max (bottom, place.Bottom + (m?.BottomMargin ?? 0));
+			}
+			SetMeasuredDimension (ResolveSize (Math.Max (MinimumWidth, right + PaddingRight), widthMeasureSpec),
+				ResolveSize (Math.Max (MinimumHeight, bottom + PaddingBottom), heightMeasureSpec));
 		}
 
 		int Fill (int spec, bool width)
@@ -167,39 +177,76 @@ namespace Android.Widget
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)
 		{
-			int width = r - l, height = b - t;
+			var exactly = MeasureSpecMode.Exactly;
+			foreach (var (child, place) in Place (MeasureSpec.MakeMeasureSpec (r - l, exactly), MeasureSpec.MakeMeasureSpec (b - t, exactly), false))
+				child.Layout (place.Left, place.Top, place.Right, place.Bottom);
+		}
+
+		static readonly LayoutRules[] anchorRules = { LayoutRules.LeftOf, LayoutRules.RightOf, LayoutRules.Above, LayoutRules.Below, LayoutRules.AlignLeft, LayoutRules.AlignTop, LayoutRules.AlignRight, LayoutRules.AlignBottom };
+
+		/// <summary>Where each shown child goes, each after the siblings it is placed against: its edges come from its rules; an
+		/// edge that no rule sets follows from its size (when measuring, the room between the edges sets the child's spec).</summary>
+		List<(View, Rect)> Place (int widthSpec, int heightSpec, bool measure)
+		{
+			var pending = new List<View> ();
+			foreach (var child in Children)
+				if (child.Visibility != ViewStates.Gone)
+					pending.Add (child);
 			var placed = new Dictionary<int, Rect> ();
-			foreach (var child in Children) {
-				if (child.Visibility == ViewStates.Gone)
-					continue;
-				var lp = child.LayoutParameters as LayoutParams;
-				var m = child.LayoutParameters as MarginLayoutParams;
-				int cw = child.MeasuredWidth, ch = child.MeasuredHeight;
-				int left = PaddingLeft + (m?.LeftMargin ?? 0), top = PaddingTop + (m?.TopMargin ?? 0);
-				if (lp != null) {
-					if (lp.Has (LayoutRules.AlignParentRight))
-						left = width - PaddingRight - (m?.RightMargin ?? 0) - cw;
-					if (lp.Has (LayoutRules.AlignParentBottom))
-						top = height - PaddingBottom - (m?.BottomMargin ?? 0) - ch;
-					if (lp.Has (LayoutRules.CenterHorizontal) || lp.Has (LayoutRules.CenterInParent))
-						left = (width - cw) / 2;
-					if (lp.Has (LayoutRules.CenterVertical) || lp.Has (LayoutRules.CenterInParent))
-						top = (height - ch) / 2;
-					if (placed.TryGetValue (lp.Anchor (LayoutRules.RightOf), out var a))
-						left = a.Right + (m?.LeftMargin ?? 0);
-					if (placed.TryGetValue (lp.Anchor (LayoutRules.LeftOf), out a))
-						left = a.Left - (m?.RightMargin ?? 0) - cw;
-					if (placed.TryGetValue (lp.Anchor (LayoutRules.Below), out a))
-						top = a.Bottom + (m?.TopMargin ?? 0);
-					if (placed.TryGetValue (lp.Anchor (LayoutRules.Above), out a))
-						top = a.Top - (m?.BottomMargin ?? 0) - ch;
-					if (placed.TryGetValue (lp.Anchor (LayoutRules.AlignBottom), out a))
-						top = a.Bottom - ch;
-				}
-				child.Layout (left, top, left + cw, top + ch);
+			var places = new List<(View, Rect)> ();
+			while (pending.Count > 0) {
+				var child = pending.Find (c => !pending.Exists (o => o != c && o.Id != -1 && Array.Exists (anchorRules, rule => (c.LayoutParameters as LayoutParams)?.Anchor (rule) == o.Id))) ?? pending[0];
+				pending.Remove (child);
+				var lp = child.LayoutParameters as LayoutParams ?? new LayoutParams (child.LayoutParameters ?? GenerateDefaultLayoutParams ());
+				var (left, right) = Edges (child, lp, placed, widthSpec, true, measure);
+				var (top, bottom) = Edges (child, lp, placed, heightSpec, false, measure);
+				var place = new Rect (left, top, right, bottom);
+				places.Add ((child, place));
 				if (child.Id != -1)
-					placed[child.Id] = new Rect (left, top, left + cw, top + ch);
+					placed[child.Id] = place;
 			}
+			return places;
+		}
+
+		/// <summary>The child's start and end along one axis; measures the child first when asked.</summary>
+		(int, int) Edges (View child, LayoutParams lp, Dictionary<int, Rect> placed, int spec, bool horizontal, bool measure)
+		{
+			const int unset = int.MinValue;
+			int size = MeasureSpec.GetMode (spec) == MeasureSpecMode.Unspecified ? -1 : MeasureSpec.GetSize (spec);
+			int padStart = horizontal ? PaddingLeft : PaddingTop, padEnd = horizontal ? PaddingRight : PaddingBottom;
+			int marginStart = horizontal ? lp.LeftMargin : lp.TopMargin, marginEnd = horizontal ? lp.RightMargin : lp.BottomMargin;
+			int start = unset, end = unset;
+			if (placed.TryGetValue (lp.Anchor (horizontal ? LayoutRules.RightOf : LayoutRules.Below), out var a))
+				start = (horizontal ? a.Right : a.Bottom) + marginStart;
+			if (placed.TryGetValue (lp.Anchor (horizontal ? LayoutRules.LeftOf : LayoutRules.Above), out a))
+				end = (horizontal ? a.Left : a.Top) - marginEnd;
+			if (placed.TryGetValue (lp.Anchor (horizontal ? LayoutRules.AlignLeft : LayoutRules.AlignTop), out a))
+				start = (horizontal ? a.Left : a.Top) + marginStart;
+			if (placed.TryGetValue (lp.Anchor (horizontal ? LayoutRules.AlignRight : LayoutRules.AlignBottom), out a))
+				end = (horizontal ? a.Right : a.Bottom) - marginEnd;
+			if (lp.Has (horizontal ? LayoutRules.AlignParentLeft : LayoutRules.AlignParentTop))
+				start = padStart + marginStart;
+			if (lp.Has (horizontal ? LayoutRules.AlignParentRight : LayoutRules.AlignParentBottom) && size >= 0)
+				end = size - padEnd - marginEnd;
+			bool wrap = MeasureSpec.GetMode (spec) != MeasureSpecMode.Exactly;
+			if (measure) {
+				int room = Math.Max (0, (end != unset ? end : size - padEnd - marginEnd) - (start != unset ? start : padStart + marginStart));
+				int dimension = horizontal ? lp.Width : lp.Height;
+				int childSpec = size < 0 ? MeasureSpec.MakeMeasureSpec (Math.Max (0, dimension), dimension >= 0 ? MeasureSpecMode.Exactly : MeasureSpecMode.Unspecified)
+					: start != unset && end != unset || dimension == ViewGroup.LayoutParams.MatchParent ? MeasureSpec.MakeMeasureSpec (room, MeasureSpecMode.Exactly)
+					: dimension >= 0 ? MeasureSpec.MakeMeasureSpec (dimension, MeasureSpecMode.Exactly) : MeasureSpec.MakeMeasureSpec (room, MeasureSpecMode.AtMost);
+				if (horizontal)
+					child.Measure (childSpec, MeasureSpec.MakeMeasureSpec (0, MeasureSpecMode.Unspecified));
+				else
+					child.Measure (MeasureSpec.MakeMeasureSpec (child.MeasuredWidth, MeasureSpecMode.Exactly), childSpec);
+			}
+			int length = horizontal ? child.MeasuredWidth : child.MeasuredHeight;
+			if (start == unset && end != unset)
+				start = end - length;
+			else if (start == unset)
+				start = (lp.Has (LayoutRules.CenterInParent) || lp.Has (horizontal ? LayoutRules.CenterHorizontal : LayoutRules.CenterVertical)) && !(measure && wrap) && size >= 0
+					? (size - length) / 2 : padStart + marginStart;
+			return (start, start + length);
 		}
 
 		public new class LayoutParams : ViewGroup.MarginLayoutParams
