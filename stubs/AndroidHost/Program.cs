@@ -324,6 +324,8 @@ namespace AndroidHost
 		/// falls due, or a drag from one point to another.</summary>
 		static void Gesture (string kind, float[] at)
 		{
+			if (DismissedPopup (null, at[0], at[1]))
+				return;
 			var window = TouchableWindows ().FirstOrDefault (w => at[0] >= w.Left && at[0] < w.Right && at[1] >= w.Top && at[1] < w.Bottom)
 				?? throw new InputError ("no window takes touches there");
 			var steps = new List<(MotionEventActions Action, float X, float Y, int Millis)> { (MotionEventActions.Down, at[0], at[1], 0) };
@@ -352,11 +354,26 @@ namespace AndroidHost
 			}
 		}
 
+		/// <summary>A touch outside the top popup (on a view of another window, or at a point outside it): a focusable or outside-touchable
+		/// popup is dismissed, and a focusable one (it takes every touch of the screen) lets the touch go no further, as on Android.</summary>
+		static bool DismissedPopup (View target, float x, float y)
+		{
+			var popup = Host.Popups.LastOrDefault ();
+			var root = popup?.ContentView.RootView;
+			if (popup == null || !(popup.Focusable || popup.OutsideTouchable)
+				|| (target != null ? target.RootView == root : x >= root.Left && x < root.Right && y >= root.Top && y < root.Bottom))
+				return false;
+			popup.Dismiss ();
+			return popup.Focusable;
+		}
+
 		/// <summary>A tap on the view: where a clickable view is drawn over its centre, the touch goes there (a full-size overlay takes it); an
 		/// item of a list (not a button in it) is clicked as a list item; otherwise the touch goes to the view and, when it does not take
 		/// it, to each parent's own handling in turn (not again to its children), as Android hands an unused touch up.</summary>
 		static void Tap (View view)
 		{
+			if (DismissedPopup (view, 0, 0))
+				return;
 			var r = new Rect ();
 			view.GetGlobalVisibleRect (r);
 			float x = r.Left + view.Width / 2f, y = r.Top + view.Height / 2f;
