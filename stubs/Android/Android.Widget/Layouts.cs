@@ -422,6 +422,19 @@ namespace Android.Widget
 			set => SetProgress (value, false);
 		}
 
+		/// <summary>Android's seek bar is 20 dp high (its style's minHeight and maxHeight).</summary>
+		internal override int SuggestedHeight () => PaddingTop + PaddingBottom + (int) (20 * Android.App.Host.Density);
+
+		/// <summary>A touch or a drag along the bar moves the thumb there, as the user does (Android's AbsSeekBar).</summary>
+		public override bool OnTouchEvent (MotionEvent e)
+		{
+			int track = Width - PaddingLeft - PaddingRight;
+			if (!Enabled || track <= 0)
+				return false;
+			SetProgress ((int) Math.Round ((e.GetX () - PaddingLeft) * Max / (double) track), true);
+			return true;
+		}
+
 		/// <summary>Moves the thumb as the user does (fromUser true).</summary>
 		public void SetProgress (int value, bool fromUser)
 		{
