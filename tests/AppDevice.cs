@@ -23,13 +23,14 @@ namespace Tests
     {
         /// <summary>
         /// A fresh install for this test run: the device runs the app in its own data folder (Settings.ini, the crash
-        /// and recovery copies), so nothing that an earlier run left behind reaches it.
+        /// and recovery copies), so nothing that an earlier run left behind reaches it, and under the device's locale.
         /// </summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void FreshInstall()
         {
             Host.DataDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app-device-" + Guid.NewGuid().ToString("N"))).FullName;
             Directory.SetCurrentDirectory(Host.DataDirectory);
+            Host.SetDefaultLocale();
         }
 
         internal static Activity Start(bool phone)

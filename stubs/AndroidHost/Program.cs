@@ -46,6 +46,8 @@ namespace AndroidHost
 			Directory.CreateDirectory (Host.DataDirectory);
 			Directory.SetCurrentDirectory (Host.DataDirectory);
 
+			Host.SetDefaultLocale ();
+
 			// a tablet in landscape (800 dp high), or a phone in portrait (360 dp wide)
 			Host.ScreenWidth = phone ? 1080 : 1920;
 			Host.ScreenHeight = phone ? 1920 : 1200;

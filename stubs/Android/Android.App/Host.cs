@@ -24,6 +24,17 @@ namespace Android.App
 		public static float Density { get; set; } = 1.5f;
 		public static string PackageName { get; set; } = "com.projectviewer.android";
 
+		/// <summary>An Android device always has a locale: the device program runs the app under en-US when the machine gives none
+		/// (with the two percent digits that .NET's en-US has elsewhere; Linux's ICU data counts three).</summary>
+		public static void SetDefaultLocale ()
+		{
+			if (System.Globalization.CultureInfo.CurrentCulture.Name != "")
+				return;
+			var culture = new System.Globalization.CultureInfo ("en-US");
+			culture.NumberFormat.PercentDecimalDigits = 2;
+			System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+
 		/// <summary>The app's assembly, where the generated Resource class is; found among loaded assemblies when not set.</summary>
 		public static Assembly AppAssembly { get; set; }
 
