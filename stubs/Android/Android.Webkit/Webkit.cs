@@ -14,7 +14,7 @@ using Android.Views;
 
 namespace Android.Webkit
 {
-	public enum ClientError { Unknown = -1, HostLookup = -2, Connect = -6, Timeout = -8 }
+	public enum ClientError { Unknown = -1, HostLookup = -2, Connect = -6, Timeout = -8, BadUrl = -12 }
 
 	[AttributeUsage (AttributeTargets.Method)]
 	public sealed class JavascriptInterfaceAttribute : Attribute { }
@@ -113,9 +113,13 @@ namespace Android.Webkit
 		}
 
 		/// <summary>GETs the address (POSTs the form when there is one) with the cookies kept for its host, not following redirects;
-		/// the answer is handled on the UI queue.</summary>
+		/// the answer (or, for a malformed address, the error) is handled on the UI queue.</summary>
 		void Fetch (string url, string form, IDictionary<string, string> headers, int load)
 		{
+			if (!System.Uri.TryCreate (url, UriKind.Absolute, out _)) {
+				UiQueue (() => Arrived (new Response { Url = url, ErrorCode = ClientError.BadUrl, Error = "net::ERR_INVALID_URL" }, load));
+				return;
+			}
 			var request = new HttpRequestMessage (form == null ? HttpMethod.Get : HttpMethod.Post, StandInHosts.Map (url));
 			request.Headers.TryAddWithoutValidation ("User-Agent", Settings.UserAgentString);
 			var cookie = CookieManager.Instance.GetCookie (url);
@@ -282,11 +286,38 @@ namespace Android.Webkit
 		}
 	}
 
-	/// <summary>Cookies by host, kept in memory.</summary>
+	/// <summary>Cookies by host, kept in app_webview/cookies under the app's data folder (one line a cookie: "host name=value"),
+	/// so that they outlive the app's start, as Android keeps them.</summary>
 	public class CookieManager : Java.Lang.Object
 	{
-		readonly Dictionary<string, Dictionary<string, string>> cookies = new Dictionary<string, Dictionary<string, string>> ();
+		Dictionary<string, Dictionary<string, string>> jars;
+		string jarsFile;
 		public static CookieManager Instance { get; } = new CookieManager ();
+
+		static string StoreFile => System.IO.Path.Combine (Android.App.Host.DataDirectory, "app_webview", "cookies");
+
+		Dictionary<string, Dictionary<string, string>> cookies {
+			get {
+				if (jarsFile != StoreFile) {
+					jarsFile = StoreFile;
+					jars = new Dictionary<string, Dictionary<string, string>> ();
+					foreach (var line in System.IO.File.Exists (jarsFile) ? System.IO.File.ReadAllLines (jarsFile) : new string[0]) {
+						var parts = line.Split (new[] { ' ' }, 2);
+						int eq = parts[1].IndexOf ('=');
+						if (!jars.ContainsKey (parts[0]))
+							jars[parts[0]] = new Dictionary<string, string> ();
+						jars[parts[0]][parts[1].Substring (0, eq)] = parts[1].Substring (eq + 1);
+					}
+				}
+				return jars;
+			}
+		}
+
+		void Save ()
+		{
+			System.IO.Directory.CreateDirectory (System.IO.Path.GetDirectoryName (StoreFile));
+			System.IO.File.WriteAllLines (StoreFile, cookies.SelectMany (jar => jar.Value.Select (c => jar.Key + " " + c.Key + "=" + c.Value)));
+		}
 
 		public bool AcceptCookie { get; private set; } = true;
 		public void SetAcceptCookie (bool accept) => AcceptCookie = accept;
@@ -304,6 +335,7 @@ namespace Android.Webkit
 			if (!cookies.TryGetValue (Host (url), out var jar))
 				cookies[Host (url)] = jar = new Dictionary<string, string> ();
 			jar[pair.Substring (0, eq).Trim ()] = pair.Substring (eq + 1).Trim ();
+			Save ();
 		}
 
 		public string GetCookie (string url)
@@ -319,11 +351,12 @@ namespace Android.Webkit
 		public void RemoveAllCookies (IValueCallback callback)
 		{
 			cookies.Clear ();
+			Save ();
 			callback?.OnReceiveValue (new Java.Lang.Boolean (true));
 		}
 
-		public void RemoveAllCookie () => cookies.Clear ();
-		public void RemoveSessionCookie () => cookies.Clear ();
+		public void RemoveAllCookie () => RemoveAllCookies (null);
+		public void RemoveSessionCookie () => RemoveAllCookies (null);
 		public void Flush () { }
 	}
 
