@@ -74,7 +74,7 @@ namespace Tests
         static IEnumerable<string> TaskNames(MPPFile file) => file.AllTasks.Cast<Task>().Select(t => t.Name);
 
         // a copy of the sample in a temp folder, opened through the device's file picker
-        static string OpenDeviceCopy(TabletMainActivity tablet, string name = "plan.mpp")
+        internal static string OpenDeviceCopy(TabletMainActivity tablet, string name = "plan.mpp")
         {
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app-file-jobs-" + Guid.NewGuid().ToString("N"))).FullName;
             var path = Path.Combine(folder, name);

@@ -175,13 +175,8 @@ namespace Tests
         {
             var bad = PlanIn("dropbox").Replace("plan.mpp", "bad.mpp");
             File.WriteAllText(bad, "no plan");
-            var local = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sign-in-local-" + Guid.NewGuid().ToString("N"))).FullName, "plan.mpp");
-            File.Copy(Path.Combine(Host.AssetsFolder, "InitResources", "sample.mpp"), local);
             var tablet = StartTablet();
-            Backstage(tablet, Resource.Id.content_backstage_actionButtons_open);
-            Tap(tablet, Resource.Id.openFromDevice);
-            Host.AnswerPendingRequest(local);
-            Until(() => AppActivity.CurrentFileLocation != null);
+            var local = AppFileJobsTests.OpenDeviceCopy(tablet);
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_open);
             Tap(tablet, Resource.Id.openFromDropBox);
             TapText("bad.mpp");
