@@ -217,6 +217,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ATaskUsagePdfGoesOnWithTheLaterWeeksOnASecondPageAcross()
+        {
+            var tablet = OpenSample();
+            Tap(tablet, Resource.Id.taskUsageBtn);
+            Frame(tablet);
+            Frame(tablet);
+
+            // the sample's weeks are wider than the room beside the grid: each page's timescale (its lines 192, 192, 192)
+            // starts at its own week, the second page's at a later one than the first's
+            var firstWeeks = ExportedPdfPages(tablet).Select(page => Regex.Match(page, @"\.7529 \.7529 \.7529 RG.*?Tm(.*?)ET", RegexOptions.Singleline).Groups[1].Value);
+            Assert.Equal(2, firstWeeks.Where(week => week.Length > 0).Distinct().Count());
+        }
+
+        [Fact]
         public void PageSetupsLeftMarginMovesTheGridPrint()
         {
             var tablet = OpenSample();

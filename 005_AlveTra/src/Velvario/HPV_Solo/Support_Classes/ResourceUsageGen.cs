@@ -87,6 +87,20 @@ namespace Velvario.HPV_Solo.Support_Classes
 		}
 
 		/// <summary>
+		/// Width of the periods from the project's start to the one of its finish.
+		/// </summary>
+		public float PrintWidth
+		{
+			get
+			{
+				int periods = 1;
+				while (PeriodStart(periods - hScroll) <= mFile.ProjectHeader.FinishDate)
+					periods++;
+				return periods * PeriodWidth;
+			}
+		}
+
+		/// <summary>
 		/// Work of the row between the two dates.
 		/// </summary>
 		public TimeSpan GetWork(TRow row, DateTime from, DateTime to)
@@ -134,22 +148,21 @@ namespace Velvario.HPV_Solo.Support_Classes
 
 		/// <summary>
 		/// Paints the period cells of the visible rows from firstRow up to (not including) endRow,
-		/// from (ox, oy).
+		/// from (ox, oy), from the x of shift after the first period shown on.
 		/// </summary>
-		internal void DrawPart(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow)
+		internal void DrawPart(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow, float shift = 0)
 		{
 			StringFormat format = new StringFormat { Alignment = StringAlignment.Far };
 			float periodWidth = PeriodWidth;
-			int columns = (int)Math.Ceiling(width / periodWidth);
 			float y = oy;
 			for (int i = firstRow; i < m_Grid.TRows.Count && i < endRow && y < oy + height; i++)
 			{
 				TRow row = m_Grid.TRows[i];
 				if (!row.Visible)
 					continue;
-				for (int c = 0; c < columns; c++)
+				for (int c = (int)Math.Floor(shift / periodWidth); c * periodWidth - shift < width; c++)
 				{
-					AlveTra.RectangleF cell = new AlveTra.RectangleF(ox + c * periodWidth, y, periodWidth, row.Height);
+					AlveTra.RectangleF cell = new AlveTra.RectangleF(ox + c * periodWidth - shift, y, periodWidth, row.Height);
 					g.DrawRectangle(LinePen, cell);
 					string text = GetText(row, PeriodStart(c), PeriodStart(c + 1));
 					if (text.Length > 0)

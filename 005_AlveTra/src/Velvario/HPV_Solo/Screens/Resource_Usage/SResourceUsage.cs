@@ -45,13 +45,20 @@ namespace Velvario.HPV_Solo.Screens.Resource_Usage
 
 		protected override bool PrintsChart { get { return true; } }
 
+		protected override float ChartPrintWidth { get { return resUsage.PrintWidth; } }
+
 		/// <summary>
-		/// The timescale over the work per period of the page's rows.
+		/// The timescale over the work per period of the page's rows, from the x of shift after the
+		/// project's start on.
 		/// </summary>
-		protected override void PrintChart(AlveTra.PseudoDrawing.Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow)
+		protected override void PrintChart(AlveTra.PseudoDrawing.Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow, float shift)
 		{
-			resUsage.mHeader?.DrawAt(g, ox, oy, width, true);
-			resUsage.DrawPart(g, ox, oy + mppTree.TColumns.Height, width, height - mppTree.TColumns.Height, firstRow, endRow);
+			shift -= resUsage.hScroll * resUsage.PeriodWidth;
+			g.Save();
+			g.SetClip(new AlveTra.RectangleF(ox, oy, width, height));
+			resUsage.mHeader?.DrawAt(g, ox, oy, width, true, shift);
+			resUsage.DrawPart(g, ox, oy + mppTree.TColumns.Height, width, height - mppTree.TColumns.Height, firstRow, endRow, shift);
+			g.Restore();
 		}
 
 		public override void ScrollVTo(int index)
