@@ -191,6 +191,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ADialogOverAnOpenPopoverTakesTheFirstTap()
+        {
+            var tablet = OpenSample();
+            TapCell(tablet, "Develop", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInsert);
+            TapTop(Resource.Id.ribbonTaskInsertRecurringBtn);
+
+            Windows().First().FindViewById<View>(Resource.Id.recurring_task_cancel_btn).PerformClick();
+            Settle();
+
+            Assert.Empty(Host.Dialogs);
+        }
+
+        [Fact]
         public void NameTypedIntoABlankRowMakesATaskUnderTheRowsParent()
         {
             var tablet = OpenSample();
@@ -348,10 +362,11 @@ namespace Tests
 
         internal static MppTask Task(string name) => AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().FirstOrDefault(task => task.Name == name);
 
-        /// <summary>The windows a touch reaches, top first: popups, the top dialog, the activity.</summary>
+        /// <summary>The windows a touch reaches, top first: the popups shown after the top dialog, that dialog, the activity.</summary>
         internal static IEnumerable<View> Windows()
         {
-            for (int i = Host.Popups.Count - 1; i >= 0; i--)
+            var dialog = Host.Dialogs.LastOrDefault();
+            for (int i = Host.Popups.Count - 1; i >= 0 && Host.Windows.IndexOf(Host.Popups[i]) > Host.Windows.IndexOf(dialog); i--)
                 yield return Host.Popups[i].ContentView.RootView;
             if (Host.Dialogs.Count > 0)
                 yield return Host.Dialogs[Host.Dialogs.Count - 1].Window.DecorView;

@@ -271,10 +271,11 @@ namespace AndroidHost
 
 		static string Unquote (string text) => text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"' ? text.Substring (1, text.Length - 2) : text;
 
-		/// <summary>The windows a touch can reach, top first: popups, then the top dialog (it is modal), else the activity.</summary>
+		/// <summary>The windows a touch can reach, top first: the popups shown after the top dialog, then that dialog (it is modal), else the activity.</summary>
 		static IEnumerable<View> TouchableWindows ()
 		{
-			for (int i = Host.Popups.Count - 1; i >= 0; i--)
+			var dialog = Host.Dialogs.LastOrDefault ();
+			for (int i = Host.Popups.Count - 1; i >= 0 && Host.Windows.IndexOf (Host.Popups[i]) > Host.Windows.IndexOf (dialog); i--)
 				yield return Host.Popups[i].ContentView.RootView;
 			if (Host.Dialogs.Count > 0)
 				yield return Host.Dialogs[Host.Dialogs.Count - 1].Window.DecorView;
@@ -356,11 +357,11 @@ namespace AndroidHost
 			}
 		}
 
-		/// <summary>A touch outside the top popup (on a view of another window, or at a point outside it): a focusable or outside-touchable
-		/// popup is dismissed, and a focusable one (it takes every touch of the screen) lets the touch go no further, as on Android.</summary>
+		/// <summary>A touch outside the top window, when it is a popup (on a view of another window, or at a point outside it): a focusable or
+		/// outside-touchable popup is dismissed, and a focusable one (it takes every touch of the screen) lets the touch go no further, as on Android.</summary>
 		static bool DismissedPopup (View target, float x, float y)
 		{
-			var popup = Host.Popups.LastOrDefault ();
+			var popup = Host.Windows.LastOrDefault () as PopupWindow;
 			var root = popup?.ContentView.RootView;
 			if (popup == null || !(popup.Focusable || popup.OutsideTouchable)
 				|| (target != null ? target.RootView == root : x >= root.Left && x < root.Right && y >= root.Top && y < root.Bottom))
@@ -566,14 +567,13 @@ namespace AndroidHost
 			Console.WriteLine ("saved " + Path.GetFullPath (file));
 		}
 
-		/// <summary>The whole screen: the activity, then the dialogs and popups over it.</summary>
+		/// <summary>The whole screen: the activity, then the dialogs and popups over it in the order shown.</summary>
 		static void DrawScreen (Canvas canvas)
 		{
 			var roots = new List<View> ();
 			if (Host.CurrentActivity != null)
 				roots.Add (Host.CurrentActivity.Window.DecorView);
-			roots.AddRange (Host.Dialogs.Select (d => d.Window.DecorView));
-			roots.AddRange (Host.Popups.Select (p => p.ContentView.RootView));
+			roots.AddRange (Host.Windows.Select (w => w is Dialog d ? d.Window.DecorView : ((PopupWindow) w).ContentView.RootView));
 			canvas.DrawARGB (255, 255, 255, 255);
 			foreach (var root in roots) {
 				canvas.Save ();

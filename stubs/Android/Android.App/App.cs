@@ -231,6 +231,7 @@ namespace Android.App
 			IsShowing = true;
 			OnCreate (null);
 			Host.Dialogs.Add (this);
+			Host.Windows.Add (this);
 			OnStart ();
 			Window.DecorView.RequestLayout ();
 		}
@@ -241,6 +242,7 @@ namespace Android.App
 				return;
 			IsShowing = false;
 			Host.Dialogs.Remove (this);
+			Host.Windows.Remove (this);
 			OnStop ();
 			DismissEvent?.Invoke (this, EventArgs.Empty);
 			Dismissed?.Invoke (this);

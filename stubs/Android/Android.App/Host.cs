@@ -42,6 +42,8 @@ namespace Android.App
 		public static readonly List<Dialog> Dialogs = new List<Dialog> ();
 		/// <summary>Popup windows now showing.</summary>
 		public static readonly List<Widget.PopupWindow> Popups = new List<Widget.PopupWindow> ();
+		/// <summary>Dialogs and popup windows now showing, in the order shown: the last is on top.</summary>
+		public static readonly List<object> Windows = new List<object> ();
 		/// <summary>Print jobs sent to the print service, with the file each one wrote.</summary>
 		public static readonly List<Print.PrintJob> PrintJobs = new List<Print.PrintJob> ();
 		/// <summary>Toast texts shown so far.</summary>

@@ -497,6 +497,7 @@ namespace Android.Widget
 				return;
 			IsShowing = true;
 			Android.App.Host.Popups.Add (this);
+			Android.App.Host.Windows.Add (this);
 			decor.RequestLayout ();
 		}
 
@@ -506,6 +507,7 @@ namespace Android.Widget
 				return;
 			IsShowing = false;
 			Android.App.Host.Popups.Remove (this);
+			Android.App.Host.Windows.Remove (this);
 			DismissEvent?.Invoke (this, EventArgs.Empty);
 		}
 	}
