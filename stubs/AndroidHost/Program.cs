@@ -224,10 +224,10 @@ namespace AndroidHost
 				break;
 			}
 			case "back":
-				if (Host.Popups.Count > 0)
-					Host.Popups[Host.Popups.Count - 1].Dismiss ();
-				else if (Host.Dialogs.Count > 0)
-					Host.Dialogs[Host.Dialogs.Count - 1].OnBackPressed ();
+				if (Host.Windows.LastOrDefault () is PopupWindow popup)
+					popup.Dismiss ();
+				else if (Host.Windows.LastOrDefault () is Dialog dialog)
+					dialog.OnBackPressed ();
 				else
 					Host.CurrentActivity?.OnBackPressed ();
 				break;
