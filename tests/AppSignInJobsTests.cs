@@ -220,5 +220,21 @@ namespace Tests
             Tap(tablet, Resource.Id.openFromSharePoint);
             Until(() => Shows("Type in the Sharepoint Online server URL"));
         }
+
+        [Fact]
+        public void EmptyProjectOnlineAddressBringsTheAddressPromptBack()
+        {
+            var tablet = StartTablet();
+            Backstage(tablet, Resource.Id.content_backstage_actionButtons_open);
+            Tap(tablet, Resource.Id.openFromProjectOnline);
+            Type("");
+            TapText(AppActivity.Internationalize("kOK"));
+
+            Tap(tablet, Resource.Id.openFromProjectOnline);
+            Until(() => Shows(AppActivity.Internationalize("kProjectOnline_Url")));
+            Type(standIns.Cloud.BaseUrl + "/sites/pwa");
+            TapText(AppActivity.Internationalize("kOK"));
+            Until(() => Shows("Project Server: /"));
+        }
     }
 }

@@ -1742,6 +1742,7 @@ namespace ProjectViewer_android
                 }
                 catch (System.Exception error)
                 {
+                    clouds["projectonline"].config.authorizeUri = null;
                     Toast.MakeText(guestActivity, "Invalid URL", ToastLength.Long).Show();
                 }
             });
