@@ -277,6 +277,29 @@ namespace Tests
             Assert.Equal(AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().Single(t => t.UniqueID == 0).Cost.Cost, total.values.Last());
         }
 
+        /// <summary>The cost resource Travel, $500 on Develop (a 5-day task over two weeks).</summary>
+        static void AddTravelToDevelop()
+        {
+            var file = AppActivity.MPPFile;
+            var travel = file.addResource();
+            travel.Name = "Travel";
+            travel.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.Cost);
+            AppViewJobsTests.Task("Develop").addResourceAssignment(travel).Cost = new ValdeTra.Mpp.MPPCost(file, 500m);
+            file.CalculateProject();
+        }
+
+        [Fact]
+        public void CashFlowTotalEqualsThePlansCostWithACostResourceOnATwoWeekTask()
+        {
+            var tablet = OpenSample();
+            AddTravelToDevelop();
+
+            ReportHtml(tablet, Resource.Id.ribbonReportCosts, "Cash Flow");
+
+            var total = (PrileFen.CashFlowReport.CFItem)((PrileFen.CashFlowReport)ReportFragment.Report).Items.Cast<object>().Last();
+            Assert.Equal(AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().Single(t => t.UniqueID == 0).Cost.Cost, total.values.Last());
+        }
+
         [Fact]
         public void SlippingTasksReportListsTheSlippedTask()
         {

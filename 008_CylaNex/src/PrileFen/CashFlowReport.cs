@@ -120,8 +120,8 @@ namespace PrileFen
                         // between the task's start and finish; days outside that range add
                         // nothing.
                         for (DateTime day = start; day < next; day = day.AddDays(1)){
-                            if ((day >= task.Start) && (day <= task.Finish)){
-                                durationHours += task.GetCalendar(false).GetHoursTillDayEnd(day);
+                            if ((day >= task.Start.Date.Date) && (day <= task.Finish)){
+                                durationHours += task.GetCalendar(false).GetHoursTillDayEnd(day < task.Start ? task.Start : day);
                             }
                         }
                         // The whole assignment cost is booked only when the task finishes by the
