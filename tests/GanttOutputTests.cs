@@ -301,6 +301,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ACostResourcesUsageRowHasNoWork()
+        {
+            var tablet = OpenSample();
+            AddTravelToDevelop();
+            var develop = AppViewJobsTests.Task("Develop");
+
+            Tap(tablet, Resource.Id.taskUsageBtn);
+            Frame(tablet);
+            Frame(tablet); // the usage screen sizes its grid in its first two draws
+            var usage = (Velvario.HPV_Solo.Screens.Task_Usage.STaskUsage)((TaskUsageFragment)tablet.ViewsScreen.CurrentFragment).ScreenControl;
+            var travel = usage.mppTree.TRows.First(r => (r.Tag2 as ValdeTra.Mpp.ResourceAssignment)?.ResourceName == "Travel");
+            Assert.Equal("", usage.taskUsage.GetText(travel, develop.Start.Date.Date, develop.Finish.Date.Date.AddDays(1)));
+
+            ReportHtml(tablet, Resource.Id.ribbonReportWorkload, "Task Usage");
+            var row = ((CylaNex.UsageReport)ReportFragment.Report).Items.Cast<CylaNex.UsageReport.CFItem>().Single(r => r.assignment?.ResourceName == "Travel");
+            Assert.All(row.values, hours => Assert.Equal(0m, hours));
+        }
+
+        [Fact]
         public void SlippingTasksReportListsTheSlippedTask()
         {
             var tablet = OpenSample();

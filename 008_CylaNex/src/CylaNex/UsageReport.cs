@@ -498,7 +498,7 @@ namespace CylaNex
 		{
 			decimal work = 0;
 			foreach (ResourceAssignment aRA in task.ResourceAssignments)
-				if (aRA == assignment || (assignment == null && aRA.Resource != null && aRA.Resource.IsWork()))
+				if ((aRA == assignment || assignment == null) && aRA.Resource != null && aRA.Resource.IsWork())
 					work += (decimal)aRA.TPDList.GetDurationForInterval(start, next, false).Duration * aRA.AssignmentPeakUnits;
 			return work;
 		}

@@ -104,7 +104,7 @@ namespace Velvario.HPV_Solo.Support_Classes
 		{
 			DateTime start = assignment.Start.Date > from ? assignment.Start.Date : from;
 			DateTime finish = assignment.Finish.Date < to ? assignment.Finish.Date : to;
-			if (finish <= start)
+			if (finish <= start || (assignment.Resource != null && !assignment.Resource.IsWork()))
 				return TimeSpan.Zero;
 			MPXCalendar calendar = assignment.Calendar ?? (assignment.Resource != null ? assignment.Resource.GetCalendar() : assignment.ParentFile.GetProjectCalendar());
 			TimeSpan working = calendar.getTimeSpan(start, finish, true);
