@@ -332,6 +332,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ResourceMaterialReportListsOnlyMaterialResources()
+        {
+            var tablet = OpenSample();
+            var file = AppActivity.MPPFile;
+            var cement = file.addResource();
+            cement.Name = "Cement";
+            cement.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.Material);
+
+            ProjectViewer_android.Classes.Report.ReportUtils.GenerateReport(CylaNex.ReportsStandardEnum.ResourceMaterial); // as the Custom reports list's Select does
+            UiQueue.RunPending();
+            Until(() => tablet.ViewsScreen.CurrentFragment is ReportFragment r && r.IsVisible);
+
+            Assert.Equal(new[] { "Cement" }, ((CylaNex.SimpleReport)ReportFragment.Report).mGrid.TRows.Select(r => ((ValdeTra.Mpp.Resource)r.Tag).Name));
+        }
+
+        [Fact]
         public void CriticalTasksReportListsTheSamplesCriticalTasks()
         {
             var tablet = OpenSample();

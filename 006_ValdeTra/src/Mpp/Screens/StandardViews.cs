@@ -57,8 +57,7 @@ namespace ValdeTra.Mpp
 
         /// <summary>
         /// The filters: items, whether values are asked for, and the tests (field, test, value;
-        /// a value that is a number is the field of the item compared with). Filters that need
-        /// fields the model lacks (Resources - Work) are not built.
+        /// a value that is a number is the field of the item compared with).
         /// </summary>
         private static readonly Dictionary<string, object[]> Filters = new Dictionary<string, object[]>
         {
@@ -78,7 +77,9 @@ namespace ValdeTra.Mpp
             { "Cost Overbudget", new object[] { ClassType.Task, false, 5, "is greater than", 6, 6, "is greater than", "0" } },
             { "All Resources", new object[] { ClassType.Resource, false } },
             { "Overallocated Resources", new object[] { ClassType.Resource, false, 25, "equals", "Yes" } },
-            { "Resource Range...", new object[] { ClassType.Resource, true, 1, "is greater than", "", 1, "is less than", "" } }
+            { "Resource Range...", new object[] { ClassType.Resource, true, 1, "is greater than", "", 1, "is less than", "" } },
+            { "Resources - Material", new object[] { ClassType.Resource, false, 300, "equals", "Material" } },
+            { "Resources - Work", new object[] { ClassType.Resource, false, 300, "equals", "Work" } }
         };
 
         /// <summary>The resource filters named as a task filter is.</summary>
