@@ -291,6 +291,48 @@ namespace Tests
             Assert.Equal(AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().Single(t => t.UniqueID == 0).Cost.Cost, total.values.Last());
         }
 
+        /// <summary>The cost resource Travel, $500 on Develop (a 5-day task over two weeks).</summary>
+        static void AddTravelToDevelop()
+        {
+            var file = AppActivity.MPPFile;
+            var travel = file.addResource();
+            travel.Name = "Travel";
+            travel.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.Cost);
+            AppViewJobsTests.Task("Develop").addResourceAssignment(travel).Cost = new ValdeTra.Mpp.MPPCost(file, 500m);
+            file.CalculateProject();
+        }
+
+        [Fact]
+        public void CashFlowTotalEqualsThePlansCostWithACostResourceOnATwoWeekTask()
+        {
+            var tablet = OpenSample();
+            AddTravelToDevelop();
+
+            ReportHtml(tablet, Resource.Id.ribbonReportCosts, "Cash Flow");
+
+            var total = (PrileFen.CashFlowReport.CFItem)((PrileFen.CashFlowReport)ReportFragment.Report).Items.Cast<object>().Last();
+            Assert.Equal(AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().Single(t => t.UniqueID == 0).Cost.Cost, total.values.Last());
+        }
+
+        [Fact]
+        public void ACostResourcesUsageRowHasNoWork()
+        {
+            var tablet = OpenSample();
+            AddTravelToDevelop();
+            var develop = AppViewJobsTests.Task("Develop");
+
+            Tap(tablet, Resource.Id.taskUsageBtn);
+            Frame(tablet);
+            Frame(tablet); // the usage screen sizes its grid in its first two draws
+            var usage = (Velvario.HPV_Solo.Screens.Task_Usage.STaskUsage)((TaskUsageFragment)tablet.ViewsScreen.CurrentFragment).ScreenControl;
+            var travel = usage.mppTree.TRows.First(r => (r.Tag2 as ValdeTra.Mpp.ResourceAssignment)?.ResourceName == "Travel");
+            Assert.Equal("", usage.taskUsage.GetText(travel, develop.Start.Date.Date, develop.Finish.Date.Date.AddDays(1)));
+
+            ReportHtml(tablet, Resource.Id.ribbonReportWorkload, "Task Usage");
+            var row = ((CylaNex.UsageReport)ReportFragment.Report).Items.Cast<CylaNex.UsageReport.CFItem>().Single(r => r.assignment?.ResourceName == "Travel");
+            Assert.All(row.values, hours => Assert.Equal(0m, hours));
+        }
+
         [Fact]
         public void SlippingTasksReportListsTheSlippedTask()
         {
@@ -301,6 +343,22 @@ namespace Tests
             ReportHtml(tablet, Resource.Id.ribbonReportCurrentActivities, "Slipping Tasks");
 
             Assert.Equal(new[] { "Develop" }, ((CylaNex.SimpleReport)ReportFragment.Report).mGrid.TRows.Select(r => ((MppTask)r.Tag).Name));
+        }
+
+        [Fact]
+        public void ResourceMaterialReportListsOnlyMaterialResources()
+        {
+            var tablet = OpenSample();
+            var file = AppActivity.MPPFile;
+            var cement = file.addResource();
+            cement.Name = "Cement";
+            cement.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.Material);
+
+            ProjectViewer_android.Classes.Report.ReportUtils.GenerateReport(CylaNex.ReportsStandardEnum.ResourceMaterial); // as the Custom reports list's Select does
+            UiQueue.RunPending();
+            Until(() => tablet.ViewsScreen.CurrentFragment is ReportFragment r && r.IsVisible);
+
+            Assert.Equal(new[] { "Cement" }, ((CylaNex.SimpleReport)ReportFragment.Report).mGrid.TRows.Select(r => ((ValdeTra.Mpp.Resource)r.Tag).Name));
         }
 
         [Fact]
