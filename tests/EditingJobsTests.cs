@@ -133,6 +133,20 @@ namespace Tests
         }
 
         [Fact]
+        public void OutdentThatAdoptsASubtaskKeepsTheTasksOwnLink()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Develop", null);
+            TapTop(Resource.Id.ribbonTaskOutdent);
+
+            Assert.Equal("Develop", Task("Test").ParentTask.Name);
+            Assert.Equal("Review specification", Task("Develop").Predecessors.Single().RelTask.Name);
+            Assert.Equal(new DateTime(2025, 3, 12, 8, 0, 0), Task("Develop").Start.Date);
+            Assert.Equal(new DateTime(2025, 3, 14, 17, 0, 0), AppActivity.MPPFile.ProjectHeader.FinishDate);
+        }
+
+        [Fact]
         public void UndoOfAnOutdentRestoresTheParent()
         {
             var tablet = OpenSample();
