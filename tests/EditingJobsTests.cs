@@ -191,6 +191,20 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoAfterTaskInformationOkRestoresTheOldName()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Develop", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInformation);
+            Windows().First().FindViewById<EditText>(Resource.Id.task_info_general_name_input).Text = "Develop code";
+            TapTop(Resource.Id.button_ok);
+            TapTop(Resource.Id.ribbonTaskUndo);
+
+            Assert.Equal("Develop", AppActivity.MPPFile.getTaskByUniqueID(6).Name);
+        }
+
+        [Fact]
         public void SortThenByOrdersTasksOfEqualDurationByStart()
         {
             var tablet = OpenSample();

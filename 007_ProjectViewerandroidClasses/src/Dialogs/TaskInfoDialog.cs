@@ -463,20 +463,18 @@ namespace ProjectViewer_android.Classes.Dialogs
                 dEdit = true;
             }
 
-            // For non-summary tasks, the resource and predecessor strings are always written back.
-            // dEdit is set only when the grid's string differs from one rebuilt from the task.
+            // For non-summary tasks, the resource and predecessor strings are written back only
+            // when the grid's string differs from one rebuilt from the task.
             if (!(bool)myTask.Summary)
             {
                 string resourceString = resourcesGrid.GetSaveString();
-                if (!new ResourcesGridDataset(myTask).GetSaveString().Equals(resourceString)) { dEdit = true; }
-                myTask.SetField(49, resourceString);
+                if (!new ResourcesGridDataset(myTask).GetSaveString().Equals(resourceString)) { dEdit = true; myTask.SetField(49, resourceString); }
             }
             
                 if (!(bool)myTask.Summary)
             {
                 string predecessorString = predecessorsGrid.GetSaveString();
-                if (!new PredecessorsGridDataset(myTask).GetSaveString().Equals(predecessorString)) { dEdit = true; }
-                myTask.SetField(47, predecessorString);
+                if (!new PredecessorsGridDataset(myTask).GetSaveString().Equals(predecessorString)) { dEdit = true; myTask.SetField(47, predecessorString); }
             }
 
             if (initType != dialogType)
