@@ -262,6 +262,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ProjectOnline_NoteReadsBackAsItsPlainTextAfterTwoSaves()
+        {
+            var consumer = SignedInProjectOnline();
+            var file = new MPPFile(new Lang(), false, null, false, false);
+            file.ImportFromXML(ProjectXml());
+            file.AllTasks.Cast<Task>().Single(t => t.Name == "Survey").SetField(FieldConstants.TASK_NOTES, "Measure the rooms");
+            string contentType;
+            var created = consumer.SaveCreateDocument(file.Save("mpp", out contentType), "Notes.mpp");
+
+            for (int save = 0; save < 2; save++)
+            {
+                file = new MPPFile(new Lang(), false, null, false, false);
+                file.ImportFromXML(consumer.GetDocument(created).fileStream);
+                consumer.SaveOverwriteDocument(file.Save("mpp", out contentType), created.Id);
+            }
+            file = new MPPFile(new Lang(), false, null, false, false);
+            file.ImportFromXML(consumer.GetDocument(created).fileStream);
+            Assert.Equal("Measure the rooms", file.AllTasks.Cast<Task>().Single(t => t.Name == "Survey").NotesText);
+        }
+
+        [Fact]
         public void ProjectOnline_MissingProject_IsReportedAsDeletedOrMoved()
         {
             var e = Assert.Throws<Exception>(() => SignedInProjectOnline().GetDocument("Missing.mpp"));

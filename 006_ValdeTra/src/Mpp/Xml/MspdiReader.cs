@@ -425,7 +425,7 @@ namespace ValdeTra.Mpp
             t.TotalSlack = new MPPDuration(f, Int(e, "TotalSlack"), (int)t.Duration.Type);
             t.TaskCalendar = f.getCalendarByUniqueID(Int(e, "CalendarUID", -1));
             t.Notes = Text(e, "Notes") ?? "";
-            t.m_notestext = t.Notes;
+            t.m_notestext = MPPFile.RtfToText(t.Notes);
             t.Hyperlink = Text(e, "Hyperlink");
             t.HyperlinkAddress = Text(e, "HyperlinkAddress");
             t.HyperlinkSubAddress = Text(e, "HyperlinkSubAddress");
