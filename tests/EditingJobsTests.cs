@@ -198,10 +198,12 @@ namespace Tests
             TapCell(tablet, "Develop", "Task Name");
             TapTop(Resource.Id.ribbonTaskInformation);
             Windows().First().FindViewById<EditText>(Resource.Id.task_info_general_name_input).Text = "Develop code";
+            Windows().First().FindViewById<EditText>(Resource.Id.task_info_notes_notes_input).Text = "Check the build";
             TapTop(Resource.Id.button_ok);
             TapTop(Resource.Id.ribbonTaskUndo);
 
-            Assert.Equal("Develop", AppActivity.MPPFile.getTaskByUniqueID(6).Name);
+            var develop = AppActivity.MPPFile.getTaskByUniqueID(6);
+            Assert.Equal(("Develop", ""), (develop.Name, develop.NotesText ?? ""));
         }
 
         [Fact]

@@ -397,6 +397,8 @@ namespace ProjectViewer_android.Classes.Dialogs
         private void buttonOK_Click(object sender, EventArgs e)
         {
             bool dEdit = false;
+            // The dialog's writes are undone together.
+            Guid bulk = Guid.NewGuid();
 
             // get and rename initial values
             var initName = myTask.Name;
@@ -449,7 +451,7 @@ namespace ProjectViewer_android.Classes.Dialogs
 
             if (taskNameInput.Text != initName)
             {
-                myTask.SetField(14, taskNameInput.Text);
+                myTask.SetField(14, taskNameInput.Text, true, false, bulk);
                 dEdit = true;
             }
 
@@ -459,33 +461,35 @@ namespace ProjectViewer_android.Classes.Dialogs
 
                 var tempTaskMode = new MPPTaskMode(myTask.ParentFile, dialogTaskMode);
 
-                myTask.SetField(1280, tempTaskMode.ToString(myTask.ParentFile.Lang));
+                myTask.SetField(1280, tempTaskMode.ToString(myTask.ParentFile.Lang), true, false, bulk);
                 dEdit = true;
             }
 
-            // For non-summary tasks, the resource and predecessor strings are written back only
-            // when the grid's string differs from one rebuilt from the task.
+            // For non-summary tasks, the resource and predecessor strings are always written back.
+            // dEdit is set only when the grid's string differs from one rebuilt from the task.
             if (!(bool)myTask.Summary)
             {
                 string resourceString = resourcesGrid.GetSaveString();
-                if (!new ResourcesGridDataset(myTask).GetSaveString().Equals(resourceString)) { dEdit = true; myTask.SetField(49, resourceString); }
+                if (!new ResourcesGridDataset(myTask).GetSaveString().Equals(resourceString)) { dEdit = true; }
+                myTask.SetField(49, resourceString, true, false, bulk);
             }
             
                 if (!(bool)myTask.Summary)
             {
                 string predecessorString = predecessorsGrid.GetSaveString();
-                if (!new PredecessorsGridDataset(myTask).GetSaveString().Equals(predecessorString)) { dEdit = true; myTask.SetField(47, predecessorString); }
+                if (!new PredecessorsGridDataset(myTask).GetSaveString().Equals(predecessorString)) { dEdit = true; }
+                myTask.SetField(47, predecessorString, true, false, bulk);
             }
 
             if (initType != dialogType)
             {
-                myTask.SetField(128, dialogType.ToString());
+                myTask.SetField(128, dialogType.ToString(), true, false, bulk);
                 dEdit = true;
             }
        
             if (initTaskCalendar != dialogTaskCalendar)
             {
-                myTask.SetField(402, dialogTaskCalendar);
+                myTask.SetField(402, dialogTaskCalendar, true, false, bulk);
                 dEdit = true;
             }
 
@@ -514,8 +518,8 @@ namespace ProjectViewer_android.Classes.Dialogs
                 {
                     // The constraint date and type are written together, whenever either one
                     // differs from the values captured at the start of this method.
-                    myTask.SetField(18, enteredDate.ToString());
-                    myTask.SetField(17, dialogConstraintType.ToString());
+                    myTask.SetField(18, enteredDate.ToString(), true, false, bulk);
+                    myTask.SetField(17, dialogConstraintType.ToString(), true, false, bulk);
                     dEdit = true;
                 }
             }
@@ -525,55 +529,55 @@ namespace ProjectViewer_android.Classes.Dialogs
             // entered.
             if (taskStartDatePicker.DateTime != initStart || taskStartDatePicker.DateTime.ToString(taskStartDatePicker.Format) != taskStartDatePicker.Text)
             {
-                myTask.SetField(35, taskStartDatePicker.Text);
+                myTask.SetField(35, taskStartDatePicker.Text, true, false, bulk);
                 dEdit = true;
             }
             if (taskFinishDatePicker.DateTime != initFinish || taskFinishDatePicker.DateTime.ToString(taskFinishDatePicker.Format) != taskFinishDatePicker.Text)
             {
-                myTask.SetField(36, taskFinishDatePicker.Text);
+                myTask.SetField(36, taskFinishDatePicker.Text, true, false, bulk);
                 dEdit = true;
             }
   
             if (currentDuration != initialDuration)
             {
-                myTask.SetField(29, currentDuration);
+                myTask.SetField(29, currentDuration, true, false, bulk);
                 dEdit = true;
             }
   
             if (markMilestone.Checked != initMilestone)
             {
-                myTask.SetField(24, markMilestone.Checked.ToString());
+                myTask.SetField(24, markMilestone.Checked.ToString(), true, false, bulk);
                 dEdit = true;
             }
             if (hideTaskbar.Checked != initHideBar)
             {
-                myTask.SetField(109, hideTaskbar.Checked.ToString());
+                myTask.SetField(109, hideTaskbar.Checked.ToString(), true, false, bulk);
                 dEdit = true;
             }
             if (rollUpGanttbar.Checked != initRollUp)
             {
-                myTask.SetField(82, rollUpGanttbar.Checked.ToString());
+                myTask.SetField(82, rollUpGanttbar.Checked.ToString(), true, false, bulk);
                 dEdit = true;
             }
 
   
             if (initPercentComplete != taskPercentComplete.Text)
             {
-                myTask.SetField(32, taskPercentComplete.Text);
+                myTask.SetField(32, taskPercentComplete.Text, true, false, bulk);
                 dEdit = true;
             }
 
             
             if (initNotes != dialogNotes)
             {
-                myTask.SetField(94, dialogNotes);
+                myTask.SetField(94, dialogNotes, true, false, bulk);
                 dEdit = true;
             }
 
   
             if (wbsCode.Text != initWBS)
             {
-                myTask.SetField(16, wbsCode.Text);
+                myTask.SetField(16, wbsCode.Text, true, false, bulk);
                 dEdit = true;
             }
 
@@ -581,7 +585,7 @@ namespace ProjectViewer_android.Classes.Dialogs
             // A deadline still showing NA is never written, even if the picker's DateTime changed.
             if (!taskDeadline.Text.Trim().Equals("NA") && taskDeadline.DateTime != initDeadline)
             {
-                myTask.SetField(437, taskDeadline.Text);
+                myTask.SetField(437, taskDeadline.Text, true, false, bulk);
                 dEdit = true;
             }
 
