@@ -133,6 +133,20 @@ namespace Tests
         }
 
         [Fact]
+        public void OutdentThatAdoptsASubtaskKeepsTheTasksOwnLink()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Develop", null);
+            TapTop(Resource.Id.ribbonTaskOutdent);
+
+            Assert.Equal("Develop", Task("Test").ParentTask.Name);
+            Assert.Equal("Review specification", Task("Develop").Predecessors.Single().RelTask.Name);
+            Assert.Equal(new DateTime(2025, 3, 12, 8, 0, 0), Task("Develop").Start.Date);
+            Assert.Equal(new DateTime(2025, 3, 14, 17, 0, 0), AppActivity.MPPFile.ProjectHeader.FinishDate);
+        }
+
+        [Fact]
         public void UndoOfAnOutdentRestoresTheParent()
         {
             var tablet = OpenSample();
@@ -174,6 +188,22 @@ namespace Tests
             Assert.Equal("Test all", ((MppTask)Focused(tablet).Tag).Name);
             // Task Information opens on it again
             Assert.Same(Task("Test all"), AppActivity.appActivity.SelectedTaskOrResource);
+        }
+
+        [Fact]
+        public void UndoAfterTaskInformationOkRestoresTheOldName()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Develop", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInformation);
+            Windows().First().FindViewById<EditText>(Resource.Id.task_info_general_name_input).Text = "Develop code";
+            Windows().First().FindViewById<EditText>(Resource.Id.task_info_notes_notes_input).Text = "Check the build";
+            TapTop(Resource.Id.button_ok);
+            TapTop(Resource.Id.ribbonTaskUndo);
+
+            var develop = AppActivity.MPPFile.getTaskByUniqueID(6);
+            Assert.Equal(("Develop", ""), (develop.Name, develop.NotesText ?? ""));
         }
 
         [Fact]
