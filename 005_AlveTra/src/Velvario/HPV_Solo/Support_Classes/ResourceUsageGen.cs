@@ -147,6 +147,20 @@ namespace Velvario.HPV_Solo.Support_Classes
 		}
 
 		/// <summary>
+		/// Prints the timescale over the period cells of the rows from firstRow up to endRow, from the
+		/// x of shift after the project's start on, clipped to the page's part.
+		/// </summary>
+		internal void Print(Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow, float shift)
+		{
+			shift -= hScroll * PeriodWidth;
+			g.Save();
+			g.SetClip(new AlveTra.RectangleF(ox, oy, width, height));
+			mHeader?.DrawAt(g, ox, oy, width, true, shift);
+			DrawPart(g, ox, oy + m_Grid.TColumns.Height, width, height - m_Grid.TColumns.Height, firstRow, endRow, shift);
+			g.Restore();
+		}
+
+		/// <summary>
 		/// Paints the period cells of the visible rows from firstRow up to (not including) endRow,
 		/// from (ox, oy), from the x of shift after the first period shown on.
 		/// </summary>

@@ -53,12 +53,7 @@ namespace Velvario.HPV_Solo.Screens.Resource_Usage
 		/// </summary>
 		protected override void PrintChart(AlveTra.PseudoDrawing.Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow, float shift)
 		{
-			shift -= resUsage.hScroll * resUsage.PeriodWidth;
-			g.Save();
-			g.SetClip(new AlveTra.RectangleF(ox, oy, width, height));
-			resUsage.mHeader?.DrawAt(g, ox, oy, width, true, shift);
-			resUsage.DrawPart(g, ox, oy + mppTree.TColumns.Height, width, height - mppTree.TColumns.Height, firstRow, endRow, shift);
-			g.Restore();
+			resUsage.Print(g, ox, oy, width, height, firstRow, endRow, shift);
 		}
 
 		public override void ScrollVTo(int index)

@@ -63,12 +63,7 @@ namespace Velvario.HPV_Solo.Screens.Task_Usage
 		/// </summary>
 		protected override void PrintChart(AlveTra.PseudoDrawing.Graphics g, float ox, float oy, float width, float height, int firstRow, int endRow, float shift)
 		{
-			shift -= taskUsage.hScroll * taskUsage.PeriodWidth;
-			g.Save();
-			g.SetClip(new AlveTra.RectangleF(ox, oy, width, height));
-			taskUsage.mHeader?.DrawAt(g, ox, oy, width, true, shift);
-			taskUsage.DrawPart(g, ox, oy + mppTree.TColumns.Height, width, height - mppTree.TColumns.Height, firstRow, endRow, shift);
-			g.Restore();
+			taskUsage.Print(g, ox, oy, width, height, firstRow, endRow, shift);
 		}
 
 		public override void ScrollVTo(int index)
