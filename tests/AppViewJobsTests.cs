@@ -363,15 +363,7 @@ namespace Tests
         internal static MppTask Task(string name) => AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().FirstOrDefault(task => task.Name == name);
 
         /// <summary>The windows a touch reaches, top first: the popups shown after the top dialog, that dialog, the activity.</summary>
-        internal static IEnumerable<View> Windows()
-        {
-            var dialog = Host.Dialogs.LastOrDefault();
-            for (int i = Host.Popups.Count - 1; i >= 0 && Host.Windows.IndexOf(Host.Popups[i]) > Host.Windows.IndexOf(dialog); i--)
-                yield return Host.Popups[i].ContentView.RootView;
-            if (Host.Dialogs.Count > 0)
-                yield return Host.Dialogs[Host.Dialogs.Count - 1].Window.DecorView;
-            yield return Host.CurrentActivity.Window.DecorView;
-        }
+        internal static IEnumerable<View> Windows() => Host.TopWindows().Append(Host.CurrentActivity.Window.DecorView);
 
         /// <summary>A tap on the topmost view with the id (in a popover or dialog, else the screen).</summary>
         internal static void TapTop(int id)

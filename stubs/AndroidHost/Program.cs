@@ -274,12 +274,9 @@ namespace AndroidHost
 		/// <summary>The windows a touch can reach, top first: the popups shown after the top dialog, then that dialog (it is modal), else the activity.</summary>
 		static IEnumerable<View> TouchableWindows ()
 		{
-			var dialog = Host.Dialogs.LastOrDefault ();
-			for (int i = Host.Popups.Count - 1; i >= 0 && Host.Windows.IndexOf (Host.Popups[i]) > Host.Windows.IndexOf (dialog); i--)
-				yield return Host.Popups[i].ContentView.RootView;
-			if (Host.Dialogs.Count > 0)
-				yield return Host.Dialogs[Host.Dialogs.Count - 1].Window.DecorView;
-			else if (Host.CurrentActivity != null)
+			foreach (var window in Host.TopWindows ())
+				yield return window;
+			if (Host.Dialogs.Count == 0 && Host.CurrentActivity != null)
 				yield return Host.CurrentActivity.Window.DecorView;
 		}
 
@@ -573,7 +570,7 @@ namespace AndroidHost
 			var roots = new List<View> ();
 			if (Host.CurrentActivity != null)
 				roots.Add (Host.CurrentActivity.Window.DecorView);
-			roots.AddRange (Host.Windows.Select (w => w is Dialog d ? d.Window.DecorView : ((PopupWindow) w).ContentView.RootView));
+			roots.AddRange (Host.Windows.Select (Host.Root));
 			canvas.DrawARGB (255, 255, 255, 255);
 			foreach (var root in roots) {
 				canvas.Save ();

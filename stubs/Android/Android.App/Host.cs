@@ -44,6 +44,19 @@ namespace Android.App
 		public static readonly List<Widget.PopupWindow> Popups = new List<Widget.PopupWindow> ();
 		/// <summary>Dialogs and popup windows now showing, in the order shown: the last is on top.</summary>
 		public static readonly List<object> Windows = new List<object> ();
+
+		/// <summary>The root view of a window that Windows holds.</summary>
+		public static Views.View Root (object window) => window is Dialog dialog ? dialog.Window.DecorView : ((Widget.PopupWindow) window).ContentView.RootView;
+
+		/// <summary>The windows a touch can reach over the activity, top first: the popups shown after the top dialog, then that dialog (it is modal).</summary>
+		public static IEnumerable<Views.View> TopWindows ()
+		{
+			for (int i = Windows.Count - 1; i >= 0; i--) {
+				yield return Root (Windows[i]);
+				if (Windows[i] is Dialog)
+					yield break;
+			}
+		}
 		/// <summary>Print jobs sent to the print service, with the file each one wrote.</summary>
 		public static readonly List<Print.PrintJob> PrintJobs = new List<Print.PrintJob> ();
 		/// <summary>Toast texts shown so far.</summary>
