@@ -72,7 +72,6 @@ namespace Tests
             TapCell(tablet, "Release", "Task Name");
             TapTop(Resource.Id.ribbonTaskInsert);
             TapTop(Resource.Id.ribbonTaskInsertRecurringBtn);
-            Host.Popups.Single().Dismiss();
             var dialog = Windows().First();
             var unit = dialog.FindViewById<Spinner>(Resource.Id.recurring_task_duration_unit);
             Assert.Equal("days", unit.SelectedItem.ToString());

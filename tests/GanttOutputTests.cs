@@ -180,6 +180,16 @@ namespace Tests
 
         // Print and export
 
+        /// <summary>The pages of a PDF export of the sample's Task Usage view.</summary>
+        static List<string> TaskUsagePdfPages()
+        {
+            var tablet = OpenSample();
+            Tap(tablet, Resource.Id.taskUsageBtn);
+            Frame(tablet);
+            Frame(tablet); // the usage screen sizes its grid in its first two draws
+            return ExportedPdfPages(tablet);
+        }
+
         /// <summary>The pages of the shown view exported to PDF from the backstage.</summary>
         static List<string> ExportedPdfPages(TabletMainActivity tablet)
         {
@@ -207,26 +217,16 @@ namespace Tests
         [Fact]
         public void ATaskUsagePdfPageHoldsTheTimePhasedPart()
         {
-            var tablet = OpenSample();
-            Tap(tablet, Resource.Id.taskUsageBtn);
-            Frame(tablet);
-            Frame(tablet); // the usage screen sizes its grid in its first two draws
-
             // the timescale's cell lines (192, 192, 192) over the work per period
-            Assert.Contains(ExportedPdfPages(tablet), page => page.Contains(".7529 .7529 .7529 RG"));
+            Assert.Contains(TaskUsagePdfPages(), page => page.Contains(".7529 .7529 .7529 RG"));
         }
 
         [Fact]
         public void ATaskUsagePdfGoesOnWithTheLaterWeeksOnASecondPageAcross()
         {
-            var tablet = OpenSample();
-            Tap(tablet, Resource.Id.taskUsageBtn);
-            Frame(tablet);
-            Frame(tablet);
-
             // the sample's weeks are wider than the room beside the grid: each page's timescale (its lines 192, 192, 192)
             // starts at its own week, the second page's at a later one than the first's
-            var firstWeeks = ExportedPdfPages(tablet).Select(page => Regex.Match(page, @"\.7529 \.7529 \.7529 RG.*?Tm(.*?)ET", RegexOptions.Singleline).Groups[1].Value);
+            var firstWeeks = TaskUsagePdfPages().Select(page => Regex.Match(page, @"\.7529 \.7529 \.7529 RG.*?Tm(.*?)ET", RegexOptions.Singleline).Groups[1].Value);
             Assert.Equal(2, firstWeeks.Where(week => week.Length > 0).Distinct().Count());
         }
 
