@@ -165,7 +165,7 @@ namespace Tests
             UiQueue.RunPending();
 
             var path = Path.Combine(Host.ExternalStorage, Android.OS.Environment.DirectoryDownloads, name + ".mpp");
-            Until(() => File.Exists(path));
+            Until(() => FileContains(path, "</Project>"));
             var file = new MPPFile(new Lang(), false, null, false, false);
             using (var stream = File.OpenRead(path))
                 file.ImportFromXML(stream);

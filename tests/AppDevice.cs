@@ -69,6 +69,13 @@ namespace Tests
             ViewTreeObserver.PerformTraversal();
         }
 
+        /// <summary>Whether the file holds the text; false while the app's worker still has it open for writing.</summary>
+        internal static bool FileContains(string path, string text)
+        {
+            try { return File.Exists(path) && File.ReadAllText(path).Contains(text); }
+            catch (IOException) { return false; }
+        }
+
         internal static void Tap(Activity activity, int id)
         {
             activity.FindViewById<View>(id).PerformClick();

@@ -136,7 +136,7 @@ namespace Tests
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_save);
             Tap(tablet, Resource.Id.containerButtonSave);
 
-            Until(() => File.ReadAllText(path).Contains("Develop v2"));
+            Until(() => FileContains(path, "Develop v2"));
             Assert.Contains("Develop v2", TaskNames(LoadBack(path)));
         }
 
@@ -214,7 +214,7 @@ namespace Tests
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_save);
             Tap(tablet, Resource.Id.containerButtonSave);
 
-            Until(() => File.ReadAllText(path).Contains("Develop v2"));
+            Until(() => FileContains(path, "Develop v2"));
             Assert.True(AppActivity.MPPFile.IsXML);
         }
 

@@ -76,7 +76,7 @@ namespace Tests
             AppActivity.MPPFile.AllTasks.Cast<ValdeTra.Mpp.Task>().First(t => t.Name == "Develop").Name = "Develop v2";
             Save(tablet);
 
-            Until(() => File.ReadAllText(first).Contains("Develop v2"));
+            Until(() => FileContains(first, "Develop v2"));
             Assert.DoesNotContain("Develop v2", File.ReadAllText(second));
         }
 

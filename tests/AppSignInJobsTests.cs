@@ -167,7 +167,7 @@ namespace Tests
             Type("plan-copy.mpp");
             TapText("Save");
             var copy = Path.Combine(Path.GetDirectoryName(plan), "plan-copy.mpp");
-            Until(() => File.Exists(copy) && File.ReadAllText(copy).Contains(CloudTask));
+            Until(() => FileContains(copy, CloudTask));
         }
 
         [Fact]
@@ -186,7 +186,7 @@ namespace Tests
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_save);
             Tap(tablet, Resource.Id.containerButtonSave);
 
-            Until(() => File.ReadAllText(local).Contains("Edited"));
+            Until(() => FileContains(local, "Edited"));
             Assert.Equal("no plan", File.ReadAllText(bad));
             Assert.DoesNotContain(AppActivity.appActivity.backstageOpenRecentProjectsList, p => p.title == "bad.mpp");
         }
