@@ -146,6 +146,19 @@ namespace Tests
         }
 
         [Fact]
+        public void OutdentThatAdoptsNoSubtaskKeepsItsLinksOnce()
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Review specification", null);
+            TapTop(Resource.Id.ribbonTaskOutdent);
+
+            Assert.Equal("Write specification", Task("Review specification").Predecessors.Single().RelTask.Name);
+            Assert.Equal("Review specification", Task("Develop").Predecessors.Single().RelTask.Name);
+            Assert.Equal("Review specification", Task("Write specification").Successors.Single().RelTask.Name);
+        }
+
+        [Fact]
         public void UndoOfAnOutdentRestoresTheParent()
         {
             var tablet = OpenSample();

@@ -388,14 +388,14 @@ namespace ValdeTra.Mpp
                             // so we don't have to change it
                             BelowSameLevel(oldParent);
                             oldParent.SetSummary();
-                            // The task keeps its own links (which SetSummary removes) that make no
-                            // cycle with the subtasks it adopted.
+                            // The task gets back its own links that SetSummary removed and that make
+                            // no cycle with the subtasks it adopted.
                             var ownLinks = new[] { Predecessors.GetListAsRelation(), Successors.GetListAsRelation() };
                             SetSummary();
                             foreach (MPPRelation dep in ownLinks[0])
-                                if (!m_parentfile.CheckForCicles(dep.RelTask, this)) { Predecessors.add(dep); dep.RelTask.Successors.add(dep.GetAsSuccessor()); }
+                                if (!Predecessors.Contains(dep.RelTask) && !m_parentfile.CheckForCicles(dep.RelTask, this)) { Predecessors.add(dep); dep.RelTask.Successors.add(dep.GetAsSuccessor()); }
                             foreach (MPPRelation gov in ownLinks[1])
-                                if (!m_parentfile.CheckForCicles(this, gov.RelTask)) { Successors.add(gov); gov.RelTask.Predecessors.add(gov.GetAsSuccessor()); }
+                                if (!Successors.Contains(gov.RelTask) && !m_parentfile.CheckForCicles(this, gov.RelTask)) { Successors.add(gov); gov.RelTask.Predecessors.add(gov.GetAsSuccessor()); }
                             #endregion
                         }
 
