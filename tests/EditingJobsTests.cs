@@ -306,6 +306,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ACostResourceGivenThroughResourceNamesHasNoWork()
+        {
+            OpenSample();
+            var travel = AppActivity.MPPFile.addResource();
+            travel.Name = "Travel";
+            travel.Type = new MPPResourceType(AppActivity.MPPFile, MPPResourceTypeEnum.Cost);
+
+            Assert.True(Task("Develop").SetField(FieldConstants.TASK_RESOURCE_NAMES, "Ben Carter,Chris Dale,Travel"));
+
+            var assignment = Task("Develop").ResourceAssignments.Cast<ResourceAssignment>().Single(a => a.Resource == travel);
+            Assert.Equal(TimeSpan.Zero, assignment.Work.Span());
+            Assert.Equal(80, Task("Develop").Work.Span().TotalHours);
+        }
+
+        [Fact]
         public void CalendarExceptionReschedulesOnOk()
         {
             var tablet = OpenSample();

@@ -91,10 +91,12 @@ namespace ValdeTra.Mpp
         }
 
         /// <summary>
-        /// Work = units times the working time from Start to Finish (work resources only).
+        /// Work = units times the working time from Start to Finish (work resources only). A cost
+        /// resource does no work.
         /// </summary>
         public void SetWork()
         {
+            if (Resource != null && Resource.IsCost()) Work = new MPPWork(m_parentfile, TimeSpan.Zero);
             if (Resource != null && !Resource.IsWork()) return;
             SetPeak();
             var span = WorkCalendar.getTimeSpan(Start.Date, Finish.Date, true);
