@@ -315,6 +315,27 @@ namespace Tests
         }
 
         [Fact]
+        public void CashFlowTotalEqualsThePlansCostWithAMaterialResource()
+        {
+            var tablet = OpenSample();
+            var file = AppActivity.MPPFile;
+            var cement = file.addResource();
+            cement.Name = "Cement";
+            cement.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.MATERIAL);
+            cement.StandardRate = new ValdeTra.Mpp.MPPCost(file, 5m);
+            // 20 bags at $5 on Test, a three-day task
+            AppViewJobsTests.Task("Test").addResourceAssignment(cement).SetUnits(2000);
+            file.CalculateProject();
+
+            ReportHtml(tablet, Resource.Id.ribbonReportCosts, "Cash Flow");
+
+            var total = (PrileFen.CashFlowReport.CFItem)((PrileFen.CashFlowReport)ReportFragment.Report).Items.Cast<object>().Last();
+            var plan = AppActivity.MPPFile.AllTasks.Cast<object>().OfType<MppTask>().Single(t => t.UniqueID == 0).Cost.Cost;
+            Assert.Equal(6900m, plan);
+            Assert.Equal(plan, System.Math.Round(total.values.Last(), 2)); // the report shows cents
+        }
+
+        [Fact]
         public void ACostResourcesUsageRowHasNoWork()
         {
             var tablet = OpenSample();
