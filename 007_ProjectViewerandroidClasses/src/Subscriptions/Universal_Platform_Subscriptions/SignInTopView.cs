@@ -263,7 +263,9 @@ namespace ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscri
             _signInBtn.SetBackgroundResource(color == Color.White ? Resource.Drawable.bg_velvario_light_button_square : Resource.Drawable.bg_velvario_dark_button_square);
             _emailTextView.SetTextColor(color);
             _downArrow.SetTextColor(color);
-            SetBackgroundColor(color == Color.White ? Color.Black : Color.Transparent);
+            // White text is laid on black, under the signed-in e-mail only.
+            _emailTextView.SetBackgroundColor(color == Color.White ? Color.Black : Color.Transparent);
+            _downArrow.SetBackgroundColor(color == Color.White ? Color.Black : Color.Transparent);
         }
     }
 }
