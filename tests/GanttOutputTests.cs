@@ -302,6 +302,16 @@ namespace Tests
             file.CalculateProject();
         }
 
+        /// <summary>The material resource Cement, on no task yet.</summary>
+        static ValdeTra.Mpp.Resource AddCement()
+        {
+            var file = AppActivity.MPPFile;
+            var cement = file.addResource();
+            cement.Name = "Cement";
+            cement.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.Material);
+            return cement;
+        }
+
         [Fact]
         public void CashFlowTotalEqualsThePlansCostWithACostResourceOnATwoWeekTask()
         {
@@ -319,9 +329,7 @@ namespace Tests
         {
             var tablet = OpenSample();
             var file = AppActivity.MPPFile;
-            var cement = file.addResource();
-            cement.Name = "Cement";
-            cement.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.MATERIAL);
+            var cement = AddCement();
             cement.StandardRate = new ValdeTra.Mpp.MPPCost(file, 5m);
             // 20 bags at $5 on Test, a three-day task
             AppViewJobsTests.Task("Test").addResourceAssignment(cement).SetUnits(2000);
@@ -370,10 +378,7 @@ namespace Tests
         public void ResourceMaterialReportListsOnlyMaterialResources()
         {
             var tablet = OpenSample();
-            var file = AppActivity.MPPFile;
-            var cement = file.addResource();
-            cement.Name = "Cement";
-            cement.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.Material);
+            AddCement();
 
             ProjectViewer_android.Classes.Report.ReportUtils.GenerateReport(CylaNex.ReportsStandardEnum.ResourceMaterial); // as the Custom reports list's Select does
             UiQueue.RunPending();
