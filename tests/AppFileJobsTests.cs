@@ -208,7 +208,8 @@ namespace Tests
             var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app-file-jobs-" + Guid.NewGuid().ToString("N"))).FullName, "plan.xml");
             File.Copy(Path.Combine(Host.AssetsFolder, "InitResources", "sample.mpp"), path);
             var tablet = (TabletMainActivity)Start(false, path);
-            Until(() => ShownGrid(tablet).Contains(SampleTasks[0]));
+            // the grid may still show the plan of the test before; the location is set once this plan is in
+            Until(() => (AppActivity.CurrentFileLocation as LocalFileLocation)?.Uri.Path == path);
             AppActivity.MPPFile.AllTasks.Cast<Task>().First(t => t.Name == "Develop").Name = "Develop v2";
 
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_save);
