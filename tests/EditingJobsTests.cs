@@ -309,9 +309,7 @@ namespace Tests
         public void ACostResourceGivenThroughResourceNamesHasNoWork()
         {
             OpenSample();
-            var travel = AppActivity.MPPFile.addResource();
-            travel.Name = "Travel";
-            travel.Type = new MPPResourceType(AppActivity.MPPFile, MPPResourceTypeEnum.Cost);
+            var travel = GanttOutputTests.AddResource("Travel", MPPResourceTypeEnum.Cost);
 
             Assert.True(Task("Develop").SetField(FieldConstants.TASK_RESOURCE_NAMES, "Ben Carter,Chris Dale,Travel"));
 

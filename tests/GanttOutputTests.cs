@@ -295,21 +295,19 @@ namespace Tests
         static void AddTravelToDevelop()
         {
             var file = AppActivity.MPPFile;
-            var travel = file.addResource();
-            travel.Name = "Travel";
-            travel.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.Cost);
+            var travel = AddResource("Travel", ValdeTra.Mpp.MPPResourceTypeEnum.Cost);
             AppViewJobsTests.Task("Develop").addResourceAssignment(travel).Cost = new ValdeTra.Mpp.MPPCost(file, 500m);
             file.CalculateProject();
         }
 
-        /// <summary>The material resource Cement, on no task yet.</summary>
-        static ValdeTra.Mpp.Resource AddCement()
+        /// <summary>A new resource of the open plan, of that name and type, on no task yet.</summary>
+        internal static ValdeTra.Mpp.Resource AddResource(string name, ValdeTra.Mpp.MPPResourceTypeEnum type)
         {
             var file = AppActivity.MPPFile;
-            var cement = file.addResource();
-            cement.Name = "Cement";
-            cement.Type = new ValdeTra.Mpp.MPPResourceType(file, ValdeTra.Mpp.MPPResourceTypeEnum.Material);
-            return cement;
+            var resource = file.addResource();
+            resource.Name = name;
+            resource.Type = new ValdeTra.Mpp.MPPResourceType(file, type);
+            return resource;
         }
 
         [Fact]
@@ -329,7 +327,7 @@ namespace Tests
         {
             var tablet = OpenSample();
             var file = AppActivity.MPPFile;
-            var cement = AddCement();
+            var cement = AddResource("Cement", ValdeTra.Mpp.MPPResourceTypeEnum.Material);
             cement.StandardRate = new ValdeTra.Mpp.MPPCost(file, 5m);
             // 20 bags at $5 on Test, a three-day task
             AppViewJobsTests.Task("Test").addResourceAssignment(cement).SetUnits(2000);
@@ -378,7 +376,7 @@ namespace Tests
         public void ResourceMaterialReportListsOnlyMaterialResources()
         {
             var tablet = OpenSample();
-            AddCement();
+            AddResource("Cement", ValdeTra.Mpp.MPPResourceTypeEnum.Material);
 
             ProjectViewer_android.Classes.Report.ReportUtils.GenerateReport(CylaNex.ReportsStandardEnum.ResourceMaterial); // as the Custom reports list's Select does
             UiQueue.RunPending();
