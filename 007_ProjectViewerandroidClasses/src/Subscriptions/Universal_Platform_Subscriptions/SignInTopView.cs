@@ -264,8 +264,9 @@ namespace ProjectViewer_android.Classes.Subscriptions.Universal_Platform_Subscri
             _emailTextView.SetTextColor(color);
             _downArrow.SetTextColor(color);
             // White text is laid on black, under the signed-in e-mail only.
-            _emailTextView.SetBackgroundColor(color == Color.White ? Color.Black : Color.Transparent);
-            _downArrow.SetBackgroundColor(color == Color.White ? Color.Black : Color.Transparent);
+            var under = color == Color.White ? Color.Black : Color.Transparent;
+            _emailTextView.SetBackgroundColor(under);
+            _downArrow.SetBackgroundColor(under);
         }
     }
 }
