@@ -319,6 +319,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AMaterialAmountTypedInResourceNamesReadsBackAndCostsItsAmount()
+        {
+            OpenSample();
+            var cement = GanttOutputTests.AddResource("Cement", MPPResourceTypeEnum.Material);
+            cement.MaterialLabel = "bags";
+            cement.StandardRate = new MPPCost(AppActivity.MPPFile, 5m);
+
+            Assert.True(Task("Test").SetField(FieldConstants.TASK_RESOURCE_NAMES, "Ben Carter,Cement[20 bags]"));
+
+            Assert.Equal("Ben Carter,Cement[20 bags]", Task("Test").ResourceNames);
+            Assert.Equal(100m, cement.ResourceAssignments.Cast<ResourceAssignment>().Single().Cost.Cost);
+        }
+
+        [Fact]
         public void CalendarExceptionReschedulesOnOk()
         {
             var tablet = OpenSample();

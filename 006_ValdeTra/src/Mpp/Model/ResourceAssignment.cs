@@ -91,14 +91,15 @@ namespace ValdeTra.Mpp
         }
 
         /// <summary>
-        /// Work = units times the working time from Start to Finish (work resources only). A cost
-        /// resource does no work.
+        /// Work = units times the working time from Start to Finish (work resources). A cost
+        /// resource does no work; a material's work is its amount, as a file holds it.
         /// </summary>
         public void SetWork()
         {
-            if (Resource != null && Resource.IsCost()) Work = new MPPWork(m_parentfile, TimeSpan.Zero);
-            if (Resource != null && !Resource.IsWork()) return;
             SetPeak();
+            if (Resource != null && Resource.IsCost()) Work = new MPPWork(m_parentfile, TimeSpan.Zero);
+            if (Resource != null && Resource.IsMaterial()) Work = new MPPWork(m_parentfile, TimeSpan.FromHours((double)AssignmentPeakUnits));
+            if (Resource != null && !Resource.IsWork()) return;
             var span = WorkCalendar.getTimeSpan(Start.Date, Finish.Date, true);
             Work = new MPPWork(m_parentfile, TimeSpan.FromTicks((long)(span.Ticks * AssignmentPeakUnits)));
         }
