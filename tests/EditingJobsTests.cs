@@ -333,6 +333,26 @@ namespace Tests
         }
 
         [Fact]
+        public void AResourceMadeACostResourceAfterItIsAssignedDoesNoWork()
+        {
+            var tablet = OpenSample();
+            Assert.True(Task("Develop").SetField(FieldConstants.TASK_RESOURCE_NAMES, "Ben Carter,Chris Dale,Travel"));
+            Tap(tablet, Resource.Id.resourceSheetBtn);
+
+            TapCell(tablet, "Travel", "Name");
+            Tap(tablet, Resource.Id.resourceMenuBtn);
+            TapTop(Resource.Id.ribbonResourceInformation);
+            var type = Windows().First().FindViewById<Spinner>(Resource.Id.ri_type);
+            type.SetSelection(Enumerable.Range(0, type.Adapter.Count).First(i => type.Adapter.GetItem(i).ToString() == "Cost"));
+            TapTop(Resource.Id.ri_ok_button);
+
+            var travel = Task("Develop").ResourceAssignments.Cast<ResourceAssignment>().Single(a => a.ResourceName == "Travel");
+            Assert.True(travel.Resource.IsCost());
+            Assert.Equal(TimeSpan.Zero, travel.Work.Span());
+            Assert.Equal(80, Task("Develop").Work.Span().TotalHours);
+        }
+
+        [Fact]
         public void CalendarExceptionReschedulesOnOk()
         {
             var tablet = OpenSample();

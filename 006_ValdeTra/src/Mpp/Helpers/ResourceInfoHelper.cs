@@ -31,7 +31,8 @@ namespace ValdeTra.MPPPCL.Mpp
         /// <summary>
         /// Writes the model's values that changed; a type name that is not one of the language's
         /// resource types (RESOURCE_WORK, kFRMResSheet_Material, RESOURCE_COST) leaves the type.
-        /// The material label is kept only for material resources. True when anything changed.
+        /// The material label is kept only for material resources. A new type reschedules the
+        /// project, as the Type cell does. True when anything changed.
         /// </summary>
         public bool PerformCheck(Model model)
         {
@@ -52,6 +53,8 @@ namespace ValdeTra.MPPPCL.Mpp
             if (type.HasValue && (r.Type == null || r.Type.ResourceType != type.Value))
             {
                 r.Type = new MPPResourceType(r.ParentFile, type.Value);
+                // the assignments' work and cost, and their tasks, follow the new type
+                r.ParentFile?.CalculateProject();
                 changed = true;
             }
             if (r.IsMaterial())
