@@ -353,6 +353,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ANameTypedIntoTheBlankRowBelowThePlanAddsATask()
+        {
+            var tablet = OpenSample();
+
+            var editor = (EditText)EditCell(tablet, null, "Task Name");
+            editor.RequestFocus();
+            editor.Text = "Handover";
+            editor.ClearFocus();
+            Settle();
+
+            Assert.Equal(9, Task("Handover").ID);
+            Assert.Contains("Handover", GridNames(tablet));
+        }
+
+        [Fact]
         public void CalendarExceptionReschedulesOnOk()
         {
             var tablet = OpenSample();
@@ -431,13 +446,13 @@ namespace Tests
             return TapCell(tablet, name, column).EditControl;
         }
 
-        /// <summary>A tap on the cell of the task's or resource's row in the column with that title (null: the row header).</summary>
+        /// <summary>A tap on the cell of the task's or resource's row (null: the first blank row below them) in the column with that title (null: the row header).</summary>
         static NewGridControl TapCell(TabletMainActivity tablet, string name, string column)
         {
             Frame(tablet);
             var view = Tree(tablet.ViewsScreen.CurrentFragment.View).OfType<NewGridControl>().First();
             var grid = view.gridControl;
-            var row = grid.TRows.Cast<TRow>().First(r => (r.Tag as MppTask)?.Name == name || (r.Tag as ValdeTra.Mpp.Resource)?.Name == name);
+            var row = name == null ? grid.TRowsEmpty[0] : grid.TRows.Cast<TRow>().First(r => (r.Tag as MppTask)?.Name == name || (r.Tag as ValdeTra.Mpp.Resource)?.Name == name);
             var cell = row.Cells[column == null ? 0 : grid.TColumns.IndexOf(grid.TColumns.Cast<TColumn>().First(c => c.Title == column))];
             var at = grid.GetCellLocation(cell);
             Touch(view, (at.X + cell.Width / 2f) * view.Scale, (at.Y + cell.Height / 2f) * view.Scale);

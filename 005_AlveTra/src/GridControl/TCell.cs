@@ -107,6 +107,8 @@ namespace AlveTra.GridControl
           ((Task)Tag).SetField(fieldId, value);
         else if (Tag is Resource)
           ((Resource)Tag).SetField(fieldId, value);
+        else if (PColumn.ParentGrid.ScreenControlParent != null)
+          PColumn.ParentGrid.ScreenControlParent.AddItemWithField(fieldId, value);
         else
           m_Text = value;
       }

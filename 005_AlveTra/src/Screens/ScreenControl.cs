@@ -477,6 +477,19 @@ namespace AlveTra.Screens
     }
 
     /// <summary>
+    /// A value typed into a blank row below the items: a new task (or, on a resource screen,
+    /// resource) at the end, as Insert makes one, takes it.
+    /// </summary>
+    public void AddItemWithField(int fieldId, string value)
+    {
+      if (View.ItemsType == ClassType.Resource)
+        mFile.InsertResource(mFile.AllResources.Count).SetField(fieldId, value);
+      else
+        mFile.InsertTask(mFile.AllTasks.Count, false).SetField(fieldId, value);
+      RefillItems();
+    }
+
+    /// <summary>
     /// Deletes the items of the selected rows (tasks with their subtasks).
     /// </summary>
     public void DeleteItem()
