@@ -101,6 +101,16 @@ namespace Tests
         }
 
         [Fact]
+        public void AssignmentsMadeInTheAppSaveWithTheirOwnUIDs()
+        {
+            var file = LoadProject();
+            Assert.True(file.getTaskByUniqueID(2).SetField(FieldConstants.TASK_RESOURCE_NAMES, "Anna,Carl,Dora"));
+            string contentType;
+            var uids = Load(file.Save("XML", out contentType)).AllResourceAssignments.Cast<ResourceAssignment>().Select(a => a.AssignmentUniqueID).ToList();
+            Assert.Equal(uids.Count, uids.Distinct().Count());
+        }
+
+        [Fact]
         public void EuroSurvivesSaveAndReopen()
         {
             var file = LoadProject();

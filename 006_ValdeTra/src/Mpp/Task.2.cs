@@ -46,6 +46,7 @@ namespace ValdeTra.Mpp
         public ResourceAssignment addResourceAssignment()
         {
             ResourceAssignment assignment = new ResourceAssignment(ParentFile, this);
+            assignment.AssignmentUniqueID = ParentFile.AllResourceAssignments.Cast<ResourceAssignment>().Select(a => a.AssignmentUniqueID).DefaultIfEmpty(0).Max() + 1;
             m_assignments.Add(assignment);
             ParentFile.addResourceAssignment(assignment);
 
