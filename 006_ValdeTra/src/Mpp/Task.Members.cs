@@ -523,7 +523,7 @@ namespace ValdeTra.Mpp
         private static string AssignedName(ResourceAssignment ra)
         {
             if (ra.Units == null || ra.Units.Percent == 100 || ra.Resource.IsCost()) return ra.ResourceName;
-            return ra.ResourceName + "[" + (ra.Resource.IsMaterial() ? ra.Units.Percent / 100 + " " + ra.Resource.MaterialLabel : ra.Units.ToString()) + "]";
+            return ra.ResourceName + "[" + (ra.Resource.IsMaterial() ? ra.MaterialAmount : ra.Units.ToString()) + "]";
         }
 
         public string ManualStartText { get { return m_ManualStartText; } set { m_ManualStartText = value; } }

@@ -53,6 +53,9 @@ namespace ValdeTra.Mpp
 
         public string TaskName { get { return Task != null ? Task.Name : ""; } }
 
+        /// <summary>A material assignment's amount with its label ("20 bags"); its units are a percent.</summary>
+        public string MaterialAmount { get { return Units.Percent / 100 + " " + Resource.MaterialLabel; } }
+
         /// <summary>The delay of the assignment's start after the task's start, or null.</summary>
         public MPPDuration Delay { get; set; }
 

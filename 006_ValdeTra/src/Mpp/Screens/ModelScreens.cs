@@ -133,7 +133,7 @@ namespace ValdeTra.Mpp
                 case FieldConstants.TASK_WORK:
                     // a material's amount with its label, as its task's resource names give it
                     if (assignment.Resource != null && assignment.Resource.IsMaterial())
-                        return assignment.Units.Percent / 100 + " " + assignment.Resource.MaterialLabel;
+                        return assignment.MaterialAmount;
                     return assignment.Work.ToString();
                 case FieldConstants.TASK_ACTUAL_WORK: return assignment.ActualWork.ToString();
                 case FieldConstants.TASK_START: return assignment.Start.ToString(dateFormat);
