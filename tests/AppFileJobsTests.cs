@@ -83,6 +83,8 @@ namespace Tests
             Tap(tablet, Resource.Id.openFromDevice);
             Assert.Single(Host.PendingRequests);
             Host.AnswerPendingRequest(path);
+            // the grid may still show the plan of the test before; the location is set once this plan is in
+            Until(() => (AppActivity.CurrentFileLocation as LocalFileLocation)?.Uri.Path == path);
             Until(() => ShownGrid(tablet).Contains(SampleTasks[0]));
             return path;
         }
