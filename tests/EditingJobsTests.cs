@@ -333,6 +333,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ABareAmountTypedOnAWorkResourceIsAPercent()
+        {
+            OpenSample();
+
+            Assert.True(Task("Develop").SetField(FieldConstants.TASK_RESOURCE_NAMES, "Ben Carter[50],Chris Dale"));
+
+            var ben = Task("Develop").ResourceAssignments.Cast<ResourceAssignment>().Single(a => a.ResourceName == "Ben Carter");
+            Assert.Equal(50m, ben.Units.Percent);
+        }
+
+        [Fact]
         public void AResourceMadeACostResourceAfterItIsAssignedDoesNoWork()
         {
             var tablet = OpenSample();

@@ -14,9 +14,9 @@ namespace ValdeTra.Mpp
         /// <summary>
         /// One resource of a resource-names list: its name, the resource of that name in the file
         /// (null when there is none), and the amount in brackets. "Bob[50%]" is a work resource at
-        /// 50 units; "Sand[3 t]" a material resource at 3 with unit name "t", kept as 300 (units are
-        /// a percent, as a file's are read); with no brackets the resource is work and units is -1
-        /// (the default).
+        /// 50 units, and so is "Bob[50]" when the file holds Bob as a work resource; "Sand[3 t]" a
+        /// material resource at 3 with unit name "t", kept as 300 (units are a percent, as a file's
+        /// are read); with no brackets the resource is work and units is -1 (the default).
         /// </summary>
         public class Item
         {
@@ -66,7 +66,7 @@ namespace ValdeTra.Mpp
                 {
                     item.name = match.Groups[1].Value;
                     item.isWork = match.Groups[3].Value == "%";
-                    item.units = item.isWork ? amount : amount * 100;
+                    item.units = amount;
                     if (!item.isWork)
                         item.unitName = match.Groups[3].Value;
                 }
@@ -80,6 +80,8 @@ namespace ValdeTra.Mpp
                         break;
                     }
                 }
+                if (!item.isWork && item.res?.IsWork() != true)
+                    item.units *= 100;
                 items.Add(item.name, item);
             }
             return items;
