@@ -158,8 +158,8 @@ namespace ValdeTra.Mpp
         /// <summary>
         /// The text of a resource field, by Microsoft Project's resource field number (as
         /// pjResource* less 205520896): 0 ID, 1 Name, 2 Initials, 3 Group, 4 Max Units, 5 Base
-        /// Calendar, 6 Std. Rate, 7 Ovt. Rate, 10 Code, 11 Actual Cost, 12 Cost, 13 Work, 14 Actual
-        /// Work, 15 Baseline Work, 17 Baseline Cost, 18 Cost/Use, 24 Cost Variance, 25 Overallocated. Other fields
+        /// Calendar, 6 Std. Rate, 7 Ovt. Rate, 10 Code, 11 Actual Cost, 12 Cost, 13 Work (a material's as its
+        /// amount and label), 14 Actual Work, 15 Baseline Work, 17 Baseline Cost, 18 Cost/Use, 24 Cost Variance, 25 Overallocated. Other fields
         /// are empty.
         /// </summary>
         public string GetResourceFieldText(int field, int dateFormat, Lang lang)
@@ -178,7 +178,7 @@ namespace ValdeTra.Mpp
                 case 10: value = Code; break;
                 case 11: value = ActualCost; break;
                 case 12: value = Cost; break;
-                case 13: value = Work; break;
+                case 13: value = IsMaterial() ? (object)((decimal)Work.Span().TotalHours + " " + MaterialLabel) : Work; break;
                 case 14: value = ActualWork; break;
                 case 15: value = BaselineWork; break;
                 case 17: value = BaselineCost; break;
