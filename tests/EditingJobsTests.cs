@@ -379,6 +379,23 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoOfANameTypedIntoTheBlankRowLeavesThePlansTasksAsTheyWere()
+        {
+            var tablet = OpenSample();
+            var before = AppActivity.MPPFile.AllTasks.Count;
+
+            var editor = (EditText)EditCell(tablet, null, "Task Name");
+            editor.RequestFocus();
+            editor.Text = "Handover";
+            editor.ClearFocus();
+            Settle();
+            TapTop(Resource.Id.ribbonTaskUndo);
+
+            Assert.Null(Task("Handover"));
+            Assert.Equal(before, AppActivity.MPPFile.AllTasks.Count);
+        }
+
+        [Fact]
         public void CalendarExceptionReschedulesOnOk()
         {
             var tablet = OpenSample();

@@ -478,14 +478,15 @@ namespace AlveTra.Screens
 
     /// <summary>
     /// A value typed into a blank row below the items: a new task (or, on a resource screen,
-    /// resource) at the end, as Insert makes one, takes it.
+    /// resource) at the end, as Insert makes one, takes it; one Undo takes both back.
     /// </summary>
     public void AddItemWithField(int fieldId, string value)
     {
+      Guid bulk = Guid.NewGuid();
       if (View.ItemsType == ClassType.Resource)
-        mFile.InsertResource(mFile.AllResources.Count).SetField(fieldId, value);
+        mFile.InsertResource(mFile.AllResources.Count, bulk).SetField(fieldId, value);
       else
-        mFile.InsertTask(mFile.AllTasks.Count, false).SetField(fieldId, value);
+        mFile.InsertTask(mFile.AllTasks.Count, false, bulk).SetField(fieldId, value, true, false, bulk);
       RefillItems();
     }
 
