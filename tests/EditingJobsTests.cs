@@ -364,7 +364,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ANameTypedIntoTheBlankRowBelowThePlanAddsATask()
+        public void ANameTypedIntoTheBlankRowBelowThePlanAddsATaskAndARefusedValueNone()
         {
             var tablet = OpenSample();
 
@@ -376,6 +376,14 @@ namespace Tests
 
             Assert.Equal(9, Task("Handover").ID);
             Assert.Contains("Handover", GridNames(tablet));
+
+            var duration = ((ProjectViewer_android.Interfaces.IEditControl)EditCell(tablet, null, "Duration")).GetEditText();
+            duration.RequestFocus();
+            duration.Text = "abc";
+            duration.ClearFocus();
+            Settle();
+
+            Assert.Equal(9, AppActivity.MPPFile.AllTasks.Cast<Task>().Max(t => t.ID));
         }
 
         [Fact]

@@ -478,10 +478,13 @@ namespace AlveTra.Screens
 
     /// <summary>
     /// A value typed into a blank row below the items: a new task (or, on a resource screen,
-    /// resource) at the end, as Insert makes one, takes it; one Undo takes both back.
+    /// resource) at the end, as Insert makes one, takes it; one Undo takes both back. A value that
+    /// the file refuses makes nothing.
     /// </summary>
     public void AddItemWithField(int fieldId, string value)
     {
+      if (!mFile.IsFieldCorrect(View.ItemsType, fieldId, value))
+        return;
       Guid bulk = Guid.NewGuid();
       if (View.ItemsType == ClassType.Resource)
         mFile.InsertResource(mFile.AllResources.Count, bulk).SetField(fieldId, value);

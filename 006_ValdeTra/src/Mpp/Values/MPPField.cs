@@ -22,7 +22,8 @@ namespace ValdeTra.Mpp
             if (emptyAsNull && string.IsNullOrEmpty(value))
                 return null;
 
-            MPPFieldType type = classType == ClassType.Task ? GetFieldType.Task(fieldType) : MPPFieldType.STRING;
+            MPPFieldType type = classType == ClassType.Task ? GetFieldType.Task(fieldType)
+                : classType == ClassType.Resource ? GetFieldType.Resource(fieldType) : MPPFieldType.STRING;
             switch (type)
             {
                 case MPPFieldType.NUMBER:

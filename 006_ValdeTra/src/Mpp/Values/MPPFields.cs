@@ -171,5 +171,12 @@ namespace ValdeTra.Mpp
         {
             return MPPFields.TaskFieldType(field);
         }
+
+        /// <summary>A resource field's value type (fields as in Resource.SetField): Max Units and the rates are checked, the rest are text.</summary>
+        public static MPPFieldType Resource(int field)
+        {
+            if (field == 4) return MPPFieldType.UNITS;
+            return field == 6 || field == 7 || field == 18 ? MPPFieldType.CURRENCY : MPPFieldType.STRING;
+        }
     }
 }
