@@ -100,9 +100,11 @@ namespace ValdeTra.Mpp
         public void SetWork()
         {
             SetPeak();
-            if (Resource != null && Resource.IsCost()) Work = new MPPWork(m_parentfile, TimeSpan.Zero);
-            if (Resource != null && Resource.IsMaterial()) Work = new MPPWork(m_parentfile, TimeSpan.FromHours((double)AssignmentPeakUnits));
-            if (Resource != null && !Resource.IsWork()) return;
+            if (Resource != null && !Resource.IsWork())
+            {
+                Work = new MPPWork(m_parentfile, TimeSpan.FromHours(Resource.IsMaterial() ? (double)AssignmentPeakUnits : 0));
+                return;
+            }
             var span = WorkCalendar.getTimeSpan(Start.Date, Finish.Date, true);
             Work = new MPPWork(m_parentfile, TimeSpan.FromTicks((long)(span.Ticks * AssignmentPeakUnits)));
         }

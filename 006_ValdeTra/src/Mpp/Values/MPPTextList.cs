@@ -65,8 +65,8 @@ namespace ValdeTra.Mpp
                 if (match.Success && double.TryParse(match.Groups[2].Value, NumberStyles.Number, CultureInfo.CurrentCulture, out amount))
                 {
                     item.name = match.Groups[1].Value;
-                    item.isWork = match.Groups[3].Value == "%";
                     item.units = amount;
+                    item.isWork = match.Groups[3].Value == "%";
                     if (!item.isWork)
                         item.unitName = match.Groups[3].Value;
                 }
