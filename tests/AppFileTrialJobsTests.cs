@@ -50,7 +50,9 @@ namespace Tests
             Backstage(tablet, Resource.Id.content_backstage_actionButtons_open);
             Tap(tablet, Resource.Id.openFromDevice);
             Host.AnswerPendingRequest(path);
-            Until(() => content == null ? AppActivity.MPPFile != null && AppActivity.MPPFile != plan && tablet.ViewsScreen.IsVisible : Host.Dialogs.Count > 0);
+            // the location is set once the plan is in (before that it may still be the plan opened before)
+            Until(() => content == null ? AppActivity.MPPFile != null && AppActivity.MPPFile != plan && tablet.ViewsScreen.IsVisible
+                && (AppActivity.CurrentFileLocation as LocalFileLocation)?.Uri.Path == path : Host.Dialogs.Count > 0);
             return path;
         }
 
