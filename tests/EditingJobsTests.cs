@@ -384,6 +384,15 @@ namespace Tests
             Settle();
 
             Assert.Equal(9, AppActivity.MPPFile.AllTasks.Cast<Task>().Max(t => t.ID));
+
+            // a predecessor that names no task
+            var predecessors = ((ProjectViewer_android.Interfaces.IEditControl)EditCell(tablet, null, "Predecessors")).GetEditText();
+            predecessors.RequestFocus();
+            predecessors.Text = "99";
+            predecessors.ClearFocus();
+            Settle();
+
+            Assert.Equal(9, AppActivity.MPPFile.AllTasks.Cast<Task>().Max(t => t.ID));
         }
 
         [Fact]

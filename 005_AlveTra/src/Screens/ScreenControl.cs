@@ -486,10 +486,9 @@ namespace AlveTra.Screens
       if (!mFile.IsFieldCorrect(View.ItemsType, fieldId, value))
         return;
       Guid bulk = Guid.NewGuid();
-      if (View.ItemsType == ClassType.Resource)
-        mFile.InsertResource(mFile.AllResources.Count, bulk).SetField(fieldId, value);
-      else
-        mFile.InsertTask(mFile.AllTasks.Count, false, bulk).SetField(fieldId, value, true, false, bulk);
+      mFile.undoManager.Try(() => View.ItemsType == ClassType.Resource
+        ? mFile.InsertResource(mFile.AllResources.Count, bulk).SetField(fieldId, value)
+        : mFile.InsertTask(mFile.AllTasks.Count, false, bulk).SetField(fieldId, value, true, false, bulk));
       RefillItems();
     }
 

@@ -437,11 +437,15 @@ namespace ValdeTra.Mpp
                     case (FieldConstants.TASK_PREDECESSORS):
                         var success_depend = SetFieldTaskPredecessors(value);
                         setFieldSuccess = success_depend;
+                        if (!setFieldSuccess)
+                            return false;
                         break;
 
                     case (FieldConstants.TASK_SUCCESSORS):
                         var success_gov = SetFieldTaskSuccessors(value);
                         setFieldSuccess = success_gov;
+                        if (!setFieldSuccess)
+                            return false;
                         break;
 
                     case (FieldConstants.TASK_CALENDARGUID):

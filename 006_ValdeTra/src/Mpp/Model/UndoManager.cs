@@ -149,6 +149,33 @@ namespace ValdeTra.Mpp
             RegisterAction(type, task, ClassType.Task, FieldConstants.TASK_NAME);
         }
 
+        /// <summary>
+        /// Runs an edit that returns false when its value is refused. A refused edit is taken back
+        /// unrecorded: the plan, Undo and Redo are as they were before it, and no registration is told.
+        /// </summary>
+        public bool Try(Func<bool> edit)
+        {
+            int count = m_undo.Count;
+            Entry[] redo = m_redo.ToArray();
+            NotifyOnRegister notify = notifyActionRegistered;
+            notifyActionRegistered = null;
+            bool done;
+            try { done = edit(); }
+            finally { notifyActionRegistered = notify; }
+            if (done)
+            {
+                if (m_undo.Count > count)
+                    notify?.Invoke(this, EventArgs.Empty);
+                return true;
+            }
+            while (m_undo.Count > count)
+                Undo();
+            m_redo.Clear();
+            foreach (Entry e in redo.Reverse())
+                m_redo.Push(e);
+            return false;
+        }
+
         public void Undo()
         {
             Move(m_undo, m_redo);
