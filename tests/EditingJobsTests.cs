@@ -288,11 +288,7 @@ namespace Tests
             Tap(tablet, Resource.Id.resourceSheetBtn);
             Frame(tablet);
 
-            var editor = (EditText)EditCell(tablet, "Anna Berg", "Standard Rate");
-            editor.RequestFocus();
-            editor.Text = "60";
-            editor.ClearFocus();
-            Settle();
+            TypeIntoCell(tablet, "Anna Berg", "Standard Rate", "60");
 
             var anna = AppActivity.MPPFile.AllResources.Cast<ValdeTra.Mpp.Resource>().First(r => r.Name == "Anna Berg");
             Assert.Equal(60m, anna.StandardRate.Cost);
@@ -368,29 +364,17 @@ namespace Tests
         {
             var tablet = OpenSample();
 
-            var editor = (EditText)EditCell(tablet, null, "Task Name");
-            editor.RequestFocus();
-            editor.Text = "Handover";
-            editor.ClearFocus();
-            Settle();
+            TypeIntoCell(tablet, null, "Task Name", "Handover");
 
             Assert.Equal(9, Task("Handover").ID);
             Assert.Contains("Handover", GridNames(tablet));
 
-            var duration = ((ProjectViewer_android.Interfaces.IEditControl)EditCell(tablet, null, "Duration")).GetEditText();
-            duration.RequestFocus();
-            duration.Text = "abc";
-            duration.ClearFocus();
-            Settle();
+            TypeIntoCell(tablet, null, "Duration", "abc");
 
             Assert.Equal(9, AppActivity.MPPFile.AllTasks.Cast<Task>().Max(t => t.ID));
 
             // a predecessor that names no task
-            var predecessors = ((ProjectViewer_android.Interfaces.IEditControl)EditCell(tablet, null, "Predecessors")).GetEditText();
-            predecessors.RequestFocus();
-            predecessors.Text = "99";
-            predecessors.ClearFocus();
-            Settle();
+            TypeIntoCell(tablet, null, "Predecessors", "99");
 
             Assert.Equal(9, AppActivity.MPPFile.AllTasks.Cast<Task>().Max(t => t.ID));
         }
@@ -401,11 +385,7 @@ namespace Tests
             var tablet = OpenSample();
             var before = AppActivity.MPPFile.AllTasks.Count;
 
-            var editor = (EditText)EditCell(tablet, null, "Task Name");
-            editor.RequestFocus();
-            editor.Text = "Handover";
-            editor.ClearFocus();
-            Settle();
+            TypeIntoCell(tablet, null, "Task Name", "Handover");
             TapTop(Resource.Id.ribbonTaskUndo);
 
             Assert.Null(Task("Handover"));
@@ -489,6 +469,17 @@ namespace Tests
         {
             TapCell(tablet, name, column);
             return TapCell(tablet, name, column).EditControl;
+        }
+
+        /// <summary>Types the text into the cell's editor and leaves it, as the user does; the grid takes the value.</summary>
+        static void TypeIntoCell(TabletMainActivity tablet, string name, string column, string text)
+        {
+            var control = EditCell(tablet, name, column);
+            var editor = control as EditText ?? ((ProjectViewer_android.Interfaces.IEditControl)control).GetEditText();
+            editor.RequestFocus();
+            editor.Text = text;
+            editor.ClearFocus();
+            Settle();
         }
 
         /// <summary>A tap on the cell of the task's or resource's row (null: the first blank row below them) in the column with that title (null: the row header).</summary>
