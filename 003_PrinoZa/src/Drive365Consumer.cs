@@ -331,7 +331,18 @@ namespace PrinoZa
             };
 
             // The content stream is read fully on the worker thread before the SOAP call is sent.
-            Task.Run(() => client.SaveOverwriteDocumentAsync(Credentials.Email, Credentials.Token, UseBetaService, ReadFully(content), fileId, contentType));
+            Task.Run(() =>
+            {
+                try
+                {
+                    client.SaveOverwriteDocumentAsync(Credentials.Email, Credentials.Token, UseBetaService, ReadFully(content), fileId, contentType);
+                }
+                catch (Exception e)
+                {
+                    innerException = e;
+                    evt.Set();
+                }
+            });
 
             evt.WaitOne(30000);
             if (innerException != null) throw innerException;
@@ -369,7 +380,18 @@ namespace PrinoZa
                 }, evt);
             };
 
-            Task.Run(() => client.SaveCreateDocumentOrgAsync(Credentials.Email, Credentials.Token, UseBetaService, ReadFully(content), fileName, contentType, folderId));
+            Task.Run(() =>
+            {
+                try
+                {
+                    client.SaveCreateDocumentOrgAsync(Credentials.Email, Credentials.Token, UseBetaService, ReadFully(content), fileName, contentType, folderId);
+                }
+                catch (Exception e)
+                {
+                    innerException = e;
+                    evt.Set();
+                }
+            });
 
             evt.WaitOne(30000);
             if (innerException != null) throw innerException;
@@ -527,19 +549,18 @@ namespace PrinoZa
             // on the caller's thread, while the caller still waits on the event.
             Task.Run(() =>
             {
-
-                var request = new Drive365GetStreamRequest()
-                {
-                    Email = Credentials.Email,
-                    Token = Credentials.Token,
-                    UseBeta = UseBetaService,
-                    FileId = fileId
-                };
-
-                var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
-
                 TryGetExceptionAndSetResetEvent(ref innerException, () =>
                 {
+                    var request = new Drive365GetStreamRequest()
+                    {
+                        Email = Credentials.Email,
+                        Token = Credentials.Token,
+                        UseBeta = UseBetaService,
+                        FileId = fileId
+                    };
+
+                    var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
+
                     var result = httpClient.PostAsync("api/GetDocument", content).Result;
 
                     // Throwing here is what routes GetDocument to the SOAP fallback.
@@ -551,9 +572,9 @@ namespace PrinoZa
                 }, evt);
             });
 
-            // On timeout the method returns null rather than throwing, so GetDocument does not
-            // fall back in that case.
-            evt.WaitOne(30000);
+            // On timeout the method throws, so GetDocument falls back in that case.
+            if (!evt.WaitOne(30000))
+                throw new TimeoutException("RestApi timed out getting document");
             if (innerException != null) throw innerException;
 
             return stream;
