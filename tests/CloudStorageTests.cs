@@ -159,6 +159,9 @@ namespace Tests
             Assert.True(consumer.TokenIsOk());
             SaveListDownload(consumer, consumer.getRootFolderId());
             Assert.Contains(consumer.ListFilesInFolder("root", new[] { ".mpp" }), item => item.Id == "drive/sharedWithMe" && item.isFolder);
+            // a folder that another drive shares takes a new plan as well
+            Directory.CreateDirectory(Path.Combine(server.Folder, "sharedwithme", "Team"));
+            SaveListDownload(consumer, consumer.ListFilesInFolder("drive/sharedWithMe", new[] { ".mpp" }).Single(item => item.Name == "Team").Id);
         }
 
         [Fact]

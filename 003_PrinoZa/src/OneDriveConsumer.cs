@@ -212,14 +212,14 @@ namespace PrinoZa
 					webRequest.Headers["Authorization"] = "Bearer " + token.access_token;
 					webRequest.Method = "GET";
 
-					return webRequest.GetResponseStream();
+					return webRequest.GetResponse().GetResponseStream();
 
 				}
 				else return null;
 			}
 			else
 			{
-				return webRequest.GetResponseStream();
+				return webRequest.GetResponse().GetResponseStream();
 			}
 		}
 
@@ -319,7 +319,7 @@ namespace PrinoZa
 			/* // url accepts relative path of the file being saved. Slightly different for shard drive files */
 			if (isSharedFile)
 			{
-				uri = graphApiEndpoint + GetIdPlaceholderForRemoteFiles(parentId) + "/createUploadSession";
+				uri = graphApiEndpoint + GetIdPlaceholderForRemoteFiles(parentId) + ":/" + fileName + ":/createUploadSession";
 			}
 			else
 			{
@@ -553,6 +553,10 @@ namespace PrinoZa
 					// The final range's response carries the new item, and its id is used to fetch
 					// full metadata.
 					fileId = jsondata.id.Value;
+					if (folderId.StartsWith("remote", StringComparison.OrdinalIgnoreCase))
+					{
+						fileId = folderId.Substring(0, folderId.LastIndexOf("://") + 3) + fileId;
+					}
 				}
 			}
 			catch (Exception ex)
@@ -673,7 +677,8 @@ namespace PrinoZa
 				folderId = getRootFolderId();
 			}
 
-			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(graphApiEndpoint + "drive/items/" + folderId + "/children");
+			var folderPath = folderId.StartsWith("remote", StringComparison.OrdinalIgnoreCase) ? GetIdPlaceholderForRemoteFiles(folderId) : "drive/items/" + folderId;
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(graphApiEndpoint + folderPath + "/children");
 			request.Headers["Authorization"] = "Bearer " + token.access_token;
 			request.Method = "POST";
 			request.ContentType = "application/json";
