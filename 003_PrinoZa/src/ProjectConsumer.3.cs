@@ -183,9 +183,9 @@ namespace PrinoZa
             draftRes.CostPerUse = (double)res.CostPerUse.Cost;
             if (res.Code != string.Empty) draftRes.Code = res.Code;
             draftRes.StandardRate = (double)res.StandardRate.Cost;
-            // Capacity is sent only when the value is not 100. It is divided by 1e6, so 500000
+            // Capacity is sent only when the value is not 100. It is divided by 100, so 50
             // gives 0.5.
-            if (res.MaxUnits.Percent != 100) draftRes.MaximumCapacity = (double)res.MaxUnits.Percent / 1e+6;
+            if (res.MaxUnits.Percent != 100) draftRes.MaximumCapacity = (double)res.MaxUnits.Percent / 100;
             if (res.IsMaterial() || res.IsCost()) {
                 draftRes.StandardRateUnits = StandardRateFormat.Material;
                 // An empty label is replaced by a single space so that a non-empty label is always
