@@ -434,19 +434,19 @@ namespace PrinoZa
                             {
                                 // Only the first and third underscore-separated parts are kept, so
                                 // "Custom_A_B" is stored as "Custom_B". A key with a single
-                                // underscore throws on fields[2]. So does a repeated short key in
-                                // Add. Either one abandons the remaining rows.
+                                // underscore, or a repeated short key, is skipped.
                                 var fields = column.Key.Split("_".ToCharArray());
                                 // An object value is reduced to the first element of its "results"
-                                // collection, and any other value is stored as it is.
-                                task.Custom.Add(fields[0] + "_" + fields[2], column.Value is IDictionary<string, object> ? ((dynamic)column.Value).results[0] : column.Value);
+                                // collection, and any other value is stored as it is. A column
+                                // that does not decode is skipped; the other columns and rows keep theirs.
+                                try { task.Custom.Add(fields[0] + "_" + fields[2], column.Value is IDictionary<string, object> ? ((dynamic)column.Value).results[0] : column.Value); } catch { }
                             }
                         }
                     }
                 }
                 catch
                 {
-
+                    throw;
                 }
             }
         }

@@ -56,14 +56,13 @@ namespace PrinoZa
                             {
                                 // Keys are expected as at least three underscore-separated parts;
                                 // the middle part is dropped, so "Custom_x_y" is stored as
-                                // "Custom_y". A key with only one underscore throws here and ends
-                                // the whole update silently.
+                                // "Custom_y". A key with only one underscore is skipped.
                                 string[] bfr = p.Key.Split("_".ToCharArray());
                                 // A nested object value is taken to be a multi-value wrapper and
-                                // only its first entry in "results" is kept; an empty "results"
-                                // array throws and stops the update. Two keys that reduce to the
-                                // same "Custom_..." name make Add throw as well.
-                                res.Custom.Add(bfr[0] + "_" + bfr[2], p.Value is IDictionary<string, object> ? ((dynamic)p.Value).results[0] : p.Value);
+                                // only its first entry in "results" is kept. A column whose
+                                // "results" array is empty, or whose key reduces to a "Custom_..."
+                                // name already added, is skipped; the other columns and rows keep theirs.
+                                try { res.Custom.Add(bfr[0] + "_" + bfr[2], p.Value is IDictionary<string, object> ? ((dynamic)p.Value).results[0] : p.Value); } catch { }
                             }
                         }
                     }
