@@ -241,6 +241,7 @@ namespace PrinoZa
             }
             catch
             {
+                throw;
             }
 
             return ret;
@@ -527,11 +528,13 @@ namespace PrinoZa
         private QueueJob WaitJob(string json)
         {
             var ret = new QueueJob(json);
-            // This polls with no delay and no timeout. A job that never reaches 100 keeps the loop
-            // running.
-            while (ret.PercentComplete < 100)
+            // Each unfinished poll waits about a second (UpdateJob), so this gives up after about
+            // 100 s, as ProjectWaitJob does; a failed request ends the loop.
+            for (int i = 0; i < 100 && ret.PercentComplete < 100; i++)
             {
                 json = RestRequest(ret.__metadata.uri, "GET");
+                if (String.IsNullOrEmpty(json))
+                    break;
                 ret.UpdateJob(json);
             }
             return ret;
