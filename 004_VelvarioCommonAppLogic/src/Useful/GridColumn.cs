@@ -255,7 +255,7 @@ namespace Velvario.CommonAppLogic.Useful
             cell.Height = (rowHeight);
             if (classType == ClassType.Resource && FieldType == 1)
                 cell.Offset = (32);
-            if (classType == ClassType.Task && FieldType == 14)
+            if (classType == ClassType.Task && FieldType == 14 && resourceAssignment != null)
                 cell.Offset = (resourceAssignment.Task.OutlineLevel * 32);
             TextStyle textStyle = TextStyles.GetStyle(m_CView, this, resourceAssignment, m_Fixed);
             GetStyle(textStyle, cell.Style, false, Fixed);
