@@ -288,9 +288,9 @@ namespace AlveTra.Collaborative_Gantt_Chart
             _timerCheckTimeStamp = new Utility.Timer();
             _timerCheckTimeStamp.Elapsed = () => Task.Run(() =>
             {
-                // Any request in the last 10 seconds keeps the session open, so a tick only shows
+                // Any request within the inactivity period keeps the session open, so a tick only shows
                 // the warning once the user has been idle for at least that long.
-                if ((DateTime.Now - _timeStampLastRequest).TotalSeconds < 10) return;
+                if ((DateTime.Now - _timeStampLastRequest).TotalSeconds < SecondsForInactivity) return;
                 // The check timer is stopped while the warning is shown, and the Yes action
                 // restarts it, so only one warning dialog is open at a time.
                 _timerCheckTimeStamp.Stop();
