@@ -125,8 +125,9 @@ namespace AlveTra.Collaborative_Gantt_Chart
                                 var realRows = gridControl.TRows.Count; //number of rows without empty rows
                                 // Example: there were 10 rows and now there are 12 real rows, and
                                 // focus was on empty row 1. That gives 10-12+1 = -1, so focus
-                                // moves to real row 11. No bounds check is made here.
-                                var emptyRows = numberOfRows - realRows + focusedColumn;
+                                // moves to real row 11. An index past the last empty row is
+                                // limited to the last empty row.
+                                var emptyRows = Math.Min(numberOfRows - realRows + focusedColumn, gridControl.TRowsEmpty.Count - 1);
                                 if (emptyRows >= 0)
                                     gridControl.FocusedCell = gridControl.TRowsEmpty[emptyRows].Cells[focusedRow];
                                 else
