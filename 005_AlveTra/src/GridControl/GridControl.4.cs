@@ -298,7 +298,12 @@ namespace AlveTra.GridControl
                 if (((Task)row.Tag).UniqueID >= 0) mFile.UserActivityHistory.AddExpandTaskActivity(((Task)row.Tag).UniqueID);
             }
             if (row.Tag != null && row.Tag is Resource)
-                ((Resource) row.Tag).CollapsedInResourceUsage = false;
+            {
+                if (((Resource)row.Tag).IsGroup)
+                    ((Resource)row.Tag).Collapsed = false;
+                else
+                    ((Resource)row.Tag).CollapsedInResourceUsage = false;
+            }
             this.vScrollBar_Value_Real = this.mVScrollBar_Value_Real;
             Invalidate(true);
             return Children;
@@ -358,6 +363,8 @@ namespace AlveTra.GridControl
                 // when the position changes.
                 if (pos != pos2)
                 {
+                    if (pos != -1)
+                        ControlPaint.DrawReversibleLine(PointToScreen(new Point(pos, TColumns.Height)), PointToScreen(new Point(pos, Height)), SystemColors.Window);
                     pos = pos2;
                     ControlPaint.DrawReversibleLine(PointToScreen(new Point(pos, TColumns.Height)), PointToScreen(new Point(pos, Height)), SystemColors.Window);
                 }
