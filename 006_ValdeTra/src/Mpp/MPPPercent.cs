@@ -47,7 +47,7 @@ namespace ValdeTra.Mpp
         #region constructors
         /// <summary>
         /// The file's percent symbol and a literal "%" are both stripped before parsing. On failure
-        /// correct is false and Init is skipped, so ParentFile stays null and ToString would throw.
+        /// correct is false and only the file is kept.
         /// </summary>
         public MPPPercent(MPPFile _file, string _percent) {
 
@@ -59,6 +59,7 @@ namespace ValdeTra.Mpp
             inrange = correct && d >= new decimal(0) && d <= new decimal(100);
 
             if (correct) Init(_file, d);
+            else this.m_file = _file;
         }
         public MPPPercent(MPPFile _file, decimal _percent) { Init(_file, _percent); }
         public MPPPercent(MPPFile _file, double _mpp9percent) { Init(_file, MPPUtility.getDecimal(_mpp9percent)); }

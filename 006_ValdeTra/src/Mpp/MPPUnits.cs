@@ -43,6 +43,7 @@ namespace ValdeTra.Mpp
             inrange = correct && d >= new decimal(0) && d <= new decimal(1000000000);
 
             if (correct) Init(_file, d);
+            else this.m_file = _file;
         }
         /// <summary>
         /// Raw stored units are fractions, so 1.5 becomes 150.
