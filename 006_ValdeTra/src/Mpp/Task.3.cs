@@ -770,7 +770,7 @@ namespace ValdeTra.Mpp
                         }
                         else
                         {
-                            HyperlinkHref = !string.IsNullOrEmpty(HyperlinkSubAddress) ? HyperlinkAddress : string.Empty;
+                            HyperlinkHref = HyperlinkAddress;
                             if (HyperlinkSubAddress != String.Empty)
                                 HyperlinkHref += "#" + HyperlinkSubAddress;
                         }
@@ -962,8 +962,11 @@ namespace ValdeTra.Mpp
                         Sprint currentSprint = ParentFile.Sprints[0]; // default sprint is unassigned sprint
                         for (int i = 0; i < ParentFile.Sprints.Count; i++)
                         {
-                            currentSprint = ParentFile.Sprints[i];
-                            if (currentSprint.Title.Equals(value)) break;
+                            if (ParentFile.Sprints[i].Title.Equals(value))
+                            {
+                                currentSprint = ParentFile.Sprints[i];
+                                break;
+                            }
                         }
                         if (!Sprint.UniqueId.Equals(currentSprint.UniqueId))
                         {
@@ -979,8 +982,11 @@ namespace ValdeTra.Mpp
                         BoardColumn currentBoardStatus = ParentFile.BoardColumns[0];
                         for (int i = 0; i < ParentFile.BoardColumns.Count; i++)
                         {
-                            currentBoardStatus = ParentFile.BoardColumns[i];
-                            if (currentBoardStatus.Title.Equals(value)) break;
+                            if (ParentFile.BoardColumns[i].Title.Equals(value))
+                            {
+                                currentBoardStatus = ParentFile.BoardColumns[i];
+                                break;
+                            }
                         }
                         if (!BoardStatus.UniqueId.Equals(currentBoardStatus.UniqueId))
                         {
