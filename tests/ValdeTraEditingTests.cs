@@ -100,5 +100,15 @@ namespace Tests
             var file = new MPPFile(English(), true, null, false, false);
             Assert.Equal("Line {1}\nÉté", MPPFile.RtfToText(file.GetNotesRTF("Line {1}\nÉté")));
         }
+
+        [Fact]
+        public void AFixedWorkTaskGivenOnlyAMaterialKeepsItsFinish()
+        {
+            var file = LoadProject();
+            var task = file.AllTasks.Cast<Task>().Single(t => t.Name == "Survey");
+            Assert.True(task.SetField(FieldConstants.TASK_TYPE, "Fixed Work"));
+            Assert.True(task.SetField(FieldConstants.TASK_RESOURCE_NAMES, "Boxes[3]"));
+            Assert.Equal(new DateTime(2025, 3, 4, 17, 0, 0), task.Finish.Date);
+        }
     }
 }

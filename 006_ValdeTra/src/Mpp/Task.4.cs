@@ -22,13 +22,17 @@ namespace ValdeTra.Mpp
             while (remaining > 0)
             {
                 double available = 0;
+                Boolean hasWorkAssignment = false;
                 foreach (ResourceAssignment ra1 in m_assignments)
                 {
                     if ((ra1.Resource == null) || !ra1.Resource.IsWork()) continue;
+                    hasWorkAssignment = true;
                     available += ra1.getRemainingWork(start);
                     if (available > remaining)
                         break;
                 }
+                if (!hasWorkAssignment)
+                    return m_Finish.Date;
                 if (available < remaining)
                 {
                     remaining -= available;
