@@ -21,6 +21,7 @@ namespace Android.App
 
 		public Fragment () { }
 
+		public Bundle Arguments { get; set; }
 		public Activity Activity { get; internal set; }
 		public Context Context => Activity;
 		public Resources Resources => Resources.Instance;

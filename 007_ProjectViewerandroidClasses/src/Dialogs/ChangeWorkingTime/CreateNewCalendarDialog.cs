@@ -35,13 +35,22 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
         //dialog parameters
         private string _baseCalendar;
 
+        public CreateNewCalendarDialog()
+        {
+        }
+
         public CreateNewCalendarDialog(string currentCalendar)
         {
             this._baseCalendar = currentCalendar;
+            Bundle args = new Bundle();
+            args.PutString("currentCalendar", currentCalendar);
+            Arguments = args;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
+            if (_baseCalendar == null && Arguments != null)
+                _baseCalendar = Arguments.GetString("currentCalendar");
             Dialog.Window.RequestFeature(WindowFeatures.NoTitle);
             Dialog.Window.SetSoftInputMode(SoftInput.AdjustResize);
             Dialog.Window.SetBackgroundDrawableResource(Resource.Drawable.dialog);
