@@ -496,7 +496,7 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
 
             // The spinner order is fixed in SetLanguage: position 0 is nonworking and position 1
             // is working.
-            Exception.IsWorking = workingTimesSpinner.SelectedItemPosition == 1 ? true : false;
+            Exception.IsWorking = workingTimesSpinner.SelectedItemPosition == 1 && (!canClose || Exception.IsWorking) ? true : false;
             // mTabToStart holds the last tab the user selected. 1 is daily, 2 is weekly, and any
             // other value is saved as yearly.
             Exception.Units = mTabToStart == 1 ? global::ValdeTra.Mpp.MPXCalendarException.RecurrenceType.Day : (mTabToStart == 2 ? global::ValdeTra.Mpp.MPXCalendarException.RecurrenceType.Week : global::ValdeTra.Mpp.MPXCalendarException.RecurrenceType.Year);
@@ -551,8 +551,8 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
             if (Exception.Units == global::ValdeTra.Mpp.MPXCalendarException.RecurrenceType.Year)
             {
                 // Only the month and day matter for a yearly exception, so year 1 is used as a
-                // neutral carrier.
-                Exception.YearDate = new System.DateTime(1, startTime.Month, startTime.Day);
+                // neutral carrier, or year 4, the first leap year, for February 29.
+                Exception.YearDate = new System.DateTime(startTime.Month == 2 && startTime.Day == 29 ? 4 : 1, startTime.Month, startTime.Day);
             }
 
             // The callback runs after Exception has been updated in place, so the caller reads the
