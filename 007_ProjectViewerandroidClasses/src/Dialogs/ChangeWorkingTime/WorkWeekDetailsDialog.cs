@@ -480,6 +480,9 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
                     workingEndDateTime[i] = workingefinishTime;
                     if (DateTime.Compare(workingStartDateTime[i], workingEndDateTime[i]) > 0)
                     {
+                        spinnerDay.ItemSelected -= listBoxDaysOfWeek_SelectedIndexChanged;
+                        spinnerDay.SetSelection((_lastSelectedIndex - AppActivity.MPPFile.ProjectHeader.WeekStartDay + 7) % 7, false);
+                        spinnerDay.ItemSelected += listBoxDaysOfWeek_SelectedIndexChanged;
 			        	String message = AppActivity.lang.ValueForKey("kWorkWeek_ShiftStartDateMessage");
                         ProjectViewer_android.Classes.Dialogs.InformationDialog.Show("Warning", message);
                         return false;
@@ -504,7 +507,7 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
                                 // The handler is detached while the spinner is restored to the
                                 // previous day, so restoring it does not start another validation.
                                 spinnerDay.ItemSelected -= listBoxDaysOfWeek_SelectedIndexChanged;
-                                spinnerDay.SetSelection(_lastSelectedIndex, false);
+                                spinnerDay.SetSelection((_lastSelectedIndex - AppActivity.MPPFile.ProjectHeader.WeekStartDay + 7) % 7, false);
                                 spinnerDay.ItemSelected += listBoxDaysOfWeek_SelectedIndexChanged;
                                 String message = AppActivity.lang.ValueForKey("kWorkWeek_ShiftStartDateMessage2");
                                 ProjectViewer_android.Classes.Dialogs.InformationDialog.Show("Warning", message);
@@ -516,7 +519,7 @@ namespace ProjectViewer_android.Classes.Dialogs.ChangeWorkingTime
                 catch (System.Exception)
                 {
                     spinnerDay.ItemSelected -= listBoxDaysOfWeek_SelectedIndexChanged;
-                    spinnerDay.SetSelection(_lastSelectedIndex, false);
+                    spinnerDay.SetSelection((_lastSelectedIndex - AppActivity.MPPFile.ProjectHeader.WeekStartDay + 7) % 7, false);
                     spinnerDay.ItemSelected += listBoxDaysOfWeek_SelectedIndexChanged;
                     String message = AppActivity.lang.ValueForKeyNewLine("kWorkingTimes_InvalidValue");
                     ProjectViewer_android.Classes.Dialogs.InformationDialog.Show("Warning", message);
