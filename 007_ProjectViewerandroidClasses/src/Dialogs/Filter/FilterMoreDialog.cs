@@ -115,12 +115,12 @@ namespace ProjectViewer_android.Classes.Dialogs.Filter
                 if (mType == ClassType.Task)
                 {
                     int tasksIndex = taskFiltersNames.IndexOf(mSelectedFilter);
-                    tasksListView.SetItemChecked(tasksIndex, true);
+                    tasksListView.SetItemChecked(System.Math.Max(tasksIndex, 0), true);
                 }
                 else
                 {
                     int resourcesIndex = resourceFiltersNames.IndexOf(mSelectedFilter);
-                    resourcesListView.SetItemChecked(resourcesIndex, true);
+                    resourcesListView.SetItemChecked(System.Math.Max(resourcesIndex, 0), true);
                 }
             }
             else
