@@ -31,10 +31,28 @@ namespace ProjectViewer_android.Classes.Dialogs
         private System.Action _onDismiss;
         public string Title { get; private set; }
         public string Message { get; private set; }
+        public InformationDialog()
+        {
+        }
         public InformationDialog(string title, string message)
         {
             Title = title;
             Message = message;
+            var args = new Bundle();
+            args.PutString("title", title);
+            args.PutString("message", message);
+            Arguments = args;
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+
+            if (Arguments != null)
+            {
+                Title = Arguments.GetString("title");
+                Message = Arguments.GetString("message");
+            }
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
