@@ -177,8 +177,8 @@ namespace ProjectViewer_android.Classes.Dialogs
       this.alignData.SetSelection(this.mColumn.AlignData - 1);
       this.width.Text = this.mColumn.Width.ToString();
       this.headerTextWrapping.Checked = this.mColumn.TextWrapping;
-      // SetLanguage runs after the initial values are set. It replaces the alignment adapters, and
-      // Android keeps the selected position across an adapter change, so the selection survives.
+      // SetLanguage runs after the initial values are set. It replaces the alignment adapters and
+      // restores the selected positions afterwards, so the selection survives.
       this.SetLanguage(ByPass: false);
       return this.rootView;
     }
@@ -369,14 +369,18 @@ namespace ProjectViewer_android.Classes.Dialogs
         this.rootView.FindViewById<TextView>(Resource.Id.headerTextWrappingTextView).Text = AppActivity.Internationalize("kFRMInsertColumn_Wrapping");
         this.okButton.Text = AppActivity.Internationalize("kOK");
         this.cancelButton.Text = AppActivity.Internationalize("kCancel");
+        int alignDataPosition = this.alignData.SelectedItemPosition;
+        int alignTitlePosition = this.alignTitle.SelectedItemPosition;
         this.alignDataValues[0] = AppActivity.Internationalize("kFRMInsertColumn_Align_Left");
         this.alignDataValues[1] = AppActivity.Internationalize("kFRMInsertColumn_Align_Center");
         this.alignDataValues[2] = AppActivity.Internationalize("kFRMInsertColumn_Align_Right");
         this.alignData.Adapter = new CustomAdapter(this.parentActivity, Resource.Layout.simple_spinner_item, this.alignDataValues);
+        this.alignData.SetSelection(alignDataPosition);
         this.alignTitleValues[0] = AppActivity.Internationalize("kFRMInsertColumn_Align_Left");
         this.alignTitleValues[1] = AppActivity.Internationalize("kFRMInsertColumn_Align_Center");
         this.alignTitleValues[2] = AppActivity.Internationalize("kFRMInsertColumn_Align_Right");
         this.alignTitle.Adapter = new CustomAdapter(this.parentActivity, Resource.Layout.simple_spinner_item, this.alignTitleValues);
+        this.alignTitle.SetSelection(alignTitlePosition);
         this.title.Hint = AppActivity.Internationalize("kTextFieldPlaceholder_TypeHere");
       }
     }
