@@ -90,6 +90,43 @@ namespace Tests
             Assert.Equal("Release", Task("Release").Name);
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AYearlyRecurringTaskOnFebruary29ComesEveryYear(bool endBy)
+        {
+            var tablet = OpenSample();
+
+            TapCell(tablet, "Release", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInsert);
+            TapTop(Resource.Id.ribbonTaskInsertRecurringBtn);
+            var dialog = Windows().First();
+            dialog.FindViewById<EditText>(Resource.Id.recurring_task_name).Text = "Leap";
+            dialog.FindViewById<TextView>(Resource.Id.recurring_task_yearly_recurrence_label).PerformClick();
+            Settle();
+            dialog.FindViewById<Switch>(Resource.Id.recurring_task_yearly_recurrence_on_switch).Checked = true;
+            dialog.FindViewById<CustomDateTimePicker>(Resource.Id.recurring_task_yearly_recurrence_on_datepicker).DateTime = new DateTime(2028, 2, 29, 8, 0, 0);
+            dialog.FindViewById<CustomDateTimePicker>(Resource.Id.recurring_task_range_of_recurrence_start_datepicker).DateTime = new DateTime(2028, 2, 1, 8, 0, 0);
+            // the range ends by a date, or after three occurrences
+            if (endBy)
+            {
+                dialog.FindViewById<Switch>(Resource.Id.recurring_task_range_of_recurrence_end_by_switch).Checked = true;
+                dialog.FindViewById<CustomDateTimePicker>(Resource.Id.recurring_task_range_of_recurrence_end_by_datepicker).DateTime = new DateTime(2030, 12, 31, 17, 0, 0);
+            }
+            else
+            {
+                dialog.FindViewById<Switch>(Resource.Id.recurring_task_range_of_recurrence_end_after_switch).Checked = true;
+                dialog.FindViewById<IncrementerDecrementerLayout>(Resource.Id.recurring_task_range_of_recurrence_occurences_incrementer).Value = 3;
+            }
+            TapTop(Resource.Id.recurring_task_ok_btn);
+            if (Windows().SelectMany(Tree).OfType<TextView>().Any(t => t.Text == "OK"))
+                TapText("OK");
+            Frame(tablet);
+
+            // 2/29/2028, then the last day of February in 2029 and 2030
+            Assert.Equal(3, Task("Leap").ChildTasks.Count);
+        }
+
         [Fact]
         public void OptionsOkKeepsTheDurations()
         {

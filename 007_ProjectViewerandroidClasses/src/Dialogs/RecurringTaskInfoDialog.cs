@@ -1387,6 +1387,12 @@ namespace ProjectViewer_android.Classes.Dialogs
                                 currentDate = new DateTime(currentDate.Year, currentDate.Month, DateTime.DaysInMonth(currentDate.Year, currentDate.Month));
                             }
                             
+                            if (DateTime.Compare(currentDate.Date, start.Date) < 0)
+                            {
+                                currentDate = new DateTime(currentDate.Year, currentDate.Month, 1).AddMonths(1);
+                                continue;
+                            }
+
                             if (DateTime.Compare(currentDate.Date, end.Date) > 0)
                                 break;
 
@@ -1470,12 +1476,21 @@ namespace ProjectViewer_android.Classes.Dialogs
                         {
                             // The yearly fixed date is rebuilt in the current year from
                             // YearlyBoxDate, using its month and day.
-                            currentDate = new DateTime(currentDate.Year, _recurringInfo.YearlyBoxDate.Month, _recurringInfo.YearlyBoxDate.Day);
+                            currentDate = new DateTime(currentDate.Year, _recurringInfo.YearlyBoxDate.Month, Math.Min(_recurringInfo.YearlyBoxDate.Day, DateTime.DaysInMonth(currentDate.Year, _recurringInfo.YearlyBoxDate.Month)));
+                            if (DateTime.Compare(currentDate.Date, start.Date) < 0)
+                            {
+                                currentDate = new DateTime(currentDate.Year + 1, _recurringInfo.YearlyBoxDate.Month, 1);
+                                continue;
+                            }
+
+                            if (DateTime.Compare(currentDate.Date, end.Date) > 0)
+                                break;
+
                             if (!taskCalendar.isWorkingDate(currentDate))
                                 rescheduleCount++;
 
                             _tasksToInsert.Add(currentDate);
-                            currentDate = new DateTime(currentDate.Year + 1, _recurringInfo.YearlyBoxDate.Month, _recurringInfo.YearlyBoxDate.Day);
+                            currentDate = new DateTime(currentDate.Year + 1, _recurringInfo.YearlyBoxDate.Month, 1);
                         }
                         else
                         {
@@ -1595,6 +1610,12 @@ namespace ProjectViewer_android.Classes.Dialogs
                                 currentDate = new DateTime(currentDate.Year, currentDate.Month, DateTime.DaysInMonth(currentDate.Year, currentDate.Month));
                             }
 
+                            if (DateTime.Compare(currentDate.Date, start.Date) < 0)
+                            {
+                                currentDate = new DateTime(currentDate.Year, currentDate.Month, 1).AddMonths(1);
+                                continue;
+                            }
+
                             if (monthlyOf == 1)
                             {
                                 if (!taskCalendar.isWorkingDate(currentDate))
@@ -1666,14 +1687,19 @@ namespace ProjectViewer_android.Classes.Dialogs
                     {
                         if (_recurringInfo.YearlyBoxRadioIndex == 1)
                         {
-                            currentDate = new DateTime(currentDate.Year, _recurringInfo.YearlyBoxDate.Month, _recurringInfo.YearlyBoxDate.Day);
+                            currentDate = new DateTime(currentDate.Year, _recurringInfo.YearlyBoxDate.Month, Math.Min(_recurringInfo.YearlyBoxDate.Day, DateTime.DaysInMonth(currentDate.Year, _recurringInfo.YearlyBoxDate.Month)));
+                            if (DateTime.Compare(currentDate.Date, start.Date) < 0)
+                            {
+                                currentDate = new DateTime(currentDate.Year + 1, _recurringInfo.YearlyBoxDate.Month, 1);
+                                continue;
+                            }
 
                             if (!taskCalendar.isWorkingDate(currentDate))
                                 rescheduleCount++;
 
                             _tasksToInsert.Add(currentDate);
                             iteration++;
-                            currentDate = new DateTime(currentDate.Year + 1, _recurringInfo.YearlyBoxDate.Month, _recurringInfo.YearlyBoxDate.Day);
+                            currentDate = new DateTime(currentDate.Year + 1, _recurringInfo.YearlyBoxDate.Month, 1);
                         }
                         else
                         {
@@ -1833,6 +1859,11 @@ namespace ProjectViewer_android.Classes.Dialogs
                             .SetPositiveButton(AppActivity.Internationalize("kOK"), (senderAlert, args) => { _deleteList.Add(currentTask); _shouldAlertDelete = false; ((AlertDialog)senderAlert).Dismiss(); UpdateTask(++i, callback); })
                             .Create()
                             .Show();
+                    }
+                    else
+                    {
+                        _deleteList.Add(currentTask);
+                        UpdateTask(++i, callback);
                     }
                 }
                 else
