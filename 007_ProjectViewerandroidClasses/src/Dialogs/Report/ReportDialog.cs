@@ -77,7 +77,7 @@ namespace ProjectViewer_android.Classes.Dialogs.Report
             // returned no view.
             if (AndroidHelper.Application.IsTablet)
             {
-                int width = Math.Min(AppActivity.GetActivity().Resources.DisplayMetrics.WidthPixels, this.View.Resources.GetDimensionPixelSize(Resource.Dimension.DialogFragmentWidthTablet));
+                int width = Math.Min(AppActivity.GetActivity().Resources.DisplayMetrics.WidthPixels, AppActivity.GetActivity().Resources.GetDimensionPixelSize(Resource.Dimension.DialogFragmentWidthTablet));
                 Dialog.Window.SetLayout(width, ViewGroup.LayoutParams.WrapContent);
             }
         }
