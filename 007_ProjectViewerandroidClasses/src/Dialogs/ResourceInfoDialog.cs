@@ -207,9 +207,13 @@ namespace ProjectViewer_android.Classes.Dialogs
             {
                 var sv = rootView.FindViewById<ScrollView>(Resource.Id.ri_ldgeneral);
                 // Building the cost grid measures rootView, which can leave the phone layout
-                // scrolled away from the top. This scrolls back to the top after each layout pass.
+                // scrolled away from the top. This scrolls back to the top after the first layout pass.
+                bool scrolledToTop = false;
                 sv.ViewTreeObserver.GlobalLayout += delegate
                 {
+                    if (scrolledToTop)
+                        return;
+                    scrolledToTop = true;
                     sv.ScrollTo(0, 0);
                 };
 
@@ -249,6 +253,16 @@ namespace ProjectViewer_android.Classes.Dialogs
                 var width = Math.Min(AppActivity.GetActivity().Resources.DisplayMetrics.WidthPixels,
                         View.Resources.GetDimensionPixelSize(ProjectViewer_android.Resource.Dimension.design_tablet_dialog_width));
                 Dialog.Window.SetLayout(width, WindowManagerLayoutParams.WrapContent);
+            }
+        }
+
+        public override void OnCancel(Android.Content.IDialogInterface dialog)
+        {
+            base.OnCancel(dialog);
+
+            if (isNewResource)
+            {
+                AppActivity.MPPFile.undoManager.Undo();
             }
         }
 

@@ -203,6 +203,13 @@ namespace ProjectViewer_android.Classes.Dialogs
 
         }
 
+        public override void OnCancel(Android.Content.IDialogInterface dialog)
+        {
+            base.OnCancel(dialog);
+            // Back or an outside touch drops a new task, as Cancel does.
+            if (isNewTask) { AppActivity.MPPFile.undoManager.Undo(); AppActivity.RefreshCurrentScreen(); }
+        }
+
     #region SetMode 
 
 
