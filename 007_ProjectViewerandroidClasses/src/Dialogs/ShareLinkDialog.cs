@@ -27,15 +27,24 @@ namespace ProjectViewer_android.Classes.Dialogs
         private string _url;
         
         // ---------- Constructors ----------
+        public ShareLinkDialog()
+        {
+        }
+
         public ShareLinkDialog(string url)
         {
             _url = url;
+            Bundle args = new Bundle();
+            args.PutString("url", url);
+            Arguments = args;
         }
 
         // ---------- Overrode Methods ----------
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            if (_url == null && Arguments != null)
+                _url = Arguments.GetString("url");
             if (AndroidHelper.Application.IsPhone)
             {
                 // The phone style has to be set here in OnCreate, because SetStyle only affects a
