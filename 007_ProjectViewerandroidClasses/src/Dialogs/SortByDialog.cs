@@ -394,7 +394,7 @@ namespace ProjectViewer_android.Classes.Dialogs
 			string systemTitle = "";
 
 			// Reset clears the second and third criteria before the loop. A "no field" selection
-			// matches no column, so without this the old values would remain.
+			// also clears them inside the loop.
 			if (reset)
 			{
 				cView.Sort_Criteria_2 = 65535;
@@ -430,7 +430,7 @@ namespace ProjectViewer_android.Classes.Dialogs
 								cView.Sort_Criteria_1_Ascending = false;
 						}
 
-						if (spinnerSecondColumn.SelectedItem != null)
+						if (spinnerSecondColumn.SelectedItemPosition > 0)
 						{
 							systemTitle = spinnerSecondColumn.SelectedItem.ToString();
 							if ( (_TempCustom.ContainsValue(systemTitle) && (mFile.Column_Titles.TASK_COLUMNS[i] == _TempCustom.GetKey(_TempCustom.IndexOfValue(systemTitle)).ToString() )) || (!_TempCustom.ContainsValue(systemTitle) && (mFile.Column_Titles.TASK_COLUMNS[i] == systemTitle)) )
@@ -442,9 +442,9 @@ namespace ProjectViewer_android.Classes.Dialogs
 									cView.Sort_Criteria_2_Ascending = false;
 							}
 
-							// A null third selection clears only the third criterion. A null
-							// second selection clears both the second and third.
-							if (spinnerThirdColumn.SelectedItem != null)
+							// A "no field" third selection clears only the third criterion. A "no
+							// field" second selection clears both the second and third.
+							if (spinnerThirdColumn.SelectedItemPosition > 0)
 							{
 								systemTitle = spinnerThirdColumn.SelectedItem.ToString();
 								if ( (_TempCustom.ContainsValue(systemTitle) && (mFile.Column_Titles.TASK_COLUMNS[i] == _TempCustom.GetKey(_TempCustom.IndexOfValue(systemTitle)).ToString() )) || (!_TempCustom.ContainsValue(systemTitle) && (mFile.Column_Titles.TASK_COLUMNS[i] == systemTitle)) )
@@ -490,7 +490,7 @@ namespace ProjectViewer_android.Classes.Dialogs
 						}
 
 
-						if (spinnerSecondColumn.SelectedItem != null)
+						if (spinnerSecondColumn.SelectedItemPosition > 0)
 						{
 							systemTitle = spinnerSecondColumn.SelectedItem.ToString();
 							if ( (_TempCustom.ContainsValue(systemTitle) && (mFile.Column_Titles.RESOURCE_COLUMNS[i] == _TempCustom.GetKey(_TempCustom.IndexOfValue(systemTitle)).ToString() )) || (!_TempCustom.ContainsValue(systemTitle) && (mFile.Column_Titles.RESOURCE_COLUMNS[i] == systemTitle)) )
@@ -503,7 +503,7 @@ namespace ProjectViewer_android.Classes.Dialogs
 									cView.Sort_Criteria_2_Ascending = false;
 							}
 
-							if (spinnerThirdColumn.SelectedItem != null)
+							if (spinnerThirdColumn.SelectedItemPosition > 0)
 							{
 								systemTitle = spinnerThirdColumn.SelectedItem.ToString();
 								if ( (_TempCustom.ContainsValue(systemTitle) && (mFile.Column_Titles.RESOURCE_COLUMNS[i] == _TempCustom.GetKey(_TempCustom.IndexOfValue(systemTitle)).ToString() )) || (!_TempCustom.ContainsValue(systemTitle) && (mFile.Column_Titles.RESOURCE_COLUMNS[i] == systemTitle)) )
