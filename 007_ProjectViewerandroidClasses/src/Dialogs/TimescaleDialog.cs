@@ -184,6 +184,12 @@ namespace ProjectViewer_android.Classes.Dialogs
 			}
 		}
 
+		public override void OnCancel(IDialogInterface dialog)
+		{
+			base.OnCancel(dialog);
+			mTimescale.Copy(mBackupTimescaleClone);
+		}
+
 		void EditTextFocusChange(Object sender, View.FocusChangeEventArgs args)
 		{
 			if (!args.HasFocus)
@@ -198,6 +204,8 @@ namespace ProjectViewer_android.Classes.Dialogs
 		private void Init(ViewData View, Timescale Timescale, ArrayList Calendars, int ProjectCalendar, DateTime mDate, DateTime earliestStartDate, DateTime mProjectFinishDate, MPPDatePattern mMPPDatePattern, byte mTabToStart)
 		{
 			InitializeComponent();
+
+			SetLanguage(false);
 
 			mEarliestStartDate = earliestStartDate;
 			mProjectFinish = mProjectFinishDate;
@@ -244,8 +252,6 @@ namespace ProjectViewer_android.Classes.Dialogs
 				TabSwitchClick(tabBottomTier, EventArgs.Empty);
 
 			Date = mDate;
-
-			SetLanguage(false);
 
 			// The unit spinner handlers return early while this flag is true.
 			iLoading = false;
@@ -781,12 +787,12 @@ namespace ProjectViewer_android.Classes.Dialogs
 			// The row count always grows to the new Show value. It only shrinks when HeightFixed
 			// is false. For example, with HeightRows 3 and Show 2, a fixed height keeps 3 rows and
 			// a free height gets 2.
-			Int32 NewHeightRows = mTimescale.HeightRows;
+			Int32 NewHeightRows = mBackupTimescaleClone.HeightRows;
 			Int32 BigHeightRows = mTimescaleClone.Show;
-			if (BigHeightRows > mTimescale.HeightRows)
+			if (BigHeightRows > mBackupTimescaleClone.HeightRows)
 				NewHeightRows = BigHeightRows;
-			if (!mTimescale.HeightFixed)
-				if (BigHeightRows < mTimescale.HeightRows)
+			if (!mBackupTimescaleClone.HeightFixed)
+				if (BigHeightRows < mBackupTimescaleClone.HeightRows)
 					NewHeightRows = BigHeightRows;
 			// This step runs only when the top tier is shown. The top label is set to the
 			// pattern's default ID for the chosen unit, but only if a sample with that ID exists.
