@@ -332,6 +332,11 @@ namespace ProjectViewer_android.Classes.Dialogs
                     }
                 }
             }
+            else
+            {
+                switchSelectedTaks.Enabled = false;
+                labelSelectedTasks.Enabled = false;
+            }
 
             if (_timescale != null)
             {
@@ -701,13 +706,13 @@ namespace ProjectViewer_android.Classes.Dialogs
                             Task task = ((Task)obj);
                             if (!task.IsNull)
                             {
-                                // Tasks are compared by full ticks but stored as midnight dates,
-                                // so the span counts whole calendar days.
+                                // Tasks are compared and stored by full ticks, so the span keeps
+                                // partial days.
                                 if (task.Start.Ticks < earliestStartDate.Ticks)
-                                    earliestStartDate = task.Start.Date;
+                                    earliestStartDate = task.Start;
 
                                 if (task.Finish.Ticks > lastFinishDate.Ticks)
-                                    lastFinishDate = task.Finish.Date;
+                                    lastFinishDate = task.Finish;
 
                             }
                         }
