@@ -466,9 +466,9 @@ namespace ProjectViewer_android.Classes.Drawing
                 AdjustTextToWidth(ref text, (width * scale));
                 textWidth = textPaint.MeasureText(text);
             }
-            if (format.Alignment == AlveTra.PseudoDrawing.StringAlignment.Center)
+            if (format != null && format.Alignment == AlveTra.PseudoDrawing.StringAlignment.Center)
                 Canvas.DrawText(text, (float)(x * scale + (width * scale - textWidth) / 2), ((y * scale + height * scale) - ((height * scale) - font.Size * scale) / 2), textPaint);
-            else if (format.Alignment == AlveTra.PseudoDrawing.StringAlignment.Near)
+            else if (format == null || format.Alignment == AlveTra.PseudoDrawing.StringAlignment.Near)
                 Canvas.DrawText(text, (float)(x * scale), ((y * scale + height * scale) - ((height * scale) - font.Size * scale) / 2), textPaint);
             else
             {
@@ -798,8 +798,8 @@ namespace ProjectViewer_android.Classes.Drawing
             // calls leave both the canvas and the stored clip unchanged.
             if (!UseSetClip)
                 return;
-            // The clip rect goes to the canvas exactly as given, without multiplying by `scale`.
-            Canvas.ClipRect(clip.Left, clip.Top, clip.Right, clip.Bottom);
+            // The clip rect is multiplied by `scale` before it goes to the canvas, like the draw calls.
+            Canvas.ClipRect(clip.Left * scale, clip.Top * scale, clip.Right * scale, clip.Bottom * scale);
             this.ClipBounds = new AlveTra.Rectangle(clip.X, clip.Y, clip.Width, clip.Height);
             this.VisibleClipBounds = new AlveTra.Rectangle(clip.X, clip.Y, clip.Width, clip.Height);
             this.Clip = new AlveTra.Rectangle(clip.X, clip.Y, clip.Width, clip.Height);
@@ -836,7 +836,7 @@ namespace ProjectViewer_android.Classes.Drawing
                     default:
                         break;
                 }
-                Canvas.ClipRect(new Rect(oldClip.Left, oldClip.Top, oldClip.Right, oldClip.Bottom), combineMode2);
+                Canvas.ClipRect(new Rect((int)(oldClip.Left * scale), (int)(oldClip.Top * scale), (int)(oldClip.Right * scale), (int)(oldClip.Bottom * scale)), combineMode2);
             }
         }
 
