@@ -319,10 +319,13 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
         {
             if (!IsVisible)
             {
-                // When not visible yet, the show is retried every 100 ms on the UI thread. The
-                // code below still runs this time, so a hidden call still builds and commits a
-                // transaction.
-                new Handler(AppActivity.PhoneActivity.MainLooper).PostDelayed(() => { AppActivity.RunOnUiThreadHelper.Execute(ShowCurrentTab); }, 100);
+                // When not visible yet, the show is retried every 100 ms on the UI thread while
+                // the fragment is attached. The code below does not run this time.
+                if (this.IsAdded)
+                {
+                    new Handler(AppActivity.PhoneActivity.MainLooper).PostDelayed(() => { AppActivity.RunOnUiThreadHelper.Execute(ShowCurrentTab); }, 100);
+                }
+                return;
             }
 
             // Fix the button visibility....
