@@ -149,6 +149,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
         {
             PrintView printView;
             private PrintedPdfDocument doc;
+            private PrintAttributes docAttributes;
 
             public TestPrintAdapter(PrintView pv)
             {
@@ -168,6 +169,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
                     doc.Dispose();
                     doc = null;
                 }
+                docAttributes = newAttributes;
                 doc = new PrintedPdfDocument(AppActivity.appActivity, newAttributes);
                 System.Action onLayoutFinished = null;
                 onLayoutFinished = () =>
@@ -208,6 +210,10 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Backstage
                                        PrintDocumentAdapter.WriteResultCallback callback)
             {
                 PdfDocument.Page pdfPage = null;
+                if (doc == null)
+                {
+                    doc = new PrintedPdfDocument(AppActivity.appActivity, docAttributes);
+                }
                 try
                 {
                     // With no pages, the write fails and the document is released so a later
