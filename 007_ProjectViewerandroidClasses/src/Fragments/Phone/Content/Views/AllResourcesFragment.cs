@@ -96,10 +96,11 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Views
 
         public override void SetupFragment()
         {
-            // With no file loaded, the list is emptied without notifying the adapter.
+            // With no file loaded, the list is emptied and the adapter is notified.
             if (AppActivity.MPPFile == null)
             {
                 resources.Clear();
+                allResourcesAdapter.NotifyDataSetChanged();
                 return;
             }
 
