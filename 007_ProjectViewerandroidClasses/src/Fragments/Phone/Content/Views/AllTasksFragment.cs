@@ -97,10 +97,11 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content.Views
 
 		public override void SetupFragment()
 		{
-			// With no file loaded, the list is cleared without an adapter notification.
+			// With no file loaded, the list is cleared and the adapter is notified.
 			if (AppActivity.MPPFile == null)
 			{
 				tasks.Clear();
+				allTasksAdapter?.NotifyDataSetChanged();
 				return;
 			}
 
