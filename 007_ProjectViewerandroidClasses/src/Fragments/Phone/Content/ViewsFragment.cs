@@ -61,7 +61,11 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content
 					currentView = value;
 
                     if (Activity != null)
+					{
 					    ShowCurrentView();
+						if (titleLabel != null)
+							UpdateTitle();
+					}
 				}
 			}
 		}
@@ -163,7 +167,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Content
 			// If no view has been chosen yet, the screen starts on AllTasks.
 			if (CurrentView == Views.None)
 			{
-				CurrentView = Views.AllTasks;
+				currentView = Views.AllTasks;
 			}
 
 			ShowCurrentView();
