@@ -154,6 +154,22 @@ namespace Tests
         }
 
         [Fact]
+        public void PhoneTableMenuOfATaskViewListsTaskTables()
+        {
+            var phone = OpenSampleOnPhone();
+            Tap(phone, Resource.Id.leftButton);
+            TapTop(Resource.Id.viewsTabButton);
+            TapTop(Resource.Id.buttonTaskSheet);
+            Frame(phone);
+
+            Tap(phone, Resource.Id.rightButton);
+            TapTop(Resource.Id.table);
+            var items = Windows().SelectMany(Texts).ToList();
+            Assert.Contains("Variance", items); // a task table
+            Assert.DoesNotContain("Entry - Material Resources", items); // a resource table
+        }
+
+        [Fact]
         public void PhoneBackOnTheMenuReturnsToTheViews()
         {
             var phone = (PhoneMainActivity)StartWithNoWindowsLeft(true);

@@ -536,12 +536,12 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
             Drawable image = AndroidX.Core.Content.ContextCompat.GetDrawable(AppActivity.PhoneActivity, Resource.Drawable.pv_newtable);
             IList<Table> tables;
 
-            // Only the Gantt chart lists task tables. Every other view that reaches here gets
-            // resource tables, including Task Sheet and Task Usage.
-            if (AppActivity.PhoneActivity.ViewsScreen.CurrentView == ViewsFragment.Views.GanttChart)
-                tables = AppActivity.PhoneActivity.taskTables.Values;
-            else
+            // Resource views list resource tables; every other view lists task tables.
+            if (AppActivity.PhoneActivity.ViewsScreen.CurrentView == ViewsFragment.Views.ResourceSheet ||
+                AppActivity.PhoneActivity.ViewsScreen.CurrentView == ViewsFragment.Views.ResourceUsage)
                 tables = AppActivity.PhoneActivity.resourceTables.Values;
+            else
+                tables = AppActivity.PhoneActivity.taskTables.Values;
 
             foreach (Table table in tables)
             {
