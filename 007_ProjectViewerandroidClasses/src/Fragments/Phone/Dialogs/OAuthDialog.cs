@@ -348,6 +348,9 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
 			activityIndicator = View.FindViewById<ProgressBar>(Resource.Id.activityIndicator1);
 			
 			webView = View.FindViewById<WebView>(Resource.Id.webView);
+			// A WebView that already holds a page keeps the sign-in in progress.
+			if (webView.Url != null)
+				return;
 			// SharePoint and Project Online read their session from the WebView cookie store, so
 			// cookies must be accepted.
 			CookieManager.Instance.SetAcceptCookie(true);
