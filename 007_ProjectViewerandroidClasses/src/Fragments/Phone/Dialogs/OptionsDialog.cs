@@ -416,9 +416,10 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
             // Initialize the project calendar combo box with the registered calendars within the mpp file.
             string[] CalendarNames;
             int CalendarCounter;
-            CalendarNames = new string[this.mFile.BaseCalendars.Count];
+            CalendarNames = this.mFile != null ? new string[this.mFile.BaseCalendars.Count] : new string[0];
             CalendarCounter = 0;
 
+            if (this.mFile != null)
             foreach (MPXCalendar m_Calendar in this.mFile.BaseCalendars.ToArray())
             {
                 CalendarNames[CalendarCounter++] = m_Calendar.Name;
@@ -490,7 +491,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
             // falls back to the current culture.
             this.startDate.Format = this.mFile != null ? 
                 ((ValdeTra.Mpp.DateFormat)this.mFile.OptionsViewDate.Patterns[this.mFile.OptionsViewDate.Default]).ToString() : 
-                CultureInfo.CurrentCulture.DateTimeFormat.ToString();
+                CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
             this.startDate.Enabled = AppActivity.CanEdit;
         }
 
@@ -645,7 +646,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                 }
                 else
                 {
-                    this.m_TimeUnitsMinutes = new string[] { this.m_TimeUnitsMinutes[0], this.m_TimeUnitsMinutes[1] };
+                    this.m_TimeUnitsMinutes = new string[] { this.m_TimeUnitsMinutes[0], this.m_TimeUnitsMinutes[1], this.m_TimeUnitsMinutes[2] };
                 }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Hr"))
@@ -654,7 +655,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                 }
                 else
                 {
-                    this.m_TimeUnitsHours = new string[] { this.m_TimeUnitsHours[0], this.m_TimeUnitsHours[1] };
+                    this.m_TimeUnitsHours = new string[] { this.m_TimeUnitsHours[0], this.m_TimeUnitsHours[1], this.m_TimeUnitsHours[2] };
                 }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Day"))
@@ -663,7 +664,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                 }
                 else
                 {
-                    this.m_TimeUnitsDays = new string[] { this.m_TimeUnitsDays[0], this.m_TimeUnitsDays[1] };
+                    this.m_TimeUnitsDays = new string[] { this.m_TimeUnitsDays[0], this.m_TimeUnitsDays[1], this.m_TimeUnitsDays[2] };
                 }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Wk"))
@@ -672,7 +673,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                 }
                 else
                 {
-                    this.m_TimeUnitsWeeks = new string[] { this.m_TimeUnitsWeeks[0], this.m_TimeUnitsWeeks[1] };
+                    this.m_TimeUnitsWeeks = new string[] { this.m_TimeUnitsWeeks[0], this.m_TimeUnitsWeeks[1], this.m_TimeUnitsWeeks[2] };
                 }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Mon"))
@@ -681,7 +682,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                 }
                 else
                 {
-                    this.m_TimeUnitsMonths = new string[] { this.m_TimeUnitsMonths[0], this.m_TimeUnitsMonths[1] };
+                    this.m_TimeUnitsMonths = new string[] { this.m_TimeUnitsMonths[0], this.m_TimeUnitsMonths[1], this.m_TimeUnitsMonths[2] };
                 }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Yr"))
@@ -690,7 +691,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                 }
                 else
                 {
-                    this.m_TimeUnitsYears = new string[] { this.m_TimeUnitsYears[0], this.m_TimeUnitsYears[1] };
+                    this.m_TimeUnitsYears = new string[] { this.m_TimeUnitsYears[0], this.m_TimeUnitsYears[1], this.m_TimeUnitsYears[2] };
                 }
             }
         }
@@ -876,13 +877,17 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
 
                 // These three comparisons must stay ahead of the assignments below. Otherwise they
                 // would compare the new values with themselves and always give false.
-                bool hoursChanged = this.mFile.DefaultSettings.DefaultHoursInDay != float.Parse(this.hoursPerDayLayout.Text);
-                hoursChanged |= this.mFile.DefaultSettings.DefaultHoursInWeek != float.Parse(this.hoursPerWeekLayout.Text);
-                hoursChanged |= this.mFile.DefaultSettings.DefaultDaysPerMonth != float.Parse(this.daysPerMonthLayout.Text);
+                // A shown value equal to the stored one cut to an integer keeps the stored fraction.
+                var hoursPerDay = float.Parse(this.hoursPerDayLayout.Text) == (int)this.mFile.DefaultSettings.DefaultHoursInDay ? this.mFile.DefaultSettings.DefaultHoursInDay : float.Parse(this.hoursPerDayLayout.Text);
+                var hoursPerWeek = float.Parse(this.hoursPerWeekLayout.Text) == (int)this.mFile.DefaultSettings.DefaultHoursInWeek ? this.mFile.DefaultSettings.DefaultHoursInWeek : float.Parse(this.hoursPerWeekLayout.Text);
+                var daysPerMonth = float.Parse(this.daysPerMonthLayout.Text) == (int)this.mFile.DefaultSettings.DefaultDaysPerMonth ? this.mFile.DefaultSettings.DefaultDaysPerMonth : float.Parse(this.daysPerMonthLayout.Text);
+                bool hoursChanged = this.mFile.DefaultSettings.DefaultHoursInDay != hoursPerDay;
+                hoursChanged |= this.mFile.DefaultSettings.DefaultHoursInWeek != hoursPerWeek;
+                hoursChanged |= this.mFile.DefaultSettings.DefaultDaysPerMonth != daysPerMonth;
 
-                this.mFile.DefaultSettings.DefaultHoursInDay = float.Parse(this.hoursPerDayLayout.Text);
-                this.mFile.DefaultSettings.DefaultHoursInWeek = float.Parse(this.hoursPerWeekLayout.Text);
-                this.mFile.DefaultSettings.DefaultDaysPerMonth = float.Parse(this.daysPerMonthLayout.Text);
+                this.mFile.DefaultSettings.DefaultHoursInDay = hoursPerDay;
+                this.mFile.DefaultSettings.DefaultHoursInWeek = hoursPerWeek;
+                this.mFile.DefaultSettings.DefaultDaysPerMonth = daysPerMonth;
                 this.mFile.DefaultSettings.DefaultTaskType = (MPPTaskTypeEnum)this.defaultUnits.SelectedItemPosition;
                 // Receives the three change flags, so a unit or hours-per-period edit is applied
                 // to the existing data only when something differed.
@@ -911,7 +916,7 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
             // Create a thread to calculate the MPP File in background while showing the dialog
             ThreadPool.QueueUserWorkItem(state => 
             {
-                if (AppActivity.CanEdit)
+                if (AppActivity.CanEdit && this.mFile != null)
                 {
                     this.mFile.CalculateProject();
                 }
