@@ -639,6 +639,15 @@ namespace ProjectViewer_android.Classes.Grid.ChangeWorkingTimeGrid
 
             // Cached so the date editors can reparse this row's stored text when they open.
             this.item = (GridItem)item;
+            // A recycled holder drops the selection and any open editor of the row it showed before.
+            for (int i = 0; i < phases.Length; i++)
+            {
+                phases[i] = ClickPhase.NotSelected;
+                mCells[i].SetBackgroundColor(Color.White);
+            }
+            foreach (View editor in new View[] { NameEditText, StartDateTimePicker, FinishDateTimePicker })
+                if (editor != null) editor.Visibility = ViewStates.Gone;
+            NameTextView.Visibility = StartTextView.Visibility = FinishTextView.Visibility = ViewStates.Visible;
             NameTextView.Text = ((GridItem)item)[(int)ColumnChangeWorkingTime.Name];
             StartTextView.Text = ((GridItem)item)[(int)ColumnChangeWorkingTime.StartDate];
             FinishTextView.Text = ((GridItem)item)[(int)ColumnChangeWorkingTime.FinishDate];

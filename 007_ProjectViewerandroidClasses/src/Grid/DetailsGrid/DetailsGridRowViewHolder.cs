@@ -298,6 +298,16 @@ namespace ProjectViewer_android.Classes.Grid.DetailsGrid
 			r.Dispose();
 		}
 
+		private void HideEditor(EditText editText)
+		{
+			if (editText != null && editText.Visibility == ViewStates.Visible)
+			{
+				editText.ClearFocus();
+				inputMethodManager.HideSoftInputFromWindow(ItemView.WindowToken, 0);
+				editText.Visibility = ViewStates.Gone;
+			}
+		}
+
 		private void ReverseVisibility(Action populateEditField, View placeholderView, View editableView)
 		{
 			if (populateEditField != null)
@@ -318,6 +328,15 @@ namespace ProjectViewer_android.Classes.Grid.DetailsGrid
 				return;
 			}
 			this.item = (GridItem)item;
+
+			phases[0] = ClickPhase.NotSelected;
+			phases[1] = ClickPhase.NotSelected;
+			mCells[0].SetBackgroundColor(Color.White);
+			mCells[1].SetBackgroundColor(Color.White);
+			HideEditor(FromEditText);
+			HideEditor(ToEditText);
+			FromTextView.Visibility = ViewStates.Visible;
+			ToTextView.Visibility = ViewStates.Visible;
 
 			FromTextView.Text = ((GridItem)item)[(int)GridInfoColumnName.From];
 			ToTextView.Text = ((GridItem)item)[(int)GridInfoColumnName.To];
