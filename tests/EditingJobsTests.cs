@@ -240,6 +240,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TaskInformationOkKeepsAHalfDayLag()
+        {
+            var tablet = OpenSample();
+            Task("Release").SetField(FieldConstants.TASK_PREDECESSORS, Task("Test").VisibleID + "FS+0.5 days");
+            var lag = Task("Release").Predecessors.Single().Duration.ToString();
+
+            TapCell(tablet, "Release", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInformation);
+            TapTop(Resource.Id.button_ok);
+            Frame(tablet);
+
+            Assert.Equal(lag, Task("Release").Predecessors.Single().Duration.ToString());
+            Thread.Sleep(1000); // Task Information opens at most once a second (AppActivity.CanOpenInfoDialog)
+        }
+
+        [Fact]
         public void UndoAfterTaskInformationOkRestoresTheOldName()
         {
             var tablet = OpenSample();

@@ -256,9 +256,10 @@ namespace ProjectViewer_android.Classes.Grid.PredecessorsGrid
                     {
                         stringBuilder.Append(relationship);
                     }
-                    // Any lag starting with "0" counts as zero and is left out; FS is written out
-                    // explicitly only when a lag follows.
-                    if (!string.IsNullOrEmpty(lag) && !lag.StartsWith("0"))
+                    // A lag whose leading number is zero counts as zero and is left out; FS is
+                    // written out explicitly only when a lag follows.
+                    if (!string.IsNullOrEmpty(lag) && !(lag.StartsWith("0") &&
+                        lag.TakeWhile(c => char.IsDigit(c) || c == '.' || c == ',').All(c => c == '0' || c == '.' || c == ',')))
                     {
                         if (relationship == "FS") stringBuilder.Append(relationship);
                         if (lag.StartsWith("-"))
