@@ -284,7 +284,7 @@ namespace ProjectViewer_android.Classes.Grid.PredecessorsGrid
                             List<string> taskNames = predecessor.Dataset.PredecessorsValidator.GetValidTaskNamesOrderByName();
                             // An index of -1 is passed on when the current name is not among the
                             // valid task names.
-                            int index = taskNames.FindIndex((taskName) => taskName.Equals(NameTextView.Text));
+                            int index = taskNames.FindIndex((taskName) => string.Equals(taskName, NameTextView.Text));
                             NameEditList.InitilizeList(index, taskNames);
                         },
                         () =>

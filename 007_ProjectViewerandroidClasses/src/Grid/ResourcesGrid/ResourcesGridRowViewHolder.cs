@@ -178,7 +178,7 @@ namespace ProjectViewer_android.Classes.Grid.ResourcesGrid
                         // Names come sorted so the picker order is stable; selectedIndex is -1
                         // when the current name is not in the project.
                         var resourceNames = AppActivity.MPPFile.AllResources.Cast<ValdeTra.Mpp.Resource>().OrderBy(r => r.Name).Select(r => r.Name).ToList();
-                        int selectedIndex = resourceNames.FindIndex(r => r.Equals(this.resource!.Name));
+                        int selectedIndex = resourceNames.FindIndex(r => string.Equals(r, this.resource!.Name));
 
                         NameEdit.InitilizeList(selectedIndex, resourceNames);
                     }, () =>
