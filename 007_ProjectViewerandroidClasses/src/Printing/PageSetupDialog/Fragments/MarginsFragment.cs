@@ -112,9 +112,9 @@ namespace ProjectViewer_android.Classes.Printing.PageSetupDialog.Fragments
             // SaveChanges skips it otherwise, so a null advancedPrintSettings is never written.
             _borderTypeLabel.Enabled = (advancedPrintSettings != null && advancedPrintSettings.HasBorder);
             _borderTypeSpinner.Enabled = (advancedPrintSettings != null && advancedPrintSettings.HasBorder);
-            // Position 0 is chosen when the borders are none; anything else, including missing
-            // settings, selects position 1.
-            _borderTypeSpinner.SetSelection((advancedPrintSettings != null && advancedPrintSettings.Borders == BordersType.None) ? 0 : 1);
+            // Position 1 is chosen when the borders are none or the settings are missing; anything
+            // else selects position 0.
+            _borderTypeSpinner.SetSelection((advancedPrintSettings == null || advancedPrintSettings.Borders == BordersType.None) ? 1 : 0);
         }
 
         private void SetLanguage()
@@ -139,7 +139,7 @@ namespace ProjectViewer_android.Classes.Printing.PageSetupDialog.Fragments
 
             if (_borderTypeSpinner.Enabled)
             {
-                advancedPrintSettings.Borders = (_borderTypeSpinner.SelectedItemPosition == 0) ? BordersType.None : BordersType.Page;
+                advancedPrintSettings.Borders = (_borderTypeSpinner.SelectedItemPosition == 0) ? BordersType.Page : BordersType.None;
             }
         }
 
