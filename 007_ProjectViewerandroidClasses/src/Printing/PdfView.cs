@@ -247,8 +247,23 @@ namespace ProjectViewer_android.Classes.Printing
 
             // The renderer is closed before the views are released; ShowPdf opens a new one each
             // time.
-            pdfRenderer.Close();
+            pdfRenderer?.Close();
+            pdfRenderer = null;
             Depopulate();
+        }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+
+            if (reportRecyclerView == null)
+            {
+                reportRecyclerView = FindViewById<RecyclerView>(Resource.Id.ReportRecyclerView);
+                reportLayoutManager = new LinearLayoutManager(Context);
+                reportRecyclerView.SetLayoutManager(reportLayoutManager);
+                if (filename != null)
+                    ShowPdf(filename);
+            }
         }
 
         private void Depopulate()
@@ -282,6 +297,8 @@ namespace ProjectViewer_android.Classes.Printing
         /// </summary>
         private void CenterPages()
         {
+            if ((GetChildAt(0) as ViewGroup).ChildCount == 0)
+                return;
             int width = GetChildAt(0).Width - (GetChildAt(0) as ViewGroup).GetChildAt(0).Width;
             if (width > 0)
             {
@@ -352,6 +369,8 @@ namespace ProjectViewer_android.Classes.Printing
         public void ShowPdf(string filename)
         {
             this.filename = filename;
+            if (pdfRenderer != null)
+                pdfRenderer.Close();
             var pdfFile = Android.OS.ParcelFileDescriptor.Open(new Java.IO.File(filename), ParcelFileMode.ReadOnly);
             pdfRenderer = new PdfRenderer(pdfFile);
             if (reportAdapter != null)
