@@ -77,8 +77,8 @@ namespace ProjectViewer_android.Classes.Printing
 
             _networkDiagramComponent.Layout(0, 0, _networkDiagramComponent.LayoutParameters.Width, _networkDiagramComponent.LayoutParameters.Height);
 
-            // The grid starts 120 units down, so the diagram's top band never appears on any page.
-            int posY = 120;
+            // The grid starts at the diagram's top edge.
+            int posY = 0;
             int posY2 = posY;
             while (posY < _networkDiagramComponent.Height)
             {
