@@ -181,7 +181,7 @@ namespace ProjectViewer_android.Classes.Printing
                     else
                     {
                         // Without row bounds, the content is sliced into fixed page-height steps.
-                        heightAux = (heightContent + dataContentRect.Height() / zoom) * browserZoom;
+                        heightAux = heightContent + dataContentRect.Height() / zoom;
                     }
 
                     // This ends the row loop once the slice passes the bottom of the content.
