@@ -149,11 +149,11 @@ namespace ProjectViewer_android
                     // The line takes the critical colour only when both end tasks are critical
                     // (task, milestone or summary). If either end is not critical, it falls back
                     // to the noncritical pen.
-                    Pen borderPen = (Pen)NetworkDiagramTask.Shapes[(int)first.TaskType].ForePen.Clone();
+                    Pen borderPen = new Pen(NetworkDiagramTask.Shapes[(int)first.TaskType].ForePen);
                     if ((first.TaskType != TaskType.Critical && first.TaskType != TaskType.CriticalMilestone && first.TaskType != TaskType.CriticalSummary) ||
                         (last.TaskType != TaskType.Critical && last.TaskType != TaskType.CriticalMilestone && last.TaskType != TaskType.CriticalSummary))
                     {
-                        borderPen = (Pen)NetworkDiagramTask.Shapes[(int)TaskType.Noncritical].ForePen.Clone();
+                        borderPen = new Pen(NetworkDiagramTask.Shapes[(int)TaskType.Noncritical].ForePen);
                     }
                     // The width scales with zoom and never drops below 1 pixel. For example, width
                     // 2 at zoom 30 gives 2*30*0.01 = 0.6, which is raised to 1.
@@ -673,9 +673,9 @@ namespace ProjectViewer_android
                             {
                                 MPPRelationList rl = ntask.MppTask.Predecessors;
                                 int[] IDs = new int[rl.Count];
-                                // Runs one body per predecessor relation. The bodies write ntask's
-                                // position and add to lines at the same time.
-                                System.Threading.Tasks.Parallel.For(0, rl.Count, (x) =>
+                                // Runs one body per predecessor relation, one at a time, since the
+                                // bodies write ntask's position and add to lines.
+                                System.Threading.Tasks.Parallel.For(0, rl.Count, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (x) =>
                                 {
                                     try
                                     {
@@ -800,7 +800,7 @@ namespace ProjectViewer_android
                 {
                     linesAdjusted = true;
 
-                    Parallel.ForEach(lines, (line) =>
+                    Parallel.ForEach(lines, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (line) =>
                    {
                        Line L = line as Line;
 
@@ -834,7 +834,7 @@ namespace ProjectViewer_android
 
             (AppActivity.RunOnUiThreadHelper).Execute(() =>
             {
-                networkDiagramComponent.Invalidate();
+                networkDiagramComponent?.Invalidate();
             });
 
         }
@@ -879,12 +879,17 @@ namespace ProjectViewer_android
             }
 
 
-            networkDiagramComponent.MaxY = 0;
-            networkDiagramComponent.MaxX = 0;
+            if (networkDiagramComponent != null)
+            {
+                networkDiagramComponent.MaxY = 0;
+                networkDiagramComponent.MaxX = 0;
+            }
 
             foreach (NetworkDiagramTask nTask in Tasks)
             {
                 nTask.PositionY -= arrOffSets[nTask.PositionY];
+                if (networkDiagramComponent == null)
+                    continue;
 
                 if (nTask.PositionY > networkDiagramComponent.MaxY && nTask.Visible)
                 {
@@ -1247,8 +1252,11 @@ namespace ProjectViewer_android
             }
             RecalculatePosition();
 
-            // Redraws onto the canvas kept by the last Draw(Canvas, float) call.
-            Draw(canvas, zoom,false);
+            // Requests a redraw from the component.
+            if (networkDiagramComponent != null)
+            {
+                networkDiagramComponent.Invalidate();
+            }
         }
 
         public void ExpandAll()
@@ -1258,7 +1266,10 @@ namespace ProjectViewer_android
                 task.MppTask.Collapsed = false;
             }
             RecalculatePosition();
-            Draw(canvas, zoom,false);
+            if (networkDiagramComponent != null)
+            {
+                networkDiagramComponent.Invalidate();
+            }
         }
 
         #endregion Selection Methods
