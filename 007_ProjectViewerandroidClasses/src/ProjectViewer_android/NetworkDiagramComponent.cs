@@ -188,12 +188,13 @@ namespace ProjectViewer_android
                             if (this.CurrentY > 0)
                                 this.CurrentY = 0;
 
-                            // Moves of 5 pixels or less still update CurrentX and CurrentY, but
-                            // they do not push a new offset to the diagram. This keeps a shaky tap
-                            // from counting as a scroll.
+                            // Every move pushes the new offset to the diagram and redraws, but
+                            // moves of 5 pixels or less do not mark a scroll. This keeps a shaky
+                            // tap from counting as a scroll.
+                            this.ChangeOffset(-(int)this.CurrentX, -(int)this.CurrentY);
+                            this.Invalidate();
                             if (Math.Abs(dx) > 5.0 || Math.Abs(dy) > 5.0)
                             {
-                                this.ChangeOffset(-(int)this.CurrentX, -(int)this.CurrentY);
                                 this.scrolled = true;
                             }
 
