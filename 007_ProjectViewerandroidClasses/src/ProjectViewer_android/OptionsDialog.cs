@@ -640,7 +640,7 @@ namespace ProjectViewer_android
             hoursPerDayLayout.MaximumAmount = 24;
             // Each value is cut to an integer for display. Zero or less falls back to 8 hours per
             // day, 40 hours per week or 20 days per month. A fractional value such as 7.5 is shown
-            // as 7, and on OK that counts as a change.
+            // as 7, and on OK it is kept unless the shown value was changed.
             hoursPerDayLayout.Text = mFile != null && (int)mFile.DefaultSettings.DefaultHoursInDay > 0 ? ((int)mFile.DefaultSettings.DefaultHoursInDay).ToString() : 8.ToString();
             hoursPerDayLayout.Enabled = canEdit;
 
@@ -740,16 +740,15 @@ namespace ProjectViewer_android
             m_TimeUnitsYears = new string[] { "y", "yr", "year" };
 
             // The loop fills the three label forms, indexes 0 to 2, from the language dictionary.
-            // When a key is missing, the array is cut to its first two entries. A missing key at
-            // index 2 gives a two-item list; a missing key at an earlier index would shrink the
-            // array before index 2 is written.
+            // When the key for index 2 is missing, the array is cut to its first two entries; a
+            // missing key at an earlier index keeps the built-in label.
             for (var i = 0; i <= 2; i++)
             {
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i + "_Min"))
                 {
                     m_TimeUnitsMinutes[i] = AppActivity.Internationalize("kDate_" + i + "_Min");
                 }
-                else
+                else if (i == 2)
                 {
                     m_TimeUnitsMinutes = new string[] { m_TimeUnitsMinutes[0], m_TimeUnitsMinutes[1] };
                 }
@@ -758,7 +757,7 @@ namespace ProjectViewer_android
                 {
                     m_TimeUnitsHours[i] = AppActivity.Internationalize("kDate_" + i + "_Hr");
                 }
-                else
+                else if (i == 2)
                 {
                     m_TimeUnitsHours = new string[] { m_TimeUnitsHours[0], m_TimeUnitsHours[1] };
                 }
@@ -767,7 +766,7 @@ namespace ProjectViewer_android
                 {
                     m_TimeUnitsDays[i] = AppActivity.Internationalize("kDate_" + i + "_Day");
                 }
-                else
+                else if (i == 2)
                 {
                     m_TimeUnitsDays = new string[] { m_TimeUnitsDays[0], m_TimeUnitsDays[1] };
                 }
@@ -776,7 +775,7 @@ namespace ProjectViewer_android
                 {
                     m_TimeUnitsWeeks[i] = AppActivity.Internationalize("kDate_" + i + "_Wk");
                 }
-                else
+                else if (i == 2)
                 {
                     m_TimeUnitsWeeks = new string[] { m_TimeUnitsWeeks[0], m_TimeUnitsWeeks[1] };
                 }
@@ -785,7 +784,7 @@ namespace ProjectViewer_android
                 {
                     m_TimeUnitsMonths[i] = AppActivity.Internationalize("kDate_" + i + "_Mon");
                 }
-                else
+                else if (i == 2)
                 {
                     m_TimeUnitsMonths = new string[] { m_TimeUnitsMonths[0], m_TimeUnitsMonths[1] };
                 }
@@ -794,7 +793,7 @@ namespace ProjectViewer_android
                 {
                     m_TimeUnitsYears[i] = AppActivity.Internationalize("kDate_" + i + "_Yr");
                 }
-                else
+                else if (i == 2)
                 {
                     m_TimeUnitsYears = new string[] { m_TimeUnitsYears[0], m_TimeUnitsYears[1] };
                 }
@@ -1010,13 +1009,16 @@ namespace ProjectViewer_android
 
                 // This comparison must run before the three values below are written, or it would
                 // always compare the new values with themselves and report no change.
-                bool configurationChanged = mFile.DefaultSettings.DefaultHoursInDay != float.Parse(hoursPerDayLayout.Text) ||
-                    mFile.DefaultSettings.DefaultHoursInWeek != float.Parse(hoursPerWeekLayout.Text) ||
-                    mFile.DefaultSettings.DefaultDaysPerMonth != float.Parse(daysPerMonthLayout.Text);
+                var hoursPerDay = float.Parse(hoursPerDayLayout.Text) == (int)mFile.DefaultSettings.DefaultHoursInDay ? mFile.DefaultSettings.DefaultHoursInDay : float.Parse(hoursPerDayLayout.Text);
+                var hoursPerWeek = float.Parse(hoursPerWeekLayout.Text) == (int)mFile.DefaultSettings.DefaultHoursInWeek ? mFile.DefaultSettings.DefaultHoursInWeek : float.Parse(hoursPerWeekLayout.Text);
+                var daysPerMonth = float.Parse(daysPerMonthLayout.Text) == (int)mFile.DefaultSettings.DefaultDaysPerMonth ? mFile.DefaultSettings.DefaultDaysPerMonth : float.Parse(daysPerMonthLayout.Text);
+                bool configurationChanged = mFile.DefaultSettings.DefaultHoursInDay != hoursPerDay ||
+                    mFile.DefaultSettings.DefaultHoursInWeek != hoursPerWeek ||
+                    mFile.DefaultSettings.DefaultDaysPerMonth != daysPerMonth;
 
-                mFile.DefaultSettings.DefaultHoursInDay = float.Parse(hoursPerDayLayout.Text);
-                mFile.DefaultSettings.DefaultHoursInWeek = float.Parse(hoursPerWeekLayout.Text);
-                mFile.DefaultSettings.DefaultDaysPerMonth = float.Parse(daysPerMonthLayout.Text);
+                mFile.DefaultSettings.DefaultHoursInDay = hoursPerDay;
+                mFile.DefaultSettings.DefaultHoursInWeek = hoursPerWeek;
+                mFile.DefaultSettings.DefaultDaysPerMonth = daysPerMonth;
                 mFile.DefaultSettings.DefaultTaskType = (MPPTaskTypeEnum)defaultUnits.SelectedItemPosition;
                 mFile.DefaultSettings.DefaultTaskMode = (MPPTaskModeEnum)newTask.SelectedItemPosition;
 
