@@ -134,11 +134,11 @@ namespace ProjectViewer_android.Classes.Report
             }
 
             
-            // Argb4444 halves memory compared with Argb8888, at the cost of colour depth.
+            // PdfRenderer renders only into Argb8888 bitmaps.
             bitmap = Bitmap.CreateBitmap(
                 (int)(reportWidth * ScaleFactor),
                 (int)(reportHeight * ScaleFactor),
-                Bitmap.Config.Argb4444);
+                Bitmap.Config.Argb8888);
             page.Render(bitmap, null, null, PdfRenderMode.ForDisplay);
         }
     }
