@@ -109,13 +109,13 @@ namespace ProjectViewer_android.Classes.Report
         /// </summary>
         public static void GenerateReportOnCreate(ReportBase report, WebView reportView)
         {
-            // Swaps the static field itself, so every call with a SimpleReport flips the
-            // orientation again and the value persists between reports.
+            // Simple reports use the paper size swapped to landscape orientation for this call only.
+            var pageSize = paperSize;
             if(report is SimpleReport){
-                paperSize = new Size(paperSize.Height, paperSize.Width);
+                pageSize = new Size(paperSize.Height, paperSize.Width);
             }
 
-            var htmlPackage = report.AsHtmlPackage(new MPPSize(paperSize.Width / printScale, paperSize.Height / printScale));
+            var htmlPackage = report.AsHtmlPackage(new MPPSize(pageSize.Width / printScale, pageSize.Height / printScale));
             var indicatorImagesPath = "file:///android_asset/Indicators/";
 
             // Points indicator images at the app's bundled assets.
