@@ -4,6 +4,7 @@ using Android.Webkit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using ProjectViewer_android.Classes.Printing;
 using System.Security.Cryptography;
 using ProjectViewer_android.Classes.Dialogs;
@@ -97,10 +98,10 @@ namespace ProjectViewer_android.Classes.Report
             {
                 try
                 {
-                    // Strips everything but digits, so "12.5" becomes 125 and minus signs are
+                    // Strips everything but digits and the decimal point, so minus signs are
                     // lost. Entries left empty fail to parse and are skipped.
                     string cleaned = GetNumbers(entry);
-                    PrintReportView.rowsBorders.Add((int) double.Parse(cleaned) + 1); //Js uses 0 indexed, and we 1. Hence +1
+                    PrintReportView.rowsBorders.Add((int) double.Parse(cleaned, CultureInfo.InvariantCulture) + 1); //Js uses 0 indexed, and we 1. Hence +1
                 }
                 catch (Exception e)
                 {
@@ -113,7 +114,7 @@ namespace ProjectViewer_android.Classes.Report
         
         private static string GetNumbers(string input)
         {
-            return new String(input.Where(c => Char.IsDigit(c)).ToArray());
+            return new String(input.Where(c => Char.IsDigit(c) || c == '.').ToArray());
         }
     }
 }
