@@ -357,14 +357,13 @@ namespace ProjectViewer_android.Classes.Subscriptions.Provider
         }
 
         /// <summary>
-        /// Pushes stored credentials into the drive365 consumer without checking SignedIn, so a
-        /// signed-out user with a saved token still supplies them.
+        /// Pushes stored credentials into the drive365 consumer only when the user is signed in.
         /// </summary>
         private void SetCredentialsToDrive365CloudConsumer()
         {
             var creds = AppActivity.clouds;
 
-            if (UserInformation != null && UserInformation.Email != null && UserInformation.Token != null && creds.ContainsKey("drive365"))
+            if (UserInformation != null && UserInformation.Email != null && UserInformation.Token != null && UserInformation.SignedIn && creds.ContainsKey("drive365"))
             {
                 Drive365Consumer drive = (Drive365Consumer)creds["drive365"];
                 drive.Credentials = new Drive365Consumer.Drive365Credentials()
@@ -376,7 +375,7 @@ namespace ProjectViewer_android.Classes.Subscriptions.Provider
         }
 
         /// <summary>
-        /// Unlike the push above, this returns null unless the user is also signed in.
+        /// Like the push above, this returns null unless the user is also signed in.
         /// </summary>
         internal Drive365Consumer.Drive365Credentials GetDrive365Credentials()
         {
