@@ -444,7 +444,7 @@ namespace ProjectViewer_android.Classes.Utils
 						s = Month + Separator + Day;  
 					} else 
 					{
-						s = Month + Separator + Day;  
+						s = Day + Separator + Month;  
 					}				
 					break;
 				case UnitsTypes.TenDayUnits:					
