@@ -27,8 +27,8 @@ public class LocalFileLocation : FileLocation
         // Each constructor sets only one of Path and Uri.
         if (Path != null)
         {
-            // FileMode.Create truncates an existing file, so earlier contents get replaced.
-            os = new FileStream(Path, FileMode.Create);
+            // FileMode.Create truncates an existing file; FileMode.CreateNew fails if the file already exists.
+            os = new FileStream(Path, overwrite ? FileMode.Create : FileMode.CreateNew);
         }
         else if (Uri != null)
         {
