@@ -91,7 +91,20 @@ namespace ProjectViewer_android.Classes.Utils
                     ThreadPool.QueueUserWorkItem((object state) =>
                     {
                         fileName = directoryPicker.fileName;
-                        List<CloudItem> Items = cloudStorageConsumer.ListFilesInFolder(directoryPicker.chosenItem.Id, new string[] { ".mpp" });
+                        List<CloudItem> Items;
+                        try
+                        {
+                            Items = cloudStorageConsumer.ListFilesInFolder(directoryPicker.chosenItem.Id, new string[] { ".mpp" });
+                        }
+                        catch (Exception ex)
+                        {
+                            AppActivity.RunOnUiThreadHelper.Execute(() =>
+                            {
+                                loadingDlg.Dismiss();
+                                Toast.MakeText(guestActivity, ex.Message, ToastLength.Long).Show();
+                            });
+                            return;
+                        }
 
                         bool isOverwrite = false;
                         CloudItem cloudItem = null;
