@@ -62,6 +62,10 @@ namespace Tests
             var tablet = OpenSample();
             Tap(tablet, Resource.Id.calendarBtn);
             Frame(tablet);
+            // each day's header shows its day number
+            var headers = Tree(tablet.Window.DecorView).OfType<ProjectViewer_android.Classes.Views.CalendarDayHeaderWrapper.CalendarDayHeaderWrapper>().Select(wrapper => wrapper.Day).ToList();
+            Assert.NotEmpty(headers);
+            Assert.All(headers, header => Assert.Matches("^[0-9]+$", header.Text));
 
             var day = Tree(tablet.Window.DecorView).OfType<ProjectViewer_android.Classes.Views.CalendarView.CalendarDayTextView>().First();
             long time = Environment.TickCount64;

@@ -16,7 +16,6 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
         public new DateTime Date { get; set; }
         public bool IsSurplusTasks { get; set; }
 
-        string originalText;
         public new String Text 
         { 
             get
@@ -26,9 +25,6 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
             set
             {
                 base.Text = value;
-                // The last assigned text is kept so it can be restored once the view fits on one
-                // line again.
-                originalText = value;
             }
         }
 
@@ -43,14 +39,6 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
 
         }
 
-        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-        {
-            base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
-
-            // Text that needs more than one line is blanked instead of being shown wrapped.
-            Text = LineCount > 1 ? "" : originalText;
-        }
-
         protected override void OnDraw(Canvas canvas)
         {
             // Needs Adapter to be set, because the button path and paint come from it.
@@ -61,7 +49,10 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
                 canvas.DrawText("...", AndroidHelper.Convertor.DpToPx(25), AndroidHelper.Convertor.DpToPx(16), Adapter.MoreTaskButtonPaint);
             }
 
-            base.OnDraw(canvas);
+            // Text that needs more than one line is left undrawn instead of being shown wrapped.
+            // Text itself is kept, so the label shows again once it fits, with no new layout.
+            if (LineCount <= 1)
+                base.OnDraw(canvas);
         }
     }
 }
