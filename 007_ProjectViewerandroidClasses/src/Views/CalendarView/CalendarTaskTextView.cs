@@ -112,7 +112,10 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
                 /**TextMesaured*/
                 int textMes = (int)Paint.MeasureText(Text);
                 // Lifts the single-line limit for summary rows.
-                SetLines(Int32.MaxValue);
+                if (MaxLines != Int32.MaxValue)
+                {
+                    SetMaxLines(Int32.MaxValue);
+                }
                 int startPosition = (canvas.Width / 2) - (textMes / 2);
 
                 canvas.DrawLine(0, (canvas.Height / 2),startPosition - 1 , (canvas.Height / 2), paint);
