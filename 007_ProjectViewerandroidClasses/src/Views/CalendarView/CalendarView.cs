@@ -267,22 +267,11 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
         public void ScrollWeeksBy(int weeks)
         {
             int FirstPosition = ((LinearLayoutManager)CalendarLayoutManager).FindFirstVisibleItemPosition();
-            if (FirstPosition < (CalendarAdapter.ItemCount - 1))
+            if (FirstPosition >= 0)
             {
-                int currentMonth = CalendarAdapter.GetWeekDay(FirstPosition, 6).Month + 1;
-                if (currentMonth == 13)
-                {
-                    currentMonth = 1;
-                }
-                int calculatedFirstPosition = FirstPosition;
-                for (int i = FirstPosition + 1; i < CalendarAdapter.ItemCount; i++)
-                {
-                    if (CalendarAdapter.GetWeekDay(i, 6).Month == currentMonth)
-                    {
-                        calculatedFirstPosition = i;
-                        break;
-                    }
-                }
+                // Each row is one week, so the target row is offset by the week count and kept
+                // within the list.
+                int calculatedFirstPosition = Math.Max(0, Math.Min(FirstPosition + weeks, CalendarAdapter.ItemCount - 1));
 
                 if (calculatedFirstPosition != FirstPosition)
                 {
