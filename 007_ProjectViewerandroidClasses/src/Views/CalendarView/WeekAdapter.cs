@@ -452,8 +452,8 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
                             }
                             else
                             {
-                                task.Start = (GetDistance(weekStart, task.MPPTask.Start.Date));
-                                task.Finish = (GetDistance(weekStart, task.MPPTask.Finish.Date));
+                                task.Start = (GetDistance(weekStart, task.MPPTask.Start));
+                                task.Finish = (GetDistance(weekStart, task.MPPTask.Finish));
                                 // Duration is cut off at the end of the week. Any part past day 7
                                 // goes to the continuation pieces below.
                                 task.Duration = ((task.Finish <= 7.0) ? task.Finish : 7.0) - task.Start;
