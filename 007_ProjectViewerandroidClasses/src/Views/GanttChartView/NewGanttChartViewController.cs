@@ -143,8 +143,8 @@ namespace ProjectViewer_android.Classes.Views.GanttChartView
                 }
                 else
                 {
-                    // The phone branch opens the Info page, not the Notes page.
-                    TaskInfoDialog dlg = new TaskInfoDialog(AppActivity.PhoneActivity, task, (int)TaskDialogType.kTaskDialogInfo);
+                    // The phone branch opens the Notes page as well.
+                    TaskInfoDialog dlg = new TaskInfoDialog(AppActivity.PhoneActivity, task, (int)TaskDialogType.kTaskDialogNotes);
                     dlg.Show(AppActivity.PhoneActivity.FragmentManager, "TaskInfoDialog");
                 }
             };
