@@ -1324,11 +1324,20 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
         {
             if (gridControl.FocusedCell.Text != "")
             {
-                var duration = new DurationValidator(gridControl.FocusedCell.PColumn.ParentGrid.mFile).GetValidatedUserInput(gridControl.FocusedCell.Text);
-                upAndDown.Amount = duration.Time;
+                try
+                {
+                    var duration = new DurationValidator(gridControl.FocusedCell.PColumn.ParentGrid.mFile).GetValidatedUserInput(gridControl.FocusedCell.Text);
+                    upAndDown.Amount = duration.Time;
 
-                if (duration.TimeUnit.SingularTimeUnit != null && duration.TimeUnit.PluralTimeUnit != null)
+                    if (duration.TimeUnit.SingularTimeUnit != null && duration.TimeUnit.PluralTimeUnit != null)
+                        upAndDown.CurrentDurationUnit = duration.TimeUnit;
+                }
+                catch
+                {
+                    var duration = new Duration(0, new DurationTimeUnits("", ""));
+                    upAndDown.Amount = duration.Time;
                     upAndDown.CurrentDurationUnit = duration.TimeUnit;
+                }
             }
         };
 
@@ -1345,9 +1354,16 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
 
         upAndDown.Validate = () =>
         {
-            var text = new CompleteValidator(AlveTra.Global.app.Lang).GetValidatedUserInput(gridControl.FocusedCell.Text);
-            if (text != "")
-                upAndDown.Amount = float.Parse(text);
+            try
+            {
+                var text = new CompleteValidator(AlveTra.Global.app.Lang).GetValidatedUserInput(gridControl.FocusedCell.Text);
+                if (text != "")
+                    upAndDown.Amount = float.Parse(text);
+            }
+            catch (FormatException)
+            {
+                // Text that cannot be parsed keeps the previous amount.
+            }
         };
 
         return upAndDown;
