@@ -201,11 +201,11 @@ namespace ProjectViewer_android.Classes.Views.GanttChartView
             var below = rect.Bottom - top - cellHeight;
             var on = top - layout.MeasuredHeight;
 
-            // When the space under the cell is at least the cell's top offset, that space value is
-            // used as y. Otherwise the popup's bottom is placed at the cell's top.
+            // When the space under the cell is at least the cell's top offset, the popup's top is
+            // placed at the cell's bottom. Otherwise the popup's bottom is placed at the cell's top.
             if (below >= top)
             {
-                finalYpos = (int)(below);
+                finalYpos = (int)(top + cellHeight);
             }
             else
             {
