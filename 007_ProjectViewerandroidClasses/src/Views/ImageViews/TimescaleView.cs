@@ -246,7 +246,7 @@ namespace ProjectViewer_android.Classes.Views.ImageViews
 					Start = global::Velvario.Web.Utils.AddUnit(Start, mTimescale.BottomTier.Units, mTimescale.BottomTier.Count);
 				}
 
-				Start = mEarliestStart;
+				Start = Date;
 			}
 			// Extra columns cover the longest screen side, plus two. For example, 2000 px with 50
 			// px columns gives 42 columns.
@@ -280,7 +280,7 @@ namespace ProjectViewer_android.Classes.Views.ImageViews
 
 			// A gesture the detector handles, such as a double tap, bypasses scrolling.
 			if (GestureOn && gestureDetector.OnTouchEvent(e))
-				return gestureDetector.OnTouchEvent(e);
+				return true;
 
 			if (_hScrollBar == null)
 				switch (action)
