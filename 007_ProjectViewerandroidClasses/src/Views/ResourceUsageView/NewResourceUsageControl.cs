@@ -56,6 +56,7 @@ namespace ProjectViewer_android.Classes.Views.ResourceUsageView {
             // TimescaleView
             //-------------------------------------------------------------------------
 
+            RemoveAllViews();
             timeScaleView = new TimescaleView(Context);
             timeScaleView.Scale = AppActivity.appActivity.Resources.DisplayMetrics.Density * AppActivity.zoomScale * AppActivity.normalizedScale;
             // Header height is the timescale height in grid units times the zoom, e.g. 40 units at
