@@ -130,14 +130,14 @@ namespace ProjectViewer_android.Classes.Views.ResourceUsageView {
         }
 
         /// <summary>
-        /// Sizes the grid model from this view's pixel size in unscaled units; before layout Width
-        /// and Height are 0 and so is the size.
+        /// Sizes the usage panel's model from this view's pixel size in unscaled units; before
+        /// layout Width and Height are 0 and so is the size. The grid sizes its own model.
         /// </summary>
         public void Resize() {
             var width  = (int) (this.Width / Scale);
             var height = (int) (this.Height / Scale);
 
-            ScreenControl.mppTree.Size = new Size(width, height);
+            ScreenControl.panelResUsage.Size = new Size(width, height);
         }
     }
 }

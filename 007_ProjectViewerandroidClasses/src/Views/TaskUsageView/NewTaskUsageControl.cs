@@ -244,8 +244,8 @@ namespace ProjectViewer_android.Classes.Views.TaskUsageView
         }
         public void Resize()
         {
-            // Keeps the grid's model size in unscaled units, matching the drawing area in OnDraw.
-            ScreenControl.mppTree.Size = new AlveTra.PseudoDrawing.Size((int)(Width / Scale), (int)(Height/Scale));
+            // Keeps the usage panel's model size in unscaled units, matching the drawing area in OnDraw.
+            ScreenControl.panelTaskUsage.Size = new AlveTra.PseudoDrawing.Size((int)(Width / Scale), (int)(Height/Scale));
         }
     }
 
