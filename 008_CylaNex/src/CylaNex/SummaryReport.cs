@@ -273,6 +273,7 @@ namespace CylaNex
                 // The percentage is read as a float so the exact tests against 0 and 100 below
                 // decide the bucket: 0 counts as not started, 100 as completed, and any other
                 // value, such as 45, as in progress.
+                PercentComplete = 0;
                 if (ouc[i] != null && !((Task)ouc[i]).IsNull && ((Task)ouc[i]).PercentComplete != null)
                     PercentComplete = Convert.ToSingle(((Task)ouc[i]).PercentComplete.Percent);
 
