@@ -655,13 +655,16 @@ namespace CylaNex
 
 			// The calculations must come before SetPages, because the page grid depends on
 			// _rowsOnPage and _columnsOnPage.
+			_rowsOnPage = 0;
+			_pageIndex = 0;
+			_padding = 29;
+			_pagesInfo.Clear();
 			MakeCalculations(pageContentSizeInPixels);
 
 			SetPages();
 
-			// DrawPage relies on _pageIndex and _padding, which are instance fields that are never
-			// reset, so calling AsHtmlPackage again on the same instance changes the margins and
-			// adds the pages again.
+			// DrawPage relies on _pageIndex and _padding, which are instance fields reset above
+			// before each rendering.
 			for (int i = 0; i < _pagesInfo.Count; i++)
 				DrawPage(sb, i, pageContentSizeInPixels);
 
@@ -936,7 +939,7 @@ namespace CylaNex
 			int columnWidth = 100;
 			// The columns per page are the page width left over after the task name column, in
 			// 100-pixel cells, truncated. For example, (900 - 200) / 100 gives 7 columns.
-			_columnsOnPage = (int)((pageContentSizeInPixels.Width - TaskWidth) / columnWidth);
+			_columnsOnPage = Math.Max(1, (int)((pageContentSizeInPixels.Width - TaskWidth) / columnWidth));
 			// These row heights sit close to the heights used in AppendEmptyRow, so the estimated
 			// rows per page roughly match the rendered rows.
 			float currentPageSize = (ReportClassType.ToString() == "TASK") ? 16.4f : 16.1f;
