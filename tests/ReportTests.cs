@@ -114,6 +114,9 @@ namespace Tests
             Assert.Equal(0m, survey.values[1]);
             var taskTotals = rows.Where(r => r.task != null && !r.hidden).Sum(r => r.values[r.values.Length - 1]);
             Assert.Equal(taskTotals, rows.Last().values[rows.Last().values.Length - 1]);
+            // printing renders the report that the screen showed: it comes out the same again
+            var shown = report.AsHtmlPackage(new MPPSize(800, 1000)).contentHtml;
+            Assert.Equal(shown, report.AsHtmlPackage(new MPPSize(800, 1000)).contentHtml);
         }
 
         [Fact]

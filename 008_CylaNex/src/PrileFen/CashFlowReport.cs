@@ -421,6 +421,9 @@ namespace PrileFen
                 "        </style>\r\n" +
                 "    </head>\r\n" +
                 "    <body style='margin: 0; padding: 0;'>");
+            _pagesInfo.Clear();
+            _pageIndex = 0;
+            _padding = 29;
             MakeCalculations(pageContentSizeInPixels);
             SetPages();
             // This is set after the first page is drawn with its fixed 20px top margin. Later
@@ -596,14 +599,14 @@ namespace PrileFen
         {
             int minCellWidth = 100;
             // Takes as many columns of at least 100px as fit beside TaskWidth. A page narrower
-            // than TaskWidth plus 100 gives zero here, and SetPages then divides by zero.
-            _columnsOnPage = (int)((pageContentSizeInPixels.Width - TaskWidth) / minCellWidth);
+            // than TaskWidth plus 100 still gets one column.
+            _columnsOnPage = Math.Max(1, (int)((pageContentSizeInPixels.Width - TaskWidth) / minCellWidth));
             float height = 16.9f;
             if (iOSDevice == iOSDevice.Phone) height = 16.7f;
             float _height = 45;
             // Starts at 45px for the header and adds one row height until the page is full, so the
-            // result can be one row over. The count adds to any earlier value, because _rowsOnPage
-            // is never reset.
+            // result can be one row over. The count starts from zero on each call.
+            _rowsOnPage = 0;
             while (_height < pageContentSizeInPixels.Height)
             {
                 _height = _height + height;
