@@ -588,8 +588,8 @@ namespace PrileFen
 
         /// <summary>
         /// Counts fit using fixed sizes: 70px day columns after TaskWidth, a 25px header, and
-        /// 14.2px rows. _rowsOnPage is incremented without being reset, so calling this twice
-        /// inflates the count.
+        /// 14.2px rows. _rowsOnPage is reset before counting, so repeated calls give the same
+        /// count.
         /// </summary>
         private void MakeCalculations(MPPSize pageContentSizeInPixels)
         {
@@ -597,9 +597,9 @@ namespace PrileFen
             var timescaleHeightInPixels = 25f;
             int columnWidth = 70;
 
-            // A width smaller than TaskWidth plus 70 gives zero columns, which makes SetPages
-            // divide by zero.
-            _columnsOnPage = (int)((pageContentSizeInPixels.Width - TaskWidth)/columnWidth);
+            // A width smaller than TaskWidth plus 70 still gets one column.
+            _columnsOnPage = Math.Max(1, (int)((pageContentSizeInPixels.Width - TaskWidth)/columnWidth));
+            _rowsOnPage = 0;
             while (timescaleHeightInPixels < pageContentSizeInPixels.Height)
             {
                 timescaleHeightInPixels += textHeightInPixels;
@@ -609,6 +609,7 @@ namespace PrileFen
 
         private void SetPages()
         {
+            _pagesInfo.Clear();
             // Ceiling of the day count over columns per page. For example, 31 days at 8 columns
             // gives 4 pages.
             int pagesInWidth = ((FinishDate - StartDate).Days + 1) / _columnsOnPage + (((FinishDate - StartDate).Days + 1) % _columnsOnPage == 0 ? 0 : 1);
@@ -630,10 +631,10 @@ namespace PrileFen
                     pageInfo.GridColumnsIndexes = new List<DateTime>();
                     pageInfo.GridColumnsIndexes.Add(startDate);
                     startDate = startDate.AddDays(_columnsOnPage);
-                    // The last page's end is clamped to FinishDate, and because drawing excludes
-                    // the end, that final day is dropped.
+                    // The last page's end is clamped to the midnight after FinishDate's day, because
+                    // drawing excludes the end and the final day must still be shown.
                     if(startDate > FinishDate)
-                        pageInfo.GridColumnsIndexes.Add(FinishDate);
+                        pageInfo.GridColumnsIndexes.Add(FinishDate.Date.AddDays(1.0));
                     else
                         pageInfo.GridColumnsIndexes.Add(startDate);
                     
