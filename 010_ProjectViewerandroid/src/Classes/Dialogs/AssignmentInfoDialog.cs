@@ -199,7 +199,7 @@ namespace ProjectViewer_android.Classes.Dialogs
                 // The suffix comes from Work.Type and is also used for actual and remaining work,
                 // so all three show the same unit. A "?" marks an estimated unit, and any unlisted
                 // type falls back to "d?".
-                switch (asg.Work.Type)
+                switch (asg.Work?.Type)
                 {
                     case TimeUnitsEnum.DAYS:
                         unitsS = "d";
@@ -242,8 +242,8 @@ namespace ProjectViewer_android.Classes.Dialogs
                         break;
                 }
 
-                // The switch above already reads asg.Work.Type, so this null check does not guard
-                // that earlier access.
+                // The switch above falls back to the default suffix when Work is missing, so only
+                // this block needs the null check.
                 if (asg.Work != null)
                 {
                     currentWork = asg.Work.Work;
@@ -287,11 +287,10 @@ namespace ProjectViewer_android.Classes.Dialogs
                         mFile.OptionsViewDate.Patterns[mFile.OptionsViewDate.Default].ToString() :
                         System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern));
                 }
-                if (asg.ActualWork != null)
+                if (asg.Work != null && asg.ActualWork != null)
                 {
                     // Remaining work is Work minus ActualWork in the same unit, e.g. 40 h planned
-                    // and 15 h actual gives "25 h". There is no null check on Work here, and a
-                    // negative result is shown as is.
+                    // and 15 h actual gives "25 h". A negative result is shown as is.
                     txtTrackingRemainingWork.Text = ((asg.Work.Work - asg.ActualWork.Work)
                         + " " + unitsS);
                 }
