@@ -159,9 +159,22 @@ namespace ProjectViewer_android.Classes.Dialogs
 
         private void OkButtonClick(object sender, EventArgs args)
         {
-            // SelectedItemPosition is used directly as an index into calendars. This assumes
-            // spinner positions line up with the list order.
-            Views.CalendarView.CalendarView.SelectedCalendar = ((MPXCalendar)calendars[workingTimeSpinner.SelectedItemPosition]).UniqueID;
+            // SelectedItemPosition counts only named rows, so it is mapped back to the matching
+            // entry in calendars.
+            int pos = workingTimeSpinner.SelectedItemPosition;
+            int n = pos;
+            MPXCalendar chosen = null;
+            foreach (MPXCalendar row in calendars)
+            {
+                if (row.Name != null && n-- == 0)
+                {
+                    chosen = row;
+                    break;
+                }
+            }
+            if (chosen == null)
+                chosen = (MPXCalendar)calendars[pos];
+            Views.CalendarView.CalendarView.SelectedCalendar = chosen.UniqueID;
             if (Views.CalendarView.CalendarView.SelectedCalendar != currentCalendar)
             {
                 // The refresh flag and the screen refresh are only set when the choice actually
