@@ -99,7 +99,9 @@ namespace Android.App
 	public class DialogFragment : Fragment
 	{
 		public Dialog Dialog { get; private set; }
-		public bool Cancelable { get; set; } = true;
+		bool cancelable = true;
+		/// <summary>As on Android, a change reaches a dialog that is already made.</summary>
+		public bool Cancelable { get => cancelable; set { cancelable = value; Dialog?.SetCancelable (value); } }
 		public DialogFragmentStyle Style { get; private set; }
 		public int Theme { get; private set; }
 

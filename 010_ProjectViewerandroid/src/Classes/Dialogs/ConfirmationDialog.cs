@@ -83,7 +83,7 @@ namespace ProjectViewer_android.Classes.Dialogs
             if (OnNeutral == null)
             {
                 neutralBtn.Visibility = ViewStates.Gone;
-                Dialog.SetCancelable(false);
+                Cancelable = false;
                 Dialog.SetCanceledOnTouchOutside(false);
             }
         }
