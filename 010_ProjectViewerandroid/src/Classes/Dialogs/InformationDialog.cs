@@ -26,10 +26,18 @@ namespace ProjectViewer_android.Classes.Dialogs
 
         private Action _onDismiss;
 
+        public InformationDialog()
+        {
+        }
+
         public InformationDialog(string title, string message)
         {
             Title = title;
             Message = message;
+            Bundle args = new Bundle();
+            args.PutString("title", title);
+            args.PutString("message", message);
+            Arguments = args;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -136,6 +144,11 @@ namespace ProjectViewer_android.Classes.Dialogs
 
             // The text is set here, not in the constructor, because the views exist only after
             // OnCreateView.
+            if (Arguments != null)
+            {
+                Title = Arguments.GetString("title");
+                Message = Arguments.GetString("message");
+            }
             _titleTextView.Text = Title;
             _messageTextView.Text = Message;
             _okBtn.Text = AppActivity.Internationalize("kOK");
