@@ -258,7 +258,7 @@ namespace ProjectViewer_android.Classes.Dialogs.Report
 
             if (Application.IsTablet)
             {
-                int width = Math.Min(AppActivity.GetActivity().Resources.DisplayMetrics.WidthPixels, View.Resources.GetDimensionPixelSize(Resource.Dimension.tablet_min_width));
+                int width = Math.Min(AppActivity.GetActivity().Resources.DisplayMetrics.WidthPixels, AppActivity.GetActivity().Resources.GetDimensionPixelSize(Resource.Dimension.tablet_min_width));
                 Dialog.Window.SetLayout(width, -2);
             }
         }
