@@ -541,6 +541,16 @@ namespace ProjectViewer_android.Classes.Dialogs
             tabsToViews[(string)tab.Text].Visibility = ViewStates.Visible;
         }
 
+        public override void OnCancel(Android.Content.IDialogInterface dialog)
+        {
+            base.OnCancel(dialog);
+            // Closing with back or an outside touch drops a new resource, as Cancel does.
+            if (isNewResource)
+            {
+                AppActivity.MPPFile.undoManager.Undo();
+            }
+        }
+
         public override void OnDestroyView()
         {
             base.OnDestroyView();
