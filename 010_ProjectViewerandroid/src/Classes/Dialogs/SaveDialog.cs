@@ -14,8 +14,8 @@ namespace ProjectViewer_android.Classes.Dialogs
 {
     /// <summary>
     /// Dialog that asks for a file name and builds a path for it in the public downloads folder.
-    /// The file and activity come in through the constructor, so this fragment has no parameterless
-    /// constructor.
+    /// The file and activity come in through the constructor; a parameterless constructor lets the
+    /// system recreate the fragment.
     /// </summary>
     class SaveDialog : DialogFragment
     {
@@ -31,6 +31,10 @@ namespace ProjectViewer_android.Classes.Dialogs
         private Button cancelButton;
 
         private TextView title;
+
+        public SaveDialog()
+        {
+        }
 
         public SaveDialog(MPPFile file, Activity activity)
         {
@@ -70,8 +74,9 @@ namespace ProjectViewer_android.Classes.Dialogs
             if(!AppActivity.MPPFile.mFileName.Equals("   ") && !AppActivity.MPPFile.mFileName.Equals(""))
             {
                 // This strips the extension, so "plan.mpp" shows as "plan". A name with no dot
-                // makes LastIndexOf return -1, and Remove then throws.
-                fileName.Text = AppActivity.MPPFile.mFileName.Remove(AppActivity.MPPFile.mFileName.LastIndexOf("."));
+                // is shown as it stands.
+                int dotIndex = AppActivity.MPPFile.mFileName.LastIndexOf(".");
+                fileName.Text = dotIndex >= 0 ? AppActivity.MPPFile.mFileName.Remove(dotIndex) : AppActivity.MPPFile.mFileName;
             }
 
             return rootView;
@@ -93,13 +98,13 @@ namespace ProjectViewer_android.Classes.Dialogs
                 catch(Exception e)
                 {
                     // Any exception text is shown to the user as a long toast.
-                    Toast.MakeText(parentActivity, e.ToString(), ToastLength.Long).Show();
+                    Toast.MakeText(parentActivity ?? Activity, e.ToString(), ToastLength.Long).Show();
                 }
                 
             }
             else
             {
-                Toast.MakeText(parentActivity, AppActivity.Internationalize("kFile_SaveAs") + "!", ToastLength.Long).Show();
+                Toast.MakeText(parentActivity ?? Activity, AppActivity.Internationalize("kFile_SaveAs") + "!", ToastLength.Long).Show();
             }
         }
 
