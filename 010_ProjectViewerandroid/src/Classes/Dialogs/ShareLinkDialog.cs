@@ -22,14 +22,22 @@ namespace ProjectViewer_android.Classes.Dialogs
 
         private string _url;
 
+        public ShareLinkDialog()
+        {
+        }
+
         public ShareLinkDialog(string url)
         {
             _url = url;
+            Bundle args = new Bundle();
+            args.PutString("url", url);
+            Arguments = args;
         }
 
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            _url = Arguments?.GetString("url") ?? _url;
 
             if (Application.IsPhone)
             {
