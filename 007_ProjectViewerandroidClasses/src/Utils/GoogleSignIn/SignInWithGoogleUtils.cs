@@ -129,12 +129,12 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
 
         /// <summary>
         /// Called with the redirect URI. With no request waiting it does nothing. A second call for
-        /// the same request would throw, because SetResult can only succeed once.
+        /// the same request is ignored.
         /// </summary>
         public static void OnAuthorizationResponse(Android.Net.Uri uri)
         {
             if (_authorizationRequestCompletionSource != null)
-                _authorizationRequestCompletionSource.SetResult(uri);
+                _authorizationRequestCompletionSource.TrySetResult(uri);
         }
 
         #region private methods
@@ -165,12 +165,13 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
             tokenRequest.Accept = "Accept=text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
             byte[] _byteVersion = System.Text.Encoding.ASCII.GetBytes(tokenRequestBody);
             tokenRequest.ContentLength = _byteVersion.Length;
-            Stream stream = tokenRequest.GetRequestStream();
-            await stream.WriteAsync(_byteVersion, 0, _byteVersion.Length);
-            stream.Close();
-
             try
             {
+                using (Stream stream = tokenRequest.GetRequestStream())
+                {
+                    await stream.WriteAsync(_byteVersion, 0, _byteVersion.Length);
+                }
+
                 // gets the response
                 WebResponse tokenResponse = await tokenRequest.GetResponseAsync();
                 using (StreamReader reader = new StreamReader(tokenResponse.GetResponseStream()))

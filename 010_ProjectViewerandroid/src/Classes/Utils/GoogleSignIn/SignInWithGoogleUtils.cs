@@ -96,14 +96,14 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
         }
 
         /// <summary>
-        /// Called with the redirect URI. SetResult throws if the task is already completed, for
-        /// example after CancelPendingRequest.
+        /// Called with the redirect URI. A redirect that arrives after the task has already
+        /// completed, for example after CancelPendingRequest, is ignored.
         /// </summary>
         public static void OnAuthorizationResponse(Uri uri)
         {
             if (_authorizationRequestCompletionSource != null)
             {
-                _authorizationRequestCompletionSource.SetResult(uri);
+                _authorizationRequestCompletionSource.TrySetResult(uri);
             }
         }
 
@@ -138,12 +138,14 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
             var encodedRequest = Encoding.ASCII.GetBytes(tokenRequestBody);
             tokenRequest.ContentLength = encodedRequest.Length;
 
-            var tokenRequestStream = tokenRequest.GetRequestStream();
-            await tokenRequestStream.WriteAsync(encodedRequest, 0, encodedRequest.Length);
-            tokenRequestStream.Close();
-
             try
             {
+                using (var tokenRequestStream = tokenRequest.GetRequestStream())
+                {
+                    await tokenRequestStream.WriteAsync(encodedRequest, 0, encodedRequest.Length);
+                    tokenRequestStream.Close();
+                }
+
                 var tokenResponse = await tokenRequest.GetResponseAsync();
                 using (var reader = new StreamReader(tokenResponse.GetResponseStream()))
                 {
