@@ -381,7 +381,7 @@ namespace ProjectViewer_android
                             // Each predecessor ID is recorded in IDs by its own index, so the loop
                             // that follows sees every ID no matter what order the parallel bodies
                             // run in.
-                            Parallel.For(0, rl.Count, (x) =>
+                            Parallel.For(0, rl.Count, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (x) =>
                             {
                                 try
                                 {
@@ -498,7 +498,7 @@ namespace ProjectViewer_android
                 do
                 {
                     LinesOk = true;
-                    Parallel.ForEach(lines, (line) =>
+                    Parallel.ForEach(lines, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (line) =>
                     {
                         if (line is Line)
                         {
@@ -535,7 +535,7 @@ namespace ProjectViewer_android
             // This happens even when Fill returns early or fails.
             AppActivity.RunOnUiThreadHelper.Execute(() => 
             {
-                networkDiagramComponent.Invalidate();
+                networkDiagramComponent?.Invalidate();
             });
         }
 
@@ -707,13 +707,13 @@ namespace ProjectViewer_android
             // scroll offset. Blocks are tested against the scroll position in diagram coordinates.
             this.linesVisibleDiagram.Left = 0;
             this.linesVisibleDiagram.Top = 0;
-            this.linesVisibleDiagram.Right = this.networkDiagramComponent.Right;
-            this.linesVisibleDiagram.Bottom = this.networkDiagramComponent.Bottom;
+            this.linesVisibleDiagram.Right = this.networkDiagramComponent?.Right ?? canvas.Width;
+            this.linesVisibleDiagram.Bottom = this.networkDiagramComponent?.Bottom ?? canvas.Height;
 
-            this.tasksVisibleDiagram.Left = -this.networkDiagramComponent.CurrentX;
-            this.tasksVisibleDiagram.Top = -this.networkDiagramComponent.CurrentY;
-            this.tasksVisibleDiagram.Right = -(this.networkDiagramComponent.CurrentX - this.networkDiagramComponent.Right);
-            this.tasksVisibleDiagram.Bottom = -(this.networkDiagramComponent.CurrentY - this.networkDiagramComponent.Bottom); 
+            this.tasksVisibleDiagram.Left = -(this.networkDiagramComponent?.CurrentX ?? 0);
+            this.tasksVisibleDiagram.Top = -(this.networkDiagramComponent?.CurrentY ?? 0);
+            this.tasksVisibleDiagram.Right = -((this.networkDiagramComponent?.CurrentX ?? 0) - (this.networkDiagramComponent?.Right ?? canvas.Width));
+            this.tasksVisibleDiagram.Bottom = -((this.networkDiagramComponent?.CurrentY ?? 0) - (this.networkDiagramComponent?.Bottom ?? canvas.Height)); 
 
             try
             {
@@ -762,7 +762,7 @@ namespace ProjectViewer_android
                     float xOffset = zoom * (15 / 100.0f);
                     // Lines and blocks that are visible are gathered first and then drawn on this
                     // thread in a single pass. The gathering lists are cleared after each draw.
-                    Parallel.ForEach(lines, (line) =>
+                    Parallel.ForEach(lines, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (line) =>
                     {
                         if (line is Line)
                         {
@@ -798,7 +798,7 @@ namespace ProjectViewer_android
                 // Draw the Tasks
                 try
                 {
-                    Parallel.ForEach(Tasks, (ntask) =>
+                    Parallel.ForEach(Tasks, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (ntask) =>
                     {
                         if(ntask is NetworkDiagramTask)
                         { 
@@ -957,9 +957,8 @@ namespace ProjectViewer_android
                 }
             }
             RecalculatePosition();
-            // This redraws on the canvas kept from the last Draw call, so Draw must have run at
-            // least once before.
-            Draw(canvas, zoom, false);
+            // The component is asked to redraw.
+            networkDiagramComponent?.Invalidate();
         }
 
         /// <summary>
@@ -972,7 +971,7 @@ namespace ProjectViewer_android
                 ntask.MppTask.Collapsed = false;
             }
             RecalculatePosition();
-            Draw(canvas, zoom, false);
+            networkDiagramComponent?.Invalidate();
         }
 
         public void Dispose()
@@ -985,8 +984,7 @@ namespace ProjectViewer_android
             {
                 lines.Clear();
             }
-            // The canvas kept from Draw is disposed here, so later calls to ShowLevel or ExpandAll
-            // have no canvas to draw on.
+            // The canvas kept from Draw is disposed here.
             if (canvas != null)
             {
                 this.canvas.Dispose();
