@@ -546,9 +546,16 @@ namespace ProjectViewer_android
             xSettings.SelectSingleNode("//SETTINGS/is3D").InnerText = is3D.ToString();
             xSettings.SelectSingleNode("//SETTINGS/DateFormat").InnerText = DateFormat.ToString();
             xSettings.SelectSingleNode("//SETTINGS/Autosave").InnerText = AutosaveInterval.ToString();
-            // Only the count is stored here, without rewriting the File slots. Raising the count
-            // above the number of existing File attributes makes the next load fail and reset the
-            // file.
+            // Only the count is stored here, without rewriting the File slots. Any File attribute
+            // missing up to the count is added empty so the next load can read every slot.
+            var recentNode = xSettings.SelectSingleNode("//SETTINGS/Recent");
+            for (int i = 1; i <= RecentlyFileNumber; i++)
+            {
+                if (recentNode.Attributes["File" + i.ToString()] == null)
+                {
+                    recentNode.Attributes.Append(xSettings.CreateAttribute("File" + i.ToString()));
+                }
+            }
             xSettings.SelectSingleNode("//SETTINGS/Recent").Attributes["Count"].Value = RecentlyFileNumber.ToString();
 
             var qatLayoutNode = xSettings.SelectSingleNode("//SETTINGS/QatLayout");
