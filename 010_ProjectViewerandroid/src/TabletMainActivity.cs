@@ -412,7 +412,7 @@ namespace ProjectViewer_android
 
             // The bottom overflow test adds frame.Top because t is relative to the frame.
             if (t + frame.Top + popoverLayout.MeasuredHeight > frame.Bottom)
-                t = frame.Bottom - popoverLayout.MeasuredHeight;
+                t = frame.Bottom - frame.Top - popoverLayout.MeasuredHeight;
         }
         #endregion
 

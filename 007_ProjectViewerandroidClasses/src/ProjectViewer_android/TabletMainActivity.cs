@@ -498,7 +498,7 @@ namespace ProjectViewer_android
             if (t < 0) t = 0;
 
             if (l + popoverLayout.MeasuredWidth > screenSize.Right) l = (screenSize.Right - popoverLayout.MeasuredWidth);
-            if (t + screenSize.Top + popoverLayout.MeasuredHeight > screenSize.Bottom) t = (screenSize.Bottom - popoverLayout.MeasuredHeight);
+            if (t + screenSize.Top + popoverLayout.MeasuredHeight > screenSize.Bottom) t = (screenSize.Bottom - screenSize.Top - popoverLayout.MeasuredHeight);
         }
 
         public static void SetPasteBoard(ClipboardData clipboardData)
