@@ -466,11 +466,11 @@ namespace Velvario.Web
                     break;
                 case UnitsTypes.Quarters:
                     result = new DateTime(mDate.Year, 1, 1, 0, 0, 0);
-                    result = result.AddMonths((((mDate.Month - 1) / 3 + 1) * 3) - 1);
+                    result = result.AddMonths(((mDate.Month - 1) / 3 + 1) * 3);
                     break;
                 case UnitsTypes.Halves:
                     result = new DateTime(mDate.Year, 1, 1, 0, 0, 0);
-                    result = result.AddMonths((((mDate.Month - 1) / 6 + 1) * 6) - 1);
+                    result = result.AddMonths(((mDate.Month - 1) / 6 + 1) * 6);
                     break;
                 case UnitsTypes.Years:
                     result = new DateTime(mDate.Year + 1, 1, 1, 0, 0, 0);
@@ -1633,14 +1633,14 @@ namespace Velvario.Web
                     sdate = new DateTime(sdate.Year, 1, 1);
                     sdate = sdate.AddMonths(-3);
 
-                    edate = new DateTime(sdate.Year, 12, 31);
+                    edate = new DateTime(edate.Year, 12, 31);
                     edate.AddDays(1);
                     break;
                 case 7:
                     sdate = new DateTime(sdate.Year, 1, 1);
                     sdate = sdate.AddMonths(-6);
 
-                    edate = new DateTime(sdate.Year, 12, 31);
+                    edate = new DateTime(edate.Year, 12, 31);
                     edate.AddDays(1);
                     break;
                 default: //case 1 : custom
