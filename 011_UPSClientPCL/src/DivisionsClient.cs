@@ -165,7 +165,7 @@ namespace UPSClient_PCL.src
             var response = await m_HttpClient.PostAsync(GetUriForEndpoint(Endpoints.RemoveDivision), content);
 
             // Success with no body errors falls through the switch below and returns normally;
-            // failure statuses also return normally, with nothing reported.
+            // failure statuses raise HttpRequestException.
             if (response.IsSuccessStatusCode)
             {
                 // Parse the response body.
@@ -177,6 +177,8 @@ namespace UPSClient_PCL.src
                     throw new Exception("Error while deleting division!");
                 }
             }
+
+            response.EnsureSuccessStatusCode();
 
             switch (response.StatusCode)
             {
@@ -197,10 +199,10 @@ namespace UPSClient_PCL.src
 
         public void RemoveDivision(int divisionId, RemoveDivisionRequest.FilesActions filesAction)
         {
-            // Waits directly on the task without Task.Run, unlike CreateDivision, so it can
-            // deadlock under a single-threaded synchronization context. Errors arrive wrapped in
+            // Runs the async version on the thread pool, like CreateDivision, so waiting does not
+            // try to resume on the caller's synchronization context. Errors arrive wrapped in
             // AggregateException.
-            RemoveDivisionAsync(divisionId, filesAction).Wait();
+            Task.Run(() => RemoveDivisionAsync(divisionId, filesAction)).Wait();
         }
         
         public void UpdateDivision()
@@ -277,7 +279,7 @@ namespace UPSClient_PCL.src
         public DivisionInformation[] GetDivisionsForTeam()
         {
             // Faults surface wrapped in AggregateException because of .Result.
-            return GetDivisionsForTeamAsync().Result;
+            return Task.Run<DivisionInformation[]>(() => GetDivisionsForTeamAsync()).Result;
         }
         
         /// <summary>
@@ -326,6 +328,8 @@ namespace UPSClient_PCL.src
                     default:
                         break;
                 }
+
+                response.EnsureSuccessStatusCode();
             }
         }
         
