@@ -43,8 +43,8 @@ namespace UPSClient_PCL.src
         }
 
         /// <summary>
-        /// Returns the bool from the response body on success and false when the call throws, but
-        /// true when the server answers with a non-success status.
+        /// Returns the bool from the response body on success and false when the call throws or
+        /// the server answers with a non-success status.
         /// </summary>
         public bool Share(ShareRequest request)
         {
@@ -74,7 +74,7 @@ namespace UPSClient_PCL.src
                     return false;
                 }
 
-                return true;
+                return false;
             }
         }
 
