@@ -6,7 +6,7 @@ namespace ValdeTra.Mpp
 {
     /// <summary>
     /// Scheduling of the whole project with the precedence diagram method of the Task parts
-    /// (TaskTasks.cs, Task.4.cs): a forward pass for the early dates, a backward pass for the late
+    /// (TaskTasks.cs, Task.Calculation.cs): a forward pass for the early dates, a backward pass for the late
     /// dates, then slacks, critical tasks and the summaries.
     /// </summary>
     public partial class MPPFile
