@@ -10,6 +10,9 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
     {
         DateTime GetDate();
         CalendarView GetCalendar();
+        /// <summary>
+        /// Returned as object, so callers must cast it to the parent's concrete type.
+        /// </summary>
         object GetParent();
     }
 }
