@@ -614,7 +614,6 @@ namespace ValdeTra.Mpp
                 }
                 else
                 {
-                    // bugfix v3.0 18.12.05
                     Task manualTask = ParentTask;
                     // For an automatic task, the base start comes from the nearest ancestor that
                     // is manual with real dates, or automatic with a link to a task with real

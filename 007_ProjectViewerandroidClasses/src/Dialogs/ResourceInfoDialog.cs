@@ -227,7 +227,7 @@ namespace ProjectViewer_android.Classes.Dialogs
                 else TabClick(resourceNotesTab, EventArgs.Empty);
             }
 
-            // [MPP-12514]
+            // On a phone, a read-only dialog hides the second accept button.
             if (!Application.IsTablet && !editable)
             {
                 rootView.FindViewById<Button>(Resource.Id.ri_accept2).Visibility = ViewStates.Gone;

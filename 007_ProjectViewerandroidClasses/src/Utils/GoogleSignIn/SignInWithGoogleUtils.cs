@@ -19,17 +19,17 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
         #region private params
 
         /// <summary>
-        /// From step 5.
+        /// Google's OAuth 2.0 authorization endpoint.
         /// </summary>
         private static readonly string AUTHORIZATION_ENDPOINT = PrinoZa.CloudServiceUrls.Map("https://accounts.google.com/o/oauth2/v2/auth");
 
         /// <summary>
-        /// From step 5.
+        /// Google's OAuth 2.0 token endpoint.
         /// </summary>
         private static readonly string TOKEN_ENDPOINT = PrinoZa.CloudServiceUrls.Map("https://www.googleapis.com/oauth2/v4/token");
 
         /// <summary>
-        /// From step 8.
+        /// The OAuth client id sent in the authorization request.
         /// </summary>
 
         public static string CLIENT_ID
@@ -45,7 +45,7 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
         }
 
         /// <summary>
-        /// From step 8.
+        /// The redirect URI sent in the authorization request.
         /// </summary>
 
         public static string REDIRECT_URI
@@ -64,12 +64,12 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
         public const string DRIVE_SCOPE = "https://www.googleapis.com/auth/drive";
 
         /// <summary>
-        /// From section 6. "Create a Code Verifier"
+        /// The PKCE code verifier of the pending request.
         /// </summary>
         private static string _codeVerifier = string.Empty;
 
         /// <summary>
-        /// React to the received callback from step 11.
+        /// The state sent with the pending request; the redirect must bring it back.
         /// </summary>
         private static string _state = string.Empty;
 
@@ -93,18 +93,18 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
             // later during the code exchange.
             _scope = scopes;
 
-            // Step 4
+            // A random state ties the redirect to this request.
             _state = RandomDataBase64Url(32);
 
-            // Step 6
+            // PKCE: a random code verifier and its SHA-256 challenge.
             _codeVerifier = RandomDataBase64Url(32);
             string codeChallenge = Base64UrlEncodeNoPadding(Sha256(_codeVerifier));
             const string codeChallengeMethod = "S256";
 
-            // Step 8
+            // The authorization request.
             string authorizationRequest = $"{AUTHORIZATION_ENDPOINT}?response_type=code&scope={_scope}&redirect_uri={System.Uri.EscapeDataString(REDIRECT_URI)}&client_id={CLIENT_ID}&state={_state}&code_challenge={codeChallenge}&code_challenge_method={codeChallengeMethod}";
 
-            // Step 9
+            // Opens the request in the browser.
             NavigateTo(authorizationRequest);
 
 
@@ -140,7 +140,7 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
         #region private methods
 
         /// <summary>
-        /// Step 9. Performs the redirect by opening the request in the browser.
+        /// Performs the redirect by opening the request in the browser.
         /// </summary>
         /// <param name="authorizationRequest"></param>
         private static void NavigateTo(string authorizationRequest)
@@ -215,7 +215,6 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
 
         /// <summary>
         /// If we receive an authorization response from Google.
-        /// Step 11.
         /// </summary>
         /// <param name="uri">Redirect URI received from the browser.</param>
         public static async Task<AuthorizationTokensModel> HandleResponseAsync(Android.Net.Uri uri)
@@ -239,7 +238,7 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
                 string code = uri.GetQueryParameter("code");
                 string state = uri.GetQueryParameter("state");
 
-                // The response must belong to the request made in step 4.
+                // The response must carry the state sent with the request.
                 if (string.IsNullOrEmpty(_state) || !string.Equals(state, _state, StringComparison.Ordinal))
                 {
                     return token;
@@ -299,7 +298,7 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
         }
 
         /// <summary>
-        /// Generates the base 64 url version/Sha for Step 4 and Step 6.
+        /// Random bytes, base64url-encoded: the state and the code verifier.
         /// </summary>
         private static string RandomDataBase64Url(uint length)
         {
@@ -312,7 +311,6 @@ namespace ProjectViewer_android.Classes.Utils.GoogleSignIn
 
         /// <summary>
         /// Return SHA-256 hash in Byte.
-        /// In step 7.
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
