@@ -371,9 +371,9 @@ namespace PrinoZa
                     // serializes under its own type, and that type needs serializable members.
                     var serializer = new XmlSerializer(this.GetType());
 
-                    using (var sww = new StringWriter())
+                    using (var stringWriter = new StringWriter())
                     {
-                        using (XmlWriter writer = XmlWriter.Create(sww, xmlSettings))
+                        using (XmlWriter writer = XmlWriter.Create(stringWriter, xmlSettings))
                         {
                             XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
                             // Mapping the clientquery namespace to the empty prefix makes it the
@@ -384,7 +384,7 @@ namespace PrinoZa
                             // Returns while the XmlWriter is still open. The serializer writes the
                             // whole document before returning, but any buffered output would only
                             // be flushed when the writer is disposed.
-                            return sww.ToString();
+                            return stringWriter.ToString();
                         }
                     }
                 }

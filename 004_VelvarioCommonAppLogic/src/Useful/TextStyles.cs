@@ -104,15 +104,15 @@ namespace Velvario.CommonAppLogic.Useful
                                 Format f = (Format)task.Styles[view.Name];
                                 bool HasStyledText = f != null && f.HasTextStyles;
 
-				 TextStyleEx  trr = null;
+				 TextStyleEx  fieldTextStyle = null;
                                 if (HasStyledText)
                                 {
                                     // An entry for this exact field wins over the 0xFFFF entry,
                                     // which is used only when the field has none of its own.
                                     if (f.TextStyles.ContainsKey(fieldId))
-                                        trr =  (TextStyleEx)f.TextStyles[fieldId];
+                                        fieldTextStyle =  (TextStyleEx)f.TextStyles[fieldId];
                                     else if (f.TextStyles.ContainsKey(0xFFFF))
-                                        trr =  (TextStyleEx)f.TextStyles[0xFFFF];
+                                        fieldTextStyle =  (TextStyleEx)f.TextStyles[0xFFFF];
 
                                 }
 
@@ -125,11 +125,11 @@ namespace Velvario.CommonAppLogic.Useful
 
                                 // The per-field format is applied last, so it overrides even the
                                 // group style.
-                                if (trr != null)  {
+                                if (fieldTextStyle != null)  {
                                     // This is the only branch that passes colorRGB. Sheet and
                                     // Task_Usage use the eight-argument constructor and carry no
                                     // RGB value over.
-                                    result = new ValdeTra.Mpp.TextStyle(trr.FontName, trr.FontSize, trr.color, trr.backColor, trr.backPattern, trr.Bold, trr.Italic, trr.Underline,trr.colorRGB );
+                                    result = new ValdeTra.Mpp.TextStyle(fieldTextStyle.FontName, fieldTextStyle.FontSize, fieldTextStyle.color, fieldTextStyle.backColor, fieldTextStyle.backPattern, fieldTextStyle.Bold, fieldTextStyle.Italic, fieldTextStyle.Underline,fieldTextStyle.colorRGB );
                                 }
                             }
                         }
@@ -471,15 +471,15 @@ namespace Velvario.CommonAppLogic.Useful
                                 ValdeTra.Mpp.Format f = (Format)task.Styles[mView.Name];
                                 bool HasStyledText = f != null && f.HasTextStyles;
 
-                                ValdeTra.Mpp.TextStyleEx trr = null;
+                                ValdeTra.Mpp.TextStyleEx fieldTextStyle = null;
                                 if (HasStyledText)
                                 {
                                     // With a null column, fieldId is 0, so the lookup tries key 0
                                     // before falling back to 0xFFFF.
                                     if (f.TextStyles.ContainsKey(fieldId))
-                                        trr = (TextStyleEx)f.TextStyles[fieldId];
+                                        fieldTextStyle = (TextStyleEx)f.TextStyles[fieldId];
                                     else if (f.TextStyles.ContainsKey(0xFFFF))
-                                        trr = (TextStyleEx)f.TextStyles[0xFFFF];
+                                        fieldTextStyle = (TextStyleEx)f.TextStyles[0xFFFF];
 
                                 }
 
@@ -488,9 +488,9 @@ namespace Velvario.CommonAppLogic.Useful
                                     result = task.GroupStyle.Style;
                                 }
 
-                                if (trr != null)
+                                if (fieldTextStyle != null)
                                 {
-                                    result = new ValdeTra.Mpp.TextStyle(trr.FontName, trr.FontSize, trr.color, trr.backColor, trr.backPattern, trr.Bold, trr.Italic, trr.Underline);
+                                    result = new ValdeTra.Mpp.TextStyle(fieldTextStyle.FontName, fieldTextStyle.FontSize, fieldTextStyle.color, fieldTextStyle.backColor, fieldTextStyle.backPattern, fieldTextStyle.Bold, fieldTextStyle.Italic, fieldTextStyle.Underline);
                                 }
                             }
                         }

@@ -15,7 +15,7 @@ namespace AlveTra.GridControl
   /// </summary>
   public partial class GridControl
   {
-    Point? ee;
+    Point? hoveredCellPosition;
     int resizeColumn = -1;
     int resizeRow = -1;
     int moveColumn = -1;

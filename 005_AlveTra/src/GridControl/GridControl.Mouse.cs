@@ -17,8 +17,8 @@ namespace AlveTra.GridControl
     {
         public Point? HoveredCell
         {
-            get { return ee; }
-            private set { ee = value; }
+            get { return hoveredCellPosition; }
+            private set { hoveredCellPosition = value; }
         }
 
         public void OnMouseMove(MouseEventArgs e)

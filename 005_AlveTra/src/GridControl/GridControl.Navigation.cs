@@ -552,9 +552,9 @@ namespace AlveTra.GridControl
             Column mC = (Column) mTable.Columns[i];
             // The type is read before the dialog runs because the dialog can change it.
             int PrevType = mC.FieldType;
-            bool? TTT = ShowColumnDefinition?.Invoke(i, false);
+            bool? confirmed = ShowColumnDefinition?.Invoke(i, false);
             // A null result (no handler) or false leaves the column untouched.
-            if (TTT.HasValue && TTT.Value)
+            if (confirmed.HasValue && confirmed.Value)
             {
                 TColumn col = TColumns[i];
                 if (Global.app.mFile.AutoFilterActive)

@@ -217,27 +217,27 @@ namespace AlveTra.GridControl
         // visible gives real value 0 mapped to raw index 2.
         int r = -1;
 
-        int vSBv = -1;
+        int rawRowIndex = -1;
         
         for (int i = 0; i < TRows.Count; i++) {
           if (TRows[i].Visible) r++;
 
           if(r == mVScrollBar_Value_Real)
           {
-            vSBv = i;
+            rawRowIndex = i;
             break;
           }
         }
 
         // When no visible row matches the requested real index (past the end, or no rows), the raw
         // scroll value is pinned to TRows.Count so nothing is scrolled into view.
-        vScrollBar_Value = vSBv >= 0 ? vSBv : TRows.Count;
+        vScrollBar_Value = rawRowIndex >= 0 ? rawRowIndex : TRows.Count;
 
         // The placeholder is moved only when the focused row is at or below the new scroll
         // position and a visible row was found for it.
         if (m_PlaceHolder != null && FocusedCell != null) {
           if (TRows.IndexOf(FocusedCell.PRow) >= value) {
-            if (vSBv == -1)
+            if (rawRowIndex == -1)
               return;
             RefreshPlaceHolderLocation();
           }

@@ -586,19 +586,19 @@ namespace ProjectViewer_android.Classes.Drawing
                     if (w > 0 && h > 0)
                     {
                         // The tint is the hatch brush's fore colour, not brush.Color.
-                        var drawa = global::Velvario.Web.Utils.createColoredImage("@drawable/MiddlePattern" + pattern, background);
-                        var rectress = new AlveTra.Rectangle((int)(x * scale), (int)(y * scale), (int)(w * scale), (int)(h * scale));
+                        var patternDrawable = global::Velvario.Web.Utils.createColoredImage("@drawable/MiddlePattern" + pattern, background);
+                        var pixelRect = new AlveTra.Rectangle((int)(x * scale), (int)(y * scale), (int)(w * scale), (int)(h * scale));
                         AndroidImage aimage = new AndroidImage();
-                        aimage.Image = drawa;
+                        aimage.Image = patternDrawable;
                         aimage.Height = aimage.Image.IntrinsicHeight;
                         aimage.Width = aimage.Image.IntrinsicWidth;
 
-                        // rectress is already in pixels, so `scale` is set to 1 for the base call
+                        // pixelRect is already in pixels, so `scale` is set to 1 for the base call
                         // to stop it being scaled a second time. It is restored right after. An
                         // exception here would leave `scale` at 1.
                         float tmpScale = scale;
                         scale = 1;
-                        base.DrawImage(aimage, rectress);
+                        base.DrawImage(aimage, pixelRect);
                         scale = tmpScale;
                     }
                 }
@@ -639,16 +639,16 @@ namespace ProjectViewer_android.Classes.Drawing
                 {
                     if (w > 0 && h > 0)
                     {
-                        var drawa = global::Velvario.Web.Utils.createColoredImage("@drawable/MiddlePattern" + pattern, background);
-                        var rectress = new AlveTra.Rectangle((int)(x * scale), (int)(y * scale), (int)(w * scale), (int)(h * scale));
+                        var patternDrawable = global::Velvario.Web.Utils.createColoredImage("@drawable/MiddlePattern" + pattern, background);
+                        var pixelRect = new AlveTra.Rectangle((int)(x * scale), (int)(y * scale), (int)(w * scale), (int)(h * scale));
                         AndroidImage aimage = new AndroidImage();
-                        aimage.Image = drawa;
+                        aimage.Image = patternDrawable;
                         aimage.Height = aimage.Image.IntrinsicHeight;
                         aimage.Width = aimage.Image.IntrinsicWidth;
 
                         float tmpScale = scale;
                         scale = 1;
-                        base.DrawImage(aimage, rectress);
+                        base.DrawImage(aimage, pixelRect);
                         scale = tmpScale;
                     }
                 }

@@ -226,7 +226,7 @@ namespace CylaNex
 
 
 			// resource information
-			Support.Collections.ArrayList Ocs = mReportFile.AllResources;
+			Support.Collections.ArrayList allResources = mReportFile.AllResources;
 
 			// The counters are reset here because ProcessFile assigns them again on every call
 			// instead of adding to earlier values.
@@ -234,9 +234,9 @@ namespace CylaNex
 
 
 			// we need to loop through all of the resources, and get: work resources, oa resources, other resources, total resources
-			for (int i = 0; i < Ocs.Count; i++)
+			for (int i = 0; i < allResources.Count; i++)
 			{
-                Resource r = Ocs[i] as Resource;
+                Resource r = allResources[i] as Resource;
 
                 if (!r.IsNull)
                 {
@@ -261,21 +261,21 @@ namespace CylaNex
 
 
 			// now that we are done with that, lets go after the task information.
-			Support.Collections.ArrayList ouc = mReportFile.AllTasks;
+			Support.Collections.ArrayList allTasks = mReportFile.AllTasks;
 
 			float PercentComplete = 0;
 
 			mTask_Total = mTask_NotStarted = mTask_InProgress = mTask_Completed = 0;
 
 			// just loop through the list of tasks and determine what percent they are complete.  
-			for (int i = 0; i < ouc.Count; i++)
+			for (int i = 0; i < allTasks.Count; i++)
 			{
                 // The percentage is read as a float so the exact tests against 0 and 100 below
                 // decide the bucket: 0 counts as not started, 100 as completed, and any other
                 // value, such as 45, as in progress.
                 PercentComplete = 0;
-                if (ouc[i] != null && !((Task)ouc[i]).IsNull && ((Task)ouc[i]).PercentComplete != null)
-                    PercentComplete = Convert.ToSingle(((Task)ouc[i]).PercentComplete.Percent);
+                if (allTasks[i] != null && !((Task)allTasks[i]).IsNull && ((Task)allTasks[i]).PercentComplete != null)
+                    PercentComplete = Convert.ToSingle(((Task)allTasks[i]).PercentComplete.Percent);
 
                 // Every task that reaches this point lands in exactly one of the three buckets, so
                 // the total computed afterwards equals the number of entries visited.

@@ -285,7 +285,7 @@ namespace PrileFen
 
 
                 DateTime gridPos2 = InsertStart;
-                MPXDuration hwd = null;
+                MPXDuration dayWork = null;
                 // while the grid pos is before us...
                 while (gridPos2 <= InsertEnd)
                 {
@@ -302,30 +302,30 @@ namespace PrileFen
 
                             foreach (ResourceAssignment item2 in r.ResourceAssignments)
                             {
-                                hwd = item2.TPDList.GetDurationForInterval(gridPos2, gridPos2.AddDays(1.0), false);
-                                dblDur += (hwd != null ? hwd.Duration : 0.0);
+                                dayWork = item2.TPDList.GetDurationForInterval(gridPos2, gridPos2.AddDays(1.0), false);
+                                dblDur += (dayWork != null ? dayWork.Duration : 0.0);
                             }
                         }
                         else
                         {
                             ResourceAssignment ra = (ResourceAssignment)item;
-                            hwd = ra.TPDList.GetDurationForInterval(gridPos2, gridPos2.AddDays(1.0), false);
-                            dblDur = (hwd != null ? hwd.Duration : 0.0);
+                            dayWork = ra.TPDList.GetDurationForInterval(gridPos2, gridPos2.AddDays(1.0), false);
+                            dblDur = (dayWork != null ? dayWork.Duration : 0.0);
                         }
 
                         // Summed duration is rebuilt as hours, parsed into MPPWork, and scaled by
                         // 100 so it prints as a percentage; for example, 0.5 becomes 50%.
-                        hwd = new MPXDuration(dblDur, 1);
-                        MPPWork hours = new MPPWork(ParentFile, hwd.ToString(Global.lang, ParentFile));
+                        dayWork = new MPXDuration(dblDur, 1);
+                        MPPWork hours = new MPPWork(ParentFile, dayWork.ToString(Global.lang, ParentFile));
 
                         // convert it to % by using work type of zero (hours)
-                        hwd = new MPXDuration((int)(new ValdeTra.Mpp.MPPWork(ParentFile, 0L).Type), hours.MppValue * 100, ValdeTra.Mpp.DurationType.mwpPercentComplete);
+                        dayWork = new MPXDuration((int)(new ValdeTra.Mpp.MPPWork(ParentFile, 0L).Type), hours.MppValue * 100, ValdeTra.Mpp.DurationType.mwpPercentComplete);
 
 
                         // Zero-work days leave the cell empty, but the separator is still written.
-                        if (hwd.Duration > 0.0)
+                        if (dayWork.Duration > 0.0)
                         {
-                            csvFile.Write(hwd.ToString(Global.lang, ParentFile));
+                            csvFile.Write(dayWork.ToString(Global.lang, ParentFile));
                         }
                         gridPos2 = gridPos2.AddDays(1.0);
                     }
@@ -482,7 +482,7 @@ namespace PrileFen
                 sb.Append("<td style='padding-left: 20px; border-left: 1px solid black'>" + sText + "</td>");
 
             DateTime gridPos2 = itemStartDate;
-            MPXDuration hwd = null;
+            MPXDuration dayWork = null;
             // while the grid pos is before us...
             while (gridPos2 < itemFinishDate)
             {
@@ -504,32 +504,32 @@ namespace PrileFen
 
                         foreach (ResourceAssignment item2 in r.ResourceAssignments)
                         {
-                            hwd = item2.TPDList.GetDurationForInterval(gridPos2, gridPos2.AddDays(1.0), false);
-                            dblDur += (hwd != null ? hwd.Duration : 0.0);
+                            dayWork = item2.TPDList.GetDurationForInterval(gridPos2, gridPos2.AddDays(1.0), false);
+                            dblDur += (dayWork != null ? dayWork.Duration : 0.0);
                         }
                     }
                     else
                     {
                         ResourceAssignment ra = (ResourceAssignment)item;
-                        hwd = ra.TPDList.GetDurationForInterval(gridPos2, gridPos2.AddDays(1.0), false);
-                        dblDur = (hwd != null ? hwd.Duration : 0.0);
+                        dayWork = ra.TPDList.GetDurationForInterval(gridPos2, gridPos2.AddDays(1.0), false);
+                        dblDur = (dayWork != null ? dayWork.Duration : 0.0);
                     }
                
-                    hwd = new MPXDuration(dblDur, 1);
-                    MPPWork hours = new MPPWork(ParentFile, hwd.ToString(Global.lang, ParentFile));
+                    dayWork = new MPXDuration(dblDur, 1);
+                    MPPWork hours = new MPPWork(ParentFile, dayWork.ToString(Global.lang, ParentFile));
 
                     // convert it to % by using work type of zero (hours)
-                    hwd = new MPXDuration((int)(new ValdeTra.Mpp.MPPWork(ParentFile, 0L).Type), hours.MppValue * 100, ValdeTra.Mpp.DurationType.mwpPercentComplete);
+                    dayWork = new MPXDuration((int)(new ValdeTra.Mpp.MPPWork(ParentFile, 0L).Type), hours.MppValue * 100, ValdeTra.Mpp.DurationType.mwpPercentComplete);
 
 
-                    if (hwd.Duration > 0.0)
+                    if (dayWork.Duration > 0.0)
                     {
                         if(AddPadding)
-                            sb.Append("<td style='border-left: 1px solid black; border-top: 1px solid black; border-right: 1px solid black;'>" + hwd.ToString(Global.lang, ParentFile) + "</td>");
+                            sb.Append("<td style='border-left: 1px solid black; border-top: 1px solid black; border-right: 1px solid black;'>" + dayWork.ToString(Global.lang, ParentFile) + "</td>");
                         else if(isLastRowOnPage)
-                            sb.Append("<td style='border-left: 1px solid black; border-bottom: 1px solid black; border-right: 1px solid black;'>" + hwd.ToString(Global.lang, ParentFile) + "</td>");
+                            sb.Append("<td style='border-left: 1px solid black; border-bottom: 1px solid black; border-right: 1px solid black;'>" + dayWork.ToString(Global.lang, ParentFile) + "</td>");
                         else
-                            sb.Append("<td style='border-left: 1px solid black; border-right: 1px solid black;'>" + hwd.ToString(Global.lang, ParentFile) + "</td>");
+                            sb.Append("<td style='border-left: 1px solid black; border-right: 1px solid black;'>" + dayWork.ToString(Global.lang, ParentFile) + "</td>");
                     }
                     else
                     {

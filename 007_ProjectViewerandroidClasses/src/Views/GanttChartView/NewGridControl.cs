@@ -240,7 +240,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
             if (task == null)
                 return;
 
-            var vuduMenu = new VuduMenu(this);
+            var cellPopupMenu = new CellPopupMenu(this);
 
             //select clicked row
             gridControl.SelectRow(gridControl.TRows[rowIndex]);
@@ -249,48 +249,48 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
             // once whatever the user picks next.
             Action afterDismiss = () =>
             {
-                if ((decimal)vuduMenu.PercentValue != task.PercentComplete.Percent)
+                if ((decimal)cellPopupMenu.PercentValue != task.PercentComplete.Percent)
                 {
                     //Percent complete field
-                    task.SetField(32, vuduMenu.PercentValue + "%");
+                    task.SetField(32, cellPopupMenu.PercentValue + "%");
                     AppActivity.RefreshCurrentScreen();
                     AppActivity.ChangesWereMade = true;
                 }
             };
 
-            vuduMenu.PercentValue = (int)task.PercentComplete.Percent;
-            vuduMenu.DismissPopupWindow = afterDismiss;
-            vuduMenu.AddAction = () =>
+            cellPopupMenu.PercentValue = (int)task.PercentComplete.Percent;
+            cellPopupMenu.DismissPopupWindow = afterDismiss;
+            cellPopupMenu.AddAction = () =>
             {
                 afterDismiss();
                 screenControl.InsertNewItem();
             };
-            vuduMenu.EditAction = () =>
+            cellPopupMenu.EditAction = () =>
             {
                 afterDismiss();
                 screenControl.TaskInformation();
             };
-            vuduMenu.DeleteAction = () =>
+            cellPopupMenu.DeleteAction = () =>
             {
                 afterDismiss();
                 screenControl.DeleteItem();
             };
-            vuduMenu.IndentAction = () =>
+            cellPopupMenu.IndentAction = () =>
             {
                 afterDismiss();
                 screenControl.Indent();
             };
-            vuduMenu.OutdentAction = () =>
+            cellPopupMenu.OutdentAction = () =>
             {
                 afterDismiss();
                 screenControl.Outdent();
             };
-            vuduMenu.NotesAction = () =>
+            cellPopupMenu.NotesAction = () =>
             {
                 afterDismiss();
                 screenControl.TaskNotes();
             };
-            vuduMenu.CutAction = () =>
+            cellPopupMenu.CutAction = () =>
             {
                 afterDismiss();
 
@@ -315,7 +315,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
                     }
                 }
             };
-            vuduMenu.CopyAction = () =>
+            cellPopupMenu.CopyAction = () =>
             {
                 afterDismiss();
 
@@ -332,7 +332,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
                     }
                 }
             };
-            vuduMenu.PasteAction = () =>
+            cellPopupMenu.PasteAction = () =>
             {
                 afterDismiss();
                 var selectedBitMatrix = gridControl.GetSelectedCellsFromGrid();
@@ -384,7 +384,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
                 }
             };
 
-            vuduMenu.Show();
+            cellPopupMenu.Show();
         }
     }
 

@@ -24,7 +24,7 @@ namespace ProjectViewer_android.Classes.Views.GanttChartView
     /// Popup menu shown over the focused cell of a NewGridControl. Every item closes the popup
     /// before running its action, and the percent slider keeps a 0–100 value.
     /// </summary>
-    public class VuduMenu
+    public class CellPopupMenu
     {
         TextView addTask;
         TextView editTask;
@@ -81,7 +81,7 @@ namespace ProjectViewer_android.Classes.Views.GanttChartView
 
         public Action DismissPopupWindow;
 
-        public VuduMenu(NewGridControl control)
+        public CellPopupMenu(NewGridControl control)
         {
             this.control = control;
             Initialize();
