@@ -219,7 +219,7 @@ namespace AlveTra.GridControl
             // change goes through SetField with the value as text. Otherwise Collapsed is set
             // directly.
             if (sender != null && !(Global.app?.InCollaboration ?? false) && !task.IsSubproject)
-                task.SetField(28673, value.ToString());
+                task.SetField(FieldConstants.TASK_COLLAPSE, value.ToString());
             else
             {
                 task.Collapsed = value;

@@ -537,7 +537,7 @@ namespace AlveTra.GridControl
                         // In editable grids, FieldType 14 cells show a horizontal resize cursor in
                         // the 40 pixels after the cell's indent unless outlining is disabled
                         // there, marking where a drag starts outlining.
-                        if (xiColumn >= 0 && xiRow >= 0 && TColumns[xiColumn].FieldType == 14)
+                        if (xiColumn >= 0 && xiRow >= 0 && TColumns[xiColumn].FieldType == FieldConstants.TASK_NAME)
                         {
                             var tCell = TRows[xiRow].Cells[xiColumn];
 
@@ -715,7 +715,7 @@ namespace AlveTra.GridControl
                             textWidth = (int)(((int)(textWidth / TColumn.WidthMultiplier) + 1) * TColumn.WidthMultiplier);
                         // Columns whose FieldType is 65535 keep their width; rounding is still
                         // computed for them but never applied.
-                        if (tColumn.FieldType != 65535)
+                        if (tColumn.FieldType != FieldId.FIELD_NONE)
                         {
                             tColumn.Width = textWidth;
                         }
@@ -820,7 +820,7 @@ namespace AlveTra.GridControl
                     var width = tColumn.TextWidth;
                     if (width % TColumn.WidthMultiplier != 0)
                         width = (int) (((int) (width / TColumn.WidthMultiplier) + 1) * TColumn.WidthMultiplier);
-                    if (tColumn.FieldType != 65535)
+                    if (tColumn.FieldType != FieldId.FIELD_NONE)
                     {
                         tColumn.Width = width;
                     }

@@ -168,9 +168,9 @@ namespace AlveTra.GridControl
                 {
                     c++;
                     if ((mView.ItemsType == ClassType.Task &&
-                         col.FieldType == 14) ||
+                         col.FieldType == FieldConstants.TASK_NAME) ||
                         (mView.ItemsType == ClassType.Resource &&
-                         col.FieldType == 1))
+                         col.FieldType == FieldConstants.RESOURCE_NAME))
                     {
                         IndexOfNameColumnValue = c;
                         return c;

@@ -458,7 +458,7 @@ namespace ProjectViewer_android.Classes.Dialogs
 
             if (taskNameInput.Text != initName)
             {
-                myTask.SetField(14, taskNameInput.Text, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_NAME, taskNameInput.Text, true, false, bulk);
                 dEdit = true;
             }
 
@@ -468,7 +468,7 @@ namespace ProjectViewer_android.Classes.Dialogs
 
                 var tempTaskMode = new MPPTaskMode(myTask.ParentFile, dialogTaskMode);
 
-                myTask.SetField(1280, tempTaskMode.ToString(myTask.ParentFile.Lang), true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_MODE, tempTaskMode.ToString(myTask.ParentFile.Lang), true, false, bulk);
                 dEdit = true;
             }
 
@@ -478,25 +478,25 @@ namespace ProjectViewer_android.Classes.Dialogs
             {
                 string resourceString = resourcesGrid.GetSaveString();
                 if (!new ResourcesGridDataset(myTask).GetSaveString().Equals(resourceString)) { dEdit = true; }
-                myTask.SetField(49, resourceString, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_RESOURCE_NAMES, resourceString, true, false, bulk);
             }
             
                 if (!(bool)myTask.Summary)
             {
                 string predecessorString = predecessorsGrid.GetSaveString();
                 if (!new PredecessorsGridDataset(myTask).GetSaveString().Equals(predecessorString)) { dEdit = true; }
-                myTask.SetField(47, predecessorString, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_PREDECESSORS, predecessorString, true, false, bulk);
             }
 
             if (initType != dialogType)
             {
-                myTask.SetField(128, dialogType.ToString(), true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_TYPE, dialogType.ToString(), true, false, bulk);
                 dEdit = true;
             }
        
             if (initTaskCalendar != dialogTaskCalendar)
             {
-                myTask.SetField(402, dialogTaskCalendar, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_CALENDARGUID, dialogTaskCalendar, true, false, bulk);
                 dEdit = true;
             }
 
@@ -525,8 +525,8 @@ namespace ProjectViewer_android.Classes.Dialogs
                 {
                     // The constraint date and type are written together, whenever either one
                     // differs from the values captured at the start of this method.
-                    myTask.SetField(18, enteredDate.ToString(), true, false, bulk);
-                    myTask.SetField(17, dialogConstraintType.ToString(), true, false, bulk);
+                    myTask.SetField(FieldConstants.TASK_CONSTRAINT_DATE, enteredDate.ToString(), true, false, bulk);
+                    myTask.SetField(FieldConstants.TASK_CONSTRAINT_TYPE, dialogConstraintType.ToString(), true, false, bulk);
                     dEdit = true;
                 }
             }
@@ -536,55 +536,55 @@ namespace ProjectViewer_android.Classes.Dialogs
             // entered.
             if (taskStartDatePicker.DateTime != initStart || taskStartDatePicker.DateTime.ToString(taskStartDatePicker.Format) != taskStartDatePicker.Text)
             {
-                myTask.SetField(35, taskStartDatePicker.Text, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_START, taskStartDatePicker.Text, true, false, bulk);
                 dEdit = true;
             }
             if (taskFinishDatePicker.DateTime != initFinish || taskFinishDatePicker.DateTime.ToString(taskFinishDatePicker.Format) != taskFinishDatePicker.Text)
             {
-                myTask.SetField(36, taskFinishDatePicker.Text, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_FINISH, taskFinishDatePicker.Text, true, false, bulk);
                 dEdit = true;
             }
   
             if (currentDuration != initialDuration)
             {
-                myTask.SetField(29, currentDuration, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_DURATION, currentDuration, true, false, bulk);
                 dEdit = true;
             }
   
             if (markMilestone.Checked != initMilestone)
             {
-                myTask.SetField(24, markMilestone.Checked.ToString(), true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_MILESTONE, markMilestone.Checked.ToString(), true, false, bulk);
                 dEdit = true;
             }
             if (hideTaskbar.Checked != initHideBar)
             {
-                myTask.SetField(109, hideTaskbar.Checked.ToString(), true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_HIDEBAR, hideTaskbar.Checked.ToString(), true, false, bulk);
                 dEdit = true;
             }
             if (rollUpGanttbar.Checked != initRollUp)
             {
-                myTask.SetField(82, rollUpGanttbar.Checked.ToString(), true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_ROLLUP, rollUpGanttbar.Checked.ToString(), true, false, bulk);
                 dEdit = true;
             }
 
   
             if (initPercentComplete != taskPercentComplete.Text)
             {
-                myTask.SetField(32, taskPercentComplete.Text, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_PERCENT_COMPLETE, taskPercentComplete.Text, true, false, bulk);
                 dEdit = true;
             }
 
             
             if (initNotes != dialogNotes)
             {
-                myTask.SetField(94, dialogNotes, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_NOTES, dialogNotes, true, false, bulk);
                 dEdit = true;
             }
 
   
             if (wbsCode.Text != initWBS)
             {
-                myTask.SetField(16, wbsCode.Text, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_WBS, wbsCode.Text, true, false, bulk);
                 dEdit = true;
             }
 
@@ -592,7 +592,7 @@ namespace ProjectViewer_android.Classes.Dialogs
             // A deadline still showing NA is never written, even if the picker's DateTime changed.
             if (!taskDeadline.Text.Trim().Equals("NA") && taskDeadline.DateTime != initDeadline)
             {
-                myTask.SetField(437, taskDeadline.Text, true, false, bulk);
+                myTask.SetField(FieldConstants.TASK_DEADLINE, taskDeadline.Text, true, false, bulk);
                 dEdit = true;
             }
 

@@ -44,17 +44,17 @@ namespace ValdeTra.Mpp
         {
             switch (field)
             {
-                case 1: Name = value; return true;
-                case 2: Initials = value; return true;
-                case 3: Group = value; return true;
-                case 10: Code = value; return true;
-                case 4:
+                case FieldConstants.RESOURCE_NAME: Name = value; return true;
+                case FieldConstants.RESOURCE_INITIALS: Initials = value; return true;
+                case FieldConstants.RESOURCE_GROUP: Group = value; return true;
+                case FieldConstants.RESOURCE_CODE: Code = value; return true;
+                case FieldConstants.RESOURCE_MAX_UNITS:
                     decimal units;
                     if (!decimal.TryParse(value.Replace("%", "").Trim(), NumberStyles.Any, CultureInfo.CurrentCulture, out units))
                         return false;
                     MaxUnits = new MPPPercent(ParentFile, units);
                     return true;
-                case 5:
+                case FieldConstants.RESOURCE_BASE_CALENDAR:
                     MPXCalendar calendar = ParentFile.BaseCalendars.Cast<MPXCalendar>().FirstOrDefault(c => c.Name == value);
                     if (calendar == null)
                         return false;
@@ -70,17 +70,17 @@ namespace ValdeTra.Mpp
                     ResourceCalendar.ClearCalendarHoursCache();
                     BaseCalendar = calendar.Name;
                     break;
-                case 6:
-                case 7:
-                case 18:
+                case FieldConstants.RESOURCE_STANDARD_RATE:
+                case FieldConstants.RESOURCE_OVERTIME_RATE:
+                case FieldConstants.RESOURCE_COST_PER_USE:
                     var cost = new MPPCost(ParentFile, value);
                     if (!cost.correct || cost.Cost < 0)
                         return false;
-                    if (field == 6) StandardRate = cost;
-                    else if (field == 7) OvertimeRate = cost;
+                    if (field == FieldConstants.RESOURCE_STANDARD_RATE) StandardRate = cost;
+                    else if (field == FieldConstants.RESOURCE_OVERTIME_RATE) OvertimeRate = cost;
                     else CostPerUse = cost;
                     break;
-                case 300:
+                case FieldConstants.RESOURCE_TYPE:
                     var type = new MPPResourceType(ParentFile, value);
                     if (!type.correct)
                         return false;

@@ -175,8 +175,8 @@ namespace ValdeTra.Mpp
         /// <summary>A resource field's value type (fields as in Resource.SetField): Max Units and the rates are checked, the rest are text.</summary>
         public static MPPFieldType Resource(int field)
         {
-            if (field == 4) return MPPFieldType.UNITS;
-            return field == 6 || field == 7 || field == 18 ? MPPFieldType.CURRENCY : MPPFieldType.STRING;
+            if (field == FieldConstants.RESOURCE_MAX_UNITS) return MPPFieldType.UNITS;
+            return field == FieldConstants.RESOURCE_STANDARD_RATE || field == FieldConstants.RESOURCE_OVERTIME_RATE || field == FieldConstants.RESOURCE_COST_PER_USE ? MPPFieldType.CURRENCY : MPPFieldType.STRING;
         }
     }
 }

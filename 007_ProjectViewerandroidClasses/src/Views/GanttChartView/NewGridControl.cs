@@ -252,7 +252,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
                 if ((decimal)cellPopupMenu.PercentValue != task.PercentComplete.Percent)
                 {
                     //Percent complete field
-                    task.SetField(32, cellPopupMenu.PercentValue + "%");
+                    task.SetField(FieldConstants.TASK_PERCENT_COMPLETE, cellPopupMenu.PercentValue + "%");
                     AppActivity.RefreshCurrentScreen();
                     AppActivity.ChangesWereMade = true;
                 }
@@ -1147,7 +1147,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
         var field = cell.PColumn.FieldType;
         switch (field)
         {
-            case 402: //Calendar
+            case FieldConstants.TASK_CALENDARGUID: //Calendar
                 var index = -1;
                 if (task != null && task.TaskCalendar != null)
                     index = ((List<object>)AlveTra.Global.app.mFile.BaseCalendars).IndexOf(task.TaskCalendar, 0);
@@ -1168,7 +1168,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
                     TextSize = Convertor.SpToPx(6 * (2f / AppActivity.appActivity.Resources.DisplayMetrics.Density)) * scale
                 };
                 return SelectTaskCalendarComboBox;
-            case 1280: //Task mode
+            case FieldConstants.TASK_MODE: //Task mode
                 var indexTaskMode = -1;
                 if (task != null)
                     indexTaskMode = (int)task.TaskMode.TaskMode;
@@ -1199,7 +1199,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
 
         switch (field)
         {
-            case 5: //Base calendar
+            case FieldConstants.RESOURCE_BASE_CALENDAR: //Base calendar
                 var index = -1;
                 if (resource != null && !String.IsNullOrEmpty(resource.BaseCalendar))
                     index = ((List<object>)AlveTra.Global.app.mFile.BaseCalendars).IndexOf(resource.BaseCalendar, 0);
@@ -1224,7 +1224,7 @@ public class NewGridControl : RelativeLayout, GestureDetector.IOnGestureListener
                 };
                 return SelectResourceCalendarComboBox;
 
-            case 300: //Type
+            case FieldConstants.RESOURCE_TYPE: //Type
                 int selectedResourceTypeIndex = GetSelectedIndexForResourceType(resource);
 
                 SingleEditList SelectResourceTypeComboBox = new SingleEditList(AppActivity.GlobalContext, selectedResourceTypeIndex, new List<string>()
