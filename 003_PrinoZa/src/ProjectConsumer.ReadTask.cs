@@ -869,10 +869,10 @@ namespace PrinoZa
 			task.OutlineCode10 = null; // Not supported
 
 			// The task with ID 0 is always forced to outline level 0, whatever level the server
-			// reports. Every other task takes the server's outline level cast to int. task.ID must
+			// reports. Every other task takes the server's outline level. task.ID must
 			// be assigned before this method runs, or a real task with a default ID of 0 would be
 			// flattened to level 0.
-			task.OutlineLevel = task.ID == 0 ? (int)0 : (int)mTaskRow.OutlineLevel;
+			task.OutlineLevel = task.ID == 0 ? 0 : mTaskRow.OutlineLevel;
 
 			// This is copied after the ID 0 override, so the original level and the current level
 			// start out equal for every task, including task 0.
@@ -1202,9 +1202,8 @@ namespace PrinoZa
 			// This is the server's work breakdown structure string, which may be null or empty.
 			string i = mTaskRow.WorkBreakdownStructure;
 			// A null or empty WBS string is stored as null, and any other string is kept as it is.
-			// For example, "" becomes null and "1.2" stays "1.2". The string.Empty test is the
-			// same check as the "" test.
-			task.CustomWBS = i == "" || i == null || i == string.Empty ? null : i;
+			// For example, "" becomes null and "1.2" stays "1.2".
+			task.CustomWBS = string.IsNullOrEmpty(i) ? null : i;
 
 			/// <summary>
 			/// Gets or sets the WBS predecessors.

@@ -60,7 +60,7 @@ namespace ValdeTra.Mpp
                 return null;
             // Returns the existing assignment for a resource with the same UniqueID, so one task
             // never gets two assignments to that resource.
-            var e = (IEnumerator<Object>)m_assignments.GetEnumerator();
+            var e = m_assignments.GetEnumerator();
             ResourceAssignment assignment = null;
             var uid = resource.UniqueID;
             while (e.MoveNext())
@@ -107,7 +107,7 @@ namespace ValdeTra.Mpp
                 // Predecessors are matched on UniqueID. Adding the same task twice returns the
                 // existing relation, so no duplicate is created.
                 var referenceID = task.UniqueID;
-                var e = (IEnumerator<Object>)Predecessors.iterator();
+                var e = Predecessors.iterator();
                 while (e.MoveNext())
                 {
                     relation = (MPPRelation)e.Current;
@@ -150,7 +150,7 @@ namespace ValdeTra.Mpp
                 // Successors are matched on ID, not UniqueID, so tasks that are renumbered after
                 // linking may fail to match.
                 int referenceID = task.ID;
-                var e = (IEnumerator<Object>)Successors.iterator();
+                var e = Successors.iterator();
                 while (e.MoveNext())
                 {
                     relation = (MPPRelation)e.Current;

@@ -629,8 +629,7 @@ namespace ValdeTra.Mpp
                         if (!durationDur.correct)
                             return false;
 
-                        var durationDur_value = durationDur;
-                        MPPFields.SetTaskPropertyValue(field, this, durationDur_value);
+                        MPPFields.SetTaskPropertyValue(field, this, durationDur);
                         break;
 
                     case (FieldConstants.TASK_COST_1):
@@ -643,9 +642,7 @@ namespace ValdeTra.Mpp
                     case (FieldConstants.TASK_COST_8):
                     case (FieldConstants.TASK_COST_9):
                     case (FieldConstants.TASK_COST_10):
-                        var costtk = new MPPCost(m_parentfile, value);
-                        var cost_value = costtk;
-                        MPPFields.SetTaskPropertyValue(field, this, cost_value);
+                        MPPFields.SetTaskPropertyValue(field, this, new MPPCost(m_parentfile, value));
 
                         // A cost change re-evaluates status only when the status method uses
                         // deadline and maximum cost.
@@ -675,9 +672,7 @@ namespace ValdeTra.Mpp
                     case (FieldConstants.TASK_NUMBER18):
                     case (FieldConstants.TASK_NUMBER19):
                     case (FieldConstants.TASK_NUMBER20):
-                        var numbertk = new MPPNumber(m_parentfile, value);
-                        var number_value = numbertk;
-                        MPPFields.SetTaskPropertyValue(field, this, number_value);
+                        MPPFields.SetTaskPropertyValue(field, this, new MPPNumber(m_parentfile, value));
 
                         break;
 
@@ -701,9 +696,7 @@ namespace ValdeTra.Mpp
                     case (FieldConstants.TASK_FLAG18):
                     case (FieldConstants.TASK_FLAG19):
                     case (FieldConstants.TASK_FLAG20):
-                        var booltk = new MPPBool(m_parentfile, value);
-                        var bool_value = booltk;
-                        MPPFields.SetTaskPropertyValue(field, this, bool_value);
+                        MPPFields.SetTaskPropertyValue(field, this, new MPPBool(m_parentfile, value));
                         break;
 
                     case (FieldConstants.TASK_HYPERLINK):
@@ -840,9 +833,7 @@ namespace ValdeTra.Mpp
                         break;
 
                     case (FieldConstants.TASK_BASELINE_COST):
-                        var baselinecost = new MPPCost(m_parentfile, value);
-                        var cost_base_value = baselinecost;
-                        MPPFields.SetTaskPropertyValue(field, this, cost_base_value);
+                        MPPFields.SetTaskPropertyValue(field, this, new MPPCost(m_parentfile, value));
                         setFieldSuccess = true;
                         break;
 
@@ -852,8 +843,7 @@ namespace ValdeTra.Mpp
                         if (!duration_proper.correct)
                             return false;
 
-                        var duration_value = duration_proper;
-                        MPPFields.SetTaskPropertyValue(field, this, duration_value);
+                        MPPFields.SetTaskPropertyValue(field, this, duration_proper);
                         // Marks the baseline tooltip text for clearing after recalculation.
                         resetBaselineTooltip = true;
                         break;
@@ -1004,8 +994,7 @@ namespace ValdeTra.Mpp
                     #region methods with SetTaskPropertyValue
                         
                     case (FieldConstants.TASK_CRITICAL):
-                        var criticalValue = value;
-                        MPPFields.SetTaskPropertyValue(field, this, criticalValue);
+                        MPPFields.SetTaskPropertyValue(field, this, value);
                         break;
                                            
                     case (FieldConstants.TASK_PRIORITY):

@@ -73,87 +73,87 @@ namespace CylaNex
 			// Hashtable.Add throws on a duplicate key, so two report names that translate to the
 			// same text in the active language stop the constructor. Each name is stored both
 			// ways: ReportsNames maps display text to type and ReportsKeys maps type back to text.
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_BudgetReport"].ToString(),ReportsStandardEnum.BudgetReport);
-			ReportsKeys.Add(ReportsStandardEnum.BudgetReport,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_BudgetReport"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_BudgetReport"].ToString(),ReportsStandardEnum.BudgetReport);
+			ReportsKeys.Add(ReportsStandardEnum.BudgetReport,Global.lang.HPVDictionary["kFRMRep_BudgetReport"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_CashFlow"].ToString(),ReportsStandardEnum.CashFlow);
-			ReportsKeys.Add(ReportsStandardEnum.CashFlow,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_CashFlow"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_CashFlow"].ToString(),ReportsStandardEnum.CashFlow);
+			ReportsKeys.Add(ReportsStandardEnum.CashFlow,Global.lang.HPVDictionary["kFRMRep_CashFlow"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_CompletedTasks"].ToString(),ReportsStandardEnum.CompletedTasks);
-			ReportsKeys.Add(ReportsStandardEnum.CompletedTasks,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_CompletedTasks"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_CompletedTasks"].ToString(),ReportsStandardEnum.CompletedTasks);
+			ReportsKeys.Add(ReportsStandardEnum.CompletedTasks,Global.lang.HPVDictionary["kFRMRep_CompletedTasks"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_CriticalTasks"].ToString(),ReportsStandardEnum.CriticalTasks);
-			ReportsKeys.Add(ReportsStandardEnum.CriticalTasks,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_CriticalTasks"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_CriticalTasks"].ToString(),ReportsStandardEnum.CriticalTasks);
+			ReportsKeys.Add(ReportsStandardEnum.CriticalTasks,Global.lang.HPVDictionary["kFRMRep_CriticalTasks"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_EarnedValue"].ToString(),ReportsStandardEnum.EarnedValue);
-			ReportsKeys.Add(ReportsStandardEnum.EarnedValue,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_EarnedValue"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_EarnedValue"].ToString(),ReportsStandardEnum.EarnedValue);
+			ReportsKeys.Add(ReportsStandardEnum.EarnedValue,Global.lang.HPVDictionary["kFRMRep_EarnedValue"].ToString());
 			
 			// The trailing space is part of the key here, in ReportsKeys and in
 			// Add_Milestones_Report's Name. All three must keep it, or GetReport(string) will not
 			// find the report under the Name it carries. It also keeps this key apart from any
 			// other translated name with the same text.
-			ReportsNames.Add(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary)["kFRMRep_Milestones"].ToString() + ' ',ReportsStandardEnum.Milestones);
-			ReportsKeys.Add(ReportsStandardEnum.Milestones,((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary)["kFRMRep_Milestones"].ToString() + ' ');
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_Milestones"].ToString() + ' ',ReportsStandardEnum.Milestones);
+			ReportsKeys.Add(ReportsStandardEnum.Milestones,Global.lang.HPVDictionary["kFRMRep_Milestones"].ToString() + ' ');
 
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_OverallocatedResource"].ToString(),ReportsStandardEnum.OverallocatedResource);
-			ReportsKeys.Add(ReportsStandardEnum.OverallocatedResource,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_OverallocatedResource"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_OverallocatedResource"].ToString(),ReportsStandardEnum.OverallocatedResource);
+			ReportsKeys.Add(ReportsStandardEnum.OverallocatedResource,Global.lang.HPVDictionary["kFRMRep_OverallocatedResource"].ToString());
 
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_OverbudgetResources"].ToString(),ReportsStandardEnum.OverbudgetResources);
-			ReportsKeys.Add(ReportsStandardEnum.OverbudgetResources,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_OverbudgetResources"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_OverbudgetResources"].ToString(),ReportsStandardEnum.OverbudgetResources);
+			ReportsKeys.Add(ReportsStandardEnum.OverbudgetResources,Global.lang.HPVDictionary["kFRMRep_OverbudgetResources"].ToString());
 
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_OverbudgetTasks"].ToString(),ReportsStandardEnum.OverbudgetTasks);
-			ReportsKeys.Add(ReportsStandardEnum.OverbudgetTasks,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_OverbudgetTasks"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_OverbudgetTasks"].ToString(),ReportsStandardEnum.OverbudgetTasks);
+			ReportsKeys.Add(ReportsStandardEnum.OverbudgetTasks,Global.lang.HPVDictionary["kFRMRep_OverbudgetTasks"].ToString());
 	
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WorkingDays"].ToString(),ReportsStandardEnum.WorkingDays);
-			ReportsKeys.Add(ReportsStandardEnum.WorkingDays,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WorkingDays"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_WorkingDays"].ToString(),ReportsStandardEnum.WorkingDays);
+			ReportsKeys.Add(ReportsStandardEnum.WorkingDays,Global.lang.HPVDictionary["kFRMRep_WorkingDays"].ToString());
 
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ProjectSummary"].ToString(),ReportsStandardEnum.ProjectSummary);
-			ReportsKeys.Add(ReportsStandardEnum.ProjectSummary,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ProjectSummary"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_ProjectSummary"].ToString(),ReportsStandardEnum.ProjectSummary);
+			ReportsKeys.Add(ReportsStandardEnum.ProjectSummary,Global.lang.HPVDictionary["kFRMRep_ProjectSummary"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_Resource"].ToString(),ReportsStandardEnum.Resource);
-			ReportsKeys.Add(ReportsStandardEnum.Resource,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_Resource"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_Resource"].ToString(),ReportsStandardEnum.Resource);
+			ReportsKeys.Add(ReportsStandardEnum.Resource,Global.lang.HPVDictionary["kFRMRep_Resource"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ResourceMaterial"].ToString(),ReportsStandardEnum.ResourceMaterial);
-			ReportsKeys.Add(ReportsStandardEnum.ResourceMaterial,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ResourceMaterial"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_ResourceMaterial"].ToString(),ReportsStandardEnum.ResourceMaterial);
+			ReportsKeys.Add(ReportsStandardEnum.ResourceMaterial,Global.lang.HPVDictionary["kFRMRep_ResourceMaterial"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ResourceWork"].ToString(),ReportsStandardEnum.ResourceWork);
-			ReportsKeys.Add(ReportsStandardEnum.ResourceWork,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ResourceWork"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_ResourceWork"].ToString(),ReportsStandardEnum.ResourceWork);
+			ReportsKeys.Add(ReportsStandardEnum.ResourceWork,Global.lang.HPVDictionary["kFRMRep_ResourceWork"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ResourceUsage"].ToString(),ReportsStandardEnum.ResourceUsage);
-			ReportsKeys.Add(ReportsStandardEnum.ResourceUsage,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ResourceUsage"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_ResourceUsage"].ToString(),ReportsStandardEnum.ResourceUsage);
+			ReportsKeys.Add(ReportsStandardEnum.ResourceUsage,Global.lang.HPVDictionary["kFRMRep_ResourceUsage"].ToString());
 
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ShouldHaveStartedTasks"].ToString(),ReportsStandardEnum.ShouldHaveStartedTasks);
-			ReportsKeys.Add(ReportsStandardEnum.ShouldHaveStartedTasks,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ShouldHaveStartedTasks"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_ShouldHaveStartedTasks"].ToString(),ReportsStandardEnum.ShouldHaveStartedTasks);
+			ReportsKeys.Add(ReportsStandardEnum.ShouldHaveStartedTasks,Global.lang.HPVDictionary["kFRMRep_ShouldHaveStartedTasks"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_SlippingTasks"].ToString(),ReportsStandardEnum.SlippingTasks);
-			ReportsKeys.Add(ReportsStandardEnum.SlippingTasks,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_SlippingTasks"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_SlippingTasks"].ToString(),ReportsStandardEnum.SlippingTasks);
+			ReportsKeys.Add(ReportsStandardEnum.SlippingTasks,Global.lang.HPVDictionary["kFRMRep_SlippingTasks"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_Task"].ToString(),ReportsStandardEnum.Task);
-			ReportsKeys.Add(ReportsStandardEnum.Task,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_Task"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_Task"].ToString(),ReportsStandardEnum.Task);
+			ReportsKeys.Add(ReportsStandardEnum.Task,Global.lang.HPVDictionary["kFRMRep_Task"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TaskUsage"].ToString(),ReportsStandardEnum.TaskUsage);
-			ReportsKeys.Add(ReportsStandardEnum.TaskUsage,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TaskUsage"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_TaskUsage"].ToString(),ReportsStandardEnum.TaskUsage);
+			ReportsKeys.Add(ReportsStandardEnum.TaskUsage,Global.lang.HPVDictionary["kFRMRep_TaskUsage"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TasksInProgress"].ToString(),ReportsStandardEnum.TasksInProgress);
-			ReportsKeys.Add(ReportsStandardEnum.TasksInProgress,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TasksInProgress"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_TasksInProgress"].ToString(),ReportsStandardEnum.TasksInProgress);
+			ReportsKeys.Add(ReportsStandardEnum.TasksInProgress,Global.lang.HPVDictionary["kFRMRep_TasksInProgress"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TasksStartingSoon"].ToString(),ReportsStandardEnum.TasksStartingSoon);
-			ReportsKeys.Add(ReportsStandardEnum.TasksStartingSoon,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TasksStartingSoon"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_TasksStartingSoon"].ToString(),ReportsStandardEnum.TasksStartingSoon);
+			ReportsKeys.Add(ReportsStandardEnum.TasksStartingSoon,Global.lang.HPVDictionary["kFRMRep_TasksStartingSoon"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ToDoList"].ToString(),ReportsStandardEnum.ToDoList);
-			ReportsKeys.Add(ReportsStandardEnum.ToDoList,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ToDoList"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_ToDoList"].ToString(),ReportsStandardEnum.ToDoList);
+			ReportsKeys.Add(ReportsStandardEnum.ToDoList,Global.lang.HPVDictionary["kFRMRep_ToDoList"].ToString());
 
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TopLevelTasks"].ToString(),ReportsStandardEnum.TopLevelTasks);
-			ReportsKeys.Add(ReportsStandardEnum.TopLevelTasks,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TopLevelTasks"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_TopLevelTasks"].ToString(),ReportsStandardEnum.TopLevelTasks);
+			ReportsKeys.Add(ReportsStandardEnum.TopLevelTasks,Global.lang.HPVDictionary["kFRMRep_TopLevelTasks"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_UnstartedTasks"].ToString(),ReportsStandardEnum.UnstartedTasks);
-			ReportsKeys.Add(ReportsStandardEnum.UnstartedTasks,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_UnstartedTasks"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_UnstartedTasks"].ToString(),ReportsStandardEnum.UnstartedTasks);
+			ReportsKeys.Add(ReportsStandardEnum.UnstartedTasks,Global.lang.HPVDictionary["kFRMRep_UnstartedTasks"].ToString());
 
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WhoDoesWhat"].ToString(),ReportsStandardEnum.WhoDoesWhat);
-			ReportsKeys.Add(ReportsStandardEnum.WhoDoesWhat,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WhoDoesWhat"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_WhoDoesWhat"].ToString(),ReportsStandardEnum.WhoDoesWhat);
+			ReportsKeys.Add(ReportsStandardEnum.WhoDoesWhat,Global.lang.HPVDictionary["kFRMRep_WhoDoesWhat"].ToString());
 			
-			ReportsNames.Add((((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WhoDoesWhatWhen"].ToString(),ReportsStandardEnum.WhoDoesWhatWhen);
-			ReportsKeys.Add(ReportsStandardEnum.WhoDoesWhatWhen,(((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WhoDoesWhatWhen"].ToString());
+			ReportsNames.Add(Global.lang.HPVDictionary["kFRMRep_WhoDoesWhatWhen"].ToString(),ReportsStandardEnum.WhoDoesWhatWhen);
+			ReportsKeys.Add(ReportsStandardEnum.WhoDoesWhatWhen,Global.lang.HPVDictionary["kFRMRep_WhoDoesWhatWhen"].ToString());
 			
 			// RiskUnstarted, RiskShouldHaveStarted and RiskCompleted use the same keys as
 			// UnstartedTasks, ShouldHaveStartedTasks and CompletedTasks: a name already taken keeps
@@ -291,12 +291,12 @@ namespace CylaNex
 		public ReportBase Add_BudgetReport_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_BudgetReport"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_BudgetReport"].ToString();
 			// rpdEntireProject with Count 1 covers the whole project in one period.
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Cost"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_AllTasks"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Cost"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_AllTasks"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -343,7 +343,7 @@ namespace CylaNex
 		public ReportBase Add_TaskUsage_Report()
 		{
 			UsageReport.rpDefinition rDef = new UsageReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TaskUsage"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_TaskUsage"].ToString();
 			// This reads ProjectHeader from the file, so it needs a non-null file.
 			// GetReport(TaskUsage) does not check for one.
 			rDef.Company = m_ParentFile.ProjectHeader.Company;
@@ -358,7 +358,7 @@ namespace CylaNex
 		public ReportBase Add_ResourceUsage_Report()
 		{
 			UsageReport.rpDefinition rDef = new UsageReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ResourceUsage"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_ResourceUsage"].ToString();
 			rDef.Company = m_ParentFile.ProjectHeader.Company;
 			
 			// The ClassType.Resource argument makes this the resource view of the same UsageReport
@@ -373,13 +373,13 @@ namespace CylaNex
 		public ReportBase Add_CompletedTasks_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_CompletedTasks"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_CompletedTasks"].ToString();
 			// rpdMonths with Count 1 splits the report into one-month periods, instead of the
 			// whole-project span used by most reports here.
 			rDef.Period = rpDurationEnum.rpdMonths;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Summary"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_CompletedTasks"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Summary"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_CompletedTasks"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -416,11 +416,11 @@ namespace CylaNex
 		public ReportBase Add_CriticalTasks_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_CriticalTasks"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_CriticalTasks"].ToString();
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_Critical"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_Critical"].ToString();
 			rDef.Highlight = false;
 			// Summary tasks are shown and KeepOutlineStructure is true. Critical tasks are then
 			// listed inside their outline, not as a flat sorted list.
@@ -461,11 +461,11 @@ namespace CylaNex
 		public ReportBase Add_EarnedValue_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_EarnedValue"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_EarnedValue"].ToString();
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Earned_Value"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_AllTasks"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Earned_Value"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_AllTasks"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -504,11 +504,11 @@ namespace CylaNex
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
 			// The space must match the ReportsNames key added in InitAssociations, or a name-based
 			// lookup of this report's Name fails.
-			rDef.Name = ((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary)["kFRMRep_Milestones"].ToString() + ' ' ;
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_Milestones"].ToString() + ' ' ;
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_Milestones"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_Milestones"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = true;
 			rDef.GrayBands = false;
@@ -547,11 +547,11 @@ namespace CylaNex
 		public ReportBase Add_OverallocatedResources_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_OverallocatedResource"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_OverallocatedResource"].ToString();
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Usage"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_OverallocatedResources"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Usage"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_OverallocatedResources"].ToString();
 			rDef.Highlight = false;
 			// No summary tasks are shown here. The report is built with ClassType.Resource, so it
 			// lists resources and not tasks.
@@ -594,13 +594,13 @@ namespace CylaNex
 		public ReportBase Add_OverbudgetResources_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_OverbudgetResources"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_OverbudgetResources"].ToString();
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
 			// The overbudget resources and overbudget tasks reports share table and filter names.
 			// They differ only in class type and the first sort field.
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Cost"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_CostOverbudget"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Cost"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_CostOverbudget"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -638,11 +638,11 @@ namespace CylaNex
 		public ReportBase Add_OverbudgetTasks_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_OverbudgetTasks"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_OverbudgetTasks"].ToString();
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Cost"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_CostOverbudget"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Cost"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_CostOverbudget"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -685,7 +685,7 @@ namespace CylaNex
 		public ReportBase Add_ProjectSummary_Report()
 		{
 			SummaryReport.rpDefinition rDef = new SummaryReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ProjectSummary"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_ProjectSummary"].ToString();
 			// This needs a non-null file, like the other company-based reports.
 			rDef.Company = m_ParentFile.ProjectHeader.Company;
 			rDef.ArrFonts = new ArrayList();
@@ -702,7 +702,7 @@ namespace CylaNex
 			// The WorkingDays type is the one aliased in the using directives. It is built here
 			// without a table, filter or sort.
 			PrileFen.WorkingDays.rpDefinition rDef = new PrileFen.WorkingDays.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WorkingDays"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_WorkingDays"].ToString();
 			rDef.Company = m_ParentFile.ProjectHeader.Company;
 			
 			WorkingDays tRep = new WorkingDays(m_ParentFile, m_ReportsPrintSettings, rDef);
@@ -715,11 +715,11 @@ namespace CylaNex
 		public ReportBase Add_Resource_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_Resource"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_Resource"].ToString();
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_AllResources"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_AllResources"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -760,11 +760,11 @@ namespace CylaNex
 		public ReportBase Add_ResourceMaterial_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ResourceMaterial"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_ResourceMaterial"].ToString();
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry_Material_Resources"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_ResourcesMaterial"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry_Material_Resources"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_ResourcesMaterial"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -801,11 +801,11 @@ namespace CylaNex
 		public ReportBase Add_ResourceWork_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ResourceWork"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_ResourceWork"].ToString();
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry_Work_Resources"].ToString();
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_ResourcesWork"].ToString();
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry_Work_Resources"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_ResourcesWork"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -844,11 +844,11 @@ namespace CylaNex
 		public ReportBase Add_ShouldHaveStartedTasks_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ShouldHaveStartedTasks"].ToString(); 
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_ShouldHaveStartedTasks"].ToString(); 
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Variance"].ToString(); 
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_ShouldStartBy"].ToString(); 
+			rDef.Table = Global.lang.HPVDictionary["kTable_Variance"].ToString(); 
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_ShouldStartBy"].ToString(); 
 			rDef.Highlight = false;
 			// Summary tasks are shown, but KeepOutlineStructure is false, so the sort criteria
 			// still reorder rows.
@@ -887,11 +887,11 @@ namespace CylaNex
 		public ReportBase Add_SlippingTasks_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_SlippingTasks"].ToString(); 
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_SlippingTasks"].ToString(); 
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Variance"].ToString(); 
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_SlippingTasks"].ToString(); 
+			rDef.Table = Global.lang.HPVDictionary["kTable_Variance"].ToString(); 
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_SlippingTasks"].ToString(); 
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = true;
 			rDef.GrayBands = false;
@@ -928,11 +928,11 @@ namespace CylaNex
 		public ReportBase Add_Task_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_Task"].ToString(); 
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_Task"].ToString(); 
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry"].ToString(); 
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_AllTasks"].ToString(); 
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry"].ToString(); 
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_AllTasks"].ToString(); 
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -969,12 +969,12 @@ namespace CylaNex
 		public ReportBase Add_TasksInProgress_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TasksInProgress"].ToString(); 
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_TasksInProgress"].ToString(); 
 			// Tasks in progress are grouped by month, like completed tasks.
 			rDef.Period = rpDurationEnum.rpdMonths;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry"].ToString(); 
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_InProgressTasks"].ToString(); 
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry"].ToString(); 
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_InProgressTasks"].ToString(); 
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -1011,13 +1011,13 @@ namespace CylaNex
 		public ReportBase Add_TasksStartingSoon_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TasksStartingSoon"].ToString(); 
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_TasksStartingSoon"].ToString(); 
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry"].ToString(); 
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry"].ToString(); 
 			// This report's filter is the date-range filter. Which tasks count as "starting soon"
 			// depends on that filter in the file.
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_DateRange"].ToString(); 
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_DateRange"].ToString(); 
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -1054,12 +1054,12 @@ namespace CylaNex
 		public ReportBase Add_ToDoList_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_ToDoList"].ToString(); 
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_ToDoList"].ToString(); 
 			// The to-do list is split into one-week periods and filtered by resource.
 			rDef.Period = rpDurationEnum.rpdWeeks;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry"].ToString(); 
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_UsingResource"].ToString(); 
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry"].ToString(); 
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_UsingResource"].ToString(); 
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -1096,13 +1096,13 @@ namespace CylaNex
 		public ReportBase Add_TopLevelTasks_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_TopLevelTasks"].ToString(); 
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_TopLevelTasks"].ToString(); 
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
 			// This uses the summary table, like Completed Tasks, with summary tasks shown and the
 			// outline kept.
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Summary"].ToString(); 
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_TopLevelTasks"].ToString(); 
+			rDef.Table = Global.lang.HPVDictionary["kTable_Summary"].ToString(); 
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_TopLevelTasks"].ToString(); 
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = true;
 			rDef.GrayBands = false;
@@ -1139,11 +1139,11 @@ namespace CylaNex
 		public ReportBase Add_UnstartedTasks_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_UnstartedTasks"].ToString(); 
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_UnstartedTasks"].ToString(); 
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Entry"].ToString(); 
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_UnstartedTasks"].ToString(); 
+			rDef.Table = Global.lang.HPVDictionary["kTable_Entry"].ToString(); 
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_UnstartedTasks"].ToString(); 
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -1180,13 +1180,13 @@ namespace CylaNex
 		public ReportBase Add_WhoDoesWhat_Report()
 		{
 			SimpleReport.rpDefinition rDef = new SimpleReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WhoDoesWhat"].ToString(); 
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_WhoDoesWhat"].ToString(); 
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
 			// This is built on the usage table with the work-resource filter and
 			// ClassType.Resource, so each resource prints with its assignment schedule.
-			rDef.Table = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kTable_Usage"].ToString(); 
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_ResourcesWork"].ToString(); 
+			rDef.Table = Global.lang.HPVDictionary["kTable_Usage"].ToString(); 
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_ResourcesWork"].ToString(); 
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -1229,7 +1229,7 @@ namespace CylaNex
 		public ReportBase Add_WhoDoesWhatWhen_Report()
 		{
 			PrileFen.WhoDoesWhatWhenReport.rpDefinition rDef = new PrileFen.WhoDoesWhatWhenReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_WhoDoesWhatWhen"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_WhoDoesWhatWhen"].ToString();
 			rDef.Company = m_ParentFile.ProjectHeader.Company;
 			
 			PrileFen.WhoDoesWhatWhenReport tRep = new PrileFen.WhoDoesWhatWhenReport(m_ParentFile, m_ReportsPrintSettings, rDef,ClassType.Resource);
@@ -1246,7 +1246,7 @@ namespace CylaNex
 		public ReportBase Add_CashFlow_Report()
 		{
 			PrileFen.CashFlowReport.rpDefinition rDef = new PrileFen.CashFlowReport.rpDefinition();
-			rDef.Name = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMRep_CashFlow"].ToString();
+			rDef.Name = Global.lang.HPVDictionary["kFRMRep_CashFlow"].ToString();
 			rDef.Company = m_ParentFile.ProjectHeader.Company;
 			
 			PrileFen.CashFlowReport tRep = new PrileFen.CashFlowReport(m_ParentFile, m_ReportsPrintSettings, rDef);
@@ -1270,7 +1270,7 @@ namespace CylaNex
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
 			rDef.Table = "Risk Report Table";
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_AllTasks"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_AllTasks"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -1317,7 +1317,7 @@ namespace CylaNex
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
 			rDef.Table = "Risk Report Table";
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_UnstartedTasks"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_UnstartedTasks"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -1359,7 +1359,7 @@ namespace CylaNex
 			// The risk variants reuse the standard completed, unstarted and should-start filters,
 			// but print through the risk table with notes only.
 			rDef.Table = "Risk Report Table";
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_CompletedTasks"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_CompletedTasks"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
@@ -1399,7 +1399,7 @@ namespace CylaNex
 			rDef.Period = rpDurationEnum.rpdEntireProject;
 			rDef.Count = 1;
 			rDef.Table = "Risk Report Table";
-			rDef.Filter = (((BaseVelvarioEnumTranslator)Global.lang.HPVDictionary))["kFRMFilter_Filters_ShouldStartBy"].ToString();
+			rDef.Filter = Global.lang.HPVDictionary["kFRMFilter_Filters_ShouldStartBy"].ToString();
 			rDef.Highlight = false;
 			rDef.ShowSummaryTasks = false;
 			rDef.GrayBands = false;
