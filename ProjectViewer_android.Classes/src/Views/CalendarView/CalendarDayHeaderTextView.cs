@@ -16,18 +16,6 @@ namespace ProjectViewer_android.Classes.Views.CalendarView
         public new DateTime Date { get; set; }
         public bool IsSurplusTasks { get; set; }
 
-        public new String Text 
-        { 
-            get
-            {
-                return base.Text;
-            }
-            set
-            {
-                base.Text = value;
-            }
-        }
-
         public WeekAdapter Adapter { get; set; }
 
         /**Design time*/
