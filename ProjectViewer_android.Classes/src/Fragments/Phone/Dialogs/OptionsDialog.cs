@@ -644,54 +644,30 @@ namespace ProjectViewer_android.Classes.Fragments.Phone.Dialogs
                 {
                     this.m_TimeUnitsMinutes[i] = AppActivity.Internationalize("kDate_" + i.ToString() + "_Min");
                 }
-                else
-                {
-                    this.m_TimeUnitsMinutes = new string[] { this.m_TimeUnitsMinutes[0], this.m_TimeUnitsMinutes[1], this.m_TimeUnitsMinutes[2] };
-                }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Hr"))
                 {
                     this.m_TimeUnitsHours[i] = AppActivity.Internationalize("kDate_" + i.ToString() + "_Hr");
-                }
-                else
-                {
-                    this.m_TimeUnitsHours = new string[] { this.m_TimeUnitsHours[0], this.m_TimeUnitsHours[1], this.m_TimeUnitsHours[2] };
                 }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Day"))
                 {
                     this.m_TimeUnitsDays[i] = AppActivity.Internationalize("kDate_" + i.ToString() + "_Day");
                 }
-                else
-                {
-                    this.m_TimeUnitsDays = new string[] { this.m_TimeUnitsDays[0], this.m_TimeUnitsDays[1], this.m_TimeUnitsDays[2] };
-                }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Wk"))
                 {
                     this.m_TimeUnitsWeeks[i] = AppActivity.Internationalize("kDate_" + i.ToString() + "_Wk");
-                }
-                else
-                {
-                    this.m_TimeUnitsWeeks = new string[] { this.m_TimeUnitsWeeks[0], this.m_TimeUnitsWeeks[1], this.m_TimeUnitsWeeks[2] };
                 }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Mon"))
                 {
                     this.m_TimeUnitsMonths[i] = AppActivity.Internationalize("kDate_" + i.ToString() + "_Mon");
                 }
-                else
-                {
-                    this.m_TimeUnitsMonths = new string[] { this.m_TimeUnitsMonths[0], this.m_TimeUnitsMonths[1], this.m_TimeUnitsMonths[2] };
-                }
 
                 if (AppActivity.lang.HPVDictionary.ContainsKey("kDate_" + i.ToString() + "_Yr"))
                 {
                     this.m_TimeUnitsYears[i] = AppActivity.Internationalize("kDate_" + i.ToString() + "_Yr");
-                }
-                else
-                {
-                    this.m_TimeUnitsYears = new string[] { this.m_TimeUnitsYears[0], this.m_TimeUnitsYears[1], this.m_TimeUnitsYears[2] };
                 }
             }
         }
