@@ -88,6 +88,17 @@ namespace Tests
             Assert.Equal("Weekly review 1", summary.ChildTasks[0].Name);
             Assert.Equal("2 hrs", summary.ChildTasks[0].Duration.ToString());
             Assert.Equal("Release", Task("Release").Name);
+
+            // an edit keeps the started occurrence and drops the old ones that have not started
+            summary.ChildTasks[0].SetField(FieldConstants.TASK_PERCENT_COMPLETE, "50");
+            Thread.Sleep(1000); // the dialog opens at most once a second (AppActivity.CanOpenInfoDialog)
+            Tree(tablet.ViewsScreen.CurrentFragment.View).OfType<NewGridControl>().First().gridControl.ShowReccuringTaskInfo(summary);
+            Settle();
+            TapTop(Resource.Id.recurring_task_ok_btn);
+            TapText("OK");
+            TapText("OK");
+            Assert.Equal("Weekly review 1", summary.ChildTasks.Cast<MppTask>().Single().Name);
+            Thread.Sleep(1000); // the next dialog opens only a second later (AppActivity.CanOpenInfoDialog)
         }
 
         [Theory]

@@ -1923,6 +1923,11 @@ namespace ProjectViewer_android.Classes.Dialogs
                                         subTask.SetField((int)TaskFieldType.Calendar, _recurringInfo.CalendarName);
                                 }
 
+                                // The subtasks queued for deletion go where the new occurrences are
+                                // inserted (see InsertRecurringSummaryTask), so only the kept ones
+                                // stay beside them.
+                                if (AppActivity.CurrentViewFragment as IPclView is IPclView pclView && pclView.ScreenControl is not null)
+                                    _task.ParentFile.DeleteTasks(_deleteList.Cast<Task>());
                                 Dismiss();
                             }
 
