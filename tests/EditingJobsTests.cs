@@ -163,6 +163,10 @@ namespace Tests
             Assert.Equal(3, Task("Release").OutlineLevel);
             Assert.Equal("Test", Task("Release").ParentTask.Name);
             Assert.Equal(2, Task("Test").OutlineLevel);
+
+            // an outline level two steps up moves it one parent level, and it gets that level
+            Task("Release").SetField(FieldConstants.TASK_OUTLINELEVEL, "1");
+            Assert.Equal((2, "Build"), (Task("Release").OutlineLevel, Task("Release").ParentTask.Name));
         }
 
         [Fact]

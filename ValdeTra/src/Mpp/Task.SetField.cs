@@ -312,6 +312,9 @@ namespace ValdeTra.Mpp
                         if (!int.TryParse(value, out newLevel)) break; // Not valid value in it
                         if (newLevel == oldLevel) break;
                         if (newLevel <= 0) break;
+                        // The task moves by one parent level, so it gets the level next to its old one
+                        // on the side entered.
+                        newLevel = newLevel > oldLevel ? oldLevel + 1 : oldLevel - 1;
 
                         List<MPPRelation> deferredDependent = new List<MPPRelation>();
                         List<MPPRelation> deferredGoverning = new List<MPPRelation>();
