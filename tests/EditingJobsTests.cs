@@ -62,6 +62,15 @@ namespace Tests
             Assert.Equal(new DateTime(2025, 3, 24, 8, 0, 0), develop.Start.Date);
             // the resources are kept as they were, without units
             Assert.Equal("Ben Carter,Chris Dale", develop.ResourceNames);
+
+            // a type picked while the date still shows NA is kept, with the task's start as its date
+            Thread.Sleep(1000); // Task Information opens at most once a second (AppActivity.CanOpenInfoDialog)
+            TapCell(tablet, "Test", "Task Name");
+            TapTop(Resource.Id.ribbonTaskInformation);
+            type = Windows().First().FindViewById<Spinner>(Resource.Id.task_info_advanced_constraint_type);
+            type.SetSelection(Enumerable.Range(0, 8).First(i => type.Adapter.GetItem(i).ToString() == "Start No Earlier Than"));
+            TapTop(Resource.Id.button_ok);
+            Assert.Equal((ConstraintTypeEnum.START_NO_EARLIER_THAN, Task("Test").Start.Date), (Task("Test").ConstraintType.Type, Task("Test").ConstraintDate.Date));
         }
 
         [Fact]
