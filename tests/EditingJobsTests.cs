@@ -261,6 +261,18 @@ namespace Tests
             Assert.Equal("Test all", ((MppTask)Focused(tablet).Tag).Name);
             // Task Information opens on it again
             Assert.Same(Task("Test all"), AppActivity.appActivity.SelectedTaskOrResource);
+
+            // on a blank row, OK in Task Information (a double tap on its row) closes it
+            Thread.Sleep(1000); // Task Information opens at most once a second (AppActivity.CanOpenInfoDialog)
+            TapTop(Resource.Id.ribbonTaskInsert);
+            TapTop(Resource.Id.ribbonTaskInsertNullBtn);
+            Host.Popups.Single().Dismiss();
+            var blank = AppActivity.MPPFile.AllTasks.Cast<MppTask>().Single(task => task.IsNull);
+            Tree(tablet.ViewsScreen.CurrentFragment.View).OfType<NewGridControl>().First().gridControl.ShowTaskInfo(blank, null);
+            Settle();
+            TapTop(Resource.Id.button_ok);
+            Assert.Empty(Host.Dialogs.Where(dialog => dialog.IsShowing));
+            Thread.Sleep(1000); // the next dialog opens only a second later (AppActivity.CanOpenInfoDialog)
         }
 
         [Fact]

@@ -403,6 +403,8 @@ namespace ProjectViewer_android.Classes.Dialogs
         /// </summary>
         private void buttonOK_Click(object sender, EventArgs e)
         {
+            // A null task that is not new has no tabs filled, so there is nothing to read back.
+            if (myTask.IsNull && isNewTask == false) { this.Dismiss(); return; }
             bool dEdit = false;
             // The dialog's writes are undone together.
             Guid bulk = Guid.NewGuid();
