@@ -9,6 +9,7 @@ using UPSClient_PCL.Models;
 using UPSClient_PCL.Models.OnlineTemplates;
 using UPSClient_PCL.src;
 using UPSClient_PCL.src.Errors;
+using UPSClient_PCL.src.Models.Divisions;
 using UPSClient_PCL.src.Models.Subprojects;
 using UPSWebSite.Api.Models;
 using Xunit;
@@ -78,6 +79,10 @@ namespace Tests
                 Assert.Equal("kTeam_Full", e.Error.Message);
                 Assert.Equal(new[] { "3 of 3" }, e.Error.ErrorDetails);
             }
+
+            // a removal refused with a body that is no error JSON still fails
+            using (var ups = new UpsListener(500, "Server Error"))
+                Assert.Throws<System.Net.Http.HttpRequestException>(() => new TeamClient().RemoveTeamMember(new RemoveTeamMemberRequest()));
         }
 
         [Fact]
@@ -103,6 +108,13 @@ namespace Tests
                 Assert.Equal(("/ups/api/Divisions/GetDivisionsForTeam", "{\"Email\":\"a@b.c\",\"Token\":\"t1\",\"AppSecret\":\"YOUR_APP_SECRET\"}"), ups.Request.Result);
                 Assert.Equal("Ops", Assert.Single(reply).Name);
                 Assert.Equal("f4", reply[0].FolderId);
+            }
+
+            // members that the body reports as not set fail
+            using (var ups = new UpsListener(200, "{\"Errors\":[\"DivisionNameAlreadyUsed\"]}"))
+            {
+                var client = new DivisionsClient { GetAuthEmail = () => "a@b.c", GetAuthToken = () => "t1" };
+                Assert.Throws<DivisionApiException>(() => client.SetMembers(4, new[] { "anna@example.com" }));
             }
         }
 
@@ -130,6 +142,10 @@ namespace Tests
                 Assert.Equal(("/ups/api/MasterSubprojects/GetSubprojectsInfo", "{\"Email\":\"a@b.c\",\"Token\":\"t1\",\"SubprojectGuids\":[\"g1\"]}"), ups.Request.Result);
                 Assert.Equal("Phase 1", Assert.Single(reply).ProjectInfo);
             }
+
+            // a save that the server refuses fails
+            using (var ups = new UpsListener(500, ""))
+                Assert.Throws<System.Net.Http.HttpRequestException>(() => new MasterSubprojectsClient().SaveSubscriptionInfo(new SaveSubprojectsInfoRequest()));
         }
 
         [Fact]

@@ -283,8 +283,8 @@ namespace UPSClient_PCL.src
         }
         
         /// <summary>
-        /// The response body is read but not inspected, so errors reported in the body are not
-        /// surfaced to the caller.
+        /// An error status throws HttpRequestException, and errors reported in the body throw
+        /// DivisionApiException.
         /// </summary>
         public void SetMembers(int divisionId, string[] emails)
         {
@@ -310,6 +310,14 @@ namespace UPSClient_PCL.src
             if (response.IsSuccessStatusCode)
             {
                 var resultContent = response.Content.ReadAsStringAsync().Result;
+                var resultParsed = JsonConvert.DeserializeObject<BaseDivisionResponse>(resultContent);
+
+                // Errors reported in the body are raised as DivisionApiException, as
+                // CreateDivisionAsync does.
+                if (resultParsed.Errors.Count > 0)
+                {
+                    throw new DivisionApiException(resultParsed.Errors);
+                }
             }
             else
             {

@@ -98,8 +98,7 @@ namespace UPSClient_PCL.src
         }
 
         /// <summary>
-        /// Sends to the SaveSubprojectsInfo path; the outcome is never reported, so a failed save
-        /// looks the same to the caller as a successful one.
+        /// Sends to the SaveSubprojectsInfo path; a failed save throws HttpRequestException.
         /// </summary>
         public void SaveSubscriptionInfo(SaveSubprojectsInfoRequest request, int timeOutInSeconds = 0)
         {
@@ -136,6 +135,8 @@ namespace UPSClient_PCL.src
                     default:
                         break;
                 }
+
+                response.EnsureSuccessStatusCode();
             }
         }
         public async Task<List<SubprojectsRefresh>> ShouldRefreshSubprojects(SubprojectRefreshRequest request, int timeOutInSeconds = 0)

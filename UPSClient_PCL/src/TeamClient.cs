@@ -163,8 +163,8 @@ namespace UPSClient_PCL.src
         }
 
         /// <summary>
-        /// Returns quietly on success; a failure throws UpsApiException only when the error body
-        /// parses, and otherwise returns with no signal.
+        /// Returns quietly on success; a failure throws UpsApiException when the error body parses,
+        /// and otherwise HttpRequestException.
         /// </summary>
         public void RemoveTeamMember(RemoveTeamMemberRequest request)
         {
@@ -211,6 +211,7 @@ namespace UPSClient_PCL.src
                     case System.Net.HttpStatusCode.PaymentRequired:
                         break;
                 }
+                response.EnsureSuccessStatusCode();
             }
         }
 
