@@ -130,6 +130,13 @@ namespace Tests
             for (int i = 0; i < 50 && mine.GetConnectedUser("project-1") == ""; i++) Thread.Sleep(100);
             Assert.Equal("user@example.test", mine.GetConnectedUser("project-1"));
             Assert.False(other.CanConnect("project-1"));
+
+            // a project opened right after the open ones are closed stays connected
+            mine.StopSendingRequestsAndDisconnect();
+            mine.SendConnectingRequests("project-2");
+            for (int i = 0; i < 50 && (mine.GetConnectedUser("project-1") != "" || mine.GetConnectedUser("project-2") == ""); i++) Thread.Sleep(100);
+            Assert.True(mine.HasMppIds());
+            Assert.Equal("user@example.test", mine.GetConnectedUser("project-2"));
         }
 
         [Fact]

@@ -106,14 +106,14 @@ namespace PrinoZa
         {
             if (_useTimer)_timer?.Dispose();
 
+            // The set is copied and then replaced before the background disconnect starts, so an
+            // id sent after this call is neither dropped nor disconnected.
+            var mppIdsCopy = _mppIds.Select(item => item).ToList();
+            _mppIds = new HashSet<string>();
             Task.Run(() =>
             {
                 try
                 {
-                    // The set is copied and then replaced, so the ids are dropped before the
-                    // disconnect calls run.
-                    var mppIdsCopy = _mppIds.Select(item => item).ToList();
-                    _mppIds = new HashSet<string>();
                     Disconnect(mppIdsCopy);
                 }
                 catch (Exception)
