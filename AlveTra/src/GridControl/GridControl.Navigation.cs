@@ -96,14 +96,13 @@ namespace AlveTra.GridControl
         /// <returns>Visual index</returns>
         public int GetIndexForVisibleIndex(int vi)
         {
-            // The match is tested before the current row is counted, so the result can be a hidden
-            // row. With visibility [F, T, T], vi 1 gives 2, and vi 0 gives 0. Returns -1 when
-            // fewer visible rows exist.
+            // Only a visible row can match, so with visibility [F, T, T], vi 0 gives 1 and vi 1
+            // gives 2. Returns -1 when fewer visible rows exist.
             int i = 0;
             int c = 0;
             foreach (TRow Row in TRows)
             {
-                if (c == vi)
+                if (Row.Visible && c == vi)
                     return i;
                 if (Row.Visible)
                     c++;
