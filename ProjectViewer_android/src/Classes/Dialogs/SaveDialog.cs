@@ -13,7 +13,7 @@ using ProjectViewer_android.Classes.AndroidHelper;
 namespace ProjectViewer_android.Classes.Dialogs
 {
     /// <summary>
-    /// Dialog that asks for a file name and builds a path for it in the public downloads folder.
+    /// Dialog that asks for a file name and saves the plan under it in the public downloads folder.
     /// The file and activity come in through the constructor; a parameterless constructor lets the
     /// system recreate the fragment.
     /// </summary>
@@ -92,6 +92,8 @@ namespace ProjectViewer_android.Classes.Dialogs
 
                 try
                 {
+                    using (var file = new FileStream(filePath, FileMode.Create))
+                        mFile.Save("mpp", out string contentType).WriteTo(file);
                     Dismiss();
                     
                 }
