@@ -37,7 +37,7 @@ namespace ProjectViewer_android.Classes.Utils
                 this.filePath = filePath;
 
             if (location.Equals("device") && fileUri == null)
-                fileUri = Uri.Parse(filePath);
+                this.fileUri = Uri.Parse(filePath);
         }
 
         /// <summary>
