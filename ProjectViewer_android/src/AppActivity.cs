@@ -1389,7 +1389,7 @@ namespace ProjectViewer_android
                 {
                     input.Text = input.Text.ToLower();
                     if (!input.Text.StartsWith("http"))
-                        input.Text = "http://" + input.Text;
+                        input.Text = "https://" + input.Text;
                     appActivity.GetPreferences(FileCreationMode.Private).Edit().PutString("serverField", input.Text).Commit();
                     AppActivity.SetSharepointConsumerServer(input.Text, consumer as SharepointConsumer);
                     AppActivity.OpenUrl(openedRecentProject, guestActivity);
@@ -1489,7 +1489,7 @@ namespace ProjectViewer_android
                         {
                             input.Text = input.Text.ToLower();
                             if (!input.Text.StartsWith("http"))
-                                input.Text = "http://" + input.Text;
+                                input.Text = "https://" + input.Text;
                             appActivity.GetPreferences(FileCreationMode.Private).Edit().PutString("serverField", input.Text).Commit();
                             AppActivity.SetSharepointConsumerServer(input.Text, consumer as SharepointConsumer);
                             AppActivity.OpenFromCloud(consumer, false);

@@ -240,7 +240,7 @@ namespace ProjectViewer_android.Classes.Utils
                                 input.Text = input.Text.ToLower();
                                 if (!input.Text.StartsWith("http"))
                                 {
-                                    input.Text = "http://" + input.Text;
+                                    input.Text = "https://" + input.Text;
                                 }
                                 AppActivity.appActivity.GetPreferences(FileCreationMode.Private).Edit().PutString("serverField", input.Text).Commit();
                                 AppActivity.SetSharepointConsumerServer(input.Text, cloudStorageConsumer as SharepointConsumer);
