@@ -88,6 +88,9 @@ namespace Tests
             dialog.FindViewById<IncrementerDecrementerDoubleLayout>(Resource.Id.recurring_task_duration).Value = 2;
             unit.SetSelection(1);
             dialog.FindViewById<Switch>(Resource.Id.recurring_task_weekly_recurrence_monday_switch).Checked = true;
+            // the monthly "third Wednesday" choice is kept with the pattern
+            dialog.FindViewById<Spinner>(Resource.Id.recurring_task_monthly_recurrence_order_spinner).SetSelection(2);
+            dialog.FindViewById<Spinner>(Resource.Id.recurring_task_monthly_recurrence_day_of_the_week_spinner).SetSelection(2);
             TapTop(Resource.Id.recurring_task_ok_btn);
             // some occurrences fall on the company holiday: they are moved
             TapText("OK");
@@ -107,6 +110,7 @@ namespace Tests
             TapText("OK");
             TapText("OK");
             Assert.Equal("Weekly review 1", summary.ChildTasks.Cast<MppTask>().Single().Name);
+            Assert.Equal((3, (int)DayOfWeek.Wednesday), (summary.RecurringTask.MonthlyBoxFirstLastComboIndex, summary.RecurringTask.MonthlyBoxDayComboIndex));
             Thread.Sleep(1000); // the next dialog opens only a second later (AppActivity.CanOpenInfoDialog)
         }
 

@@ -943,6 +943,11 @@ namespace ProjectViewer_android.Classes.Dialogs
                     monthlyRecurrenceTheMonthsInput.Value = recurring.MonthlyBoxBottomRadioFrequencyComboIndex;
                 }
 
+                // The order and weekday spinners are set back from the stored values, undoing the
+                // mapping of ValidateInsertedData (weekday: Monday-first position, DayOfWeek value).
+                monthlyRecurrenceOrderSpinner.SetSelection(recurring.MonthlyBoxFirstLastComboIndex - 1);
+                monthlyRecurrenceDayOfTheWeekSpinner.SetSelection((recurring.MonthlyBoxDayComboIndex + 6) % 7);
+
                 yearlyRecurrenceOnDatepicker.Format = _dateFormat;
 
                 if (recurring.YearlyBoxRadioIndex == 1)
@@ -956,6 +961,9 @@ namespace ProjectViewer_android.Classes.Dialogs
                 }
 
                 yearlyRecurrenceOnDatepicker.DateTime = recurring.YearlyBoxDate;
+                yearlyRecurrenceOrderSpinner.SetSelection(recurring.YearlyBoxFirstLastComboIndex - 1);
+                yearlyRecurrenceDaysOfTheWeekSpinner.SetSelection((recurring.YearlyBoxDayComboIndex + 6) % 7);
+                yearlyRecurrenceMonthsSpinner.SetSelection(recurring.YearlyBoxMonthComboIndex - 1);
                 rangeOfRecurrenceStartDatapicker.DateTime = recurring.StartDate;
                 rangeOfRecurrenceEndByDatapicker.DateTime = recurring.FinishDate;
 
