@@ -197,6 +197,19 @@ namespace Tests
         }
 
         [Fact]
+        public void IndentUnderASiblingWithTheSamePredecessorKeepsTheSiblingsLink()
+        {
+            var tablet = OpenSample();
+            Task("Test").SetField(FieldConstants.TASK_PREDECESSORS, Task("Review specification").VisibleID.ToString());
+
+            TapCell(tablet, "Test", null);
+            TapTop(Resource.Id.ribbonTaskIndent);
+
+            Assert.Equal("Develop", Task("Test").ParentTask.Name);
+            Assert.Equal("Review specification", Task("Develop").Predecessors.Single().RelTask.Name);
+        }
+
+        [Fact]
         public void OutdentThatAdoptsASubtaskKeepsTheTasksOwnLink()
         {
             var tablet = OpenSample();

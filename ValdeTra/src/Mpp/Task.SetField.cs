@@ -412,7 +412,7 @@ namespace ValdeTra.Mpp
                         {
                             // create recursive link using predecessor from grandparent
                             var depends = deferredDependent.Where(p => p.Type == RelationEnum.FINISH_START || p.Type == RelationEnum.START_START);
-                            depends = depends.Where(p => !m_parentfile.CheckForCicles(m_parent, p.RelTask));
+                            depends = depends.Where(p => !m_parentfile.CheckForCicles(p.RelTask, m_parent));
                             foreach (var dep in depends)
                             {
                                 m_parent.Predecessors.add(dep);
