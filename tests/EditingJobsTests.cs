@@ -71,6 +71,12 @@ namespace Tests
             type.SetSelection(Enumerable.Range(0, 8).First(i => type.Adapter.GetItem(i).ToString() == "Start No Earlier Than"));
             TapTop(Resource.Id.button_ok);
             Assert.Equal((ConstraintTypeEnum.START_NO_EARLIER_THAN, Task("Test").Start.Date), (Task("Test").ConstraintType.Type, Task("Test").ConstraintDate.Date));
+
+            // a date-bound type typed into a cell takes the task's start as its date, and the task stays
+            var start = Task("Release").Start.Date;
+            Task("Release").SetField(FieldConstants.TASK_CONSTRAINT_TYPE, "Must Start On");
+            Assert.Equal((start, start), (Task("Release").ConstraintDate.Date, Task("Release").Start.Date));
+            Thread.Sleep(1000); // the next dialog opens only a second later (AppActivity.CanOpenInfoDialog)
         }
 
         [Fact]

@@ -485,6 +485,12 @@ namespace ValdeTra.Mpp
                         {
                             m_ConstraintDate.Date = DateTime.MinValue;
                         }
+                        // A date-bound type given while the task has no constraint date takes its start,
+                        // or its finish for the finish-based types, as Task Information does.
+                        else if (m_ConstraintDate.Date == DateTime.MinValue)
+                        {
+                            m_ConstraintDate.Date = type.Type == ConstraintTypeEnum.FNET || type.Type == ConstraintTypeEnum.FNLT || type.Type == ConstraintTypeEnum.MFO ? m_Finish.Date : m_Start.Date;
+                        }
                         setFieldSuccess = true;
                         break;
 
