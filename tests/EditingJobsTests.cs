@@ -299,6 +299,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ColumnDefinitionWithoutAWholeNumberWidthStaysOpen()
+        {
+            var tablet = OpenSample();
+            var grid = Tree(tablet.ViewsScreen.CurrentFragment.View).OfType<NewGridControl>().First().gridControl;
+
+            grid.ShowColumnDefinition(2, false); // a double tap on the column's header
+            Settle();
+            Tree(Windows().First().FindViewById<View>(Resource.Id.width)).OfType<EditText>().First().Text = "";
+            TapTop(Resource.Id.okButtonTextView);
+
+            Assert.NotNull(Windows().First().FindViewById<View>(Resource.Id.okButtonTextView));
+            Assert.Equal("Duration", grid.TColumns[2].Title);
+        }
+
+        [Fact]
         public void TaskInformationOkKeepsAHalfDayLag()
         {
             var tablet = OpenSample();

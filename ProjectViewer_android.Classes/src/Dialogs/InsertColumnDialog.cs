@@ -267,15 +267,16 @@ namespace ProjectViewer_android.Classes.Dialogs
     }
 
     /// <summary>
-    /// int.Parse throws if the width text is not a whole number, and the dialog then stays open
-    /// with nothing inserted.
+    /// If the width text is not a whole number, the dialog stays open with nothing inserted or
+    /// changed.
     /// </summary>
     private void OkButtonClick(object sender, EventArgs args)
     {
+      if (!int.TryParse(this.width.Text, out int newWidth)) return;
       this.mColumn.AlignTitle = this.alignTitle.SelectedItemPosition + 1;
       this.mColumn.AlignData = this.alignData.SelectedItemPosition + 1;
       this.mColumn.Title = this.title.Text;
-      this.mColumn.Width = int.Parse(this.width.Text);
+      this.mColumn.Width = newWidth;
       this.mColumn.TextWrapping = this.headerTextWrapping.Checked;
       // The field type is resolved by matching the displayed name against the title list. If no
       // name matches, FieldType keeps its previous value.
