@@ -327,7 +327,7 @@ namespace ProjectViewer_android.Classes.Utils
                                 {
                                     try
                                     {
-                                        ProjectFile.Save(AppActivity.MPPFile, AppActivity.CurrentFileLocation, "MPP");
+                                        ProjectFile.Save(AppActivity.MPPFile, AppActivity.CurrentFileLocation, AppActivity.MPPFile.IsXML ? "XML" : "MPP");
 
                                         AppActivity.RunOnUiThreadHelper.Execute(() => {
 
