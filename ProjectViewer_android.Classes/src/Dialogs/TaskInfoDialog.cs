@@ -435,7 +435,8 @@ namespace ProjectViewer_android.Classes.Dialogs
             var initWBS = myTask.WBS;
             var initDeadline = myTask.Deadline.Date;
             // get entered values; a constraint date picker that still shows NA holds no date
-            var enteredDate = taskConstraintDate.Text.Trim().Equals("NA") ? DateTime.MinValue : taskConstraintDate.DateTime;
+            var noConstraintDate = taskConstraintDate.Text.Trim().Equals("NA");
+            var enteredDate = noConstraintDate ? DateTime.MinValue : taskConstraintDate.DateTime;
 
             // The spinner position is cast straight to the enum. This relies on the adapter
             // listing the values in System.Enum.GetValues order, starting at position 0, as
@@ -505,7 +506,7 @@ namespace ProjectViewer_android.Classes.Dialogs
             // Trim lets the " NA" placeholder written by InitializeDateTimePickerConstraintDate
             // match. While the picker still shows NA and the constraint type is unchanged,
             // neither the constraint type nor the constraint date is written.
-            if (!taskConstraintDate.Text.Trim().Equals("NA") || initConstraintType != dialogConstraintType)
+            if (!noConstraintDate || initConstraintType != dialogConstraintType)
             {
                 // ASAP and ALAP carry no date, so MinValue is stored for them.
                 if (dialogConstraintType == ConstraintTypeEnum.ASAP || dialogConstraintType == ConstraintTypeEnum.ALAP)
