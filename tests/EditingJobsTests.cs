@@ -110,7 +110,7 @@ namespace Tests
             // an edit keeps the started occurrence and drops the old ones that have not started
             summary.ChildTasks[0].SetField(FieldConstants.TASK_PERCENT_COMPLETE, "50");
             Thread.Sleep(1000); // the dialog opens at most once a second (AppActivity.CanOpenInfoDialog)
-            Tree(tablet.ViewsScreen.CurrentFragment.View).OfType<NewGridControl>().First().gridControl.ShowReccuringTaskInfo(summary);
+            Gantt(tablet).ScreenControl.GetGridControl().ShowReccuringTaskInfo(summary);
             Settle();
             TapTop(Resource.Id.recurring_task_ok_btn);
             TapText("OK");
@@ -291,7 +291,7 @@ namespace Tests
             TapTop(Resource.Id.ribbonTaskInsertNullBtn);
             Host.Popups.Single().Dismiss();
             var blank = AppActivity.MPPFile.AllTasks.Cast<MppTask>().Single(task => task.IsNull);
-            Tree(tablet.ViewsScreen.CurrentFragment.View).OfType<NewGridControl>().First().gridControl.ShowTaskInfo(blank, null);
+            Gantt(tablet).ScreenControl.GetGridControl().ShowTaskInfo(blank, null);
             Settle();
             TapTop(Resource.Id.button_ok);
             Assert.Empty(Host.Dialogs.Where(dialog => dialog.IsShowing));
@@ -302,7 +302,7 @@ namespace Tests
         public void ColumnDefinitionWithoutAWholeNumberWidthStaysOpen()
         {
             var tablet = OpenSample();
-            var grid = Tree(tablet.ViewsScreen.CurrentFragment.View).OfType<NewGridControl>().First().gridControl;
+            var grid = Gantt(tablet).ScreenControl.GetGridControl();
 
             grid.ShowColumnDefinition(2, false); // a double tap on the column's header
             Settle();
